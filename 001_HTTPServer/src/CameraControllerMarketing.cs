@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[RequireComponent( typeof( Camera ) )]
+[RequireComponent( typeof( CameraStateControllerMarketing ) )]
+public class CameraControllerMarketing : CameraController 
+{
+
+}

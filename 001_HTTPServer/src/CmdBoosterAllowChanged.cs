@@ -1,0 +1,20 @@
+using LORROTEC.MultiplayerCommands;
+using SM_NetworkCore;
+
+public class CmdBoosterAllowChanged : CmdHandler<CmdBoosterAllowChangedDesc>
+{
+    public override bool Validate()
+    {
+        return base.Validate() && this.ValidateBoosterIndex(m_desc.HumanIndex, m_desc.BoosterIndex);
+    }
+
+    public override void Execute()
+    {
+        base.Execute();
+
+        CharacterHuman character = SingletonGameObject<MultiPlayerManager>.Instance.GetCurSession().GetHumanByIndex(m_desc.HumanIndex);
+
+        BoosterController controller = SingletonManual<BoosterManager>.Instance.GetBoosterController(character);
+        controller.GetBooster(m_desc.BoosterIndex).SetAllow(m_desc.Allow, true);
+    }   
+}

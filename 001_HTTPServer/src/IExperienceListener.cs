@@ -1,0 +1,7 @@
+/// <summary>
+/// Receives the new level value.
+/// </summary>
+public interface IExperienceListener
+{
+    void OnLevelUp(int level);
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Notified when the buttons should appear.
+/// </summary>
+public interface IFrontendSwordListener {
+    void OnButtonsShow();
+}

@@ -1,0 +1,9 @@
+using System.Collections;
+
+/// <summary>
+/// Applies an untyped dictionary of parameters.
+/// </summary>
+public interface IParam
+{
+    void ApplyData(IDictionary parameters);
+}

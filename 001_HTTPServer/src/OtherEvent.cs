@@ -1,0 +1,5 @@
+/// <summary>
+/// Plain event finished from outside, used for GameBegin.
+/// </summary>
+public class OtherEvent : SimpleEvent
+{}

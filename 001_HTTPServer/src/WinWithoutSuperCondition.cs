@@ -1,0 +1,62 @@
+using UnityEngine;
+
+public class WinWithoutSuperCondition : StarCondition
+{
+	private bool m_active = true;
+
+	public WinWithoutSuperCondition()
+	{
+	}
+
+	public override void Init()
+	{
+		SingletonGameObject<GameManager>.Instance.EventGameEnded += OnGameEnded;
+	}
+
+	public void OnGameEnded(GameEndOptions e)
+	{
+		SingletonGameObject<GameManager>.Instance.EventGameEnded -= OnGameEnded;
+
+		// Still active means no super attack was seen by any Tick before the game ended.
+		if (m_active)
+		{
+			m_achieved = true;
+			m_active = false;
+			if (e.IsVictory())
+			{
+				SingletonGameObject<MessageManager>.Instance.AddMessage(true, Description);
+			}
+		}		
+	}
+
+	public override void Tick()
+	{
+		// A single super attack fails the challenge; clearing m_active keeps the failure message
+		// to one.
+		if (m_active && SingletonGameObject<GameManager>.Instance.GetCurrentSession().GetStatistics()[StGoodFighting.Key.st_super_punch] > 0)
+		{
+			SingletonGameObject<MessageManager>.Instance.AddMessage(false, Description);
+			m_active = false;
+		}
+	}
+
+	public override void DrawGUI()
+	{
+	}
+
+	public override string Description
+	{
+		get
+		{
+			return GetLocalizadeDescription();
+		}
+	}
+
+	public override string DescriptionEnd
+	{
+		get 
+		{
+			return GetLocalizadeDescriptionEnd();
+		}
+	}
+}
