@@ -463,6 +463,11 @@ namespace SM_MasterServerCommands
 		
 		public CmdMasterServerDesc() : base() { }
 		
+		public override void WriteTo(DataWriter writer) { WriteTo((BinaryWriter)writer); }
+		public override void ReadFrom(DataReader reader) { ReadFrom((BinaryReader)reader); }
+		public virtual void WriteTo(BinaryWriter writer) { }
+		public virtual void ReadFrom(BinaryReader reader) { }
+		
 		new public static CmdMasterServerDesc Unpack(byte[] data)
 		{
 			CmdDesc desc = CmdDesc.Unpack(data);

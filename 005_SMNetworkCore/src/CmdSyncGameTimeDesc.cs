@@ -1,3 +1,4 @@
+using SM_Core;
 using System.Text;
 
 namespace SM_NetworkCore

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Diagnostics;
 
+using SM_Core;
 using Logger = SM_Core.Logger;
 
 namespace SM_NetworkCore {
