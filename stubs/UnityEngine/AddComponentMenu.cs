@@ -1,0 +1,16 @@
+// Stand-in for the Unity engine.
+using System;
+
+namespace UnityEngine
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class AddComponentMenu : Attribute
+    {
+        public readonly string componentMenu;
+
+        public AddComponentMenu(string menuName)
+        {
+            componentMenu = menuName;
+        }
+    }
+}

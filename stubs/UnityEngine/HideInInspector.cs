@@ -1,0 +1,11 @@
+// Stand-in for the Unity engine.
+using System;
+
+namespace UnityEngine
+{
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class HideInInspector : Attribute
+    {
+
+    }
+}
