@@ -559,21 +559,21 @@ public class CharacterFrontend : MonoBehaviour
                     {
                         m_charVelocity = 0.0f;
                         m_charSlideTouchID = touch.fingerId;
-                        m_charDeltaPos = -touch.deltaPosition().x / Screen.width;
+                        m_charDeltaPos = -touch.deltaPosition.x / Screen.width;
                     }
                     break;
                 case TouchPhase.Moved:
                     if (touch.fingerId == m_charSlideTouchID)
                     {
-                        m_charDeltaPos = -touch.deltaPosition().x / Screen.width;
+                        m_charDeltaPos = -touch.deltaPosition.x / Screen.width;
                     }
                     break;
                 case TouchPhase.Ended:
                 case TouchPhase.Canceled:
                     if (touch.fingerId == m_charSlideTouchID)
                     {
-                        m_charVelocity = m_kineticImpuls * ((m_charDeltaPos + (-touch.deltaPosition().x / Screen.width)));
-                        m_charDeltaPos = -touch.deltaPosition().x / Screen.width;
+                        m_charVelocity = m_kineticImpuls * ((m_charDeltaPos + (-touch.deltaPosition.x / Screen.width)));
+                        m_charDeltaPos = -touch.deltaPosition.x / Screen.width;
                         m_charSlideTouchID = -1;
                     }
                     break;

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Diagnostics;
+using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// Every method is conditional on UNITY_EDITOR. Without that symbol, calls and their arguments are

@@ -3,5 +3,8 @@ namespace UnityEngine
 {
     public class AnimationClip : Object
     {
+        public float length { get; set; }
+
+        public WrapMode wrapMode { get; set; }
     }
 }

@@ -1,7 +1,15 @@
 // Stand-in for the Unity engine.
 namespace UnityEngine
 {
-    public class AssetBundleRequest : AsyncOperation
+    public sealed class AssetBundleRequest : AsyncOperation
     {
+        internal AssetBundleRequest(Object asset)
+        {
+            this.asset = asset;
+            m_isDone = true;
+            m_progress = 1f;
+        }
+
+        public Object asset { get; private set; }
     }
 }

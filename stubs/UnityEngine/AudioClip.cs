@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine.
 namespace UnityEngine
 {
-    public class AudioClip : Object
+    public sealed class AudioClip : Object
     {
+        public float length { get; set; }
     }
 }

@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine.
 namespace UnityEngine
 {
-    public class AudioListener : Behaviour
+    public sealed class AudioListener : Behaviour
     {
+        public static float volume { get; set; } = 1f;
     }
 }

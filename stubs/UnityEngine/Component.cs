@@ -170,5 +170,30 @@ namespace UnityEngine
         {
             get { return m_gameObject.guiText; }
         }
+
+        public Collider collider
+        {
+            get { return m_gameObject.collider; }
+        }
+
+        public Light light
+        {
+            get { return m_gameObject.light; }
+        }
+
+        public Rigidbody rigidbody
+        {
+            get { return m_gameObject.rigidbody; }
+        }
+
+        public AudioSource audio
+        {
+            get { return m_gameObject.audio; }
+        }
+
+        public Camera camera
+        {
+            get { return m_gameObject.camera; }
+        }
     }
 }

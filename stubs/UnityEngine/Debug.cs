@@ -49,5 +49,23 @@ namespace UnityEngine
         {
             Write("Exception: ", exception);
         }
+
+        public static void LogAssert(object message)
+        {
+            Write("Assert: ", message);
+        }
+
+        // Pausing the editor: no editor here.
+        public static void Break()
+        {
+        }
+
+        public static void DrawLine(Vector3 start, Vector3 end)
+        {
+        }
+
+        public static void DrawLine(Vector3 start, Vector3 end, Color color)
+        {
+        }
     }
 }

@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine.
 namespace UnityEngine
 {
-    public class Font : Object
+    public sealed class Font : Object
     {
+        public Material material { get; set; }
     }
 }

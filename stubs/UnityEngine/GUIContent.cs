@@ -3,5 +3,18 @@ namespace UnityEngine
 {
     public class GUIContent
     {
+        public GUIContent()
+        {
+            text = string.Empty;
+        }
+
+        public GUIContent(string text)
+        {
+            this.text = text;
+        }
+
+        public string text { get; set; }
+
+        public Texture image { get; set; }
     }
 }

@@ -3,5 +3,10 @@ namespace UnityEngine
 {
     public struct Resolution
     {
+        public int width { get; set; }
+
+        public int height { get; set; }
+
+        public int refreshRate { get; set; }
     }
 }

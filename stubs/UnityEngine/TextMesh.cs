@@ -1,7 +1,10 @@
 // Stand-in for the Unity engine.
 namespace UnityEngine
 {
-    public class TextMesh : Component
+    public sealed class TextMesh : Component
     {
+        public Font font { get; set; }
+
+        public string text { get; set; }
     }
 }

@@ -41,9 +41,9 @@ namespace UnityEngine
             m_fields.Add(f);
         }
 
-        public void AddBinaryData(string fieldName, byte[] contents)
+        public void AddBinaryData(string fieldName, byte[] contents, string fileName)
         {
-            AddBinaryData(fieldName, contents, null, null);
+            AddBinaryData(fieldName, contents, fileName, null);
         }
 
         // Url-encoded unless binary data was added, then multipart.

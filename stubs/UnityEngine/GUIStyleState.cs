@@ -1,0 +1,10 @@
+// Stand-in for the Unity engine.
+namespace UnityEngine
+{
+    public sealed class GUIStyleState
+    {
+        public Color textColor { get; set; } = Color.black;
+
+        public Texture2D background { get; set; }
+    }
+}
