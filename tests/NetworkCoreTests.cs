@@ -1,9 +1,11 @@
 using SM_MasterServerCommands;
 using SM_NetworkCore;
-using Xunit;
 
 namespace Tests
 {
+    using Assert = Xunit.Assert;
+    using Xunit;
+
     public class NetworkCoreTests
     {
         [Fact]
