@@ -81,6 +81,11 @@ namespace Tests
             Assert.True(UnityEngine.Vector3.Distance(new UnityEngine.Vector3(1f, 0f, 0f), child.transform.localPosition) < 1e-4f);
             Assert.Same(child, GameObject.Find("parent/child"));
 
+            GameObject copy = Object.Instantiate(parent);
+            Assert.Equal("parent(Clone)", copy.name);
+            Assert.True(UnityEngine.Vector3.Distance(child.transform.position, copy.transform.Find("child").position) < 1e-4f);
+            Object.DestroyImmediate(copy);
+
             Object.DestroyImmediate(parent);
             Assert.True(child == null);
         }

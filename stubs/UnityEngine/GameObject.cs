@@ -432,23 +432,53 @@ namespace UnityEngine
             return copy;
         }
 
+        // A copy gets its own arrays and lists, and references into the copied hierarchy point at the copies.
         private static void RemapFields(Component c, Dictionary<Object, Object> map)
         {
             for (Type t = c.GetType(); t != typeof(MonoBehaviour) && t != typeof(Component) && t != null; t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (typeof(Object).IsAssignableFrom(f.FieldType))
+                    object value = f.GetValue(c);
+                    if (value is Object)
                     {
-                        Object value = f.GetValue(c) as Object;
-                        Object mapped;
-                        if (!ReferenceEquals(value, null) && map.TryGetValue(value, out mapped))
+                        f.SetValue(c, Remap((Object)value, map));
+                    }
+                    else if (value is Array)
+                    {
+                        Array copy = (Array)((Array)value).Clone();
+                        for (int i = 0; i < copy.Length; i++)
                         {
-                            f.SetValue(c, mapped);
+                            Object o = copy.GetValue(i) as Object;
+                            if (!ReferenceEquals(o, null))
+                            {
+                                copy.SetValue(Remap(o, map), i);
+                            }
                         }
+                        f.SetValue(c, copy);
+                    }
+                    else if (value is System.Collections.IList && value.GetType().IsGenericType
+                        && value.GetType().GetGenericTypeDefinition() == typeof(List<>))
+                    {
+                        System.Collections.IList copy = (System.Collections.IList)Activator.CreateInstance(value.GetType(), value);
+                        for (int i = 0; i < copy.Count; i++)
+                        {
+                            Object o = copy[i] as Object;
+                            if (!ReferenceEquals(o, null))
+                            {
+                                copy[i] = Remap(o, map);
+                            }
+                        }
+                        f.SetValue(c, copy);
                     }
                 }
             }
+        }
+
+        private static Object Remap(Object value, Dictionary<Object, Object> map)
+        {
+            Object mapped;
+            return map.TryGetValue(value, out mapped) ? mapped : value;
         }
 
         private sealed class ReferenceComparer : IEqualityComparer<Object>

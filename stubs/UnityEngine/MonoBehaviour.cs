@@ -30,6 +30,11 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
+            if (m_gameObject != null && !m_gameObject.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                return null;
+            }
             Coroutine co = new Coroutine(this, routine);
             m_coroutines.Add(co);
             EngineLoop.StepCoroutine(co);
@@ -43,7 +48,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(string methodName, object value)
         {
-            IEnumerator routine = EngineLoop.CallMethod(this, methodName, value) as IEnumerator;
+            IEnumerator routine = EngineLoop.CallMethod(this, methodName, value, true) as IEnumerator;
             if (routine == null)
             {
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");

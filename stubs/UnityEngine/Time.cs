@@ -12,6 +12,8 @@ namespace UnityEngine
         private static float sm_levelLoadTime;
         private static int sm_frameCount;
         private static float sm_timeScale = 1f;
+        private static float sm_fixedTime;
+        internal static bool sm_inFixedStep;
 
         public static float time
         {
@@ -20,7 +22,7 @@ namespace UnityEngine
 
         public static float deltaTime
         {
-            get { return sm_deltaTime; }
+            get { return sm_inFixedStep ? fixedDeltaTime : sm_deltaTime; }
         }
 
         public static float fixedDeltaTime { get; set; } = FrameStep;
@@ -52,6 +54,17 @@ namespace UnityEngine
             sm_deltaTime = FrameStep * sm_timeScale;
             sm_time += sm_deltaTime;
             sm_realtime += FrameStep;
+        }
+
+        // Whether another fixed step fits in the time run so far; each one taken moves the fixed clock on.
+        internal static bool TakeFixedStep()
+        {
+            if (fixedDeltaTime <= 0f || sm_fixedTime + fixedDeltaTime > sm_time + 1E-05f)
+            {
+                return false;
+            }
+            sm_fixedTime += fixedDeltaTime;
+            return true;
         }
 
         internal static void OnLevelLoaded()
