@@ -1,0 +1,22 @@
+/// <summary>
+/// String extensions: translation through the text manager, suffix removal.
+/// </summary>
+public static class StringExt
+{
+    /// <summary>
+    /// The text of key in the current language; the key itself when there is none.
+    /// </summary>
+    public static string Translate(this string key)
+    {
+        return SingletonGameObject<TextManager>.Instance.GetText(key);
+    }
+
+    public static string DeleteSuffix(string text, string suffix)
+    {
+        if (text != null && !string.IsNullOrEmpty(suffix) && text.EndsWith(suffix))
+        {
+            return text.Substring(0, text.Length - suffix.Length);
+        }
+        return text;
+    }
+}
