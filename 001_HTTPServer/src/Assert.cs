@@ -10,4 +10,12 @@ public static class Assert
     {
         Debug.LogError("Assert: " + message);
     }
+
+    /// <summary>
+    /// context names the object concerned, as Debug.LogError takes it.
+    /// </summary>
+    public static void Throw(string message, Object context)
+    {
+        Debug.LogError("Assert: " + message, context);
+    }
 }

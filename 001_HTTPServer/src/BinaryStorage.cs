@@ -223,12 +223,32 @@ public class BinaryStorage : Singleton<BinaryStorage>, IStorage
 
     public bool HasKey(string key)
     {
-        return m_values.ContainsKey(key);
+        return key != null && m_values.ContainsKey(key);
     }
 
     public void DeleteKey(string key)
     {
-        m_values.Remove(key);
+        if (key != null)
+        {
+            m_values.Remove(key);
+        }
+    }
+
+    /// <summary>
+    /// A null key (an entry whose id was never given) is never stored.
+    /// </summary>
+    private bool TryGet(string key, out object value)
+    {
+        value = null;
+        return key != null && m_values.TryGetValue(key, out value);
+    }
+
+    private void Set(string key, object value)
+    {
+        if (key != null)
+        {
+            Set(key, value);
+        }
     }
 
     public void DeleteAll()
@@ -244,7 +264,7 @@ public class BinaryStorage : Singleton<BinaryStorage>, IStorage
     public int GetInt(string key, int defaultValue)
     {
         object value;
-        if (m_values.TryGetValue(key, out value) && value is int)
+        if (TryGet(key, out value) && value is int)
         {
             return (int)value;
         }
@@ -259,7 +279,7 @@ public class BinaryStorage : Singleton<BinaryStorage>, IStorage
     public float GetFloat(string key, float defaultValue)
     {
         object value;
-        if (m_values.TryGetValue(key, out value))
+        if (TryGet(key, out value))
         {
             if (value is float)
             {
@@ -281,7 +301,7 @@ public class BinaryStorage : Singleton<BinaryStorage>, IStorage
     public string GetString(string key, string defaultValue)
     {
         object value;
-        if (m_values.TryGetValue(key, out value) && value is string)
+        if (TryGet(key, out value) && value is string)
         {
             return (string)value;
         }
@@ -296,7 +316,7 @@ public class BinaryStorage : Singleton<BinaryStorage>, IStorage
     public bool GetBool(string key, bool defaultValue)
     {
         object value;
-        if (m_values.TryGetValue(key, out value) && value is bool)
+        if (TryGet(key, out value) && value is bool)
         {
             return (bool)value;
         }
@@ -305,21 +325,21 @@ public class BinaryStorage : Singleton<BinaryStorage>, IStorage
 
     public void SetInt(string key, int value)
     {
-        m_values[key] = value;
+        Set(key, value);
     }
 
     public void SetFloat(string key, float value)
     {
-        m_values[key] = value;
+        Set(key, value);
     }
 
     public void SetString(string key, string value)
     {
-        m_values[key] = value ?? string.Empty;
+        Set(key, value ?? string.Empty);
     }
 
     public void SetBool(string key, bool value)
     {
-        m_values[key] = value;
+        Set(key, value);
     }
 }
