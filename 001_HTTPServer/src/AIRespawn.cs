@@ -1,11 +1,7 @@
 using System;
 using UnityEngine;
-using TN_ResourcesProvider;
 
 #if MP_CLIENT
-using IG;
-using IG.Utilites.Extensions;
-using IG.Core.Debug;
 #endif
 
 [Serializable]

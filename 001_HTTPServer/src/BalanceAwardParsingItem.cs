@@ -1,4 +1,3 @@
-using Defs;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using TN_ResourcesProvider;
 
 [Serializable]
 public class BossRespawn : IRespawn

@@ -1,4 +1,3 @@
-using FSMHelpers;
 using System;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using IG;
 using LORROTEC.MultiplayerCommands;
 using SM_NetworkCore;
 using ChordPackets;

@@ -2,14 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using Core.Data;
-using Core.Fsm;
-using Core.Plugins;
-using Core.Utils;
 using UnityEngine;
-using Assert = Core.Assert;
-using Diag = Core.Diag;
-using Debug = Core.Debug;
 
 
 [RequireComponent(typeof (AudioSource))]

@@ -1,6 +1,5 @@
 using System.Diagnostics;
 
-using IG.Gameplay;
 using UnityEngine;
 
 /// <summary>

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Diagnostics;
 using UnityEngine;
-using SM.P2PSynchro.Server;
-using SM.QuateLor.Authentication;
 using UnityEngine.SceneManagement;
 
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using HoneyFramework;
 
 [System.Serializable]
 public class HUDPing {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using HoneyFramework;
 using UnityEngine;
 using LORROTEC.MultiplayerCommands;
 using SM_NetworkCore;

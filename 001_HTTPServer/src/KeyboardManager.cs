@@ -1,4 +1,3 @@
-using HoneyFramework;
 
 using System;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Network;
 
 #if (MP_CLIENT || MP_SERVER) && !MP_AI_OFFLINE
 using Lidgren.Network;

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using UnityEngine;
-using Mono.Xml;
 
 /// <summary>
 /// Credits boosters from the server reply to the saved inventory, then lets the base drop the

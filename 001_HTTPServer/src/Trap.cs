@@ -1,7 +1,6 @@
 #define MP_CLIENT
 
 using System;
-using TrialGuideWizzard;
 using UnityEngine;
 
 public class Trap : MonoBehaviour

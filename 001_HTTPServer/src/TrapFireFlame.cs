@@ -3,7 +3,6 @@
 
 using System.Collections.Generic;
 using System.Diagnostics;
-using TrialGuideWizzard;
 using UnityEngine;
 
 public class TrapFireFlame : Trap

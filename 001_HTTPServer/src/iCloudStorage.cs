@@ -1,5 +1,4 @@
 using UnityEngine;
-using SM_iCloud;
 using System.Collections.Generic;
 
 /// <summary>

@@ -6,7 +6,6 @@ using System.Diagnostics;
 using UnityEngine;
 
 using JsonFx.Json;
-using JsonFx.Json.Debugging;
 
 using IGCryptoUtils = Crypto;
 

@@ -5,7 +5,6 @@ using System.Diagnostics;
 using UnityEngine;
 
 using JsonFx.Json;
-using JsonFx.Json.Debugging;
 
 using IGCryptoUtils = Crypto;
 using Debug = UnityEngine.Debug;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Diagnostics;
 using System.Collections.Generic;
-using P31RestKit;
 
 namespace HTTPServer
 {

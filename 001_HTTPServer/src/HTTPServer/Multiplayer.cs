@@ -1,6 +1,3 @@
-using SocialPlatforms.GFBInfo;
-using SocialPlatforms.OKInfo;
-using SocialPlatforms.TangoInfo;
 using JsonFx.Json;
 using System.Collections;
 using System.Collections.Generic;
