@@ -1,5 +1,6 @@
 // Stand-in for EtceteraAndroid of the Prime31 Etcetera plugin (native Android alerts and e-mail composer).
-// No native dialog exists on this machine: nothing is shown and no button is ever clicked.
+// No native dialog or notification exists on this machine: nothing is shown, no button is ever
+// clicked, and there is no local notification to cancel.
 public static class EtceteraAndroid
 {
     public static void showAlert(string title, string message, string positiveButton)
@@ -11,6 +12,10 @@ public static class EtceteraAndroid
     }
 
     public static void showEmailComposer(string toAddress, string subject, string text, bool isHTML)
+    {
+    }
+
+    public static void cancelAllNotifications()
     {
     }
 }

@@ -1,7 +1,7 @@
-// Stand-in for Prime31.Facebook (the Graph API client of the Prime31 Facebook plugin). Nobody is
-// signed in: every request answers the not-signed-in error. Only a test may sign in
-// (TestOnlySignIn); then a request answers an empty result ({"data": []}), the account having no
-// likes and no friends.
+// Stand-in for Prime31.Facebook (the Graph API client of the Prime31 Facebook plugin). Without an
+// open session (see FacebookAndroid) every request answers the not-signed-in error. With a test's
+// session, "me" answers the test account, any other user is unknown, and lists (likes, friends)
+// are empty; nothing is posted anywhere.
 using System;
 using System.Collections.Generic;
 
@@ -10,10 +10,9 @@ namespace Prime31
     public class Facebook
     {
         public const string NotSignedInError = "OAuthException: no user is signed in (Facebook stand-in).";
+        public const string UnknownUserError = "GraphMethodException: unknown user (Facebook stand-in).";
 
         private static readonly Facebook sm_instance = new Facebook();
-
-        private string m_accessToken;
 
         public static Facebook instance
         {
@@ -22,28 +21,47 @@ namespace Prime31
 
         public void graphRequest(string path, HTTPVerb verb, Action<string, object> completionHandler)
         {
+            graphRequest(path, verb, null, completionHandler);
+        }
+
+        public void graphRequest(string path, HTTPVerb verb, Dictionary<string, object> parameters, Action<string, object> completionHandler)
+        {
             if (completionHandler == null)
             {
                 return;
             }
 
-            if (string.IsNullOrEmpty(m_accessToken))
+            if (!FacebookAndroid.isSessionValid())
             {
                 completionHandler(NotSignedInError, null);
                 return;
             }
 
+            string trimmed = (path ?? string.Empty).Trim('/');
+            string ownId = FacebookAndroid.UserId;
             var result = new Dictionary<string, object>();
-            result["data"] = new object[0];
+            if (trimmed == "me" || trimmed == ownId)
+            {
+                result["id"] = ownId;
+                result["name"] = FacebookAndroid.UserName;
+            }
+            else if (trimmed.StartsWith("me/", StringComparison.Ordinal) || trimmed.StartsWith(ownId + "/", StringComparison.Ordinal))
+            {
+                if (verb != HTTPVerb.GET)
+                {
+                    result["id"] = string.Empty;
+                }
+                else
+                {
+                    result["data"] = new object[0];
+                }
+            }
+            else
+            {
+                completionHandler(UnknownUserError, null);
+                return;
+            }
             completionHandler(null, result);
-        }
-
-        /// <summary>
-        /// TEST HOOK, called only by tests: signs in with the given token (null signs out).
-        /// </summary>
-        public void TestOnlySignIn(string accessToken)
-        {
-            m_accessToken = accessToken;
         }
     }
 }
