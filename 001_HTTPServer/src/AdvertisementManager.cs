@@ -3,7 +3,6 @@ using System.Collections;
 using System;
 using System.Diagnostics;
 using HTTPServer;
-using HTTPServer.Model;
 
 public class AdvertisementManager : SingletonGameObject<AdvertisementManager>
 {
@@ -252,7 +251,7 @@ public class AdvertisementManager : SingletonGameObject<AdvertisementManager>
         Misc.LoadServerAdvertisement((error, texture, url, adsId) =>
         {
             WaitingManager.Instance.SetActive(false);
-            if (error != Error.NoError)
+            if (error != Error.None)
             {
                 Assert.Throw("Cant get advertisement. Error " + error);
                 // A server failure falls back to the built-in ad so the player still reaches the
@@ -291,7 +290,7 @@ public class AdvertisementManager : SingletonGameObject<AdvertisementManager>
         WaitingManager.Instance.SetActive(true);
         Misc.CheckAdvertisementUsage((error, usePlugin) =>
         {
-            if (error != Error.NoError)
+            if (error != Error.None)
             {
                 // On success the waiting indicator stays on; ShowExternalAdvertisement and the
                 // paths after it turn it off.
@@ -346,7 +345,7 @@ public class AdvertisementManager : SingletonGameObject<AdvertisementManager>
             Authentication.GetSkipAdvertisement(id, email, (error, skipAds) =>
             {
                 WaitingManager.Instance.SetActive(false);
-                if (error != Error.NoError)
+                if (error != Error.None)
                 {
                     Assert.Throw("Cant check skip ads. Error " + error);
                     // Если нет подключения к интернету. то считаем что реклама отображена

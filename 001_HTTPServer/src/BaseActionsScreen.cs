@@ -275,7 +275,7 @@ public class BaseActionsScreen<T> : SingletonGameObject<T> where T : BaseActions
 	/// </summary>
 	private void OnLogAdvirtsmentClick(HTTPServer.Error error) 
 	{
-		if (error != HTTPServer.Error.OK)
+		if (error != HTTPServer.Error.None)
 		{
 			SceneHelper.Instance.ScheduleNotRepeatedAction(SendLogOnAction, 15f, SceneHelper.ActionType.Simple);
 		}

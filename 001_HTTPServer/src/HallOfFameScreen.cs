@@ -574,7 +574,7 @@ public class HallOfFameScreen : FrontendPanel, ISelectableItem
 
     private void OnResetProgressForFamePoint(HTTPServer.Error err)
     {
-        if (err != (HTTPServer.Error.OK))
+        if (err != (HTTPServer.Error.None))
         {
             Assert.Throw("something wrong with hall of fame reset for fame point... " + err);
             return;
@@ -588,7 +588,7 @@ public class HallOfFameScreen : FrontendPanel, ISelectableItem
 
     private void OnGetHallOfFameProgress(HTTPServer.Error err, HallOfFameParsingItem res)
     {
-        if (err != (HTTPServer.Error.OK))
+        if (err != (HTTPServer.Error.None))
         {
             Assert.Throw("something wrong with get hall of fame progress... " + err);
             return;

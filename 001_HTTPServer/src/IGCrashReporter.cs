@@ -144,7 +144,7 @@ public class IGCrashReporter : CrashReporter
   private void OnCrashLogSended(Error error, string path)
   {
     // Only a successful upload marks the log as sent; failed logs stay unmarked.
-    if (error != Error.NoError)
+    if (error != Error.None)
       return;
 
     MarkCrashLogAsSended(path);

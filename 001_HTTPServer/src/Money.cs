@@ -412,7 +412,7 @@ public class Money : IStorable
     private void OnUpdatedFromServer( HTTPServer.Error errorType, BalanceMoneyParsingItem result )
     {
         // Any server error leaves the version and all prices unchanged.
-        if ( !(errorType == HTTPServer.Error.Ok) )
+        if ( !(errorType == HTTPServer.Error.None) )
             return;
 
         // Rejects any balance whose version is not strictly newer, so a repeated or stale server

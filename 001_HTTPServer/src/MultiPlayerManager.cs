@@ -373,7 +373,7 @@ public class MultiPlayerManager : SingletonGameObject<MultiPlayerManager>, SM_Ma
     protected void OnGetHallOfFameProgress(HTTPServer.Error error, HallOfFameParsingItem res)
   {
     SingletonGameObject<WaitingManager>.Instance.SetActive(false);
-    if (error == HTTPServer.Error.ok)
+    if (error == HTTPServer.Error.None)
     {
       m_curTrophies = SingletonGameObject<Profile>.Instance.GetOnlineSetting().GetHallOfFame().SetHallOfFameProgress(res, false);
       if(m_curTrophies == null)

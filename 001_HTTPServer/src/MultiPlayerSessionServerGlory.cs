@@ -42,7 +42,7 @@ public class MultiPlayerSessionServerGlory : MultiPlayerSessionServer
 	}
 	private void OnSendGloryResult(HTTPServer.Error error, Hashtable statistic, bool isNewBestScore)
 	{
-		if (error != HTTPServer.Error.OK)
+		if (error != HTTPServer.Error.None)
 		{
 
 		}

@@ -222,7 +222,7 @@ public class MultiPlayerSessionServerPvP : MultiPlayerSessionServer
 	}
 	private void OnSendPVPResult(HTTPServer.Error error, Hashtable statistic, bool isNewBestScore)
 	{
-		if (error != HTTPServer.Error.OK)
+		if (error != HTTPServer.Error.None)
 		{
 
 		}

@@ -38,7 +38,7 @@ public class MultiPlayerSessionServerSurvival : MultiPlayerSessionServer
 	}
 	private void OnSendSurvivalResult(HTTPServer.Error error, Hashtable statistic, bool isNewBestScore)
 	{
-		if (error != HTTPServer.Error.OK)
+		if (error != HTTPServer.Error.None)
 		{
 
 		}

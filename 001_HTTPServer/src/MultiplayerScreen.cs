@@ -1181,7 +1181,7 @@ class MultiplayerScreen : FrontendSubpanel
             return;
         }
         SingletonGameObject<WaitingManager>.Instance.SetActive(false);
-        if (error != Error.Success)
+        if (error != Error.None)
         {
             // We do nothing
             return;

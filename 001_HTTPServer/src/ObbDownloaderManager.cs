@@ -168,7 +168,7 @@ public class ObbDownloaderManager : MonoBehaviour
         // Cleared first, so a failed request reports "not received" even after an earlier success.
         m_isObbServerInfoReceived = false;
 
-        if (error == HTTPServer.Error.NoError)
+        if (error == HTTPServer.Error.None)
         {
             m_isObbServerInfoReceived = true;
             ObbDownloader.OBBSize = obbSize;

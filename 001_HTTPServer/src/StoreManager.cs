@@ -485,7 +485,7 @@ public class StoreManager : Singleton<StoreManager>
 
     void OnPurchaseCheckedOnServer(HTTPServer.Error error, TransactionInfo info) {
         SingletonGameObject<WaitingManager>.Instance.SetActive(false);
-        if (error == HTTPServer.Error.NoError) {
+        if (error == HTTPServer.Error.None) {
             FinishTransaction(info.m_transactionId);
             ProductBought(info.m_productId);
             PurchaseClosedEvent.SafeInvoke();
@@ -645,7 +645,7 @@ public class StoreManager : Singleton<StoreManager>
 
     public void OnCheckGoogleIds(HTTPServer.Error error, TransactionInfo info)
     {
-        if (error != HTTPServer.Error.NoError)
+        if (error != HTTPServer.Error.None)
         {
             SingletonGameObject<SceneHelper>.Instance.ScheduleAction(() => {
                 HTTPServer.Misc.CheckGoogleIds(OnCheckGoogleIds, info);
@@ -731,7 +731,7 @@ public class StoreManager : Singleton<StoreManager>
     }
 
     void OnLogThumzapPurchaseRequested(HTTPServer.Error error, string productId) {
-        if (error != HTTPServer.Error.NoError) {
+        if (error != HTTPServer.Error.None) {
             SingletonGameObject<SceneHelper>.Instance.ScheduleAction(() => 
                 HTTPServer.Misc.LogThumzapPurchaseRequested(OnLogThumzapPurchaseRequested, productId,
                     SingletonGameObject<Profile>.Instance.GetOnlineSetting().PlayerId), 15f);
@@ -740,7 +740,7 @@ public class StoreManager : Singleton<StoreManager>
 
     void OnThumzapStoreIds(HTTPServer.Error error, TransactionInfo info) {
         SingletonGameObject<WaitingManager>.Instance.SetActive(false);
-        if (error == HTTPServer.Error.NoError) {
+        if (error == HTTPServer.Error.None) {
             ThumzapSDK.showNotification();
 
             var accruedTransactions = SingletonGameObject<Profile>.Instance.GetCurrentSettings().AccruedThumzapTransactions;

@@ -114,7 +114,7 @@ public abstract class TimeShiftSessionBase
 
     protected void OnGetHallOfFameProgress(HTTPServer.Error error, HallOfFameParsingItem res)
     {
-        if(error == HTTPServer.Error.Success)
+        if(error == HTTPServer.Error.None)
         {            
             List<Trophy> trophyList = SingletonGameObject<Profile>.Instance.GetOnlineSetting().GetHallOfFame().SetHallOfFameProgress(res, false);            
             if(trophyList != null && trophyList.Count > 0)

@@ -8,7 +8,7 @@ using UnityEngine;
 using JsonFx.Json;
 using JsonFx.Json.Debugging;
 
-using IGCryptoUtils = Crypto;
+using IGCryptoUtils = global::IGCryptoUtils;
 
 
 namespace HTTPServer

@@ -7,7 +7,7 @@ using UnityEngine;
 using JsonFx.Json;
 using JsonFx.Json.Debugging;
 
-using IGCryptoUtils = Crypto;
+using IGCryptoUtils = global::IGCryptoUtils;
 using Debug = UnityEngine.Debug;
 
 namespace HTTPServer {

@@ -6,7 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using TransactionsInfo = TransactionsParsingItem.TransactionsInfo;
-using TransactionAction = System.Action<Error, TransactionsParsingItem.TransactionsInfo>;
+using TransactionAction = System.Action<HTTPServer.Error, TransactionsParsingItem.TransactionsInfo>;
 
 namespace HTTPServer
 {

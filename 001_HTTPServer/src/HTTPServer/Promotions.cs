@@ -107,13 +107,13 @@ namespace HTTPServer
         //  GET PROMOTIONS LIST
         //
         ///////////////////////////////////////////////////////////////////////
-        public static void GetPromotions( Action<Utils.Error, List<PromotionDesc>> callback )
+        public static void GetPromotions( Action<Error, List<PromotionDesc>> callback )
         {
             Utils.StartCoroutine( GetPromotionsAsync( callback ) );
         }
 
         //---------------------------------------------------------------------
-        public static IEnumerator GetPromotionsAsync( Action<Utils.Error,
+        public static IEnumerator GetPromotionsAsync( Action<Error,
             List<PromotionDesc>> callback )
         {
             string url = GetPromotionsUrl() + "mode=request";

@@ -376,6 +376,7 @@ namespace HTTPServer
         public static string StableServerUrl
         {
             get { return sm_stableServerUrl; }
+            set { sm_stableServerUrl = value; }
         }
     }
 }
