@@ -11,7 +11,7 @@ public static class ConvertExtensions
         return Encoding.UTF8.GetBytes(text ?? string.Empty);
     }
 
-    public static string ToStringFromUTF8(this byte[] bytes)
+    public static string ToUTF8String(this byte[] bytes)
     {
         return Encoding.UTF8.GetString(bytes);
     }
