@@ -35,5 +35,7 @@ public abstract class DebugMenuItem
         OnAction();
     }
 
-    protected abstract void OnAction();
+    protected virtual void OnAction()
+    {
+    }
 }

@@ -23,8 +23,4 @@ public class LabelItem : DebugMenuItem
     {
         GUILayout.Label(Name, GUILayout.Height(height));
     }
-
-    protected override void OnAction()
-    {
-    }
 }
