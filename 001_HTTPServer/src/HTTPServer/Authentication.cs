@@ -7,7 +7,7 @@ using UnityEngine;
 
 using JsonFx.Json;
 
-using IGCryptoUtils = Crypto;
+using IGCryptoUtils = global::IGCryptoUtils;
 
 
 namespace HTTPServer
