@@ -1,21 +1,19 @@
 using UnityEngine;
 
 /// <summary>
-/// The game's assertion: reports a broken expectation in the log and lets the code go on
-/// to its own fallback.
+/// The game's assertion: a failed check is logged as an error and the caller goes on with its
+/// fallback, so it never throws. Internal, so it does not hide the test framework's Assert
+/// from other assemblies.
 /// </summary>
-public static class Assert
+internal static class Assert
 {
     public static void Throw(string message)
     {
-        Debug.LogError("Assert: " + message);
+        Throw(message, null);
     }
 
-    /// <summary>
-    /// context names the object concerned, as Debug.LogError takes it.
-    /// </summary>
     public static void Throw(string message, Object context)
     {
-        Debug.LogError("Assert: " + message, context);
+        Debug.LogError(message, context);
     }
 }
