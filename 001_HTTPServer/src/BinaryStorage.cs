@@ -247,7 +247,7 @@ public class BinaryStorage : Singleton<BinaryStorage>, IStorage
     {
         if (key != null)
         {
-            Set(key, value);
+            m_values[key] = value;
         }
     }
 

@@ -1,0 +1,134 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    using Assert = Xunit.Assert;
+
+    // The save file is one per process, so these tests run one after another.
+    [Collection("ProfileSave")]
+    public class ProfileTests
+    {
+        private static HallOfFameParsingItem MakeProgress(int hallLevel, int headcutterLevel)
+        {
+            HallOfFameParsingItem res = new HallOfFameParsingItem();
+            res.m_currentHallLevel = hallLevel;
+            res.m_maxHallLevel = 10;
+            res.m_famePoints = 7;
+            HallOfFameParsingItem.TrophyProgress trophy = new HallOfFameParsingItem.TrophyProgress();
+            trophy.m_type = Trophy.Trophies.Headcutter;
+            trophy.m_currentLevel = headcutterLevel;
+            trophy.m_maxLevel = 9;
+            res.m_tropheis.Add(trophy);
+            return res;
+        }
+
+        [Fact]
+        public void SingletonGameObjectSurvivesLevelLoadAndRunsItsSchedule()
+        {
+            SceneHelper helper = SingletonGameObject<SceneHelper>.Instance;
+            bool ran = false;
+            helper.ScheduleAction(() => ran = true, 0.5f, SceneHelper.ActionType.Simple);
+
+            Application.LoadLevel("bases_test_level");
+            Application.RunFrame();
+            for (int i = 0; i < 60 && !ran; ++i)
+            {
+                Application.RunFrame();
+            }
+
+            Assert.Same(helper, SingletonGameObject<SceneHelper>.TryInstance);
+            Assert.True(ran);
+        }
+
+        [Fact]
+        public void CancelledTypeOfActionsNeverRuns()
+        {
+            SceneHelper helper = SingletonGameObject<SceneHelper>.Instance;
+            int waves = 0;
+            int simple = 0;
+            helper.ScheduleAction(() => waves++, 0f, SceneHelper.ActionType.Wave);
+            helper.ScheduleNotRepeatedAction(() => simple++, 0f, SceneHelper.ActionType.Simple);
+            helper.CancelActionsByType(SceneHelper.ActionType.Wave);
+
+            Application.RunFrame();
+            Application.RunFrame();
+
+            Assert.Equal(0, waves);
+            Assert.Equal(1, simple);
+        }
+
+        [Fact]
+        public void HallOfFameIsKeptInTheSaveAndMissingKeysFallBack()
+        {
+            BinaryStorage.Clear();
+            BinaryStorage storage = Singleton<BinaryStorage>.Instance;
+            Assert.False(storage.IsAvailable());
+            storage.Create();
+
+            HallOfFame hall = new HallOfFame();
+            hall.SetHallOfFameProgress(MakeProgress(4, 3), true);
+            hall.Save(storage);
+            Assert.True(storage.Save());
+
+            // Opened again from the file, as at the next start.
+            Singleton<BinaryStorage>.FreeInstance();
+            storage = Singleton<BinaryStorage>.Instance;
+            Assert.True(storage.IsAvailable());
+            HallOfFame loaded = new HallOfFame();
+            loaded.Load(storage);
+
+            Assert.Equal(4, loaded.CurrentHallLevel);
+            Assert.Equal(3, loaded.GetTrophy(Trophy.Trophies.Headcutter).CurrentLevel);
+            Assert.Null(loaded.GetTrophy(Trophy.Trophies.Gladiator));
+            Assert.False(loaded.IsNeedUpgrade);
+            Assert.Equal(-1, storage.GetInt("mp_player_id", -1));
+            Assert.Equal("none", storage.GetString("no_such_key", "none"));
+        }
+
+        [Fact]
+        public void DamagedSaveIsNotTakenAndCompressedCopyIs()
+        {
+            BinaryStorage.Clear();
+            BinaryStorage storage = Singleton<BinaryStorage>.Instance;
+            storage.Create();
+            storage.SetInt("exp_level", 12);
+            storage.SetString("name", "Marcus");
+            storage.SetBool("sound", true);
+            storage.Save();
+            byte[] compressed = storage.GetAsByteArrayCompressed();
+
+            File.WriteAllBytes(BinaryStorage.GetFilePath(), new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9 });
+            Singleton<BinaryStorage>.FreeInstance();
+            storage = Singleton<BinaryStorage>.Instance;
+            Assert.False(storage.IsAvailable());
+            Assert.False(storage.Save());
+
+            Assert.True(storage.Load(compressed));
+            Assert.Equal(12, storage.GetInt("exp_level"));
+            Assert.Equal("Marcus", storage.GetString("name"));
+            Assert.True(storage.GetBool("sound"));
+            BinaryStorage.Clear();
+        }
+
+        [Fact]
+        public void HallOfFameReportsRaisedTrophiesAndWaitsForUpgrade()
+        {
+            HallOfFame hall = new HallOfFame();
+            Assert.Null(hall.SetHallOfFameProgress(MakeProgress(2, 1), false));
+            Assert.False(hall.IsNeedUpgrade);
+
+            Assert.Null(hall.SetHallOfFameProgress(MakeProgress(2, 1), false));
+            List<Trophy> raised = hall.SetHallOfFameProgress(MakeProgress(3, 2), false);
+
+            Assert.Single(raised);
+            Assert.Equal(Trophy.Trophies.Headcutter, raised[0].Type);
+            Assert.True(hall.IsNeedUpgrade);
+            hall.UpgradeHallOfFame();
+            Assert.False(hall.IsNeedUpgrade);
+            Assert.Equal(Trophy.Material.Bronze, raised[0].GetMaterial());
+        }
+    }
+}
