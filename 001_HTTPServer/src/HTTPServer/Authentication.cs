@@ -6,9 +6,8 @@ using System.Diagnostics;
 using UnityEngine;
 
 using JsonFx.Json;
-using JsonFx.Json.Debugging;
 
-using IGCryptoUtils = Crypto;
+using IGCryptoUtils = global::IGCryptoUtils;
 
 
 namespace HTTPServer
