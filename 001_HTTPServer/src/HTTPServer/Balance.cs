@@ -6,7 +6,7 @@ using UnityEngine;
 
 using JsonFx.Json;
 
-using IGCryptoUtils = Crypto;
+using IGCryptoUtils = global::IGCryptoUtils;
 using Debug = UnityEngine.Debug;
 
 namespace HTTPServer {
