@@ -243,6 +243,7 @@ namespace SM_MasterServerCommands
 				writer.Write(this.HostInfo.PlayersLimit);
 				writer.Write((IBinaryData)this.HostInfo.IpAddres);
 				writer.Write(this.HostInfo.Port);
+				writer.Write(this.HostInfo.GameType);
 				writer.Write(this.Players.Count);
 				foreach (int player in this.Players)
 					writer.Write(player);
