@@ -27,7 +27,7 @@ public class MultiPlayerSessionServerGlory : MultiPlayerSessionServer
 	/// </summary>
 	protected override void OnPlayerRemoved(PlayerInfo playerInfo)
 	{
-		if (m_mpManager.GetGameType() == SM_NetworkCore.GameType.Host)
+		if (m_mpManager.GetGameType() == MultiPlayerManager.GameType.Ranked)
 		{
 			CharacterHuman character = GetHumanById(playerInfo.Id);
 			Hashtable statisticHT = SingletonGameObject<GameManager>.Instance.GetCurrentSession().GetRTCharacterStatistic(character).Statistic.GetHashTableResults();

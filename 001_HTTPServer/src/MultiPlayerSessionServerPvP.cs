@@ -202,7 +202,7 @@ public class MultiPlayerSessionServerPvP : MultiPlayerSessionServer
 	{
 		if (SingletonGameObject<MultiPlayerManager>.Instance.Connection.State == SM_NetworkCore.NetworkState.Connected)
 		{
-			if (m_mpManager.GetGameType() == SM_NetworkCore.GameType.Host)
+			if (m_mpManager.GetGameType() == MultiPlayerManager.GameType.Ranked)
 			{
 				CharacterHuman character = GetHumanById(playerInfo.Id);
 				character.EventCharacterDead -= OnPlayerDead;
