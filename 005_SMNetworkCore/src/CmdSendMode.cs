@@ -18,12 +18,12 @@ namespace SM_NetworkCore
 
         Immediately = ToHost,
         ReliableOrdered = ToHost,
-        Broadcast = ToClients,
         ToAll = ToClients,
         Others = ToClients,
         Reliable = ToClients,
         Unreliable = ToClients,
         neighborsInRoom = ToClients,
+        Broadcast = AllExceptMe,
         ToEveryBody = AllExceptMe,
         ToAllPlayers = AllExceptMe,
         ToAllExcludeOwner = AllExceptMe

@@ -45,6 +45,7 @@ namespace SM_MasterServer
         public static Action<string> EventRegisterHostSuccess;
         public static Action EventRegisterHostReject;
         public static Action<List<HostInfo>> EventHostListReceived;
+        public static Action<List<CmdGameListDesc.GameInfo>> EventGameListReceived;
 
         public static string IpAddress { get; set; }
         public static int Port { get; set; }
@@ -262,6 +263,14 @@ namespace SM_MasterServer
         }
 
         /// <summary>
+        /// Asks for the running games; EventGameListReceived follows.
+        /// </summary>
+        public static void RequestGameList()
+        {
+            Send(CmdDesc.Get<CmdRequestGameListDesc>());
+        }
+
+        /// <summary>
         /// Asks for a game of the adapter's game type: EventGameFound, EventHostsFound (hosts to
         /// ping, answered with FindGameByPing) or EventGameNotFound follows.
         /// </summary>
@@ -426,6 +435,13 @@ namespace SM_MasterServer
             if (list != null)
             {
                 Raise(EventHostListReceived, new List<HostInfo>(list.HostList));
+                return;
+            }
+
+            CmdGameListDesc games = cmd as CmdGameListDesc;
+            if (games != null)
+            {
+                Raise(EventGameListReceived, new List<CmdGameListDesc.GameInfo>(games.GameInfos));
             }
         }
 
