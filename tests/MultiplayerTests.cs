@@ -6,10 +6,11 @@ using System.Threading;
 using LORROTEC.MultiplayerCommands;
 using SM_MasterServer;
 using SM_NetworkCore;
-using Xunit;
 
 namespace Tests
 {
+    using Xunit;
+
     public class TestSetStateHandler : CmdHandler<CmdSetStateDesc>
     {
         public static readonly List<string> Executed = new List<string>();

@@ -6,10 +6,11 @@ using SM_Core;
 using SM_MasterServerCommands;
 using SM_NetworkCore;
 using TelmeNix;
-using Xunit;
 
 namespace Tests
 {
+    using Xunit;
+
     // Descriptions of the test assembly, registered through their own container.
     [AssemblyIndexOrder(0)]
     public class TestMoveDesc : CmdDesc

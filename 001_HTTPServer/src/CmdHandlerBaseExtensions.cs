@@ -57,7 +57,7 @@ public static class CmdHandlerBaseExtensions
         return true;
     }
 
-    public static bool ValidateHumanIndex(this CmdHandlerBase _this, byte index)
+    public static bool ValidateHumanIndex(this CmdHandlerBase _this, int index)
     {
         // Indexes are bytes, so lists longer than 255 entries cannot be fully addressed.
         if (index >= SingletonManual<CharacterManager>.Instance.GetHumans().Count)
@@ -68,7 +68,7 @@ public static class CmdHandlerBaseExtensions
         return true;
     }
 
-    public static bool ValidateCharacterIndex(this CmdHandlerBase _this, byte index, bool canBeNull = false)
+    public static bool ValidateCharacterIndex(this CmdHandlerBase _this, int index, bool canBeNull = false)
     {
         // 255 is the null marker only when canBeNull is set. Otherwise it is checked like any
         // index and fails if there are 255 or fewer characters.
@@ -94,7 +94,7 @@ public static class CmdHandlerBaseExtensions
         return true;
     }
 
-    public static bool ValidateTrapIndex(this CmdHandlerBase _this, byte index)
+    public static bool ValidateTrapIndex(this CmdHandlerBase _this, int index)
     {
         if (index >= SingletonManual<TrapManager>.Instance.GetTraps().Count)
         {

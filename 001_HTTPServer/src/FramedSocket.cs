@@ -24,21 +24,6 @@ public class FramedSocket
 
     public bool IsOpen { get; private set; } = true;
 
-    public string RemoteAddress
-    {
-        get
-        {
-            try
-            {
-                return m_socket.RemoteEndPoint != null ? m_socket.RemoteEndPoint.ToString() : string.Empty;
-            }
-            catch (ObjectDisposedException)
-            {
-                return string.Empty;
-            }
-        }
-    }
-
     /// <summary>
     /// Returns false and closes the socket when the other side is gone.
     /// </summary>

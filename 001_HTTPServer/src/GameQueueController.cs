@@ -53,18 +53,12 @@ public class GameQueueController : Singleton<GameQueueController>
     public void ChooseCurrentLevelOrNew()
     {
         List<GameInfo> chosen = Games.Where(g => g.HasFreePlace && g.Level == CurrentLevel).ToList();
-        if (EventGamesSelected != null)
-        {
-            EventGamesSelected(chosen);
-        }
+        EventGamesSelected.SafeInvoke(chosen);
     }
 
     private void OnGameListReceived(List<CmdGameListDesc.GameInfo> games)
     {
         Games = games.Where(g => g.HostInfo != null).Select(g => new GameInfo(g)).ToList();
-        if (EventGamesInfoRecieved != null)
-        {
-            EventGamesInfoRecieved();
-        }
+        EventGamesInfoRecieved.SafeInvoke();
     }
 }

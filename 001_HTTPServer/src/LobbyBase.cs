@@ -32,12 +32,12 @@ public class LobbyBase
         {
             Players[index] = info;
             OnPlayerUpdated(info);
-            Raise(EventPlayerUpdated, info);
+            EventPlayerUpdated.SafeInvoke(info);
             return;
         }
         Players.Add(info);
         OnPlayerAdded(info);
-        Raise(EventPlayerAdded, info);
+        EventPlayerAdded.SafeInvoke(info);
     }
 
     public virtual void RemovePlayer(int playerId)
@@ -47,7 +47,7 @@ public class LobbyBase
         {
             return;
         }
-        Raise(EventPlayerRemoved, info);
+        EventPlayerRemoved.SafeInvoke(info);
         OnPlayerRemoving(info);
         Players.Remove(info);
         m_respawnData.Remove(playerId);
@@ -114,13 +114,5 @@ public class LobbyBase
 
     protected virtual void OnPlayerRemoving(PlayerInfo info)
     {
-    }
-
-    protected static void Raise<T>(Action<T> handler, T arg)
-    {
-        if (handler != null)
-        {
-            handler(arg);
-        }
     }
 }

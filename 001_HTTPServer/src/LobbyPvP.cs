@@ -68,10 +68,7 @@ public class LobbyPvP : LobbyBase
         {
             m_leaders.Remove(playerId);
         }
-        if (EventLeaderUpdated != null)
-        {
-            EventLeaderUpdated(playerId, isLeader);
-        }
+        EventLeaderUpdated.SafeInvoke(playerId, isLeader);
     }
 
     public void UpdateScore(int playerId, int score)
@@ -83,21 +80,15 @@ public class LobbyPvP : LobbyBase
         }
         int old = statistic.Score;
         statistic.Score = score;
-        if (EventScoresUpdated != null)
-        {
-            EventScoresUpdated(playerId, old, score);
-        }
-        Raise(EventStatisticUpdated, playerId);
+        EventScoresUpdated.SafeInvoke(playerId, old, score);
+        EventStatisticUpdated.SafeInvoke(playerId);
     }
 
     public void UpdateStars(int playerId, int stars)
     {
         int old = GetStars(playerId);
         m_stars[playerId] = stars;
-        if (EventStarsUpdated != null)
-        {
-            EventStarsUpdated(playerId, stars, old);
-        }
+        EventStarsUpdated.SafeInvoke(playerId, stars, old);
     }
 
     /// <summary>
@@ -113,17 +104,14 @@ public class LobbyPvP : LobbyBase
         }
         int old = statistic.Wins;
         statistic.Wins = wins;
-        if (EventWinsUpdated != null)
-        {
-            EventWinsUpdated(playerId, old, wins, new List<int>());
-        }
-        Raise(EventStatisticUpdated, playerId);
+        EventWinsUpdated.SafeInvoke(playerId, old, wins, new List<int>());
+        EventStatisticUpdated.SafeInvoke(playerId);
     }
 
     protected override void OnPlayerAdded(PlayerInfo info)
     {
         Statistic.Insert(Math.Min(GetPlayerIndex(info.Id), Statistic.Count), NewStatistic(info));
-        Raise(EventStatisticUpdated, info.Id);
+        EventStatisticUpdated.SafeInvoke(info.Id);
     }
 
     protected override void OnPlayerUpdated(PlayerInfo info)
@@ -138,12 +126,12 @@ public class LobbyPvP : LobbyBase
         statistic.Platform = info.Platform.ToString();
         statistic.FamePoints = info.FamePoints;
         statistic.AOFLevel = info.AOFLevel;
-        Raise(EventStatisticUpdated, info.Id);
+        EventStatisticUpdated.SafeInvoke(info.Id);
     }
 
     protected override void OnPlayerRemoving(PlayerInfo info)
     {
-        Raise(EventPlayerRemovedFromStatistic, info.Id);
+        EventPlayerRemovedFromStatistic.SafeInvoke(info.Id);
         Statistic.RemoveAll(s => s.Id == info.Id);
         m_stars.Remove(info.Id);
         m_leaders.Remove(info.Id);

@@ -177,6 +177,14 @@ public class MultiPlayerManager : SingletonGameObject<MultiPlayerManager>, SM_Ma
     }
   }
 
+  /// <summary>
+  /// A client's command goes to the host, a host's to its clients.
+  /// </summary>
+  public void SendCmd(CmdDesc cmd)
+  {
+    SendCmd(cmd, IsServer() ? CmdSendMode.ToClients : CmdSendMode.ToHost);
+  }
+
   public void SendCmd(CmdDesc cmd, int playerId)
   {
       Connection.Send(cmd, playerId);

@@ -117,14 +117,6 @@ public abstract class NetworkConnection : INetworkChecker
     public abstract bool IsAvailable();
     public abstract void Kick(int playerId);
 
-    /// <summary>
-    /// A name of the peer with this id that stays the same while it is connected.
-    /// </summary>
-    public virtual string GetGUID(int playerId)
-    {
-        return playerId.ToString();
-    }
-
     protected byte[] PackData(CmdDesc cmd, out int bytesWritten)
     {
         byte[] data = CmdDesc.Pack(cmd);
@@ -149,29 +141,5 @@ public abstract class NetworkConnection : INetworkChecker
         CmdPingDesc ping = CmdDesc.Get<CmdPingDesc>();
         PingStarted = DateTime.Now;
         Send(ping, playerId);
-    }
-
-    protected static void Raise(Action handler)
-    {
-        if (handler != null)
-        {
-            handler();
-        }
-    }
-
-    protected static void Raise<T>(Action<T> handler, T arg)
-    {
-        if (handler != null)
-        {
-            handler(arg);
-        }
-    }
-
-    protected static void Raise<T1, T2>(Action<T1, T2> handler, T1 arg1, T2 arg2)
-    {
-        if (handler != null)
-        {
-            handler(arg1, arg2);
-        }
     }
 }

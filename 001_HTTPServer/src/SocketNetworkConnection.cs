@@ -84,7 +84,7 @@ public class SocketNetworkConnection : NetworkConnection
         LocalId = HostId;
         ServerId = HostId;
         State = NetworkState.Listen;
-        Raise(EventServerInitialized);
+        EventServerInitialized.SafeInvoke();
     }
 
     /// <summary>
@@ -142,7 +142,7 @@ public class SocketNetworkConnection : NetworkConnection
             m_listener.Stop();
             m_listener = null;
             DelayController.Clear();
-            Raise(EventServerShutdown);
+            EventServerShutdown.SafeInvoke();
         }
         else
         {
@@ -161,7 +161,7 @@ public class SocketNetworkConnection : NetworkConnection
             DelayController.Clear();
             if (wasConnected)
             {
-                Raise(EventDisconnectedFromServer);
+                EventDisconnectedFromServer.SafeInvoke();
             }
         }
         LocalId = -1;
@@ -233,7 +233,7 @@ public class SocketNetworkConnection : NetworkConnection
             }
         }
 
-        Raise(EventCmdSended, cmd, playerId);
+        EventCmdSended.SafeInvoke(cmd, playerId);
     }
 
     public override void Send(CmdDesc cmd, List<int> playersId, CmdSendMode mode = CmdSendMode.ClientsAndHost)
@@ -291,22 +291,12 @@ public class SocketNetworkConnection : NetworkConnection
             peer.Send(new byte[] { PacketDisconnect });
             peer.Close();
             DelayController.RemovePlayerId(playerId);
-            Raise(EventPlayerDisconnected, playerId);
+            EventPlayerDisconnected.SafeInvoke(playerId);
         }
         else if (IsClient() && playerId == ServerId)
         {
             Disconnect();
         }
-    }
-
-    public override string GetGUID(int playerId)
-    {
-        if (playerId == LocalId)
-        {
-            return "local:" + LocalId;
-        }
-        FramedSocket socket = GetSocket(playerId);
-        return socket != null ? socket.RemoteAddress : string.Empty;
     }
 
     private FramedSocket GetSocket(int playerId)
@@ -339,7 +329,7 @@ public class SocketNetworkConnection : NetworkConnection
 
             m_peers.Add(playerId, peer);
             DelayController.AddPlayerId(playerId);
-            Raise(EventPlayerConnected, new ClientInfo(playerId));
+            EventPlayerConnected.SafeInvoke(new ClientInfo(playerId));
         }
     }
 
@@ -370,7 +360,7 @@ public class SocketNetworkConnection : NetworkConnection
         m_connectTask = null;
         m_role = Role.None;
         State = NetworkState.Disconnected;
-        Raise(EventFailedToConnect);
+        EventFailedToConnect.SafeInvoke();
     }
 
     private void ReceiveFrom(int playerId, FramedSocket socket)
@@ -436,7 +426,7 @@ public class SocketNetworkConnection : NetworkConnection
         LocalId = BitConverter.ToInt32(packet, 5);
         State = NetworkState.Connected;
         DelayController.AddPlayerId(ServerId);
-        Raise(EventConnectedToServer);
+        EventConnectedToServer.SafeInvoke();
         OnNeedPlayerPing(ServerId);
     }
 
@@ -467,6 +457,6 @@ public class SocketNetworkConnection : NetworkConnection
             PingEnded = DateTime.Now;
         }
 
-        Raise(EventCmdReceived, cmd);
+        EventCmdReceived.SafeInvoke(cmd);
     }
 }

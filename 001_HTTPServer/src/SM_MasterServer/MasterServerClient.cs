@@ -127,7 +127,7 @@ namespace SM_MasterServer
             sm_hostInfo = null;
             sm_hostListGameType = -1;
             sm_waiting.Clear();
-            Raise(EventClientStopped);
+            EventClientStopped.SafeInvoke();
         }
 
         public static void Update(float deltaTime)
@@ -362,7 +362,7 @@ namespace SM_MasterServer
             }
             Logger.LogWarning(MasterServerCommands.LogLayerConnection, "Master server " + IpAddress + ":" + Port + " is not reachable.");
             sm_running = false;
-            Raise(EventClientConnectFailed);
+            EventClientConnectFailed.SafeInvoke();
         }
 
         private static void OnConnectionLost()
@@ -373,7 +373,7 @@ namespace SM_MasterServer
             sm_registering = sm_hostInfo != null;
             sm_reconnectTime = ReconnectTime;
             Logger.LogWarning(MasterServerCommands.LogLayerConnection, "Connection to master server lost.");
-            Raise(EventConnectionLost);
+            EventConnectionLost.SafeInvoke();
         }
 
         private static void OnReceived(CmdDesc cmd)
@@ -395,11 +395,11 @@ namespace SM_MasterServer
                 if (found.GameFound)
                 {
                     sm_finding = false;
-                    Raise(EventGameFound, found.HostInfo);
+                    EventGameFound.SafeInvoke(found.HostInfo);
                 }
                 else
                 {
-                    Raise(EventGameNotFound);
+                    EventGameNotFound.SafeInvoke();
                 }
                 return;
             }
@@ -409,7 +409,7 @@ namespace SM_MasterServer
             {
                 if (sm_finding)
                 {
-                    Raise(EventHostsFound, new List<IpAddres>(hosts.HostsInfo));
+                    EventHostsFound.SafeInvoke(new List<IpAddres>(hosts.HostsInfo));
                 }
                 return;
             }
@@ -422,11 +422,11 @@ namespace SM_MasterServer
                 {
                     sm_registered = true;
                     sm_hostDataTime = HostDataUpdateTime;
-                    Raise(EventRegisterHostSuccess, answer.HTTPServerUrl);
+                    EventRegisterHostSuccess.SafeInvoke(answer.HTTPServerUrl);
                 }
                 else
                 {
-                    Raise(EventRegisterHostReject);
+                    EventRegisterHostReject.SafeInvoke();
                 }
                 return;
             }
@@ -434,14 +434,14 @@ namespace SM_MasterServer
             CmdHostListDesc list = cmd as CmdHostListDesc;
             if (list != null)
             {
-                Raise(EventHostListReceived, new List<HostInfo>(list.HostList));
+                EventHostListReceived.SafeInvoke(new List<HostInfo>(list.HostList));
                 return;
             }
 
             CmdGameListDesc games = cmd as CmdGameListDesc;
             if (games != null)
             {
-                Raise(EventGameListReceived, new List<CmdGameListDesc.GameInfo>(games.GameInfos));
+                EventGameListReceived.SafeInvoke(new List<CmdGameListDesc.GameInfo>(games.GameInfos));
             }
         }
 
@@ -452,7 +452,7 @@ namespace SM_MasterServer
                 Logger.LogWarning(MasterServerCommands.LogLayer, "Master server speaks version " + version + ", this client " + ProtocolVersion + ".");
                 CloseSocket();
                 sm_running = false;
-                Raise(EventOldVersion);
+                EventOldVersion.SafeInvoke();
                 return;
             }
 
@@ -471,7 +471,7 @@ namespace SM_MasterServer
             {
                 SendRegistration();
             }
-            Raise(restored ? EventClientRestored : EventClientStarted);
+            (restored ? EventClientRestored : EventClientStarted).SafeInvoke();
         }
 
         private static void SendRegistration()
@@ -536,22 +536,6 @@ namespace SM_MasterServer
                 sm_connectingSocket = null;
             }
             sm_connectTask = null;
-        }
-
-        private static void Raise(Action handler)
-        {
-            if (handler != null)
-            {
-                handler();
-            }
-        }
-
-        private static void Raise<T>(Action<T> handler, T arg)
-        {
-            if (handler != null)
-            {
-                handler(arg);
-            }
         }
     }
 }
