@@ -162,6 +162,61 @@ namespace Tests
         }
 
         [Fact]
+        public void StartGameCarriesTheRunningGameToAJoiningPlayer()
+        {
+            CmdStartGameDesc desc = CmdDesc.Get<CmdStartGameDesc>();
+            desc.PlayersRespawnData.Clear();
+            RespawnData knocked = new RespawnData { m_playerId = 2, m_currentHealth = 40f, m_targetCharacterId = 3, m_activeActions = new List<byte> { 4, 9 } };
+            knocked.m_needApplyLastRecievedPunch = true;
+            knocked.m_lastRecievedPunch = new PunchInfo { DamageDone = 12f, Type = 7, Valid = true, EnemyIndex = 1, WeaponUID = 42 };
+            knocked.m_lastRecievedPunch.EnemiesIndices.Add(1);
+            desc.PlayersRespawnData.Add(knocked);
+            desc.PlayersRespawnData.Add(new RespawnData { m_playerId = 3, m_firstWeaponID = 11, m_targetCharacterId = -1 });
+            desc.WeaponsInfo.Clear();
+            desc.WeaponsInfo.Add(new WeaponInfo { m_uniqueID = 42, m_id = 11, m_isAttached = true, m_playerID = 3 });
+            desc.TrapsInfo.Clear();
+            desc.TrapsInfo.Add(new TrapInfo { TrapIndex = 1, State = 2, RemainingTime = 1.5f });
+            desc.PlayerProgresses.Clear();
+            desc.PlayerProgresses.Add(new PlayerProgress { Id = 2, IsLeader = true, Scores = 300, Wins = 2, Stars = 5 });
+            desc.LastWeaponUID = 43;
+
+            CmdStartGameDesc read = (CmdStartGameDesc)CmdDesc.Unpack(CmdDesc.Pack(desc));
+
+            Assert.Equal(2, read.PlayersRespawnData.Count);
+            RespawnData first = read.PlayersRespawnData[0];
+            Assert.True(first.m_needApplyLastRecievedPunch);
+            Assert.Equal(12f, first.m_lastRecievedPunch.DamageDone);
+            Assert.Equal(42, first.m_lastRecievedPunch.WeaponUID);
+            Assert.Equal(new[] { 1 }, first.m_lastRecievedPunch.EnemiesIndices);
+            Assert.Equal(new byte[] { 4, 9 }, first.m_activeActions);
+            Assert.Null(read.PlayersRespawnData[1].m_lastRecievedPunch);
+            Assert.Equal(11, read.PlayersRespawnData[1].m_firstWeaponID);
+            Assert.Equal(3, read.WeaponsInfo[0].m_playerID);
+            Assert.Equal(1.5f, read.TrapsInfo[0].RemainingTime);
+            Assert.True(read.PlayerProgresses[0].IsLeader);
+            Assert.Equal(43u, read.LastWeaponUID);
+        }
+
+        [Fact]
+        public void ConnectAnswerCarriesTheRefusalOrTheLobby()
+        {
+            CmdConnectAnswerDesc answer = CmdDesc.Get<CmdConnectAnswerDesc>();
+            answer.CanConnect = CmdConnectAnswerDesc.CanConnectResult.CanNotConnect_SessionFull;
+            answer.Players.Clear();
+            CmdConnectAnswerDesc refused = (CmdConnectAnswerDesc)CmdDesc.Unpack(CmdDesc.Pack(answer));
+            Assert.Equal(CmdConnectAnswerDesc.CanConnectResult.CanNotConnect_SessionFull, refused.CanConnect);
+            Assert.Empty(refused.Players);
+
+            answer.CanConnect = CmdConnectAnswerDesc.CanConnectResult.CanConnectOK;
+            answer.ClientId = 4;
+            answer.Players.Add(new PlayerInfo { Id = 1, Name = "host", Platform = PlayerInfo.PlatformType.PC, CurrentGameSate = PlayerInfo.GameState.InGame });
+            CmdConnectAnswerDesc allowed = (CmdConnectAnswerDesc)CmdDesc.Unpack(CmdDesc.Pack(answer));
+            Assert.Equal(4, allowed.ClientId);
+            Assert.Equal("host", allowed.Players[0].Name);
+            Assert.Equal(PlayerInfo.GameState.InGame, allowed.Players[0].CurrentGameSate);
+        }
+
+        [Fact]
         public void FindingAGameReturnsTheRegisteredHostOrNone()
         {
             MasterServerStandIn.MasterServer server = new MasterServerStandIn.MasterServer();
