@@ -1,5 +1,461 @@
+using System;
+using System.Collections.Generic;
 using UnityEngine;
 
-public class FrontendManager
+/// <summary>
+/// The main menu scene's conductor. It holds the frontend panels by their Panels value, shows one
+/// at a time, and moves between them when a panel reports a button press: the sound of the move
+/// plays, the current panel hides, and when its hiding ends (OnPanelSwitch) the next one starts.
+/// </summary>
+public partial class FrontendManager : MonoBehaviour, IFrontendButtonListener
 {
+    public enum Panels
+    {
+        MainMenu,
+        MainMenuFree,
+        BunnerScreenFree,
+        Single,
+        EquipmentMenu,
+        Workshop,
+        IngameWorkshopScreen,
+        CharacterScreen,
+        IngameCharacterScreen,
+        SkillsScreen,
+        Options,
+        Graphics,
+        Credits,
+        HelpScreen,
+        Multiplayer,
+        RealtimeScreen,
+        TimeshiftScreen,
+        LeaderBoardScreen,
+        LeaderBoardScreenFree,
+        HallOfFame,
+        FriendsScreen,
+        FriendsMatchScreen,
+        GiftsScreen,
+        InviteScreen,
+        Macler,
+        /// <summary>
+        /// No move: only the sound of the press plays.
+        /// </summary>
+        Default,
+        /// <summary>
+        /// No move and no panel change at all.
+        /// </summary>
+        Stay,
+        Number,
+    }
+
+    public enum SoundType
+    {
+        MoveForward,
+        MoveBack,
+        LettersOut,
+        ButtonClick,
+        MoneySound,
+        Number,
+    }
+
+    /// <summary>
+    /// How the sword of the main menu moves when the scene opens.
+    /// </summary>
+    public enum AnimationType
+    {
+        Default,
+        SwordIdle,
+        SwordDown,
+        SwordUp,
+        SwordUpAndDown,
+    }
+
+    [Serializable]
+    public class TexturePreference : QualityManager.TexturePreference
+    {
+    }
+
+    [Serializable]
+    public class SoundSetup
+    {
+        public SoundType m_type;
+        public AudioClip m_clip;
+    }
+
+    private static FrontendManager sm_instance;
+
+    [SerializeField]
+    private List<SoundSetup> m_sounds = new List<SoundSetup>();
+    [SerializeField]
+    private TexturePreference m_texturePreference = new TexturePreference();
+    [SerializeField]
+    private Camera m_camera;
+    [SerializeField]
+    private Panels m_firstPanel = Panels.MainMenu;
+    [SerializeField]
+    private Atlas m_baseAtlas = new Atlas();
+    [SerializeField]
+    private Atlas m_newAtlas = new Atlas();
+    [SerializeField]
+    private AudioClip m_mainTheme;
+
+    private readonly Dictionary<Panels, FrontendPanel> m_panels = new Dictionary<Panels, FrontendPanel>();
+    private Panels m_curPanel = Panels.Number;
+    private Panels m_nextPanel = Panels.Number;
+    private SoundType m_lastSound = SoundType.Number;
+    private bool m_buttonsShown = false;
+    private GameManager.State m_playMode = GameManager.State.Number;
+    private UIJoystickProcessor m_joystickProcessor = new UIJoystickProcessor();
+
+    public event Action<bool> OnPauseEvent;
+    public event Action<Panels> EventPanelSwitched;
+    public event Action<SoundType> EventSoundPlayed;
+    public event Action EventButtonsShow;
+
+    public static FrontendManager Instance()
+    {
+        if (sm_instance == null)
+        {
+            sm_instance = FindObjectOfType(typeof(FrontendManager)) as FrontendManager;
+        }
+        return sm_instance;
+    }
+
+    public static FrontendManager TryInstance()
+    {
+        return sm_instance;
+    }
+
+    public void Awake()
+    {
+        sm_instance = this;
+    }
+
+    /// <summary>
+    /// Loads the atlases, builds the screens and starts the panel the loading screen was asked
+    /// for.
+    /// </summary>
+    public void Start()
+    {
+        m_baseAtlas.Init(m_texturePreference);
+        m_newAtlas.Init(m_texturePreference);
+        m_joystickProcessor.Init(SingletonGameObject<JoystickInputController>.Instance, new SimpleDirectionSelector());
+        m_playMode = SingletonGameObject<GameManager>.Instance.GetState();
+        InitScreens(m_baseAtlas, m_newAtlas);
+        StartFrontend((Panels)SingletonGameObject<LoadingScreen>.Instance.GetParam(0));
+    }
+
+    partial void InitScreens(Atlas baseAtlas, Atlas newAtlas);
+
+    public void OnDestroy()
+    {
+        m_joystickProcessor.DeInit();
+        if (sm_instance == this)
+        {
+            sm_instance = null;
+        }
+    }
+
+    public UIJoystickProcessor JoystickProcessor
+    {
+        get { return m_joystickProcessor; }
+    }
+
+    public Panels CurrentPanel
+    {
+        get { return m_curPanel; }
+    }
+
+    public Panels NextPanel
+    {
+        get { return m_nextPanel; }
+    }
+
+    public SoundType LastSound
+    {
+        get { return m_lastSound; }
+    }
+
+    public bool IsButtonsShown
+    {
+        get { return m_buttonsShown; }
+    }
+
+    /// <summary>
+    /// Adds a panel under its Panels value; the manager listens to its button presses.
+    /// </summary>
+    public void RegisterPanel(Panels type, FrontendPanel panel)
+    {
+        if (panel == null)
+        {
+            return;
+        }
+        m_panels[type] = panel;
+        panel.GetListeners().AddListener(this);
+    }
+
+    public FrontendPanel GetPanel(Panels type)
+    {
+        FrontendPanel panel;
+        return m_panels.TryGetValue(type, out panel) ? panel : null;
+    }
+
+    public FrontendPanel GetCurrentPanel()
+    {
+        return GetPanel(m_curPanel);
+    }
+
+    public TexturePreference GetTexturePreference()
+    {
+        return m_texturePreference;
+    }
+
+    public GameManager.State GetPlayMode()
+    {
+        return m_playMode;
+    }
+
+    public void SetPlayMode(GameManager.State playMode)
+    {
+        m_playMode = playMode;
+    }
+
+    public Camera GetCurrentCamera()
+    {
+        return m_camera != null ? m_camera : Camera.main;
+    }
+
+    /// <summary>
+    /// Starts the first panel: the one the loading screen was asked for, else the designed one.
+    /// </summary>
+    public void StartFrontend(Panels firstPanel)
+    {
+        if (firstPanel == Panels.Default || firstPanel == Panels.Stay || firstPanel == Panels.Number)
+        {
+            firstPanel = m_firstPanel;
+        }
+        m_nextPanel = firstPanel;
+        OnPanelSwitch();
+    }
+
+    public void PlaySound(SoundType type)
+    {
+        m_lastSound = type;
+        foreach (SoundSetup sound in m_sounds)
+        {
+            if (sound.m_type == type && sound.m_clip != null)
+            {
+                AudioSource source = GetComponent<AudioSource>();
+                if (source != null)
+                {
+                    source.PlayOneShot(sound.m_clip);
+                }
+                break;
+            }
+        }
+        EventSoundPlayed.SafeInvoke(type);
+    }
+
+    /// <summary>
+    /// A panel's button was pressed: the sound plays, and unless nextPanel is Default or Stay the
+    /// current panel hides; the next one starts when the hiding ends.
+    /// </summary>
+    public void OnButtonPressed(Panels nextPanel, SoundType soundType)
+    {
+        if (nextPanel != Panels.Stay)
+        {
+            PlaySound(soundType);
+        }
+        if (nextPanel == Panels.Default || nextPanel == Panels.Stay || nextPanel == Panels.Number)
+        {
+            return;
+        }
+        m_nextPanel = nextPanel;
+        FrontendPanel current = GetCurrentPanel();
+        if (current == null)
+        {
+            OnPanelSwitch();
+        }
+        else
+        {
+            current.Hide();
+        }
+    }
+
+    /// <summary>
+    /// The hiding panel is done: the next panel starts, remembering where it came from.
+    /// </summary>
+    public void OnPanelSwitch()
+    {
+        if (m_nextPanel == Panels.Number)
+        {
+            return;
+        }
+        Panels prev = m_curPanel;
+        FrontendPanel old = GetPanel(prev);
+        if (old != null)
+        {
+            old.DeInitSelectableItems(m_joystickProcessor);
+        }
+        m_curPanel = m_nextPanel;
+        m_nextPanel = Panels.Number;
+        FrontendPanel panel = GetPanel(m_curPanel);
+        if (panel != null)
+        {
+            panel.SetPrevPanel(prev);
+            panel.Start();
+            panel.InitSelectableItems(m_joystickProcessor);
+        }
+        EventPanelSwitched.SafeInvoke(m_curPanel);
+    }
+
+    /// <summary>
+    /// Switches at once, without the hiding time and without a sound.
+    /// </summary>
+    public void ForceSwitchPanel(Panels panel)
+    {
+        FrontendPanel current = GetCurrentPanel();
+        if (current != null)
+        {
+            current.ForceHideWithoutOnPanelSwitch();
+        }
+        m_nextPanel = panel;
+        OnPanelSwitch();
+    }
+
+    /// <summary>
+    /// The back key: the panel handles it itself, or the manager goes back to the panel the
+    /// current one came from.
+    /// </summary>
+    public void Back()
+    {
+        FrontendPanel current = GetCurrentPanel();
+        if (current == null || current.Back())
+        {
+            return;
+        }
+        Panels prev = current.GetPrevPanel();
+        if (prev != Panels.Number && prev != m_curPanel && GetPanel(prev) != null)
+        {
+            OnButtonPressed(prev, SoundType.MoveBack);
+        }
+    }
+
+    public void OnButtonsShow()
+    {
+        m_buttonsShown = true;
+        EventButtonsShow.SafeInvoke();
+    }
+
+    public void OnPanelStartWithNotSword()
+    {
+        m_buttonsShown = true;
+    }
+
+    public void OnPlayTournament(int level)
+    {
+        OnStopMusic();
+        SingletonGameObject<GameManager>.Instance.PlayLevel(level, false, true, false, true);
+    }
+
+    /// <summary>
+    /// The trader screen before a fight is done: the fight of its mode loads.
+    /// </summary>
+    public void OnMaclerStartLoading(int level, bool isHandfight, bool showSplash, GameManager.State gameMode = GameManager.State.SingleMode)
+    {
+        OnStopMusic();
+        GameManager gameManager = SingletonGameObject<GameManager>.Instance;
+        switch (gameMode)
+        {
+            case GameManager.State.MPTimeShiftMode:
+                gameManager.PlayTimeShift((GameManager.LevelType)level, false);
+                break;
+            case GameManager.State.MPRealTimeMode:
+                gameManager.PlayMultiPlayer();
+                break;
+            case GameManager.State.Tutorial:
+                gameManager.PlayTutorialFree();
+                break;
+            default:
+                gameManager.PlayLevel(level, isHandfight, showSplash, true, false);
+                break;
+        }
+    }
+
+    public void PlayMainTheme()
+    {
+        AudioSource source = GetComponent<AudioSource>();
+        if (source != null && m_mainTheme != null)
+        {
+            source.clip = m_mainTheme;
+            source.loop = true;
+            source.Play();
+        }
+    }
+
+    /// <summary>
+    /// The menu music follows the music switch of the settings.
+    /// </summary>
+    public void ApplySoundSettings()
+    {
+        AudioSource source = GetComponent<AudioSource>();
+        if (source != null)
+        {
+            source.mute = !SingletonGameObject<Profile>.Instance.GetCurrentSettings().IsMusicOn();
+        }
+    }
+
+    public void OnStopMusic()
+    {
+        AudioSource source = GetComponent<AudioSource>();
+        if (source != null)
+        {
+            source.Stop();
+        }
+    }
+
+    public void OnMaclerDestroy()
+    {
+        DeInitPregameMacler();
+    }
+
+    public void UnloadUnused()
+    {
+        ResourcesProvider.UnloadUnusedAssets();
+    }
+
+    public void Update()
+    {
+        Tick(Time.deltaTime);
+    }
+
+    public void Tick(float delta)
+    {
+        if (SingletonGameObject<MessageBoardManager>.TryInstance != null && SingletonGameObject<MessageBoardManager>.Instance.IsActive())
+        {
+            SingletonGameObject<MessageBoardManager>.Instance.Tick();
+        }
+        FrontendPanel panel = GetCurrentPanel();
+        if (panel != null)
+        {
+            panel.Tick(delta);
+        }
+    }
+
+    public void OnGUI()
+    {
+        FrontendPanel panel = GetCurrentPanel();
+        if (panel != null)
+        {
+            panel.Draw();
+        }
+        if (SingletonGameObject<MessageBoardManager>.TryInstance != null)
+        {
+            SingletonGameObject<MessageBoardManager>.Instance.Draw(true);
+        }
+    }
+
+    public void OnApplicationPause(bool pause)
+    {
+        OnPauseEvent.SafeInvoke(pause);
+    }
 }

@@ -6,7 +6,7 @@ using UnityEngine;
 /// either set directly or taken from a text id, and its font size fitted to its rect.
 /// </summary>
 [Serializable]
-public class HUDLabel
+public class HUDLabel : IDrawable
 {
     /// <summary>
     /// Text id translated at Init when no text is set.
@@ -111,6 +111,14 @@ public class HUDLabel
         m_font.SetFont(m_rect, text, ref m_systemStyle, m_maxLineHeight);
         m_systemStyle.font = null;
         m_systemStyle.fontSize = size;
+    }
+
+    /// <summary>
+    /// Width in pixels the text takes at the label's current font size.
+    /// </summary>
+    public float CalcTextWidth(string text)
+    {
+        return m_font.CalcTextSize(text, m_curStyle.fontSize).x;
     }
 
     public void CalcFixedFont(string sample)
@@ -283,6 +291,20 @@ public class HUDLabel
             m_pos = new Vector4((rect.x - screen.x) / screen.width, (rect.y - screen.y) / screen.height, rect.width / screen.width, rect.height / screen.height);
         }
         FitFont();
+    }
+
+    /// <summary>
+    /// Rect in pixels; the font is fitted again only when asked.
+    /// </summary>
+    public void SetRect(float x, float y, float width, float height, bool useSetFont)
+    {
+        Rect rect = new Rect(x, y, width, height);
+        if (useSetFont)
+        {
+            SetRect(rect);
+            return;
+        }
+        m_rect = rect;
     }
 
     /// <summary>

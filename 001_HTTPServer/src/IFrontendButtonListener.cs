@@ -10,9 +10,9 @@ public interface IFrontendButtonListener
     void OnPanelStartWithNotSword();
     void OnPlayTournament(int level);
     /// <summary>
-    /// gameMode defaults to HAND_TO_HAND when omitted.
+    /// gameMode defaults to SingleMode when omitted.
     /// </summary>
-    void OnMaclerStartLoading(int level, bool m_isHandfight, bool showSplash, GameManager.State gameMode = GameManager.State.HAND_TO_HAND);
+    void OnMaclerStartLoading(int level, bool m_isHandfight, bool showSplash, GameManager.State gameMode = GameManager.State.SingleMode);
     void OnStopMusic();
     void OnMaclerDestroy();
 }

@@ -312,6 +312,14 @@ public class MessageBoardManager : SingletonGameObject<MessageBoardManager>
         Show(type, callback, new object[] { item.GetName(), goldPrice, denariusPrice }, false);
     }
 
+    /// <summary>
+    /// The award's gold, denarii and item count go into the text as {0}, {1} and {2}.
+    /// </summary>
+    public void SetActive(Messages type, AwardSingleParsingItem award)
+    {
+        Show(type, null, new object[] { award.m_goldCount, award.m_dinariusCount, award.m_shopItems.Count }, false);
+    }
+
     public void SetActiveWithArgs(Messages type, Action<Messages, MessageBoardState> callback = null, params object[] args)
     {
         Show(type, callback, args, false);
@@ -479,9 +487,14 @@ public class MessageBoardManager : SingletonGameObject<MessageBoardManager>
         Click(MessageBoardState.Ok);
     }
 
-    public void ClickCancel(bool isCallCallback = true)
+    /// <summary>
+    /// Closes the open board with Cancel. A silent close (the default: the program closes a board
+    /// that is no longer needed) does not call the board's callback; the back key closes it as
+    /// the player's answer, with the callback.
+    /// </summary>
+    public void ClickCancel(bool isSilent = true)
     {
-        Click(MessageBoardState.Cancel, isCallCallback);
+        Click(MessageBoardState.Cancel, !isSilent);
     }
 
     public void ResetClick()
