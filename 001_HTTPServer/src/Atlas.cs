@@ -8,7 +8,7 @@ using UnityEngine;
 /// the rects into texture coordinates.
 /// </summary>
 [Serializable]
-public class Atlas
+public partial class Atlas
 {
     [Serializable]
     public class Entry
@@ -70,31 +70,35 @@ public class Atlas
         return m_isInited;
     }
 
+    /// <summary>
+    /// Loads the small texture and builds the name table.
+    /// </summary>
     public void Init()
     {
-        Init(null);
+        Init(m_textureName);
     }
 
     /// <summary>
-    /// Loads the texture and builds the name table. A null preference takes the small texture.
+    /// Loads the texture at that resource path (the atlas's own one when empty) and builds the
+    /// name table.
     /// </summary>
-    public void Init(QualityManager.TexturePreference texturePreference)
+    public void Init(string texturePath)
     {
-        string path = m_textureName;
-        if (texturePreference != null && !string.IsNullOrEmpty(path) && SingletonGameObject<QualityManager>.TryInstance != null)
+        if (string.IsNullOrEmpty(texturePath))
         {
-            string highPath = path;
-            if (SingletonGameObject<QualityManager>.Instance.GetTexturePath(ref highPath, texturePreference))
-            {
-                path = highPath;
-            }
+            texturePath = m_textureName;
         }
-        if (!string.IsNullOrEmpty(path))
+        if (!string.IsNullOrEmpty(texturePath))
         {
-            m_texture = ResourcesProvider.LoadSync(path, typeof(Texture2D)) as Texture2D;
+            m_texture = ResourcesProvider.LoadSync(texturePath, typeof(Texture2D)) as Texture2D;
         }
         BuildEntries();
         m_isInited = true;
+    }
+
+    public string GetTextureName()
+    {
+        return m_textureName;
     }
 
     private void BuildEntries()

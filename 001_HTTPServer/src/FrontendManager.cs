@@ -247,7 +247,9 @@ public partial class FrontendManager : MonoBehaviour, IFrontendButtonListener
                 AudioSource source = GetComponent<AudioSource>();
                 if (source != null)
                 {
-                    source.PlayOneShot(sound.m_clip);
+                    source.clip = sound.m_clip;
+                    source.loop = false;
+                    source.Play();
                 }
                 break;
             }

@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// A one-line text field. A click inside it takes the focus; while focused it edits its text, up
-/// to m_maxLength characters, drawing stars instead of the text for passwords.
+/// A one-line text field. A click inside it takes the focus; while focused the keys typed edit its
+/// text, up to m_maxLength characters; a password shows stars instead of its text.
 /// </summary>
 [Serializable]
 public class HUDEdit
@@ -112,20 +112,71 @@ public class HUDEdit
             m_blinkTime -= m_cursorBlinkTime;
             m_cursorVisible = !m_cursorVisible;
         }
-        if (Input.GetKeyDown(KeyCode.Backspace) && m_text.Length > 0)
+    }
+
+    /// <summary>
+    /// A key typed into the focused field: Backspace deletes, letters, digits and signs are
+    /// added (upper case and the shifted digit signs with shift). Other keys are not taken.
+    /// </summary>
+    public bool TypeKey(KeyCode key, bool shift)
+    {
+        if (!m_isFocused)
         {
-            m_text = m_text.Substring(0, m_text.Length - 1);
+            return false;
+        }
+        if (key == KeyCode.Backspace)
+        {
+            if (m_text.Length > 0)
+            {
+                m_text = m_text.Substring(0, m_text.Length - 1);
+            }
+            return true;
+        }
+        char c = KeyToChar(key, shift);
+        if (c == '\0')
+        {
+            return false;
+        }
+        SetText(m_text + c);
+        return true;
+    }
+
+    private static readonly string sm_shiftedDigits = ")!@#$%^&*(";
+
+    public static char KeyToChar(KeyCode key, bool shift)
+    {
+        int code = (int)key;
+        if (key >= KeyCode.A && key <= KeyCode.Z)
+        {
+            return shift ? char.ToUpper((char)code) : (char)code;
+        }
+        if (key >= KeyCode.Alpha0 && key <= KeyCode.Alpha9)
+        {
+            return shift ? sm_shiftedDigits[code - (int)KeyCode.Alpha0] : (char)code;
+        }
+        switch (key)
+        {
+            case KeyCode.Space:
+            case KeyCode.Comma:
+            case KeyCode.Period:
+            case KeyCode.Slash:
+                return (char)code;
+            case KeyCode.Minus:
+                return shift ? '_' : '-';
+            default:
+                return '\0';
         }
     }
 
     public void Draw()
     {
-        if (m_isFocused)
+        Event e = Event.current;
+        if (m_isFocused && e != null && e.type == EventType.KeyDown)
         {
-            string edited = GUI.TextField(m_label.GetRect(), m_text, m_maxLength, m_label.GetGuiStyle());
-            if (edited != m_text)
+            bool shift = Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift);
+            if (TypeKey(e.keyCode, shift))
             {
-                SetText(edited);
+                e.Use();
             }
         }
         m_label.Draw(GetDisplayText(), false);

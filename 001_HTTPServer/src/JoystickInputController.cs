@@ -10,16 +10,18 @@ using UnityEngine;
 /// </summary>
 public class JoystickInputController : SingletonGameObject<JoystickInputController>
 {
+    /// <summary>
+    /// A UI button: the gamepad gives it as an input axis of the same name, the keyboard as a key.
+    /// </summary>
     private class ButtonBinding
     {
         public string m_name;
-        public KeyCode m_joystickKey;
         public KeyCode m_keyboardKey;
+        public bool m_axisDown;
 
-        public ButtonBinding(string name, KeyCode joystickKey, KeyCode keyboardKey)
+        public ButtonBinding(string name, KeyCode keyboardKey)
         {
             m_name = name;
-            m_joystickKey = joystickKey;
             m_keyboardKey = keyboardKey;
         }
     }
@@ -42,12 +44,12 @@ public class JoystickInputController : SingletonGameObject<JoystickInputControll
 
     private readonly List<ButtonBinding> m_buttons = new List<ButtonBinding>
     {
-        new ButtonBinding("UIButtonA", KeyCode.JoystickButton0, KeyCode.Return),
-        new ButtonBinding("UIButtonB", KeyCode.JoystickButton1, KeyCode.Escape),
-        new ButtonBinding("UIButtonLB", KeyCode.JoystickButton4, KeyCode.PageUp),
-        new ButtonBinding("UIButtonRB", KeyCode.JoystickButton5, KeyCode.PageDown),
-        new ButtonBinding("UIButtonBack", KeyCode.JoystickButton6, KeyCode.Backspace),
-        new ButtonBinding("UIButtonStart", KeyCode.JoystickButton7, KeyCode.Space),
+        new ButtonBinding("UIButtonA", KeyCode.Return),
+        new ButtonBinding("UIButtonB", KeyCode.Escape),
+        new ButtonBinding("UIButtonLB", KeyCode.Q),
+        new ButtonBinding("UIButtonRB", KeyCode.E),
+        new ButtonBinding("UIButtonBack", KeyCode.Tab),
+        new ButtonBinding("UIButtonStart", KeyCode.Space),
     };
 
     private readonly Dictionary<string, Vector3i> m_lastDirections = new Dictionary<string, Vector3i>();
@@ -112,13 +114,16 @@ public class JoystickInputController : SingletonGameObject<JoystickInputControll
     {
         foreach (ButtonBinding button in m_buttons)
         {
-            bool joystick = Input.GetKeyDown(button.m_joystickKey);
-            if (joystick || Input.GetKeyDown(button.m_keyboardKey))
+            bool axisDown = InputUtils.GetAxisRawInt(button.m_name) != 0;
+            bool joystickDown = axisDown && !button.m_axisDown;
+            bool joystickUp = !axisDown && button.m_axisDown;
+            button.m_axisDown = axisDown;
+            if (joystickDown || Input.GetKeyDown(button.m_keyboardKey))
             {
-                OnUsed(joystick);
+                OnUsed(joystickDown);
                 PressButton(button.m_name);
             }
-            if (Input.GetKeyUp(button.m_joystickKey) || Input.GetKeyUp(button.m_keyboardKey))
+            if (joystickUp || Input.GetKeyUp(button.m_keyboardKey))
             {
                 ReleaseButton(button.m_name);
             }
