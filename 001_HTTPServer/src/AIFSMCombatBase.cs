@@ -77,10 +77,8 @@ public class AIFSMCombatBase : FSM
             AddState(m_takeWeaponState);
         }
         // go under lion
-        {
             FSMTargetUnderLionState underLion = new FSMTargetUnderLionState(GetName() + "_target_under_lion_state");
             AddState(underLion);
-        }
         
         // Several rules are shared between transitions and composites, so changing a shared rule's
         // priority or target changes every transition that uses it.

@@ -491,7 +491,7 @@ public class BerserkerCombat2 : CombatCommon
 		
 		// A blocked hit adds to the count and any hit that lands resets it, so only an unbroken
 		// run of blocks can arm the special attack.
-		if(m_blockCount >=m_blocksToSpecialAttack && attacker.GetWeaponMain().GetWeaponType()!= ItemInfo.ItemType.Weapon_Unarmed)
+		if(m_blockCount >=m_blocksToSpecialAttack && attacker.GetWeaponMain().GetWeaponType()!= Weapon.Type.Handfight)
 		{
 			// The flag stays true until Tick clears it, so the fight, strafe or block state can
 			// still pick the special attack on a later tick.

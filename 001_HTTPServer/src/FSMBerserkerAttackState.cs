@@ -23,7 +23,7 @@ public class FSMBerserkerAttackState : FSMState
 
         // The cast assumes this state is used only on a CharacterBerserker.
         CharacterBerserker character = GetCallback().GetChar() as CharacterBerserker;
-        if (character.GetArmingType() == CharacterBerserker.ArmingType.Stage1)
+        if (character.GetArmingType() == CharacterBerserker.ArmingType.Axe)
         {
             Stage1Attack();
         }

@@ -31,7 +31,7 @@ public class FSMBerserkerComboState : FSMState
         base.OnStateStarted();
 
         CharacterBerserker character = GetCallback().GetChar() as CharacterBerserker;
-        if (character.GetArmingType() == CharacterBerserker.ArmingType.Stage1)
+        if (character.GetArmingType() == CharacterBerserker.ArmingType.Axe)
         {
             // Stage1 alternates between Combo1 and Combo2 on each entry; the first entry goes from
             // Unknown to Combo1.

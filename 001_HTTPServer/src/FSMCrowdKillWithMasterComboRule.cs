@@ -14,7 +14,7 @@ public class FSMCrowdKillWithMasterComboRule : FSMRule
 		SetOnFinish(false);
 		// Fills a flag for every action type from Regular up to but not including Dummy.
 		// CheckTriggered reads the same range, so both loops must keep the same bounds.
-		for (CharacterComboControllerDesc.ActionType _type = CharacterComboControllerDesc.ActionType.Regular; _type < CharacterComboControllerDesc.ActionType.Dummy; _type++)
+		for (CharacterComboControllerDesc.ActionType _type = CharacterComboControllerDesc.ActionType.Regular; _type < CharacterComboControllerDesc.ActionType.Number; _type++)
 			m_triggerTypes.Add(_type, false);
 	}
 
@@ -22,7 +22,7 @@ public class FSMCrowdKillWithMasterComboRule : FSMRule
 	{
 		m_withKill = isRuleWithKill;
 		SetOnFinish(false);
-		for (CharacterComboControllerDesc.ActionType _type = CharacterComboControllerDesc.ActionType.Regular; _type < CharacterComboControllerDesc.ActionType.Dummy; _type++)
+		for (CharacterComboControllerDesc.ActionType _type = CharacterComboControllerDesc.ActionType.Regular; _type < CharacterComboControllerDesc.ActionType.Number; _type++)
 			m_triggerTypes.Add(_type, false);
 	}
 
@@ -83,7 +83,7 @@ public class FSMCrowdKillWithMasterComboRule : FSMRule
 			// m_triggered stays set after returning true.
 			if (!m_withKill)
 			{
-				for (CharacterComboControllerDesc.ActionType _type = CharacterComboControllerDesc.ActionType.Regular; _type < CharacterComboControllerDesc.ActionType.Dummy; _type++)
+				for (CharacterComboControllerDesc.ActionType _type = CharacterComboControllerDesc.ActionType.Regular; _type < CharacterComboControllerDesc.ActionType.Number; _type++)
 				{
 					if (m_triggerTypes[_type])
 					{

@@ -28,7 +28,7 @@ public class FSMDruidAttackState : FSMState
         base.OnStateStarted();
         CharacterDruid character = GetCallback().GetChar() as CharacterDruid;
         // Stage 1 uses only Attack1; any other arming stage picks one of three attacks evenly.
-        if (character.GetArmingType() == CharacterDruid.ArmingType.Stage_1)
+        if (character.GetArmingType() == CharacterDruid.ArmingType.SwordStaff)
         {
             Stage1Attack();
         }

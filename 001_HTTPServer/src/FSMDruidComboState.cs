@@ -41,7 +41,7 @@ public class FSMDruidComboState : FSMState
         CharacterDruid character = GetCallback().GetChar() as CharacterDruid;
         // One-handed cycles 1, 2, 3, 1; any other arming cycles 1, 2, 1, so Combo3 is never issued
         // for it.
-        if ( character.GetArmingType() == CharacterHuman.ArmingType.OneHand )
+        if ( character.GetArmingType() == CharacterDruid.ArmingType.SwordStaff )
         {
             m_combo++;
             if ( m_combo > Combo.Combo3 )

@@ -40,7 +40,7 @@ public class FSMFindOpponentRule : FSMRule
             Character playerFriend = SingletonManual<CharacterManager>.Instance.GetPlayerFriend();
             if (playerFriend != null)
             {
-                if (playerFriend.GetStateController().GetStatus() == BaseStateController.Status.Alive)
+                if (playerFriend.GetStateController().GetStatus() == CharacterStateController.Status.Normal)
                 {
                     // A dead friend likewise ends the search with no target.
                     if (playerFriend.GetHealth().IsDead())
@@ -80,7 +80,7 @@ public class FSMFindOpponentRule : FSMRule
                     // opponent limit is taken.
                     if (!item.GetHealth().IsFaint())
                     {
-                        if (item.GetStateController().GetStatus() == BaseStateController.Status.Alive)
+                        if (item.GetStateController().GetStatus() == CharacterStateController.Status.Normal)
                         {
                             if (SingletonManual<Distributor>.Instance.GetOpponentsCount(item) < SingletonManual<Distributor>.Instance.GetMaxOpponents())
                             {

@@ -23,7 +23,7 @@ public class FSMKolhidAttackState : FSMState
         CharacterKolhid thief = GetCallback().GetChar() as CharacterKolhid;
 
         // Both arming branches currently issue Attack1.
-        if (thief.GetArmingType() == CharacterKolhid.ArmingType.Stage1)
+        if (thief.GetArmingType() == CharacterKolhid.ArmingType.ClubShield)
         {
             Stage1Attack();
         }

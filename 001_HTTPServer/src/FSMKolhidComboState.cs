@@ -32,7 +32,7 @@ public class FSMKolhidComboState : FSMState
 
         // Stage1 alternates Combo1 and Combo2. Other stages cycle 1, 2, 3. The first entry steps
         // from Unknown (0) to Combo1.
-        if (thief.GetArmingType() == CharacterKolhid.ArmingType.Stage1)
+        if (thief.GetArmingType() == CharacterKolhid.ArmingType.ClubShield)
         {
             m_combo = m_combo + 1;
 

@@ -24,7 +24,7 @@ public class FSMSpiculusAttackState : FSMState
 
         // With a dagger, Attack1 or Attack2 is picked at random. The sword always uses Attack2.
         // Any other arming type picks at random, as with the dagger.
-        if (thief.GetArmingType() == CharacterSpiculus.ArmingType.Dagger)
+        if (thief.GetArmingType() == CharacterSpiculus.ArmingType.Spear)
         {
             Stage1Attack();
         }

@@ -31,7 +31,7 @@ public class FSMSpiculusComboState : FSMState
 
         // A dagger alternates Combo1 and Combo2 on each entry. Every other arming type resets to
         // Combo1.
-        if (thief.GetArmingType() == CharacterSpiculus.ArmingType.Dagger)
+        if (thief.GetArmingType() == CharacterSpiculus.ArmingType.Spear)
         {
             m_combo = m_combo + 1;
 

@@ -198,7 +198,7 @@ public class KolhidCombat : CombatCommon{
 			CharacterKolhid character = GetCallback().GetChar() as CharacterKolhid;
 			// In the arming stance a run of blocks leads to a counter-attack, and otherwise to the
 			// special attack.
-			if(character.GetArmingType() == CharacterKolhid.KOLHID_ATTACK_TYPE.KOLHID_ARMING)
+			if(character.GetArmingType() == CharacterKolhid.ArmingType.ClubShield)
 			{
 				m_conterAttackRule.SetResult(true);
 			}

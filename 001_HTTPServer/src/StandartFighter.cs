@@ -179,7 +179,7 @@ public class StandartFighter : Common
             // array access throw.
             int bubbleIndex = UnityEngine.Random.Range(0, m_bubbleOnKick.m_bubbles.Length);
             int bubbleEffectId = SingletonGameObject<EffectManager>.Instance.GetEffectId(m_bubbleOnKick.m_bubbles[bubbleIndex]);
-            SingletonGameObject<EffectManager>.Instance.PlayEffect(bubbleEffectId, GetCallback().GetChar().GetTransform(), m_bubbleOnKick.m_offset);
+            SingletonGameObject<EffectManager>.Instance.PlayEffect(bubbleEffectId, GetCallback().GetChar().GetTransform(), m_bubbleOnKick.m_offset, Quaternion.identity);
         }
     }
 
@@ -202,7 +202,7 @@ public class StandartFighter : Common
         {
             int bubbleIndex = UnityEngine.Random.Range(0, m_bubbleOnHit.m_bubbles.Length);
             int bubbleEffectId = SingletonGameObject<EffectManager>.Instance.GetEffectId(m_bubbleOnHit.m_bubbles[bubbleIndex]);
-            SingletonGameObject<EffectManager>.Instance.PlayEffect(bubbleEffectId, GetCallback().GetChar().GetTransform(), m_bubbleOnHit.m_offset);
+            SingletonGameObject<EffectManager>.Instance.PlayEffect(bubbleEffectId, GetCallback().GetChar().GetTransform(), m_bubbleOnHit.m_offset, Quaternion.identity);
         }
     }
 }

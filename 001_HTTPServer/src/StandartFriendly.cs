@@ -169,7 +169,7 @@ public class StandartFriendly : Common
 		{
 			int num = UnityEngine.Random.Range(0, m_bubbleOnKick.m_bubbles.Length);
 			int effectId = SingletonGameObject<EffectManager>.Instance.GetEffectId(m_bubbleOnKick.m_bubbles[num]);
-			SingletonGameObject<EffectManager>.Instance.PlayEffect(effectId, GetCallback().GetChar().GetTransform(), m_bubbleOnKick.m_offset, Quaternion.identity, isAttach: false, isAlreadyPlay: false);
+			SingletonGameObject<EffectManager>.Instance.PlayEffect(effectId, GetCallback().GetChar().GetTransform(), m_bubbleOnKick.m_offset, Quaternion.identity, false, false);
 		}
 	}
 
@@ -195,7 +195,7 @@ public class StandartFriendly : Common
 		{
 			int num = UnityEngine.Random.Range(0, m_bubbleOnHit.m_bubbles.Length);
 			int effectId = SingletonGameObject<EffectManager>.Instance.GetEffectId(m_bubbleOnHit.m_bubbles[num]);
-			SingletonGameObject<EffectManager>.Instance.PlayEffect(effectId, GetCallback().GetChar().GetTransform(), m_bubbleOnHit.m_offset, Quaternion.identity, isAttach: false, isAlreadyPlay: false);
+			SingletonGameObject<EffectManager>.Instance.PlayEffect(effectId, GetCallback().GetChar().GetTransform(), m_bubbleOnHit.m_offset, Quaternion.identity, false, false);
 		}
 	}
 }

@@ -32,7 +32,7 @@ public class StandartFriendlyCombat : CombatCommon
 	{
 		m_active = new AIFSMCombatActive(GetName() + "_active");
 		AddState(m_active);
-		m_halfActive = new AIFSMCombatHalfActive(GetName() + "_half_active", isFreeCombatState: true);
+		m_halfActive = new AIFSMCombatHalfActive(GetName() + "_half_active", true);
 		AddState(m_halfActive);
 		m_passive = new AIFSMCombatPassive(GetName() + "_passive");
 		AddState(m_passive);
@@ -64,14 +64,14 @@ public class StandartFriendlyCombat : CombatCommon
 	{
 		// The lock is set before the base start so that child states begin with the target already
 		// locked; it is released after the base finish.
-		SingletonManual<LockManager>.Instance.Lock(GetCallback().GetChar(), GetCallback().GetController().GetTarget(), toLookOnly: false);
+		SingletonManual<LockManager>.Instance.Lock(GetCallback().GetChar(), GetCallback().GetController().GetTarget(), false);
 		base.OnStateStarted();
 	}
 
 	public override void OnStateFinished()
 	{
 		base.OnStateFinished();
-		SingletonManual<LockManager>.Instance.Unlock(GetCallback().GetChar(), toReset: false);
+		SingletonManual<LockManager>.Instance.Unlock(GetCallback().GetChar(), false);
 		// Restores the character's colour, which may have been changed during combat.
 		GetCallback().GetChar().ResetBaseColor();
 	}

@@ -34,13 +34,13 @@ public class StandartGloryCombat : CombatCommon
 	{
 		m_active = new AIFSMCombatActive(GetName() + "_active");
 		AddState(m_active);
-		m_halfActive = new AIFSMCombatHalfActive(GetName() + "_half_active", isFreeCombatState: true);
+		m_halfActive = new AIFSMCombatHalfActive(GetName() + "_half_active", true);
 		AddState(m_halfActive);
 		m_passive = new AIFSMCombatPassive(GetName() + "_passive");
 		AddState(m_passive);
 		m_bubbleActiveState = new FSMBubbleState(GetName() + "_combat_become_active_state");
 		// The bubble plays only when the player is involved.
-		m_bubbleActiveState.SetPlayerOnly(onlyPlayer: true);
+		m_bubbleActiveState.SetPlayerOnly(true);
 		AddState(m_bubbleActiveState);
 		m_activeRule = new FSMGroupRoleRule(Distributor.Role.Active);
 		m_activeRule.SetPriority(-1000);
@@ -72,14 +72,14 @@ public class StandartGloryCombat : CombatCommon
 	{
 		// Locks onto the target before the base start and unlocks after the base finish, keeping
 		// child states inside the locked period.
-		SingletonManual<LockManager>.Instance.Lock(GetCallback().GetChar(), GetCallback().GetController().GetTarget(), toLookOnly: false);
+		SingletonManual<LockManager>.Instance.Lock(GetCallback().GetChar(), GetCallback().GetController().GetTarget(), false);
 		base.OnStateStarted();
 	}
 
 	public override void OnStateFinished()
 	{
 		base.OnStateFinished();
-		SingletonManual<LockManager>.Instance.Unlock(GetCallback().GetChar(), toReset: false);
+		SingletonManual<LockManager>.Instance.Unlock(GetCallback().GetChar(), false);
 		GetCallback().GetChar().ResetBaseColor();
 	}
 
