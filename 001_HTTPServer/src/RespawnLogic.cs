@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Network;
 
 #if (MP_CLIENT || MP_SERVER) && !MP_AI_OFFLINE
 using Lidgren.Network;
@@ -24,6 +23,8 @@ using ServerMasterCommands.Share;
 using P31RestKit;
 #endif
 
+// An older copy of IRespawn; the fuller one, which every respawn class implements, is IRespawn.cs.
+#if false
 public interface IRespawn
 {
 	Character Character { get; set; }
@@ -34,6 +35,7 @@ public interface IRespawn
 	void InitAI();
 #endif
 }
+#endif
 
 //-------------------------------------------
 // LionRespawn

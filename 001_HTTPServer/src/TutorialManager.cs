@@ -10,20 +10,27 @@ using Object = UnityEngine.Object;
 public class TutorialManager : SingletonGameObject<TutorialManager>
 {
     /// <summary>
-    /// The animated hand that shows a gesture and the trail it leaves.
+    /// The animated hands that show a gesture and the trails they leave; the second hand shows
+    /// the other half of two-handed gestures (moving while attacking or dodging).
     /// </summary>
     [Serializable]
     public class TutorialHands
     {
         public Animation m_animation;
         public Tail2D m_tail2D;
+        public Animation m_secondAnimation;
+        public Tail2D m_secondTail2D;
     }
 
     [SerializeField]
     private string m_handsPrefabPath = "Prefabs/Tutorial/TutorialHands";
 
+    [SerializeField]
+    private string m_secondHandPrefabPath = "Prefabs/Tutorial/TutorialSecondHand";
+
     private TutorialHands m_hands;
     private GameObject m_handsObject;
+    private GameObject m_secondHandObject;
     private Dictionary<TutorialTask.TaskName, TutorialTask> m_tasks = new Dictionary<TutorialTask.TaskName, TutorialTask>();
     private List<TutorialTask> m_inited = new List<TutorialTask>();
     private TutorialTask m_current;
@@ -70,7 +77,12 @@ public class TutorialManager : SingletonGameObject<TutorialManager>
         {
             Destroy(m_handsObject);
         }
+        if (m_secondHandObject != null)
+        {
+            Destroy(m_secondHandObject);
+        }
         m_handsObject = null;
+        m_secondHandObject = null;
         m_hands = null;
     }
 
@@ -192,27 +204,34 @@ public class TutorialManager : SingletonGameObject<TutorialManager>
     }
 
     /// <summary>
-    /// The hand comes from its prefab; without one it is an empty object with the animation and
+    /// Each hand comes from its prefab; without one it is an empty object with the animation and
     /// trail components.
     /// </summary>
     private TutorialHands CreateHands()
     {
-        GameObject prefab = ResourcesProvider.LoadSync(m_handsPrefabPath) as GameObject;
-        m_handsObject = prefab != null ? Object.Instantiate(prefab) as GameObject : new GameObject("TutorialHands");
-        m_handsObject.transform.parent = transform;
-
         TutorialHands hands = new TutorialHands();
-        hands.m_animation = m_handsObject.GetComponentInChildren<Animation>();
-        if (hands.m_animation == null)
-        {
-            hands.m_animation = m_handsObject.AddComponent<Animation>();
-        }
-        hands.m_tail2D = m_handsObject.GetComponentInChildren<Tail2D>();
-        if (hands.m_tail2D == null)
-        {
-            hands.m_tail2D = m_handsObject.AddComponent<Tail2D>();
-        }
-        hands.m_animation.gameObject.SetActive(false);
+        m_handsObject = CreateHand(m_handsPrefabPath, "TutorialHands", out hands.m_animation, out hands.m_tail2D);
+        m_secondHandObject = CreateHand(m_secondHandPrefabPath, "TutorialSecondHand", out hands.m_secondAnimation, out hands.m_secondTail2D);
         return hands;
+    }
+
+    private GameObject CreateHand(string prefabPath, string name, out Animation animation, out Tail2D tail2D)
+    {
+        GameObject prefab = ResourcesProvider.LoadSync(prefabPath) as GameObject;
+        GameObject hand = prefab != null ? Object.Instantiate(prefab) as GameObject : new GameObject(name);
+        hand.transform.parent = transform;
+
+        animation = hand.GetComponentInChildren<Animation>();
+        if (animation == null)
+        {
+            animation = hand.AddComponent<Animation>();
+        }
+        tail2D = hand.GetComponentInChildren<Tail2D>();
+        if (tail2D == null)
+        {
+            tail2D = hand.AddComponent<Tail2D>();
+        }
+        animation.gameObject.SetActive(false);
+        return hand;
     }
 }
