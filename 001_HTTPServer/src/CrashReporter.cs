@@ -6,45 +6,25 @@ using UnityEngine;
 
 /// <summary>
 /// The client's crash reporter. Writing crash reports is TelmeNix.CrashReporter's job (unhandled
-/// exceptions and the errors of the core log); this behaviour adds the engine's exceptions to it,
-/// with the game's extra information, and at start finds the reports not sent yet and hands them
-/// to SendCrashLogs. A sent report is marked by renaming it.
+/// exceptions and the errors of the core log); this behaviour finds the reports not sent yet, adds
+/// the game's extra information to each one once, and hands them to SendCrashLogs. A sent report
+/// is marked by renaming it.
 /// </summary>
 public class CrashReporter : SingletonGameObject<CrashReporter>
 {
     private const string SENT_SUFFIX = ".sent";
     private const string REPORT_MARK = "_crash_report_";
+    private const string EXTRA_MARK = "--- extra information ---";
 
     protected override void Init()
     {
         base.Init();
         TelmeNix.CrashReporter.InitInstance();
-        Application.logMessageReceived += OnLogMessageReceived;
-    }
-
-    protected override void DeInit()
-    {
-        Application.logMessageReceived -= OnLogMessageReceived;
-        base.DeInit();
     }
 
     protected string CurrentTime
     {
         get { return DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"); }
-    }
-
-    private void OnLogMessageReceived(string condition, string stackTrace, LogType type)
-    {
-        if (type != LogType.Exception)
-        {
-            return;
-        }
-        StringBuilder builder = new StringBuilder();
-        builder.AppendLine(condition);
-        builder.AppendLine(stackTrace);
-        AppendExtraInformation(builder);
-        // The player is unknown here; -1 names a report without one.
-        TelmeNix.CrashReporter.Instance.SaveClientCrashLog(-1, builder.ToString());
     }
 
     /// <summary>
@@ -65,11 +45,24 @@ public class CrashReporter : SingletonGameObject<CrashReporter>
         {
             foreach (string path in Directory.GetFiles(directory, name + "*" + REPORT_MARK + "*.txt"))
             {
+                AddExtraInformation(path);
                 reports.Add(path);
             }
         }
         reports.Sort(StringComparer.Ordinal);
         SendCrashLogs(reports);
+    }
+
+    private void AddExtraInformation(string path)
+    {
+        if (File.ReadAllText(path).Contains(EXTRA_MARK))
+        {
+            return;
+        }
+        StringBuilder builder = new StringBuilder();
+        builder.AppendLine().AppendLine(EXTRA_MARK);
+        AppendExtraInformation(builder);
+        File.AppendAllText(path, builder.ToString());
     }
 
     protected virtual void AppendExtraInformation(StringBuilder builder)

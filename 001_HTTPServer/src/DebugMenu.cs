@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// A debug menu drawn over the game: a stack of submenus opened from the root. It stays disabled
 /// until the game enables it (GameManager checks the device's debug signature first). When
-/// enabled, a corner button or the BackQuote key shows it; arrows and Return choose with the
+/// enabled, a corner button or the Slash key shows it; arrows and Return choose with the
 /// keyboard, Escape goes back.
 /// </summary>
 public class DebugMenu<T> : SingletonGameObject<T>, IDebugMenu where T : DebugMenu<T>
@@ -74,7 +74,7 @@ public class DebugMenu<T> : SingletonGameObject<T>, IDebugMenu where T : DebugMe
 
     private void Update()
     {
-        if (Input.GetKeyDown(KeyCode.BackQuote))
+        if (Input.GetKeyDown(KeyCode.Slash))
         {
             if (m_visible)
             {

@@ -16,13 +16,14 @@ public class IGProfiler : SingletonGameObject<IGProfiler>
         ManagedMemory,
         GarbageCollections,
         TimeScale,
-        LevelTime,
+        GameTime,
     }
 
     private const float AVERAGE_WEIGHT = 0.1f;
 
     private List<Sample> m_samplesToShow = new List<Sample>();
     private float m_averageFrameTime;
+    private float m_lastFrameTime = -1.0f;
     private StringBuilder m_text = new StringBuilder();
 
     public List<Sample> GetStaticSamplesToShow()
@@ -37,7 +38,14 @@ public class IGProfiler : SingletonGameObject<IGProfiler>
 
     private void Update()
     {
-        float frameTime = Time.unscaledDeltaTime;
+        float now = Time.realtimeSinceStartup;
+        if (m_lastFrameTime < 0.0f)
+        {
+            m_lastFrameTime = now;
+            return;
+        }
+        float frameTime = now - m_lastFrameTime;
+        m_lastFrameTime = now;
         m_averageFrameTime = m_averageFrameTime <= 0.0f ? frameTime : Mathf.Lerp(m_averageFrameTime, frameTime, AVERAGE_WEIGHT);
     }
 
@@ -58,8 +66,8 @@ public class IGProfiler : SingletonGameObject<IGProfiler>
                 return GC.CollectionCount(0).ToString();
             case Sample.TimeScale:
                 return Time.timeScale.ToString("F2");
-            case Sample.LevelTime:
-                return Time.timeSinceLevelLoad.ToString("F1") + " s";
+            case Sample.GameTime:
+                return Time.time.ToString("F1") + " s";
             default:
                 return "n/a";
         }
@@ -76,6 +84,6 @@ public class IGProfiler : SingletonGameObject<IGProfiler>
         {
             m_text.Append(sample).Append(": ").AppendLine(GetValue(sample));
         }
-        GUI.Label(new Rect(Screen.width - 260, 0, 260, 20 * m_samplesToShow.Count + 10), m_text.ToString());
+        GUI.Label(new Rect(Screen.width - 260, 0, 260, 20 * m_samplesToShow.Count + 10), m_text.ToString(), GUI.skin.textArea);
     }
 }

@@ -21,6 +21,6 @@ public class LabelItem : DebugMenuItem
 
     public override void Draw(float height)
     {
-        GUILayout.Label(Name, GUILayout.Height(height));
+        GUILayout.Label(Name, GUI.skin.textArea);
     }
 }

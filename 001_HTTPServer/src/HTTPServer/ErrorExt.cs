@@ -9,11 +9,11 @@ namespace HTTPServer {
 		public static bool IsCommonError(this Error _this) {
 			// Depends on the enum order: every value below UserErros counts as common, so new
 			// codes must be placed on the right side of it.
-			return _this < Error.UserErros;
+			return _this < Error.UserErrors;
 		}
 
 		public static bool IsUserError(this Error _this) {
-			return _this >= Error.UserErros;
+			return _this >= Error.UserErrors;
 		}
 
 		/// <summary>
