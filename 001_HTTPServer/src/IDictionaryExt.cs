@@ -130,6 +130,82 @@ public static class IDictionaryExt
         }
     }
 
+    /// <summary>
+    /// Sets value only when the key holds an int; the old value stays otherwise.
+    /// </summary>
+    public static bool GetIntTry(this IDictionary dict, string key, ref int value)
+    {
+        int result;
+        if (dict.GetInt(key, out result))
+        {
+            value = result;
+            return true;
+        }
+        return false;
+    }
+
+    public static bool GetStringTry(this IDictionary dict, string key, out string value)
+    {
+        return dict.GetString(key, out value);
+    }
+
+    /// <summary>
+    /// Sets value only when the key holds a number; the old value stays otherwise.
+    /// </summary>
+    public static bool GetSingle(this IDictionary dict, string key, ref float value, bool logError = false)
+    {
+        try
+        {
+            object raw = GetValue(dict, key);
+            string text = raw as string;
+            value = text != null ? float.Parse(text, CultureInfo.InvariantCulture) : Convert.ToSingle(raw, CultureInfo.InvariantCulture);
+            return true;
+        }
+        catch (Exception e)
+        {
+            return Fail(key, e, logError);
+        }
+    }
+
+    public static ulong GetULong(this IDictionary dict, string key)
+    {
+        object value = GetValue(dict, key);
+        string text = value as string;
+        if (text != null)
+        {
+            return ulong.Parse(text, NumberStyles.Integer, CultureInfo.InvariantCulture);
+        }
+        return Convert.ToUInt64(value, CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>
+    /// An enum value given by its name or its number.
+    /// </summary>
+    public static bool GetEnum<T>(this IDictionary dict, string key, out T value, bool logError = false) where T : struct
+    {
+        value = default(T);
+        try
+        {
+            object raw = GetValue(dict, key);
+            string text = raw as string;
+            if (text != null)
+            {
+                if (Enum.TryParse(text, true, out value) && Enum.IsDefined(typeof(T), value))
+                {
+                    return true;
+                }
+                throw new FormatException("'" + key + "' is not a " + typeof(T).Name + ": " + text);
+            }
+            value = (T)Enum.ToObject(typeof(T), ToInt(raw, key));
+            return true;
+        }
+        catch (Exception e)
+        {
+            value = default(T);
+            return Fail(key, e, logError);
+        }
+    }
+
     public static bool GetBool(this IDictionary dict, string key)
     {
         return ToBool(GetValue(dict, key), key);

@@ -75,7 +75,7 @@ public class StorageLogger : Singleton<StorageLogger>
             {
                 m_ht = JsonFxExtensions.DictionaryFromJson(data);
                 int t = -1;
-                if (m_ht.GetIntTry("message_type", out t))
+                if (m_ht.GetIntTry("message_type", ref t))
                     Type = (MessageType)t;
                 else
                     Type = MessageType.None;

@@ -7,7 +7,6 @@ using UnityEngine;
 
 using JsonFx.Json;
 
-using IGCryptoUtils = global::IGCryptoUtils;
 
 
 namespace HTTPServer

@@ -6,7 +6,6 @@ using UnityEngine;
 
 using JsonFx.Json;
 
-using IGCryptoUtils = global::IGCryptoUtils;
 using Debug = UnityEngine.Debug;
 
 namespace HTTPServer {

@@ -109,7 +109,7 @@ namespace HTTPServer
                 callback(false);
                 yield break;
             }
-            if (answer.m_error != AnswerErrors.OK)
+            if (answer.m_error != Error.None)
             {
                 callback(false);
                 yield break;
@@ -141,7 +141,7 @@ namespace HTTPServer
                 callback(false, busyGifts);
                 yield break;
             }
-            if (answer.m_error != AnswerErrors.OK)
+            if (answer.m_error != Error.None)
             {
                 callback(false, busyGifts);
                 yield break;
@@ -188,7 +188,7 @@ namespace HTTPServer
                 callback(false, timer);
                 yield break;
             }
-            if (answer.m_error != AnswerErrors.OK)
+            if (answer.m_error != Error.None)
             {
                 callback(false, timer);
                 yield break;
@@ -222,7 +222,7 @@ namespace HTTPServer
                 callback(false, null);
                 yield break;
             }
-            if (answer.m_error != AnswerErrors.OK)
+            if (answer.m_error != Error.None)
             {
                 callback(false, null);
                 yield break;
@@ -259,7 +259,7 @@ namespace HTTPServer
                 callback(false, timer);
                 yield break;
             }
-            if (answer.m_error != AnswerErrors.OK)
+            if (answer.m_error != Error.None)
             {
                 callback(false, timer);
                 yield break;
@@ -293,7 +293,7 @@ namespace HTTPServer
                 callback(false, null);
                 yield break;
             }
-            if (answer.m_error != AnswerErrors.OK)
+            if (answer.m_error != Error.None)
             {
                 callback(false, null);
                 yield break;
@@ -331,7 +331,7 @@ namespace HTTPServer
                 callback(false, null);
                 yield break;
             }
-            if (answer.m_error != AnswerErrors.OK)
+            if (answer.m_error != Error.None)
             {
                 callback(false, null);
                 yield break;
@@ -380,7 +380,7 @@ namespace HTTPServer
                 callback(false, null);
                 yield break;
             }
-            if (answer.m_error != AnswerErrors.OK)
+            if (answer.m_error != Error.None)
             {
                 callback(false, null);
                 yield break;
@@ -428,7 +428,7 @@ namespace HTTPServer
                 callback(false, friend);
                 yield break;
             }
-            if (answer.m_error != AnswerErrors.OK)
+            if (answer.m_error != Error.None)
             {
                 callback(false, friend);
                 yield break;
@@ -460,7 +460,7 @@ namespace HTTPServer
                 callback(false);
                 yield break;
             }
-            if (answer.m_error != AnswerErrors.OK)
+            if (answer.m_error != Error.None)
             {
                 callback(false);
                 yield break;
@@ -500,7 +500,7 @@ namespace HTTPServer
                 callback(friends, false);
                 yield break;
             }
-            if (answer.m_error != AnswerErrors.OK)
+            if (answer.m_error != Error.None)
             {
                 callback(friends, false);
                 yield break;

@@ -24,7 +24,7 @@ namespace HTTPServer
         /// </summary>
         [Conditional("DEBUG_HTTP_SERVER_UTILS")]
         [DebuggerStepThrough]
-        static void Log(string msg)
+        protected static void Log(string msg)
         {
         }
 
