@@ -15,6 +15,9 @@ public class SecurityManager : Singleton<SecurityManager>
         NotLicensed
     }
 
+    // The game's placeholder for its Google Play licence key (as in ObbDownloaderManager); no key is set here.
+    private const string LicensePublicKey = "YOUR_GOOGLE_PLAY_LICENSE_PUBLIC_KEY";
+
     private LicenseState m_licenseState = LicenseState.NotChecked;
     private string m_licenseRefusal = string.Empty;
 
@@ -40,8 +43,7 @@ public class SecurityManager : Singleton<SecurityManager>
         }
 
         m_licenseState = LicenseState.Checking;
-        string publicKey = new ObbDownloaderManager.DownloadObbSetup().PublicKey;
-        GooglePlayLicenseChecker.checkLicense(publicKey, OnLicenseChecked);
+        GooglePlayLicenseChecker.checkLicense(LicensePublicKey, OnLicenseChecked);
     }
 
     private void OnLicenseChecked(bool allowed, string reason)
