@@ -9,6 +9,26 @@ public enum CharacterPart : byte
     rightleg = 16, // 16
     body = 32, // 32
     All = 63, // 63
+    Head = head,
+    Body = body,
+    LeftArm = leftarm,
+    ArmLeft = leftarm,
+    LeftHand = leftarm,
+    LHand = leftarm,
+    LeftShoulder = leftarm,
+    RightArm = rightarm,
+    RHand = rightarm,
+    RightShoulder = rightarm,
+    LeftLeg = leftleg,
+    LLeg = leftleg,
+    LeftBoot = leftleg,
+    RightLeg = rightleg,
+    RLeg = rightleg,
+    RightBoot = rightleg,
+    Helmet = head,
+    Entrails = body,
+    PartHand = leftarm | rightarm,
+    PartAll = All,
     /// <summary>
     /// Number is 64, one past All, so it sets a bit outside every part and is not a combination of
     /// them.
