@@ -99,8 +99,8 @@ namespace Tests
 
             PlayerPrefs.Reload();
 
-            Assert.Equal("kept", PlayerPrefs.GetString(key));
-            Assert.Equal(2.5f, PlayerPrefs.GetFloat(key + ".f"));
+            Assert.Equal("kept", PlayerPrefs.GetString(key, null));
+            Assert.Equal(2.5f, PlayerPrefs.GetFloat(key + ".f", 0f));
             PlayerPrefs.DeleteKey(key);
             PlayerPrefs.DeleteKey(key + ".f");
             Assert.False(PlayerPrefs.HasKey(key));

@@ -21,10 +21,6 @@ namespace UnityEngine
 
         public AnimationClip clip { get; set; }
 
-        public WrapMode wrapMode { get; set; }
-
-        public bool playAutomatically { get; set; } = true;
-
         public AnimationState this[string name]
         {
             get { return FindOrCreate(name); }
@@ -112,12 +108,8 @@ namespace UnityEngine
             return Play(clip.name);
         }
 
+        // Plays the state and stops the others of its layer.
         public bool Play(string animation)
-        {
-            return Play(animation, PlayMode.StopSameLayer);
-        }
-
-        public bool Play(string animation, PlayMode mode)
         {
             AnimationState state = FindOrCreate(animation);
             if (state == null)
@@ -126,7 +118,7 @@ namespace UnityEngine
             }
             foreach (AnimationState s in m_states)
             {
-                if (s != state && (mode == PlayMode.StopAll || s.layer == state.layer))
+                if (s != state && s.layer == state.layer)
                 {
                     s.enabled = false;
                 }
@@ -137,19 +129,9 @@ namespace UnityEngine
             return true;
         }
 
-        public void CrossFade(string animation)
-        {
-            Play(animation);
-        }
-
         public void CrossFade(string animation, float fadeLength)
         {
             Play(animation);
-        }
-
-        public void CrossFade(string animation, float fadeLength, PlayMode mode)
-        {
-            Play(animation, mode);
         }
 
         public void Blend(string animation, float targetWeight, float fadeLength)

@@ -30,7 +30,7 @@ namespace UnityEngine
 
         public WrapMode wrapMode { get; set; }
 
-        public int layer { get; set; }
+        internal int layer;
 
         public float length
         {
@@ -85,18 +85,13 @@ namespace UnityEngine
                 {
                     return false;
                 }
-                if (wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong || wrapMode == WrapMode.ClampForever)
+                if (wrapMode == WrapMode.Loop || wrapMode == WrapMode.ClampForever)
                 {
                     return true;
                 }
                 float t = time;
                 return speed >= 0f ? t < length : t > 0f;
             }
-        }
-
-        public void AddMixingTransform(Transform mix)
-        {
-            AddMixingTransform(mix, true);
         }
 
         public void AddMixingTransform(Transform mix, bool recursive)

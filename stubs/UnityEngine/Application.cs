@@ -62,11 +62,6 @@ namespace UnityEngine
 
         public static int targetFrameRate { get; set; } = -1;
 
-        public static int loadedLevel
-        {
-            get { return sm_loadedLevel; }
-        }
-
         public static string loadedLevelName
         {
             get { return sm_loadedLevelName; }

@@ -6,11 +6,6 @@ namespace UnityEngine
     // Bundles are not read: every asset asked for is a blank placeholder, as Resources.Load gives.
     public sealed class AssetBundle : Object
     {
-        public Object Load(string name)
-        {
-            return Load(name, typeof(Object));
-        }
-
         public Object Load(string name, Type type)
         {
             return m_unloaded ? null : UnityEngine.Resources.Placeholder(name, type);

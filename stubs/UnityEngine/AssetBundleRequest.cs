@@ -7,7 +7,6 @@ namespace UnityEngine
         {
             this.asset = asset;
             m_isDone = true;
-            m_progress = 1f;
         }
 
         public Object asset { get; private set; }

@@ -22,10 +22,5 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled
-        {
-            get { return m_enabled && m_gameObject != null && m_gameObject.activeInHierarchy; }
-        }
     }
 }

@@ -33,17 +33,6 @@ namespace UnityEngine
             }
         }
 
-        public string tag
-        {
-            get { return m_gameObject.tag; }
-            set { m_gameObject.tag = value; }
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return m_gameObject.CompareTag(tag);
-        }
-
         // Per-copy state that a clone must not share with its original.
         internal virtual void ResetForClone()
         {
@@ -66,29 +55,14 @@ namespace UnityEngine
             return m_gameObject.GetComponent(type);
         }
 
-        public Component GetComponent(string type)
-        {
-            return m_gameObject.GetComponent(type);
-        }
-
         public T[] GetComponents<T>()
         {
             return m_gameObject.GetComponents<T>();
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            return m_gameObject.GetComponents(type);
-        }
-
         public T GetComponentInChildren<T>()
         {
             return m_gameObject.GetComponentInChildren<T>();
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            return m_gameObject.GetComponentInChildren(type);
         }
 
         public T[] GetComponentsInChildren<T>()
@@ -101,59 +75,9 @@ namespace UnityEngine
             return m_gameObject.GetComponentsInChildren<T>(includeInactive);
         }
 
-        public Component[] GetComponentsInChildren(Type type)
-        {
-            return m_gameObject.GetComponentsInChildren(type);
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-        {
-            return m_gameObject.GetComponentsInChildren(type, includeInactive);
-        }
-
         public T GetComponentInParent<T>()
         {
             return m_gameObject.GetComponentInParent<T>();
-        }
-
-        public void SendMessage(string methodName)
-        {
-            m_gameObject.SendMessage(methodName);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            m_gameObject.SendMessage(methodName, value);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            m_gameObject.SendMessage(methodName, options);
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            m_gameObject.SendMessage(methodName, value, options);
-        }
-
-        public void BroadcastMessage(string methodName)
-        {
-            m_gameObject.BroadcastMessage(methodName);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter)
-        {
-            m_gameObject.BroadcastMessage(methodName, parameter);
-        }
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options)
-        {
-            m_gameObject.BroadcastMessage(methodName, options);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            m_gameObject.BroadcastMessage(methodName, parameter, options);
         }
 
         public Animation animation
@@ -166,11 +90,6 @@ namespace UnityEngine
             get { return m_gameObject.renderer; }
         }
 
-        public GUIText guiText
-        {
-            get { return m_gameObject.guiText; }
-        }
-
         public Collider collider
         {
             get { return m_gameObject.collider; }
@@ -178,22 +97,22 @@ namespace UnityEngine
 
         public Light light
         {
-            get { return m_gameObject.light; }
+            get { return m_gameObject.GetComponent<Light>(); }
         }
 
         public Rigidbody rigidbody
         {
-            get { return m_gameObject.rigidbody; }
+            get { return m_gameObject.GetComponent<Rigidbody>(); }
         }
 
         public AudioSource audio
         {
-            get { return m_gameObject.audio; }
+            get { return m_gameObject.GetComponent<AudioSource>(); }
         }
 
         public Camera camera
         {
-            get { return m_gameObject.camera; }
+            get { return m_gameObject.GetComponent<Camera>(); }
         }
     }
 }

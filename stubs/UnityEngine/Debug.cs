@@ -15,17 +15,7 @@ namespace UnityEngine
             Write(string.Empty, message);
         }
 
-        public static void Log(object message, Object context)
-        {
-            Write(string.Empty, message);
-        }
-
         public static void LogWarning(object message)
-        {
-            Write("Warning: ", message);
-        }
-
-        public static void LogWarning(object message, Object context)
         {
             Write("Warning: ", message);
         }
@@ -40,12 +30,7 @@ namespace UnityEngine
             Write("Error: ", message);
         }
 
-        public static void LogException(Exception exception)
-        {
-            Write("Exception: ", exception);
-        }
-
-        public static void LogException(Exception exception, Object context)
+        internal static void LogException(Exception exception)
         {
             Write("Exception: ", exception);
         }
@@ -57,10 +42,6 @@ namespace UnityEngine
 
         // Pausing the editor: no editor here.
         public static void Break()
-        {
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end)
         {
         }
 

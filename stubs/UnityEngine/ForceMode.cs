@@ -3,9 +3,7 @@ namespace UnityEngine
 {
     public enum ForceMode
     {
-        Force = 0,
         Impulse = 1,
-        VelocityChange = 2,
-        Acceleration = 5
+        VelocityChange = 2
     }
 }

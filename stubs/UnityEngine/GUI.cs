@@ -56,11 +56,6 @@ namespace UnityEngine
             return false;
         }
 
-        public static bool Button(Rect position, GUIContent content, GUIStyle style)
-        {
-            return false;
-        }
-
         public static void DrawTexture(Rect position, Texture image)
         {
         }
@@ -69,15 +64,7 @@ namespace UnityEngine
         {
         }
 
-        public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend)
-        {
-        }
-
         public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords)
-        {
-        }
-
-        public static void Label(Rect position, string text)
         {
         }
 

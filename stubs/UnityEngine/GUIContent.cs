@@ -14,7 +14,5 @@ namespace UnityEngine
         }
 
         public string text { get; set; }
-
-        public Texture image { get; set; }
     }
 }

@@ -34,15 +34,7 @@ namespace UnityEngine
             return false;
         }
 
-        public static void Label(string text, params GUILayoutOption[] options)
-        {
-        }
-
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options)
-        {
-        }
-
-        public static void Label(GUIContent content, GUIStyle style, params GUILayoutOption[] options)
         {
         }
 

@@ -11,7 +11,6 @@ namespace UnityEngine
         public GUIStyle(GUIStyle other)
         {
             normal.textColor = other.normal.textColor;
-            normal.background = other.normal.background;
             font = other.font;
             fontSize = other.fontSize;
             fontStyle = other.fontStyle;

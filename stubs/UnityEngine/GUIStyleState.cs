@@ -4,7 +4,5 @@ namespace UnityEngine
     public sealed class GUIStyleState
     {
         public Color textColor { get; set; } = Color.black;
-
-        public Texture2D background { get; set; }
     }
 }

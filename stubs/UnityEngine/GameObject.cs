@@ -24,14 +24,6 @@ namespace UnityEngine
             EngineLoop.Register(this);
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components)
-            {
-                AddComponent(t);
-            }
-        }
-
         public Transform transform
         {
             get { return m_transform; }
@@ -42,7 +34,8 @@ namespace UnityEngine
             get { return this; }
         }
 
-        public string tag { get; set; } = "Untagged";
+        // Tags come with scene content, which the stand-in has none of.
+        internal string tag = "Untagged";
 
         public int layer { get; set; }
 
@@ -64,12 +57,6 @@ namespace UnityEngine
             }
         }
 
-        // Unity 4 name of activeSelf / SetActive.
-        public bool active
-        {
-            get { return activeSelf; }
-            set { SetActive(value); }
-        }
 
         public void SetActive(bool value)
         {
@@ -84,22 +71,6 @@ namespace UnityEngine
             {
                 EngineLoop.OnActiveChanged(this, isActive);
             }
-        }
-
-        public void SetActiveRecursively(bool state)
-        {
-            foreach (Transform child in m_transform.AllChildren())
-            {
-                child.gameObject.m_activeSelf = state;
-            }
-            bool wasActive = activeInHierarchy;
-            m_activeSelf = !state;
-            SetActive(state);
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return this.tag == tag;
         }
 
         private void AttachComponent(Component component)
@@ -121,12 +92,9 @@ namespace UnityEngine
             }
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type t in new Type[] { req.m_Type0, req.m_Type1 })
+                if (req.m_Type0 != null && GetComponent(req.m_Type0) == null)
                 {
-                    if (t != null && GetComponent(t) == null)
-                    {
-                        AddComponent(t);
-                    }
+                    AddComponent(req.m_Type0);
                 }
             }
             Component component = (Component)Activator.CreateInstance(componentType, true);
@@ -163,25 +131,6 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in m_components)
-            {
-                if (!c.m_destroyed && c.GetType().Name == type)
-                {
-                    return c;
-                }
-            }
-            return null;
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            List<Component> result = new List<Component>();
-            CollectComponents(type, result);
-            return result.ToArray();
-        }
-
         public T[] GetComponents<T>()
         {
             List<Component> result = new List<Component>();
@@ -200,7 +149,7 @@ namespace UnityEngine
             }
         }
 
-        public Component GetComponentInChildren(Type type)
+        internal Component GetComponentInChildren(Type type)
         {
             List<Component> result = new List<Component>();
             CollectInChildren(type, false, result);
@@ -210,18 +159,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>()
         {
             return (T)(object)GetComponentInChildren(typeof(T));
-        }
-
-        public Component[] GetComponentsInChildren(Type type)
-        {
-            return GetComponentsInChildren(type, false);
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-        {
-            List<Component> result = new List<Component>();
-            CollectInChildren(type, includeInactive, result);
-            return result.ToArray();
         }
 
         public T[] GetComponentsInChildren<T>()
@@ -274,20 +211,11 @@ namespace UnityEngine
 
         public void SendMessage(string methodName)
         {
-            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
+            SendMessage(methodName, null);
         }
 
+        // Calls the method on every behaviour of the object that has it; none having it is an error.
         public void SendMessage(string methodName, object value)
-        {
-            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            SendMessage(methodName, null, options);
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool received = false;
             foreach (Component c in m_components.ToArray())
@@ -298,37 +226,9 @@ namespace UnityEngine
                     received = true;
                 }
             }
-            if (!received && options == SendMessageOptions.RequireReceiver)
+            if (!received)
             {
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-            }
-        }
-
-        public void BroadcastMessage(string methodName)
-        {
-            BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter)
-        {
-            BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options)
-        {
-            BroadcastMessage(methodName, null, options);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            if (!activeInHierarchy)
-            {
-                return;
-            }
-            SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-            foreach (Transform child in m_transform.m_children.ToArray())
-            {
-                child.gameObject.BroadcastMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
             }
         }
 
@@ -357,7 +257,7 @@ namespace UnityEngine
             return FindGameObjectWithTag(tag);
         }
 
-        public static GameObject FindGameObjectWithTag(string tag)
+        private static GameObject FindGameObjectWithTag(string tag)
         {
             GameObject[] all = FindGameObjectsWithTag(tag);
             return all.Length > 0 ? all[0] : null;
@@ -497,26 +397,6 @@ namespace UnityEngine
         public Collider collider
         {
             get { return GetComponent<Collider>(); }
-        }
-
-        public Light light
-        {
-            get { return GetComponent<Light>(); }
-        }
-
-        public Rigidbody rigidbody
-        {
-            get { return GetComponent<Rigidbody>(); }
-        }
-
-        public AudioSource audio
-        {
-            get { return GetComponent<AudioSource>(); }
-        }
-
-        public Camera camera
-        {
-            get { return GetComponent<Camera>(); }
         }
     }
 }

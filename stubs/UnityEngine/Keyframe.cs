@@ -3,13 +3,7 @@ namespace UnityEngine
 {
     public struct Keyframe
     {
-        public Keyframe(float time, float value)
-        {
-            this.time = time;
-            this.value = value;
-        }
-
-        public float time { get; set; }
+        internal float time;
 
         public float value { get; set; }
     }

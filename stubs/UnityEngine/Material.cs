@@ -13,7 +13,7 @@ namespace UnityEngine
         private readonly Dictionary<string, Color> m_colors = new Dictionary<string, Color>();
         internal bool m_isInstance;
 
-        public Material(Shader shader)
+        internal Material(Shader shader)
         {
             this.shader = shader;
         }
@@ -52,7 +52,7 @@ namespace UnityEngine
             return m_textures.TryGetValue(propertyName, out t) ? t : null;
         }
 
-        public void SetTexture(string propertyName, Texture texture)
+        private void SetTexture(string propertyName, Texture texture)
         {
             m_textures[propertyName] = texture;
         }

@@ -26,8 +26,6 @@ namespace UnityEngine
             m_invokes = new List<InvokeEntry>();
         }
 
-        public bool useGUILayout { get; set; } = true;
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (m_gameObject != null && !m_gameObject.activeInHierarchy)
@@ -41,24 +39,6 @@ namespace UnityEngine
             return co;
         }
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            return StartCoroutine(methodName, null);
-        }
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            IEnumerator routine = EngineLoop.CallMethod(this, methodName, value, true) as IEnumerator;
-            if (routine == null)
-            {
-                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-                return null;
-            }
-            Coroutine co = StartCoroutine(routine);
-            co.m_methodName = methodName;
-            return co;
-        }
-
         public void StopCoroutine(string methodName)
         {
             foreach (Coroutine co in m_coroutines.ToArray())
@@ -67,25 +47,6 @@ namespace UnityEngine
                 {
                     co.Stop();
                 }
-            }
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in m_coroutines.ToArray())
-            {
-                if (co.m_root == routine)
-                {
-                    co.Stop();
-                }
-            }
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-            {
-                routine.Stop();
             }
         }
 
@@ -114,21 +75,6 @@ namespace UnityEngine
         public void CancelInvoke()
         {
             m_invokes.Clear();
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            m_invokes.RemoveAll(e => e.m_method == methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return m_invokes.Exists(e => e.m_method == methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine.
 namespace UnityEngine
 {
-    // No navigation mesh: a destination is kept but no path is found.
+    // No navigation mesh: no path is ever found.
     public sealed class NavMeshAgent : Behaviour
     {
         public float speed { get; set; } = 3.5f;
@@ -11,8 +11,6 @@ namespace UnityEngine
         public bool updatePosition { get; set; } = true;
 
         public bool updateRotation { get; set; } = true;
-
-        public Vector3 destination { get; private set; }
 
         public Vector3 nextPosition
         {
@@ -24,14 +22,12 @@ namespace UnityEngine
 
         public bool SetDestination(Vector3 target)
         {
-            destination = target;
             pathStatus = NavMeshPathStatus.PathInvalid;
             return false;
         }
 
         public void ResetPath()
         {
-            destination = transform.position;
             pathStatus = NavMeshPathStatus.PathComplete;
         }
     }

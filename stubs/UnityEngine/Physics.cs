@@ -36,10 +36,6 @@ namespace UnityEngine
             return false;
         }
 
-        public static void IgnoreCollision(Collider collider1, Collider collider2)
-        {
-        }
-
         public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore)
         {
         }

@@ -75,11 +75,6 @@ namespace UnityEngine
             Set(key, value);
         }
 
-        public static string GetString(string key)
-        {
-            return GetString(key, string.Empty);
-        }
-
         public static string GetString(string key, string defaultValue)
         {
             string value;
@@ -89,11 +84,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value)
         {
             Set(key, value.ToString(CultureInfo.InvariantCulture));
-        }
-
-        public static int GetInt(string key)
-        {
-            return GetInt(key, 0);
         }
 
         public static int GetInt(string key, int defaultValue)
@@ -106,11 +96,6 @@ namespace UnityEngine
         public static void SetFloat(string key, float value)
         {
             Set(key, value.ToString("R", CultureInfo.InvariantCulture));
-        }
-
-        public static float GetFloat(string key)
-        {
-            return GetFloat(key, 0f);
         }
 
         public static float GetFloat(string key, float defaultValue)

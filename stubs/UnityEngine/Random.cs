@@ -3,12 +3,7 @@ namespace UnityEngine
 {
     public static class Random
     {
-        private static System.Random sm_random = new System.Random();
-
-        public static int seed
-        {
-            set { sm_random = new System.Random(value); }
-        }
+        private static readonly System.Random sm_random = new System.Random();
 
         public static float value
         {

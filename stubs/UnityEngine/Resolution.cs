@@ -6,7 +6,5 @@ namespace UnityEngine
         public int width { get; set; }
 
         public int height { get; set; }
-
-        public int refreshRate { get; set; }
     }
 }

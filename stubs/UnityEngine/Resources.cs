@@ -84,7 +84,6 @@ namespace UnityEngine
         {
             AsyncOperation op = new AsyncOperation();
             op.m_isDone = true;
-            op.m_progress = 1f;
             return op;
         }
 

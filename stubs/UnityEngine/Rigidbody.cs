@@ -6,18 +6,15 @@ namespace UnityEngine
     {
         public bool useGravity { get; set; } = true;
 
-        public bool IsSleeping { get; private set; }
-
+        // Resting: the body's velocity is dropped.
         public void Sleep()
         {
-            IsSleeping = true;
+            velocity = Vector3.zero;
         }
 
         public Vector3 velocity { get; set; }
 
-        public Vector3 angularVelocity { get; set; }
-
-        // Impulses change the velocity, which nothing integrates.
+        // Impulses change the velocity, which nothing integrates; spin is not kept.
         public void AddForce(Vector3 force, ForceMode mode)
         {
             if (mode == ForceMode.VelocityChange || mode == ForceMode.Impulse)
@@ -28,15 +25,10 @@ namespace UnityEngine
 
         public void AddTorque(Vector3 torque, ForceMode mode)
         {
-            if (mode == ForceMode.VelocityChange || mode == ForceMode.Impulse)
-            {
-                angularVelocity += torque;
-            }
         }
 
         public void AddTorque(float x, float y, float z, ForceMode mode)
         {
-            AddTorque(new Vector3(x, y, z), mode);
         }
     }
 }

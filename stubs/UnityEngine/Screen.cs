@@ -47,7 +47,6 @@ namespace UnityEngine
                 Resolution r = new Resolution();
                 r.width = sm_width;
                 r.height = sm_height;
-                r.refreshRate = 60;
                 return r;
             }
         }

@@ -24,7 +24,7 @@ namespace UnityEngine
                 {
                     PlayerPrefs.SetString(key, Guid.NewGuid().ToString("N"));
                 }
-                return PlayerPrefs.GetString(key);
+                return PlayerPrefs.GetString(key, string.Empty);
             }
         }
 

@@ -4,7 +4,5 @@ namespace UnityEngine
     public sealed class TextMesh : Component
     {
         public Font font { get; set; }
-
-        public string text { get; set; }
     }
 }

@@ -6,7 +6,7 @@ namespace UnityEngine
     {
         private Color[] m_pixels;
 
-        public Texture2D(int width, int height)
+        internal Texture2D(int width, int height)
         {
             m_width = width;
             m_height = height;

@@ -9,7 +9,6 @@ namespace UnityEngine
         private static float sm_time;
         private static float sm_deltaTime;
         private static float sm_realtime;
-        private static float sm_levelLoadTime;
         private static int sm_frameCount;
         private static float sm_timeScale = 1f;
         private static float sm_fixedTime;
@@ -32,12 +31,7 @@ namespace UnityEngine
             get { return sm_realtime; }
         }
 
-        public static float timeSinceLevelLoad
-        {
-            get { return sm_time - sm_levelLoadTime; }
-        }
-
-        public static int frameCount
+        internal static int frameCount
         {
             get { return sm_frameCount; }
         }
@@ -65,11 +59,6 @@ namespace UnityEngine
             }
             sm_fixedTime += fixedDeltaTime;
             return true;
-        }
-
-        internal static void OnLevelLoaded()
-        {
-            sm_levelLoadTime = sm_time;
         }
     }
 }

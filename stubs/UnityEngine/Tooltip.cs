@@ -6,7 +6,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class Tooltip : Attribute
     {
-        public readonly string tooltip;
+        internal readonly string tooltip;
 
         public Tooltip(string tooltip)
         {

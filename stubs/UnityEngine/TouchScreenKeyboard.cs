@@ -20,11 +20,6 @@ namespace UnityEngine
 
         public bool active { get; set; }
 
-        public bool done
-        {
-            get { return true; }
-        }
-
         public static TouchScreenKeyboard Open(string text)
         {
             return new TouchScreenKeyboard(text);

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine.
 using System;
-using System.Collections.Generic;
+using System.IO;
 using System.Net.Http;
 using System.Text;
 using System.Threading;
@@ -8,17 +8,15 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    // Real HTTP through System.Net.Http; the request runs in the background while frames go on.
+    // Real HTTP through System.Net.Http (file:// addresses read the file); the request runs in the background while frames go on.
     public sealed class WWW : IDisposable
     {
         private static readonly HttpClient sm_client = new HttpClient();
 
         private readonly string m_url;
         private readonly CancellationTokenSource m_cancel = new CancellationTokenSource();
-        private readonly Task m_task;
         private byte[] m_bytes = new byte[0];
         private string m_error;
-        private Dictionary<string, string> m_responseHeaders = new Dictionary<string, string>();
         private volatile bool m_done;
 
         public WWW(string url) : this(url, (HttpContent)null)
@@ -29,14 +27,10 @@ namespace UnityEngine
         {
         }
 
-        public WWW(string url, byte[] postData) : this(url, postData == null ? null : new ByteArrayContent(postData))
-        {
-        }
-
         private WWW(string url, HttpContent content)
         {
             m_url = url;
-            m_task = Task.Run(() => Send(content));
+            Task.Run(() => Send(content));
         }
 
         public static WWW LoadFromCacheOrDownload(string url, int version)
@@ -48,21 +42,15 @@ namespace UnityEngine
         {
             try
             {
+                if (m_url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+                {
+                    m_bytes = File.ReadAllBytes(new Uri(m_url).LocalPath);
+                    return;
+                }
                 HttpRequestMessage request = new HttpRequestMessage(content == null ? HttpMethod.Get : HttpMethod.Post, m_url);
                 request.Content = content;
                 using (HttpResponseMessage response = await sm_client.SendAsync(request, m_cancel.Token).ConfigureAwait(false))
                 {
-                    Dictionary<string, string> headers = new Dictionary<string, string>();
-                    headers["STATUS"] = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
-                    foreach (KeyValuePair<string, IEnumerable<string>> h in response.Headers)
-                    {
-                        headers[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-                    }
-                    foreach (KeyValuePair<string, IEnumerable<string>> h in response.Content.Headers)
-                    {
-                        headers[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-                    }
-                    m_responseHeaders = headers;
                     m_bytes = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
                     if (!response.IsSuccessStatusCode)
                     {
@@ -108,11 +96,6 @@ namespace UnityEngine
         public string text
         {
             get { return Encoding.UTF8.GetString(bytes); }
-        }
-
-        public Dictionary<string, string> responseHeaders
-        {
-            get { return m_responseHeaders; }
         }
 
         // No image decoding: a blank texture.

@@ -13,7 +13,6 @@ namespace UnityEngine
             public string m_value;
             public byte[] m_data;
             public string m_fileName;
-            public string m_mimeType;
         }
 
         private readonly List<Field> m_fields = new List<Field>();
@@ -31,19 +30,13 @@ namespace UnityEngine
             AddField(fieldName, i.ToString());
         }
 
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
+        public void AddBinaryData(string fieldName, byte[] contents, string fileName)
         {
             Field f = new Field();
             f.m_name = fieldName;
             f.m_data = contents;
             f.m_fileName = fileName ?? "file.dat";
-            f.m_mimeType = mimeType ?? "application/octet-stream";
             m_fields.Add(f);
-        }
-
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName)
-        {
-            AddBinaryData(fieldName, contents, fileName, null);
         }
 
         // Url-encoded unless binary data was added, then multipart.
@@ -69,7 +62,7 @@ namespace UnityEngine
                 else
                 {
                     ByteArrayContent bytes = new ByteArrayContent(f.m_data);
-                    bytes.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue(f.m_mimeType);
+                    bytes.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/octet-stream");
                     content.Add(bytes, f.m_name, f.m_fileName);
                 }
             }
