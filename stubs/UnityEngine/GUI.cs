@@ -68,6 +68,10 @@ namespace UnityEngine
         {
         }
 
+        public static void Label(Rect position, string text)
+        {
+        }
+
         public static void Label(Rect position, string text, GUIStyle style)
         {
         }

@@ -3,6 +3,10 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
+        Backspace = 8,
+        Space = 32,
+        LeftArrow = 276,
+        RightArrow = 275,
         B = 98,
         C = 99,
         Comma = 44,
