@@ -29,6 +29,15 @@ namespace UnityEngine
             set { sm_skin = value; }
         }
 
+        // Each OnGUI call starts from the default state, with a repaint event.
+        internal static void BeginCall()
+        {
+            color = Color.white;
+            enabled = true;
+            matrix = Matrix4x4.identity;
+            Event.current.type = EventType.Repaint;
+        }
+
         public static void BeginGroup(Rect position)
         {
         }
