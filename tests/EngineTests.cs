@@ -9,6 +9,8 @@ using Xunit;
 
 namespace Tests
 {
+    using Assert = Xunit.Assert;
+
     public class EngineTests
     {
         private class Recorder : MonoBehaviour
