@@ -103,7 +103,7 @@ public class ExperienceCollector : ICharacterDiverseListener, ICrowdListener, IM
         m_exp = Math.Max(m_exp, 0);
         m_exp *= m_experience.GetGlobalExpCoeficient();
         m_exp = Profile.Instance.GetPromotions().GetExpWithPromotions(m_exp);
-        GameManager.Instance.GetCurrentSession().GetStatistics()[StGeneral.Key.st_total_exp_session] += (int)m_exp;
+        GameManager.Instance.GetCurrentSession().GetStatistics()[StGeneral.Key.st_exp_sum] += (int)m_exp;
         Profile.Instance.GetExperience().AddExperience((int)m_exp);
 
         AddMoney(endOptions);

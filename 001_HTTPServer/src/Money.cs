@@ -168,7 +168,7 @@ public class Money : IStorable
     public void AddGold( int value )
     {
         // Добавим в статистику
-        Profile.Instance.GetStatistics()[StGeneral.Key.STM_MONEY_GOLD_WINED] += value;
+        Profile.Instance.GetStatistics()[StGeneral.Key.st_gold_sum] += value;
 
         // Unlike removals, a zero or negative amount is still recorded and still notifies
         // listeners.
@@ -188,7 +188,7 @@ public class Money : IStorable
             return;
 
         // Добавим в статистику
-        Profile.Instance.GetStatistics()[StGeneral.Key.STM_MONEY_GOLD_PAID] += value;
+        Profile.Instance.GetStatistics()[StGeneral.Key.st_gold_spent_sum] += value;
 
         // No lower bound is checked, so the balance can go negative; callers must check GetGold
         // first.
@@ -208,7 +208,7 @@ public class Money : IStorable
         m_denarius += value;
 
         // Добавим в статистику
-        Profile.Instance.GetStatistics()[StGeneral.Key.STM_MONEY_DENARIUS_WINED] += value;
+        Profile.Instance.GetStatistics()[StGeneral.Key.st_money_sum] += value;
 
         m_listeners.CallMethod( ( IMoneyListener i ) => { i.OnAddDenarius( value ); } );
     }
@@ -223,7 +223,7 @@ public class Money : IStorable
             return;
 
         // Добавим в статистику
-        Profile.Instance.GetStatistics()[StGeneral.Key.STM_MONEY_DENARIUS_PAID] += value;
+        Profile.Instance.GetStatistics()[StGeneral.Key.st_money_spent_sum] += value;
 
         // No lower bound is checked, so the balance can go negative; callers must check
         // GetDenarius first.

@@ -19,11 +19,13 @@ public class OnlineSettings : IStorable
     public static string sm_mp_player_mail_confirmed = "mp_player_mail_confirmed";
     public static string sm_mp_player_subscribed = "mp_player_subscribed";
     public static string sm_mp_global_ms_address = "mp_global_ms_address";
+    public static string sm_mp_player_default_name = "mp_player_default_name";
 
     private const int sm_passwordLength = 12;
 
     private int m_playerId = -1;
     private string m_playerName = string.Empty;
+    private string m_playerDefaultName = string.Empty;
     private string m_playerPassword = string.Empty;
     private string m_playerToken = string.Empty;
     private string m_playerEmail = string.Empty;
@@ -40,6 +42,10 @@ public class OnlineSettings : IStorable
     public string PlayerPassword { get { return m_playerPassword; } set { m_playerPassword = value ?? string.Empty; } }
     public string PlayerToken { get { return m_playerToken; } set { m_playerToken = value ?? string.Empty; } }
     public string PlayerEmail { get { return m_playerEmail; } set { m_playerEmail = value ?? string.Empty; } }
+    /// <summary>
+    /// The name the server gave the account before the player chose one.
+    /// </summary>
+    public string PlayerDefaultName { get { return m_playerDefaultName; } }
     public bool PlayerNamed { get { return m_playerNamed; } set { m_playerNamed = value; } }
     public bool MailConfirmed { get { return m_mailConfirmed; } set { m_mailConfirmed = value; } }
     public bool Subscribed { get { return m_subscribed; } set { m_subscribed = value; } }
@@ -147,6 +153,10 @@ public class OnlineSettings : IStorable
             m_playerId = res.m_id;
             m_playerPassword = password;
             m_playerName = res.m_name ?? string.Empty;
+            if (res.m_named == 0)
+            {
+                m_playerDefaultName = m_playerName;
+            }
             m_playerRegion = res.m_region ?? string.Empty;
             m_playerEmail = res.m_mail ?? string.Empty;
             m_playerToken = res.m_token ?? string.Empty;
@@ -236,6 +246,7 @@ public class OnlineSettings : IStorable
     {
         storage.SetInt(sm_mp_player_id, m_playerId);
         storage.SetString(sm_mp_player_name, m_playerName);
+        storage.SetString(sm_mp_player_default_name, m_playerDefaultName);
         storage.SetString(sm_mp_player_password, m_playerPassword);
         storage.SetString(sm_mp_player_token, m_playerToken);
         storage.SetString(sm_mp_player_email, m_playerEmail);
@@ -251,6 +262,7 @@ public class OnlineSettings : IStorable
     {
         m_playerId = storage.GetInt(sm_mp_player_id, -1);
         m_playerName = storage.GetString(sm_mp_player_name, string.Empty);
+        m_playerDefaultName = storage.GetString(sm_mp_player_default_name, string.Empty);
         m_playerPassword = storage.GetString(sm_mp_player_password, string.Empty);
         m_playerToken = storage.GetString(sm_mp_player_token, string.Empty);
         m_playerEmail = storage.GetString(sm_mp_player_email, string.Empty);
@@ -269,6 +281,7 @@ public class OnlineSettings : IStorable
     {
         m_playerId = -1;
         m_playerName = string.Empty;
+        m_playerDefaultName = string.Empty;
         m_playerPassword = string.Empty;
         m_playerToken = string.Empty;
         m_playerEmail = string.Empty;
