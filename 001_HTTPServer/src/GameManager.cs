@@ -8,7 +8,7 @@ public class GameManager : SingletonGameObject<GameManager>
 {
     #region Fields and Properties
 
-    [SerializeField] private List<string>  m_scenes;
+    [SerializeField] private List<string>  m_scenes = new List<string>();
     private bool m_handfight = false;
     private bool m_gameEnded = true;
     private State m_state = State.Number;
