@@ -1,5 +1,4 @@
 using System;
-using C2D;
 using LORROTEC.MultiplayerCommands;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using HTTPServer;
-using IG;
 using LORROTEC.MultiplayerCommands;
 using SM_Core;
 using SM_NetworkCore;

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using IG.MultiplayerCommon;
 using TelmeNix;
 
 [Serializable]
