@@ -11,22 +11,6 @@ namespace Tests
 {
     using Xunit;
 
-    public class TestSetStateHandler : CmdHandler<CmdSetStateDesc>
-    {
-        public static readonly List<string> Executed = new List<string>();
-
-        public override bool Validate()
-        {
-            return base.Validate() && m_desc.Action < 34;
-        }
-
-        public override void Execute()
-        {
-            base.Execute();
-            Executed.Add(m_desc.From + ":" + m_desc.HumanIndex + ":" + m_desc.Action + ":" + m_desc.Value);
-        }
-    }
-
     public class TestGame : NetworkConnection.INetworkAdapter, MasterServerClient.IAdapter
     {
         private int m_nextId = 2;
@@ -45,7 +29,7 @@ namespace Tests
         static MultiplayerTests()
         {
             CmdDesc.LoadDescs(new MultiplayerCommands());
-            CmdDesc.LoadHandlers(typeof(MultiplayerTests).Assembly);
+            CmdDesc.LoadHandlers(typeof(CmdLevelLoaded).Assembly);
         }
 
         private static void Pump(Func<bool> done, params NetworkConnection[] connections)
@@ -54,6 +38,8 @@ namespace Tests
             {
                 foreach (NetworkConnection connection in connections)
                 {
+                    // Each side runs its handlers as the process it stands for.
+                    CmdDesc.NetworkChecker = connection;
                     connection.Tick(0.01f);
                 }
                 Thread.Sleep(5);
@@ -94,19 +80,27 @@ namespace Tests
                 Assert.Equal(joined, client.LocalId);
                 Assert.Equal(host.LocalId, client.ServerId);
 
-                TestSetStateHandler.Executed.Clear();
-                CmdSetStateDesc desc = CmdDesc.Get<CmdSetStateDesc>();
-                desc.HumanIndex = 1;
-                desc.Action = 5;
-                desc.Value = 0.5f;
-                client.Send(desc);
-                desc.Action = 99;
-                host.Send(desc, joined);
-                desc.Action = 7;
-                host.Send(desc, joined);
-                Pump(() => TestSetStateHandler.Executed.Count >= 2, host, client);
+                List<string> loaded = new List<string>();
+                Action<CmdLevelLoadedDesc> onLoaded = cmd => loaded.Add(cmd.From + ":" + cmd.PlayerId);
+                CmdLevelLoaded.EventExecute += onLoaded;
+                try
+                {
+                    CmdLevelLoadedDesc desc = CmdDesc.Get<CmdLevelLoadedDesc>();
+                    desc.PlayerId = 77;
+                    client.Send(desc);
+                    // Only a host takes a level-loaded report: the client's handler refuses it.
+                    desc.PlayerId = 88;
+                    host.Send(desc, joined);
+                    desc.PlayerId = 99;
+                    client.Send(desc);
+                    Pump(() => loaded.Count >= 2, host, client);
+                }
+                finally
+                {
+                    CmdLevelLoaded.EventExecute -= onLoaded;
+                }
 
-                Assert.Equal(new[] { joined + ":1:5:0.5", host.LocalId + ":1:7:0.5" }, TestSetStateHandler.Executed);
+                Assert.Equal(new[] { joined + ":77", joined + ":99" }, loaded);
             }
             finally
             {

@@ -129,10 +129,14 @@ public class LobbyPvP : LobbyBase
         EventStatisticUpdated.SafeInvoke(info.Id);
     }
 
+    /// <summary>
+    /// The statistic is gone when the listeners hear of it, while the player is still in Players
+    /// (its index still found).
+    /// </summary>
     protected override void OnPlayerRemoving(PlayerInfo info)
     {
-        EventPlayerRemovedFromStatistic.SafeInvoke(info.Id);
         Statistic.RemoveAll(s => s.Id == info.Id);
+        EventPlayerRemovedFromStatistic.SafeInvoke(info.Id);
         m_stars.Remove(info.Id);
         m_leaders.Remove(info.Id);
     }
