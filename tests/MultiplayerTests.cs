@@ -15,9 +15,12 @@ namespace Tests
     {
         private int m_nextId = 2;
 
+        public float MaxDelay = 30f;
+        public float PingTime = 3f;
+
         public int GenNewId() { return m_nextId++; }
-        public float GetMaxDelayForPlayer(int playerId) { return 30f; }
-        public float GetTimeToPing() { return 3f; }
+        public float GetMaxDelayForPlayer(int playerId) { return MaxDelay; }
+        public float GetTimeToPing() { return PingTime; }
         public int GetPlayersCount() { return 1; }
         public int GetPlayersLimit() { return 4; }
         public int GetCurrentGameType() { return 2; }
@@ -55,9 +58,9 @@ namespace Tests
             }
         }
 
-        private static SocketNetworkConnection NewConnection()
+        private static SocketNetworkConnection NewConnection(TestGame game = null)
         {
-            SocketNetworkConnection connection = new SocketNetworkConnection(new TestGame());
+            SocketNetworkConnection connection = new SocketNetworkConnection(game ?? new TestGame());
             connection.Init();
             connection.EventCmdReceived += cmd => cmd.Handle();
             return connection;
@@ -101,6 +104,43 @@ namespace Tests
                 }
 
                 Assert.Equal(new[] { joined + ":77", joined + ":99" }, loaded);
+            }
+            finally
+            {
+                client.DeInit();
+                host.DeInit();
+            }
+        }
+
+        [Fact]
+        public void HostDropsASilentClientUnlessItMayWaitLong()
+        {
+            TestGame game = new TestGame { MaxDelay = 0.2f, PingTime = 0f };
+            SocketNetworkConnection host = NewConnection(game);
+            SocketNetworkConnection client = NewConnection(new TestGame());
+            List<int> left = new List<int>();
+            host.EventPlayerDisconnected += id => left.Add(id);
+            try
+            {
+                host.StartHost(new HostInfo());
+                client.Connect("127.0.0.1", host.ListenPort, false);
+                Pump(() => client.IsValid() && host.ConnectedPlayers == 1, host, client);
+                int id = client.LocalId;
+
+                host.DelayController.NeedPlayerWaitLong(id, 100f);
+                for (int i = 0; i < 40; ++i)
+                {
+                    host.Tick(0.01f);
+                }
+                Assert.Empty(left);
+                Assert.True(host.DelayController.GetPlayerDelayIn(id) >= 0.39f);
+
+                host.DelayController.ResetPlayerWaitLong(id);
+                host.Tick(0.01f);
+                Pump(() => !client.IsValid(), client);
+
+                Assert.Equal(new[] { id }, left);
+                Assert.False(client.IsValid());
             }
             finally
             {
