@@ -9,9 +9,10 @@ namespace UnityEngine
         private static float sm_time;
         private static float sm_deltaTime;
         private static float sm_realtime;
-        private static float sm_levelLoadTime;
         private static int sm_frameCount;
         private static float sm_timeScale = 1f;
+        private static float sm_fixedTime;
+        internal static bool sm_inFixedStep;
 
         public static float time
         {
@@ -20,7 +21,7 @@ namespace UnityEngine
 
         public static float deltaTime
         {
-            get { return sm_deltaTime; }
+            get { return sm_inFixedStep ? fixedDeltaTime : sm_deltaTime; }
         }
 
         public static float fixedDeltaTime { get; set; } = FrameStep;
@@ -30,12 +31,7 @@ namespace UnityEngine
             get { return sm_realtime; }
         }
 
-        public static float timeSinceLevelLoad
-        {
-            get { return sm_time - sm_levelLoadTime; }
-        }
-
-        public static int frameCount
+        internal static int frameCount
         {
             get { return sm_frameCount; }
         }
@@ -54,9 +50,15 @@ namespace UnityEngine
             sm_realtime += FrameStep;
         }
 
-        internal static void OnLevelLoaded()
+        // Whether another fixed step fits in the time run so far; each one taken moves the fixed clock on.
+        internal static bool TakeFixedStep()
         {
-            sm_levelLoadTime = sm_time;
+            if (fixedDeltaTime <= 0f || sm_fixedTime + fixedDeltaTime > sm_time + 1E-05f)
+            {
+                return false;
+            }
+            sm_fixedTime += fixedDeltaTime;
+            return true;
         }
     }
 }
