@@ -1,7 +1,8 @@
 // Stand-in for ChordChannel (a joined channel of the Samsung Chord peer-to-peer SDK). All nodes of
 // this process share one in-memory channel: SendData hands the bytes to the named node, which gets
-// them through EventOnDataReceived(fromNode, payloadType, data). Deliveries made while another is
-// being handled wait in a queue and follow right after it, so handlers never nest.
+// them through EventOnDataReceived(fromNode, payloadType, data). As with the SDK, the events come
+// later on the main loop: deliveries wait in a queue that ChordDispatcher empties each frame (what
+// a handler sends in turn arrives on the next frame).
 using System;
 using System.Collections.Generic;
 
@@ -10,7 +11,6 @@ public class ChordChannel
     private static readonly object sm_lock = new object();
     private static readonly Dictionary<string, ChordChannel> sm_joined = new Dictionary<string, ChordChannel>();
     private static readonly Queue<Action> sm_deliveries = new Queue<Action>();
-    private static bool sm_delivering;
 
     public event Action<string, string, byte[]> EventOnDataReceived;
     public event Action<string> EventOnNodeLeft;
@@ -24,6 +24,7 @@ public class ChordChannel
 
     internal static ChordChannel Join(string nodeName)
     {
+        ChordDispatcher.Ensure();
         var channel = new ChordChannel(nodeName);
         lock (sm_lock)
         {
@@ -47,7 +48,7 @@ public class ChordChannel
         foreach (ChordChannel other in others)
         {
             ChordChannel target = other;
-            Deliver(() => target.RaiseNodeLeft(name));
+            Enqueue(() => target.RaiseNodeLeft(name));
         }
     }
 
@@ -86,48 +87,41 @@ public class ChordChannel
 
         byte[] copy = data != null ? (byte[])data.Clone() : new byte[0];
         string from = NodeName;
-        Deliver(() => target.RaiseDataReceived(from, payloadType, copy));
+        Enqueue(() => target.RaiseDataReceived(from, payloadType, copy));
         return true;
     }
 
-    private static void Deliver(Action delivery)
+    private static void Enqueue(Action delivery)
     {
         lock (sm_lock)
         {
             sm_deliveries.Enqueue(delivery);
-            if (sm_delivering)
-            {
-                return;
-            }
-            sm_delivering = true;
+        }
+    }
+
+    /// <summary>
+    /// Runs the deliveries queued before this call.
+    /// </summary>
+    internal static void DeliverPending()
+    {
+        int count;
+        lock (sm_lock)
+        {
+            count = sm_deliveries.Count;
         }
 
-        while (true)
+        for (int i = 0; i < count; i++)
         {
             Action next;
             lock (sm_lock)
             {
                 if (sm_deliveries.Count == 0)
                 {
-                    sm_delivering = false;
                     return;
                 }
                 next = sm_deliveries.Dequeue();
             }
-
-            try
-            {
-                next();
-            }
-            catch
-            {
-                lock (sm_lock)
-                {
-                    sm_deliveries.Clear();
-                    sm_delivering = false;
-                }
-                throw;
-            }
+            next();
         }
     }
 
