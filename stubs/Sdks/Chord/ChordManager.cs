@@ -80,19 +80,4 @@ public static class ChordManager
     {
         sm_current = channel;
     }
-
-    /// <summary>
-    /// TEST HOOK, called only by tests: the Wlan interface goes down, as the SDK reports it.
-    /// </summary>
-    public static void TestOnlyDropNetwork()
-    {
-        if (EventOnDisconnected != null)
-        {
-            EventOnDisconnected(InterfaceType.Wlan);
-        }
-        if (EventOnNetworkDisconnected != null)
-        {
-            EventOnNetworkDisconnected();
-        }
-    }
 }
