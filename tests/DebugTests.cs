@@ -32,6 +32,27 @@ namespace Tests
         }
 
         [Fact]
+        public void PlaceholderPrivateKeySignsNothingAndTheMakersKeyRejectsIt()
+        {
+            byte[] signature = IGCryptoUtils.SignData(sm_data, IGCryptoUtils.DataType.ClientToServer);
+
+            Assert.Empty(signature);
+            Assert.False(IGCryptoUtils.VerifySign(sm_data, signature, IGCryptoUtils.DataType.ServerAnswer));
+        }
+
+        [Fact]
+        public void BalanceSignedWithAnotherKeyFailsTheMakersPublicKey()
+        {
+            using (RSA rsa = RSA.Create(1024))
+            {
+                byte[] signature = IGCryptoUtils.SignData(sm_data, IGCryptoUtils.DataType.Balance, rsa.ToXmlString(true));
+
+                Assert.True(CryptoUtils.VerifySign(sm_data, signature, rsa.ToXmlString(false)));
+                Assert.False(IGCryptoUtils.VerifySign(sm_data, signature, IGCryptoUtils.DataType.Balance));
+            }
+        }
+
+        [Fact]
         public void CombinedEncryptionNeedsThePrivateKey()
         {
             using (RSA rsa = RSA.Create(1024))
