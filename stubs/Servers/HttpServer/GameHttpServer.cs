@@ -440,8 +440,9 @@ namespace Servers.Http
             string modeType = request.Field("mode_type");
             List<GameHttpStore.TimelineRecord> records = m_store.Records(modeType).ToList();
 
-            Dictionary<int, int> bestShot = records.GroupBy(r => r.m_playerId).ToDictionary(g => g.Key, g => g.Max(r => r.m_bestScore));
-            Dictionary<int, int> marathon = records.GroupBy(r => r.m_playerId).ToDictionary(g => g.Key, g => g.Sum(r => r.m_bestScore));
+            // Best shot: the sum of the best score of each arena; marathon: the sum of the current scores.
+            Dictionary<int, int> bestShot = records.GroupBy(r => r.m_playerId).ToDictionary(g => g.Key, g => g.Sum(r => Math.Max(r.m_bestScore, 0)));
+            Dictionary<int, int> marathon = records.GroupBy(r => r.m_playerId).ToDictionary(g => g.Key, g => g.Sum(r => r.m_score));
 
             JObject columns = new JObject();
             columns["bestshot"] = Columns(bestShot, asking);
@@ -497,6 +498,7 @@ namespace Servers.Http
                 answer[prefix + "_score"] = record == null ? 0 : record.m_score;
                 answer[prefix + "_cp"] = record == null ? 0 : record.m_checkPoint;
             }
+            answer["marathon"] = player.m_records.Where(r => r.m_modeType == modeType).Sum(r => r.m_score);
             // Champions of past seasons: the stand-in starts at its first season.
             foreach (string key in new[] { "wmch", "wbch", "rmch", "rbch", "wch" })
             {
