@@ -944,13 +944,17 @@ namespace Servers.Http
 
         private JObject CrashLog(GameHttpRequest request)
         {
-            JObject error;
-            GameHttpStore.Player player = Player(request, out error);
-            if (player == null)
+            if (request.DataEncrypted)
             {
-                return error;
+                return Error(ErrorCodes.DecryptingError, "The data is encrypted for a key this server does not hold");
             }
-            player.m_crashLogs.Add(request.Field("message") ?? string.Empty);
+            string message = request.Field("message");
+            if (string.IsNullOrEmpty(message))
+            {
+                return Error(ErrorCodes.MissingField, "message");
+            }
+            // A crash may come before the player is known (uid -1), so reports are kept apart.
+            m_store.CrashLogs.Add(message);
             return Ok();
         }
 

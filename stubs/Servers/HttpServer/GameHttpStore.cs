@@ -32,7 +32,6 @@ namespace Servers.Http
             public int m_hallScore;
             public int m_famePoints;
             public readonly List<TimelineRecord> m_records = new List<TimelineRecord>();
-            public readonly List<string> m_crashLogs = new List<string>();
             public readonly List<string> m_storageLogs = new List<string>();
         }
 
@@ -40,12 +39,15 @@ namespace Servers.Http
         private readonly Dictionary<int, Player> m_players = new Dictionary<int, Player>();
         private int m_offlineDBVersion = 1;
         private readonly DateTime m_seasonStart = DateTime.UtcNow;
+        private readonly List<string> m_crashLogs = new List<string>();
 
         public int SeasonId { get; set; }
 
         public TimeSpan SeasonLength { get; set; }
 
         public object Lock { get { return m_lock; } }
+
+        public List<string> CrashLogs { get { return m_crashLogs; } }
 
         public int OfflineDBVersion { get { return m_offlineDBVersion; } }
 
