@@ -53,6 +53,19 @@ namespace Tests
         }
 
         [Fact]
+        public void SaveFileEncryptionRoundTripsAndRejectsAChangedFile()
+        {
+            byte[] encrypted = IGCryptoUtils.Encrypt(sm_data, IGCryptoUtils.DataType.SaveFile);
+
+            Assert.NotEqual(sm_data, encrypted);
+            Assert.Equal(sm_data, IGCryptoUtils.Decrypt(encrypted, IGCryptoUtils.DataType.SaveFile));
+
+            // Changes the padding byte of the last block through the block before it.
+            encrypted[encrypted.Length - 17] ^= 0x5a;
+            Assert.ThrowsAny<System.Exception>(() => IGCryptoUtils.Decrypt(encrypted, IGCryptoUtils.DataType.SaveFile));
+        }
+
+        [Fact]
         public void CombinedEncryptionNeedsThePrivateKey()
         {
             using (RSA rsa = RSA.Create(1024))
