@@ -4,6 +4,8 @@ using Xunit;
 
 namespace Tests
 {
+    using Assert = Xunit.Assert;
+
     public class NetworkCoreTests
     {
         [Fact]

@@ -119,7 +119,8 @@ public class HUDFont
         {
             lineHeight = maxLineHeightPixels;
         }
-        int size = (int)(lineHeight / m_lineSpacing);
+        // The small bias keeps float error from losing a whole size (72 / 1.2 is 60).
+        int size = (int)(lineHeight / m_lineSpacing + 0.001f);
         if (string.IsNullOrEmpty(text) || width <= 0)
         {
             return Mathf.Max(size, m_minFontSize);

@@ -262,9 +262,12 @@ public partial class MessageBoardManager : SingletonGameObject<MessageBoardManag
         return m_state;
     }
 
+    /// <summary>
+    /// The open board's message, or the last answered one when none is open.
+    /// </summary>
     public Messages GetMessageType()
     {
-        return m_type;
+        return m_current != null ? m_current.m_type : m_type;
     }
 
     /// <summary>
