@@ -41,6 +41,8 @@ public partial class FrontendManager
     private FriendsMatchScreen m_friendsMatchScreen;
     [SerializeField]
     private PregameMacler m_pregameMacler;
+    [SerializeField]
+    private WorkshopScreen m_workshopScreen;
 
     partial void InitScreens(Atlas baseAtlas, Atlas newAtlas)
     {
@@ -72,6 +74,12 @@ public partial class FrontendManager
         if (m_inviteScreen != null) { m_inviteScreen.Init(baseAtlas); RegisterPanel(Panels.InviteScreen, m_inviteScreen); }
         if (m_friendsMatchScreen != null) { m_friendsMatchScreen.Init(baseAtlas, newAtlas); RegisterPanel(Panels.FriendsMatchScreen, m_friendsMatchScreen); }
         if (m_pregameMacler != null) { m_pregameMacler.Init(baseAtlas); RegisterPanel(Panels.Macler, m_pregameMacler); }
+        if (m_workshopScreen != null)
+        {
+            m_workshopScreen.Init(baseAtlas);
+            RegisterPanel(Panels.Workshop, m_workshopScreen);
+            RegisterPanel(Panels.IngameWorkshopScreen, m_workshopScreen);
+        }
     }
 
     public FEMainMenu MainMenu
@@ -97,6 +105,27 @@ public partial class FrontendManager
     public CharacterScreen GetCharacterScreen()
     {
         return m_characterScreen;
+    }
+
+    public WorkshopScreen GetWorkshopScreen()
+    {
+        return m_workshopScreen;
+    }
+
+    public void AddKollhidSwordInShopScreen()
+    {
+        if (m_workshopScreen != null)
+        {
+            m_workshopScreen.AddKollhidSword();
+        }
+    }
+
+    public void AddShopItemInInventoryInShopScreen(int itemId)
+    {
+        if (m_workshopScreen != null)
+        {
+            m_workshopScreen.AddShopItemInInventory(itemId);
+        }
     }
 
     public void SynchronizeAfterProfileLoaded()

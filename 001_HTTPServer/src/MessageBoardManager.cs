@@ -26,6 +26,7 @@ public partial class MessageBoardManager : SingletonGameObject<MessageBoardManag
         BuyMessage,
         BuySkillPointsMessage,
         ConfirmationNotProcessed,
+        ConnectionError,
         EmailAlreadyInUse,
         EmailConfirmed,
         ExitGame,
@@ -203,7 +204,7 @@ public partial class MessageBoardManager : SingletonGameObject<MessageBoardManag
     {
         Messages.BriberyMessage, Messages.BuyGoldBuySkillPointsMessage, Messages.BuyGoldMessageBribe,
         Messages.BuyGoldMessageBuyItem, Messages.BuyGoldMessageRentItem, Messages.BuyGoldMessageResetSkill,
-        Messages.BuyMessage, Messages.BuySkillPointsMessage, Messages.ExitGame, Messages.FacebookLogoutMessage,
+        Messages.BuyMessage, Messages.BuySkillPointsMessage, Messages.ConnectionError, Messages.ExitGame, Messages.FacebookLogoutMessage,
         Messages.FreePlayTutorial, Messages.GraphicsQualitySettingsEnterAlert, Messages.HallOfFameConfirmResetMessage,
         Messages.HallOfFameUpgradeNow, Messages.MailNotBindedYet, Messages.MainMenuMessage, Messages.OnlyRegisteredUsersCanPlayMultiplayer,
         Messages.RateUs, Messages.RentMessage, Messages.ResetMessage, Messages.ResetSkillMessage, Messages.RestartMessage,

@@ -1,0 +1,65 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Asks what to do after a request to the game's server failed: the board's OK tries again
+/// (the retry action), cancel gives up (the cancel action, when there is one). While one such
+/// board is open, a further failure only replaces the actions, so the player is asked once.
+/// </summary>
+public class ConnectionErrorManager : SingletonGameObject<ConnectionErrorManager>
+{
+    private Action m_retry;
+    private Action m_cancel;
+    private bool m_isShown = false;
+    private int m_errorsInRow = 0;
+
+    public bool IsShown()
+    {
+        return m_isShown;
+    }
+
+    /// <summary>
+    /// Failures since the last answer to retry; a success resets the count through
+    /// OnConnectionRestored.
+    /// </summary>
+    public int GetErrorsInRow()
+    {
+        return m_errorsInRow;
+    }
+
+    public void ShowConnectionError(Action retry, Action cancel = null)
+    {
+        ++m_errorsInRow;
+        m_retry = retry;
+        m_cancel = cancel;
+        if (m_isShown)
+        {
+            return;
+        }
+        m_isShown = true;
+        SingletonGameObject<MessageBoardManager>.Instance.SetActive(MessageBoardManager.Messages.ConnectionError, m_errorsInRow, 0, OnAnswer);
+    }
+
+    public void OnConnectionRestored()
+    {
+        m_errorsInRow = 0;
+    }
+
+    private void OnAnswer(MessageBoardManager.Messages message, MessageBoardManager.MessageBoardState state)
+    {
+        m_isShown = false;
+        Action retry = m_retry;
+        Action cancel = m_cancel;
+        m_retry = null;
+        m_cancel = null;
+        if (state == MessageBoardManager.MessageBoardState.Ok)
+        {
+            retry.SafeInvoke();
+        }
+        else
+        {
+            m_errorsInRow = 0;
+            cancel.SafeInvoke();
+        }
+    }
+}
