@@ -134,6 +134,56 @@ namespace Tests
             edit.SetFocus(false);
         }
 
+        [Fact]
+        public void ConnectionErrorRetriesOnOkAndGivesUpOnCancel()
+        {
+            MessageBoardManager board = CleanBoard();
+            ConnectionErrorManager errors = SingletonGameObject<ConnectionErrorManager>.Instance;
+            var calls = new List<string>();
+
+            errors.ShowConnectionError(() => calls.Add("retry1"), () => calls.Add("cancel1"));
+            // A second failure while the board is open only replaces the actions.
+            errors.ShowConnectionError(() => calls.Add("retry2"), () => calls.Add("cancel2"));
+            Assert.Equal(MessageBoardManager.ButtonsType.OkCancel, board.GetButtonsType());
+            board.ClickOk();
+            Assert.Equal(2, errors.GetErrorsInRow());
+
+            errors.ShowConnectionError(() => calls.Add("retry3"), () => calls.Add("cancel3"), false);
+            Assert.Equal(MessageBoardManager.ButtonsType.Ok, board.GetButtonsType());
+            board.ClickOk();
+
+            Assert.Equal(new List<string> { "retry2", "cancel3" }, calls);
+            Assert.Equal(0, errors.GetErrorsInRow());
+            Assert.False(board.IsActive());
+        }
+
+        [Fact]
+        public void LoadingScreenUnloadsThenLoadsThroughTheEmptySceneAndKeepsItsParams()
+        {
+            LoadingScreen loading = SingletonGameObject<LoadingScreen>.Instance;
+            var events = new List<string>();
+            Action unload = () => events.Add("unload");
+            Action empty = () => events.Add("empty");
+            Action<string> load = name => events.Add("load " + name);
+            loading.EventLevelUnload += unload;
+            loading.EventStartLoadingEmptyScene += empty;
+            loading.EventLevelLoad += load;
+
+            loading.Load("MainMenu", true, 10, 0);
+            Assert.True(loading.IsLoading());
+            Assert.Equal(10, loading.GetParam(0));
+            for (int i = 0; i < 4 && loading.IsLoading(); ++i)
+            {
+                Application.RunFrame();
+            }
+
+            loading.EventLevelUnload -= unload;
+            loading.EventStartLoadingEmptyScene -= empty;
+            loading.EventLevelLoad -= load;
+            Assert.False(loading.IsLoading());
+            Assert.Equal(new List<string> { "unload", "empty", "load MainMenu" }, events);
+        }
+
         private class Item : ISelectableItem
         {
             private readonly Rect m_rect;
