@@ -194,7 +194,7 @@ public class CheckButtonWithText : CheckButton
 		base.SetSelectionState( state );
 		// Leaving selection restores the text colour that the blink overwrote, choosing the
 		// disabled colour when not enabled.
-		if ( m_selectionState == SelectionState.Normal ) 
+		if ( m_selectionState == SelectionState.Idle ) 
 		{
 			if ( Enabled ) 
 			{

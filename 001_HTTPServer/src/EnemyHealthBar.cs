@@ -128,9 +128,9 @@ public class EnemyHealthBar : HealthBar
                 if (MultiPlayerManager.Instance.GetGameMode().IsPvP() && 
                     MultiPlayerManager.Instance.GetGameType ()==LORROTEC.MultiplayerCommands.GameType.PROMODE)
                 {
-                    LORROTEC.MultiplayerCommands.PlayerInfo player = 
+                    LORROTEC.MultiplayerCommands.PlayerInfo playerInfo = 
                         MultiPlayerManager.Instance.GetCurSession().GetPlayerInfo (ch as CharacterHuman);
-                    m_level = player.AOFLevel;
+                    m_level = playerInfo.AOFLevel;
                 }
                 else
                 {

@@ -41,7 +41,7 @@ public class HudManager : SingletonManual<HudManager>
 	[SerializeField]
 	private Atlas m_atlasKeyboard = null;
 	[SerializeField]
-	private QualityManager.TexturePreference m_texturePreference = QualityManager.TexturePreference.Small;
+	private QualityManager.TexturePreference m_texturePreference = new QualityManager.TexturePreference { m_useManualSettings = true, m_highTexture = false };
 	[SerializeField]
 	private CreditsScreen m_creditsScreen = null;
 	[SerializeField]
@@ -539,7 +539,7 @@ public class HudManager : SingletonManual<HudManager>
 	/// <summary>
 	/// Routes to the same result screen that Tick and Draw use for this mode.
 	/// </summary>
-	public void SetActiveResultScreen(bool active, GameEndOptions e)
+	public void SetActiveResultScreen(bool active, GameEndOptions e = null)
 	{
 		if(EnumHelpers.IsMPTimeShiftMode(m_gameMode))
 		{

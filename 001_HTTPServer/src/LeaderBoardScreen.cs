@@ -94,7 +94,7 @@ public class LeaderBoardScreen : FrontendPanel
     private int m_prevSeason = -1;
     private bool m_online = false;
     private bool m_screenTouch = false;
-    private QualityManager.QualityType m_performanceType = QualityManager.QualityType.None;
+    private QualityManager.QualityType m_performanceType = default(QualityManager.QualityType);
     private Atlas m_atlas = null;
 
     [SerializeField]

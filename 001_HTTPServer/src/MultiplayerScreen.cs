@@ -1019,7 +1019,7 @@ class MultiplayerScreen : FrontendSubpanel
         {
             // GUI.color is captured when the button becomes selected and restored when it returns
             // to normal, so the blink tint does not leak to other controls.
-            if (state == SelectionState.Normal)
+            if (state == SelectionState.Idle)
             {
                 GUI.color = m_normalColor;
             }
