@@ -259,7 +259,8 @@ public partial class FrontendManager : MonoBehaviour, IFrontendButtonListener
 
     /// <summary>
     /// A panel's button was pressed: the sound plays, and unless nextPanel is Default or Stay the
-    /// current panel hides; the next one starts when the hiding ends.
+    /// current panel hides (if it has not begun to already); the next one starts when the hiding
+    /// ends.
     /// </summary>
     public void OnButtonPressed(Panels nextPanel, SoundType soundType)
     {
@@ -277,7 +278,7 @@ public partial class FrontendManager : MonoBehaviour, IFrontendButtonListener
         {
             OnPanelSwitch();
         }
-        else
+        else if (!current.IsHiding())
         {
             current.Hide();
         }

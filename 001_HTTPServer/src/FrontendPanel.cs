@@ -220,6 +220,11 @@ public abstract class FrontendPanel : IPanel
         m_owner = panel;
     }
 
+    public bool IsHiding()
+    {
+        return m_isHiding;
+    }
+
     public float GetShowTimeAfterChoosed()
     {
         return m_showTimeAfterChoosed;
