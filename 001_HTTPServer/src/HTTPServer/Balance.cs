@@ -5,9 +5,8 @@ using System.Diagnostics;
 using UnityEngine;
 
 using JsonFx.Json;
-using JsonFx.Json.Debugging;
 
-using IGCryptoUtils = Crypto;
+using IGCryptoUtils = global::IGCryptoUtils;
 using Debug = UnityEngine.Debug;
 
 namespace HTTPServer {

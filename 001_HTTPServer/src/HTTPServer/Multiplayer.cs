@@ -1,12 +1,9 @@
-using SocialPlatforms.GFBInfo;
-using SocialPlatforms.OKInfo;
-using SocialPlatforms.TangoInfo;
 using JsonFx.Json;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using TransactionsInfo = TransactionsParsingItem.TransactionsInfo;
-using TransactionAction = System.Action<Error, TransactionsParsingItem.TransactionsInfo>;
+using TransactionAction = System.Action<HTTPServer.Error, TransactionsParsingItem.TransactionsInfo>;
 
 namespace HTTPServer
 {
