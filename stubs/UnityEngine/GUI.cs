@@ -56,20 +56,11 @@ namespace UnityEngine
             return false;
         }
 
-        public static bool Button(Rect position, GUIContent content, GUIStyle style)
-        {
-            return false;
-        }
-
         public static void DrawTexture(Rect position, Texture image)
         {
         }
 
         public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode)
-        {
-        }
-
-        public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend)
         {
         }
 

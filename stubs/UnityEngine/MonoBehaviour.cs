@@ -26,31 +26,16 @@ namespace UnityEngine
             m_invokes = new List<InvokeEntry>();
         }
 
-        public bool useGUILayout { get; set; } = true;
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
+            if (m_gameObject != null && !m_gameObject.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                return null;
+            }
             Coroutine co = new Coroutine(this, routine);
             m_coroutines.Add(co);
             EngineLoop.StepCoroutine(co);
-            return co;
-        }
-
-        public Coroutine StartCoroutine(string methodName)
-        {
-            return StartCoroutine(methodName, null);
-        }
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            IEnumerator routine = EngineLoop.CallMethod(this, methodName, value) as IEnumerator;
-            if (routine == null)
-            {
-                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-                return null;
-            }
-            Coroutine co = StartCoroutine(routine);
-            co.m_methodName = methodName;
             return co;
         }
 
@@ -62,25 +47,6 @@ namespace UnityEngine
                 {
                     co.Stop();
                 }
-            }
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in m_coroutines.ToArray())
-            {
-                if (co.m_root == routine)
-                {
-                    co.Stop();
-                }
-            }
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-            {
-                routine.Stop();
             }
         }
 
@@ -109,21 +75,6 @@ namespace UnityEngine
         public void CancelInvoke()
         {
             m_invokes.Clear();
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            m_invokes.RemoveAll(e => e.m_method == methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return m_invokes.Exists(e => e.m_method == methodName);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 }
