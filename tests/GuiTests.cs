@@ -6,8 +6,6 @@ using Xunit;
 
 namespace Tests
 {
-    using Assert = Xunit.Assert;
-
     public class GuiTests
     {
         private static MessageBoardManager CleanBoard()
@@ -118,13 +116,13 @@ namespace Tests
         {
             HUDEdit edit = new HUDEdit();
             edit.Init();
-            Assert.False(edit.TypeKey(KeyCode.A, false));
+            Assert.False(edit.TypeKey(KeyCode.B, false));
 
             edit.SetFocus(true);
             edit.TypeKey(KeyCode.B, true);
             edit.TypeKey(KeyCode.O, false);
-            edit.TypeKey(KeyCode.Alpha2, true);
-            edit.TypeKey(KeyCode.X, false);
+            edit.TypeKey((KeyCode)'2', true);
+            edit.TypeKey(KeyCode.Y, false);
             edit.TypeKey(KeyCode.Backspace, false);
             Assert.False(edit.TypeKey(KeyCode.UpArrow, false));
             Assert.Equal("Bo@", edit.GetText());

@@ -1,10 +1,10 @@
 using SM_MasterServerCommands;
 using SM_NetworkCore;
-using Xunit;
 
 namespace Tests
 {
     using Assert = Xunit.Assert;
+    using Xunit;
 
     public class NetworkCoreTests
     {

@@ -142,26 +142,30 @@ public class HUDEdit
     }
 
     private static readonly string sm_shiftedDigits = ")!@#$%^&*(";
+    private const KeyCode LeftShift = (KeyCode)304;
 
+    /// <summary>
+    /// Key codes are the characters' ASCII codes for letters, digits and signs.
+    /// </summary>
     public static char KeyToChar(KeyCode key, bool shift)
     {
         int code = (int)key;
-        if (key >= KeyCode.A && key <= KeyCode.Z)
+        if (code >= 'a' && code <= 'z')
         {
             return shift ? char.ToUpper((char)code) : (char)code;
         }
-        if (key >= KeyCode.Alpha0 && key <= KeyCode.Alpha9)
+        if (code >= '0' && code <= '9')
         {
-            return shift ? sm_shiftedDigits[code - (int)KeyCode.Alpha0] : (char)code;
+            return shift ? sm_shiftedDigits[code - '0'] : (char)code;
         }
-        switch (key)
+        switch (code)
         {
-            case KeyCode.Space:
-            case KeyCode.Comma:
-            case KeyCode.Period:
-            case KeyCode.Slash:
+            case ' ':
+            case ',':
+            case '.':
+            case '/':
                 return (char)code;
-            case KeyCode.Minus:
+            case '-':
                 return shift ? '_' : '-';
             default:
                 return '\0';
@@ -173,7 +177,7 @@ public class HUDEdit
         Event e = Event.current;
         if (m_isFocused && e != null && e.type == EventType.KeyDown)
         {
-            bool shift = Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift);
+            bool shift = Input.GetKey(LeftShift) || Input.GetKey(KeyCode.RightShift);
             if (TypeKey(e.keyCode, shift))
             {
                 e.Use();
