@@ -11,7 +11,7 @@ public static class Utils
     /// <summary>
     /// The first descendant of root with that name, depth first; null when there is none.
     /// </summary>
-    public static Transform FindChildRecursive(Transform root, string name)
+    public static Transform FindChildRecursive(this Transform root, string name)
     {
         for (int i = 0; i < root.childCount; ++i)
         {
