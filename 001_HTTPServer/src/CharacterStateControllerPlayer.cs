@@ -428,7 +428,7 @@ public class CharacterStateControllerPlayer : CharacterStateControllerHuman
     /// </summary>
     private static Action SwipeAction(Vector2 delta)
     {
-        float angle = Mathf.Atan2(delta.x, delta.y) * Mathf.Rad2Deg;
+        float angle = (float)System.Math.Atan2(delta.x, delta.y) * Mathf.Rad2Deg;
         if (angle < 0.0f)
         {
             angle += 360.0f;

@@ -34,6 +34,7 @@ public class TutorialManager : SingletonGameObject<TutorialManager>
     private Dictionary<TutorialTask.TaskName, TutorialTask> m_tasks = new Dictionary<TutorialTask.TaskName, TutorialTask>();
     private List<TutorialTask> m_inited = new List<TutorialTask>();
     private TutorialTask m_current;
+    private GUIStyle m_messageStyle;
 
     protected override void Init()
     {
@@ -161,7 +162,13 @@ public class TutorialManager : SingletonGameObject<TutorialManager>
         {
             float height = Screen.height * 0.15f;
             float top = m_current.IsMessageUp() ? 0.0f : Screen.height - height;
-            GUI.Label(new Rect(0.0f, top, Screen.width, height), m_current.GetMessage());
+            if (m_messageStyle == null)
+            {
+                m_messageStyle = new GUIStyle();
+                m_messageStyle.alignment = TextAnchor.MiddleCenter;
+                m_messageStyle.wordWrap = true;
+            }
+            GUI.Label(new Rect(0.0f, top, Screen.width, height), m_current.GetMessage(), m_messageStyle);
         }
     }
 
