@@ -193,7 +193,7 @@ public class CameraManager : SingletonManual<CameraManager>
 		return null;
     }
 
-    public void SetCamera(string name, bool force)
+    public void SetCamera(string name, bool force = false)
     {
         Camera camera = GetCamera(name);
 

@@ -57,7 +57,7 @@ public class CharacterModeControllerHumanGameOver : CharacterModeControllerHuman
     /// The player spares only when the killer's type is known. A living player shames instead, and
     /// a non-player character always plays the killer spare.
     /// </summary>
-    public void StartSpare(Character killer)
+    public void StartSpare(Character killer = null)
     {
         if (GetCharacter().IsPlayer())
         {
@@ -101,7 +101,7 @@ public class CharacterModeControllerHumanGameOver : CharacterModeControllerHuman
     /// <summary>
     /// Unlike StartSpare, this does not check whether the player is alive.
     /// </summary>
-    public void StartExecution(Character killer)
+    public void StartExecution(Character killer = null)
     {
         if (GetCharacter().IsPlayer())
         {

@@ -973,7 +973,7 @@ public class Distributor : SingletonManual<Distributor>, ILockListener, ICutterL
 
         foreach (Item testCutter in m_cutters)
         {
-            if (testCutter.IsDead() || testCutter.GetCutter().GetFriendlyType() == Cutter.FriendlyType.Friendly)
+            if (testCutter.IsDead() || testCutter.GetCutter().GetFriendlyType() == Cutter.FriendlyType.Friend)
                 continue;
 
             bool hasDefenders = testCutter.GetDefenders().Count > 0;

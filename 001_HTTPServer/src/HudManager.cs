@@ -539,7 +539,7 @@ public class HudManager : SingletonManual<HudManager>
 	/// <summary>
 	/// Routes to the same result screen that Tick and Draw use for this mode.
 	/// </summary>
-	public void SetActiveResultScreen(bool active, GameEndOptions e)
+	public void SetActiveResultScreen(bool active, GameEndOptions e = null)
 	{
 		if(EnumHelpers.IsMPTimeShiftMode(m_gameMode))
 		{

@@ -29,6 +29,11 @@ public static class Utils
         return null;
     }
 
+    public static Transform FindChildRecursive(GameObject root, string name)
+    {
+        return FindChildRecursive(root.transform, name);
+    }
+
     /// <summary>
     /// Adds to result every descendant of root whose name starts with prefix ("tag_effect" finds
     /// "tag_effect", "tag_effect_01", ...).

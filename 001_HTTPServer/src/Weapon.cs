@@ -843,7 +843,7 @@ public abstract class Weapon : Breakable
 			}
 
 			// Friendly cutters are ignored only for the player. AI attacks still damage them.
-			if (cutter.GetFriendlyType() == Cutter.FriendlyType.Friendly && m_owner.IsPlayer())
+			if (cutter.GetFriendlyType() == Cutter.FriendlyType.Friend && m_owner.IsPlayer())
 			{
 				continue;
 			}
