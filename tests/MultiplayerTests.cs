@@ -6,10 +6,11 @@ using System.Threading;
 using LORROTEC.MultiplayerCommands;
 using SM_MasterServer;
 using SM_NetworkCore;
+using Xunit;
 
 namespace Tests
 {
-    using Xunit;
+    using Assert = Xunit.Assert;
 
     public class TestGame : NetworkConnection.INetworkAdapter, MasterServerClient.IAdapter
     {
@@ -202,8 +203,8 @@ namespace Tests
             desc.PlayersRespawnData.Clear();
             RespawnData knocked = new RespawnData { m_playerId = 2, m_currentHealth = 40f, m_targetCharacterId = 3, m_activeActions = new List<byte> { 4, 9 } };
             knocked.m_needApplyLastRecievedPunch = true;
-            knocked.m_lastRecievedPunch = new PunchInfo { DamageDone = 12f, Type = 7, Valid = true, EnemyIndex = 1, WeaponUID = 42 };
-            knocked.m_lastRecievedPunch.EnemiesIndices.Add(1);
+            knocked.m_lastRecievedPunch = new PunchInfo { DamageDone = 12f, PunchType = 7, Valid = true, EnemyIndex = 1, WeaponUID = 42 };
+            knocked.m_lastRecievedPunch.EnemyIndexes.Add(1);
             desc.PlayersRespawnData.Add(knocked);
             desc.PlayersRespawnData.Add(new RespawnData { m_playerId = 3, m_firstWeaponID = 11, m_targetCharacterId = -1 });
             desc.WeaponsInfo.Clear();
@@ -220,8 +221,9 @@ namespace Tests
             RespawnData first = read.PlayersRespawnData[0];
             Assert.True(first.m_needApplyLastRecievedPunch);
             Assert.Equal(12f, first.m_lastRecievedPunch.DamageDone);
-            Assert.Equal(42, first.m_lastRecievedPunch.WeaponUID);
-            Assert.Equal(new[] { 1 }, first.m_lastRecievedPunch.EnemiesIndices);
+            Assert.Equal(42u, first.m_lastRecievedPunch.WeaponUID);
+            Assert.Equal(0xFFFF, first.m_lastRecievedPunch.TrapIndex);
+            Assert.Equal(new byte[] { 1 }, first.m_lastRecievedPunch.EnemyIndexes);
             Assert.Equal(new byte[] { 4, 9 }, first.m_activeActions);
             Assert.Null(read.PlayersRespawnData[1].m_lastRecievedPunch);
             Assert.Equal(11, read.PlayersRespawnData[1].m_firstWeaponID);

@@ -5,11 +5,12 @@ using System.Text;
 using SM_Core;
 using SM_MasterServerCommands;
 using SM_NetworkCore;
+using Xunit;
 using TelmeNix;
 
 namespace Tests
 {
-    using Xunit;
+    using Assert = Xunit.Assert;
 
     // Descriptions of the test assembly, registered through their own container.
     [AssemblyIndexOrder(0)]

@@ -1,4 +1,3 @@
-using IG;
 using SM_Core;
 using SM_NetworkCore;
 using System.Diagnostics;

@@ -1,6 +1,4 @@
-using IG.Core;
 using LORROTEC.MultiplayerCommands;
-using SM.MasterServer.Client;
 using PlayerInfo = LORROTEC.MultiplayerCommands.PlayerInfo;
 
 /// <summary>

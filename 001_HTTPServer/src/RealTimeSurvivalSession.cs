@@ -1,7 +1,4 @@
-using IG.Core;
 using LORROTEC.MultiplayerCommands;
-using SM.MasterServer.Client;
-using SM.MasterServer.Commands;
 
 /// <summary>
 /// Adds nothing to the base tracking; Init and DeInit only forward to it.

@@ -1,5 +1,4 @@
 using HTTPServer;
-using IG;
 using LORROTEC.MultiplayerCommands;
 using SM_Core;
 using SM_NetworkCore;
@@ -213,12 +212,12 @@ public static class PunchInfoExtensions
         _this.BleedingPower = other.m_bleedingPower;
         _this.TrapTime = other.m_trapTime;
 
-        _this.PunchType = other.m_type;
+        _this.PunchType = (byte)other.m_type;
         _this.Valid = other.m_valid;
         _this.BeBlocked = other.m_beBlocked;
-        _this.PartHide = other.m_partHide;
-        _this.PartCutoff = other.m_partCutoff;
-        _this.PartPrecut = other.m_partPrecut;
+        _this.PartHide = (byte)other.m_partHide;
+        _this.PartCutoff = (byte)other.m_partCutoff;
+        _this.PartPrecut = (byte)other.m_partPrecut;
         _this.NeedPlayAnimation = other.m_needPlayAnimation;
         // Cleared first so a reused message does not keep enemies from an earlier hit.
         _this.EnemyIndexes.Clear();
@@ -254,12 +253,12 @@ public static class PunchInfoExtensions
         other.m_bleedingPower = _this.BleedingPower;
         other.m_trapTime = _this.TrapTime;
 
-        other.m_type = _this.PunchType;
+        other.m_type = (PunchType)_this.PunchType;
         other.m_valid = _this.Valid;
         other.m_beBlocked = _this.BeBlocked;
-        other.m_partHide = _this.PartHide;
-        other.m_partCutoff = _this.PartCutoff;
-        other.m_partPrecut = _this.PartPrecut;
+        other.m_partHide = (CharacterPart)_this.PartHide;
+        other.m_partCutoff = (CharacterPart)_this.PartCutoff;
+        other.m_partPrecut = (CharacterPart)_this.PartPrecut;
         other.m_needPlayAnimation = _this.NeedPlayAnimation;
         // Cleared first so repeated copies into the same PunchInfo do not accumulate enemies.
         other.m_enemies.Clear();

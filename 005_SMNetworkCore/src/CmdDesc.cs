@@ -14,6 +14,14 @@ namespace SM_NetworkCore
     {
         private string m_name;
 
+        /// <summary>
+        /// Names a command where its description is made by hand rather than taken with Get.
+        /// </summary>
+        public enum CmdKey
+        {
+            PlayerAdded
+        }
+
         public static INetworkChecker NetworkChecker { get; set; }
         public int AssembleType { get; private set; }
         public int From { get; set; }

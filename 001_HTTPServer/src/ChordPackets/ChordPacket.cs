@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using IG;
 using SM_Core;
 using UnityEngine;
 using System.IO;
