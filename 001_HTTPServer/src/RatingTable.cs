@@ -317,7 +317,7 @@ public class RatingTable : FrontendPanel
 
         // In a Unity game the server's own entry is never added to the list.
         if (SingletonGameObject<MultiPlayerManager>.Instance.Connection.ServerId == playerId &&
-            SingletonGameObject<MultiPlayerManager>.Instance.GetGameType() == MultiPlayerManager.GameType.Unity)
+            SingletonGameObject<MultiPlayerManager>.Instance.IsUnityConnection())
         {
             // Внутри UI есть уже заготовлен дизайн для локального игрока. Поэтому он активно исключается из списка.
             return;
