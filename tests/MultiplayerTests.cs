@@ -6,34 +6,22 @@ using System.Threading;
 using LORROTEC.MultiplayerCommands;
 using SM_MasterServer;
 using SM_NetworkCore;
+using Xunit;
 
 namespace Tests
 {
-    using Xunit;
-
-    public class TestSetStateHandler : CmdHandler<CmdSetStateDesc>
-    {
-        public static readonly List<string> Executed = new List<string>();
-
-        public override bool Validate()
-        {
-            return base.Validate() && m_desc.Action < 34;
-        }
-
-        public override void Execute()
-        {
-            base.Execute();
-            Executed.Add(m_desc.From + ":" + m_desc.HumanIndex + ":" + m_desc.Action + ":" + m_desc.Value);
-        }
-    }
+    using Assert = Xunit.Assert;
 
     public class TestGame : NetworkConnection.INetworkAdapter, MasterServerClient.IAdapter
     {
         private int m_nextId = 2;
 
+        public float MaxDelay = 30f;
+        public float PingTime = 3f;
+
         public int GenNewId() { return m_nextId++; }
-        public float GetMaxDelayForPlayer(int playerId) { return 30f; }
-        public float GetTimeToPing() { return 3f; }
+        public float GetMaxDelayForPlayer(int playerId) { return MaxDelay; }
+        public float GetTimeToPing() { return PingTime; }
         public int GetPlayersCount() { return 1; }
         public int GetPlayersLimit() { return 4; }
         public int GetCurrentGameType() { return 2; }
@@ -45,7 +33,7 @@ namespace Tests
         static MultiplayerTests()
         {
             CmdDesc.LoadDescs(new MultiplayerCommands());
-            CmdDesc.LoadHandlers(typeof(MultiplayerTests).Assembly);
+            CmdDesc.LoadHandlers(typeof(CmdLevelLoaded).Assembly);
         }
 
         private static void Pump(Func<bool> done, params NetworkConnection[] connections)
@@ -54,6 +42,8 @@ namespace Tests
             {
                 foreach (NetworkConnection connection in connections)
                 {
+                    // Each side runs its handlers as the process it stands for.
+                    CmdDesc.NetworkChecker = connection;
                     connection.Tick(0.01f);
                 }
                 Thread.Sleep(5);
@@ -69,9 +59,9 @@ namespace Tests
             }
         }
 
-        private static SocketNetworkConnection NewConnection()
+        private static SocketNetworkConnection NewConnection(TestGame game = null)
         {
-            SocketNetworkConnection connection = new SocketNetworkConnection(new TestGame());
+            SocketNetworkConnection connection = new SocketNetworkConnection(game ?? new TestGame());
             connection.Init();
             connection.EventCmdReceived += cmd => cmd.Handle();
             return connection;
@@ -94,19 +84,64 @@ namespace Tests
                 Assert.Equal(joined, client.LocalId);
                 Assert.Equal(host.LocalId, client.ServerId);
 
-                TestSetStateHandler.Executed.Clear();
-                CmdSetStateDesc desc = CmdDesc.Get<CmdSetStateDesc>();
-                desc.HumanIndex = 1;
-                desc.Action = 5;
-                desc.Value = 0.5f;
-                client.Send(desc);
-                desc.Action = 99;
-                host.Send(desc, joined);
-                desc.Action = 7;
-                host.Send(desc, joined);
-                Pump(() => TestSetStateHandler.Executed.Count >= 2, host, client);
+                List<string> loaded = new List<string>();
+                Action<CmdLevelLoadedDesc> onLoaded = cmd => loaded.Add(cmd.From + ":" + cmd.PlayerId);
+                CmdLevelLoaded.EventExecute += onLoaded;
+                try
+                {
+                    CmdLevelLoadedDesc desc = CmdDesc.Get<CmdLevelLoadedDesc>();
+                    desc.PlayerId = 77;
+                    client.Send(desc);
+                    // Only a host takes a level-loaded report: the client's handler refuses it.
+                    desc.PlayerId = 88;
+                    host.Send(desc, joined);
+                    desc.PlayerId = 99;
+                    client.Send(desc);
+                    Pump(() => loaded.Count >= 2, host, client);
+                }
+                finally
+                {
+                    CmdLevelLoaded.EventExecute -= onLoaded;
+                }
 
-                Assert.Equal(new[] { joined + ":1:5:0.5", host.LocalId + ":1:7:0.5" }, TestSetStateHandler.Executed);
+                Assert.Equal(new[] { joined + ":77", joined + ":99" }, loaded);
+            }
+            finally
+            {
+                client.DeInit();
+                host.DeInit();
+            }
+        }
+
+        [Fact]
+        public void HostDropsASilentClientUnlessItMayWaitLong()
+        {
+            TestGame game = new TestGame { MaxDelay = 0.2f, PingTime = 0f };
+            SocketNetworkConnection host = NewConnection(game);
+            SocketNetworkConnection client = NewConnection(new TestGame());
+            List<int> left = new List<int>();
+            host.EventPlayerDisconnected += id => left.Add(id);
+            try
+            {
+                host.StartHost(new HostInfo());
+                client.Connect("127.0.0.1", host.ListenPort, false);
+                Pump(() => client.IsValid() && host.ConnectedPlayers == 1, host, client);
+                int id = client.LocalId;
+
+                host.DelayController.NeedPlayerWaitLong(id, 100f);
+                for (int i = 0; i < 40; ++i)
+                {
+                    host.Tick(0.01f);
+                }
+                Assert.Empty(left);
+                Assert.True(host.DelayController.GetPlayerDelayIn(id) >= 0.39f);
+
+                host.DelayController.ResetPlayerWaitLong(id);
+                host.Tick(0.01f);
+                Pump(() => !client.IsValid(), client);
+
+                Assert.Equal(new[] { id }, left);
+                Assert.False(client.IsValid());
             }
             finally
             {
@@ -168,8 +203,8 @@ namespace Tests
             desc.PlayersRespawnData.Clear();
             RespawnData knocked = new RespawnData { m_playerId = 2, m_currentHealth = 40f, m_targetCharacterId = 3, m_activeActions = new List<byte> { 4, 9 } };
             knocked.m_needApplyLastRecievedPunch = true;
-            knocked.m_lastRecievedPunch = new PunchInfo { DamageDone = 12f, Type = 7, Valid = true, EnemyIndex = 1, WeaponUID = 42 };
-            knocked.m_lastRecievedPunch.EnemiesIndices.Add(1);
+            knocked.m_lastRecievedPunch = new PunchInfo { DamageDone = 12f, PunchType = 7, Valid = true, EnemyIndex = 1, WeaponUID = 42 };
+            knocked.m_lastRecievedPunch.EnemyIndexes.Add(1);
             desc.PlayersRespawnData.Add(knocked);
             desc.PlayersRespawnData.Add(new RespawnData { m_playerId = 3, m_firstWeaponID = 11, m_targetCharacterId = -1 });
             desc.WeaponsInfo.Clear();
@@ -186,8 +221,9 @@ namespace Tests
             RespawnData first = read.PlayersRespawnData[0];
             Assert.True(first.m_needApplyLastRecievedPunch);
             Assert.Equal(12f, first.m_lastRecievedPunch.DamageDone);
-            Assert.Equal(42, first.m_lastRecievedPunch.WeaponUID);
-            Assert.Equal(new[] { 1 }, first.m_lastRecievedPunch.EnemiesIndices);
+            Assert.Equal(42u, first.m_lastRecievedPunch.WeaponUID);
+            Assert.Equal(0xFFFF, first.m_lastRecievedPunch.TrapIndex);
+            Assert.Equal(new byte[] { 1 }, first.m_lastRecievedPunch.EnemyIndexes);
             Assert.Equal(new byte[] { 4, 9 }, first.m_activeActions);
             Assert.Null(read.PlayersRespawnData[1].m_lastRecievedPunch);
             Assert.Equal(11, read.PlayersRespawnData[1].m_firstWeaponID);

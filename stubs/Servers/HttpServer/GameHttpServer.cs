@@ -440,8 +440,9 @@ namespace Servers.Http
             string modeType = request.Field("mode_type");
             List<GameHttpStore.TimelineRecord> records = m_store.Records(modeType).ToList();
 
-            Dictionary<int, int> bestShot = records.GroupBy(r => r.m_playerId).ToDictionary(g => g.Key, g => g.Max(r => r.m_bestScore));
-            Dictionary<int, int> marathon = records.GroupBy(r => r.m_playerId).ToDictionary(g => g.Key, g => g.Sum(r => r.m_bestScore));
+            // Best shot: the sum of the best score of each arena; marathon: the sum of the current scores.
+            Dictionary<int, int> bestShot = records.GroupBy(r => r.m_playerId).ToDictionary(g => g.Key, g => g.Sum(r => Math.Max(r.m_bestScore, 0)));
+            Dictionary<int, int> marathon = records.GroupBy(r => r.m_playerId).ToDictionary(g => g.Key, g => g.Sum(r => r.m_score));
 
             JObject columns = new JObject();
             columns["bestshot"] = Columns(bestShot, asking);
@@ -497,6 +498,7 @@ namespace Servers.Http
                 answer[prefix + "_score"] = record == null ? 0 : record.m_score;
                 answer[prefix + "_cp"] = record == null ? 0 : record.m_checkPoint;
             }
+            answer["marathon"] = player.m_records.Where(r => r.m_modeType == modeType).Sum(r => r.m_score);
             // Champions of past seasons: the stand-in starts at its first season.
             foreach (string key in new[] { "wmch", "wbch", "rmch", "rbch", "wch" })
             {
@@ -942,13 +944,17 @@ namespace Servers.Http
 
         private JObject CrashLog(GameHttpRequest request)
         {
-            JObject error;
-            GameHttpStore.Player player = Player(request, out error);
-            if (player == null)
+            if (request.DataEncrypted)
             {
-                return error;
+                return Error(ErrorCodes.DecryptingError, "The data is encrypted for a key this server does not hold");
             }
-            player.m_crashLogs.Add(request.Field("message") ?? string.Empty);
+            string message = request.Field("message");
+            if (string.IsNullOrEmpty(message))
+            {
+                return Error(ErrorCodes.MissingField, "message");
+            }
+            // A crash may come before the player is known (uid -1), so reports are kept apart.
+            m_store.CrashLogs.Add(message);
             return Ok();
         }
 
