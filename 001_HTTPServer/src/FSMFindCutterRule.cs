@@ -6,7 +6,7 @@ using System.Diagnostics;
 /// <summary>
 /// Правило обнаружения цели/пилы
 /// </summary>
-[Serializable]
+[SerializeField]
 public class FSMFindCutterRule : FSMRule
 {
     public FSMFindCutterRule(string name) : base(name)
