@@ -40,12 +40,12 @@ public class FSMDodgeState : FSMState
         // type picks a side 50/50.
         switch (m_params.m_punchType)
         {
-            case PunchType.LeftBody:
-            case PunchType.LeftHead:
+            case PunchType.MIDDLE_LEFT:
+            case PunchType.UP_LEFT:
                 GetCallback().GetController().DodgeLeft();
                 break;
-            case PunchType.RightBody:
-            case PunchType.RightHead:
+            case PunchType.MIDDLE_RIGHT:
+            case PunchType.UP_RIGHT:
                 GetCallback().GetController().DodgeRight();
                 break;
             default:

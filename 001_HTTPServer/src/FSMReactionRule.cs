@@ -12,7 +12,7 @@ public class FSMReaction
     /// <summary>
     /// Last punch
     /// </summary>
-    public PunchType m_punchType = PunchType.Default;
+    public PunchType m_punchType = PunchType.None;
 
     /// <summary>
     /// Attack time
@@ -229,7 +229,7 @@ public class FSMReactionRule : FSMRule
             }
             else
             {
-                m_params.m_punchType = PunchType.Default;
+                m_params.m_punchType = PunchType.None;
                 m_params.m_attackTime = -1.0f;
             }
         }
