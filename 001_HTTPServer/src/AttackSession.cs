@@ -71,24 +71,24 @@ public class AttackSession : BaseSession
     {
         Weapon.Type weaponType = punchInfo.m_weapon.GetWeaponType();
         int damageDone = (int)punchInfo.m_damageDone;
-        m_statistics[StGoodFighting.Key.st_damage] = m_statistics[StGoodFighting.Key.st_damage] + damageDone;
+        m_statistics[StGoodFighting.Key.st_dmg_all] = m_statistics[StGoodFighting.Key.st_dmg_all] + damageDone;
 
         switch (weaponType)
         {
             case Weapon.Type.Sword:
-                m_statistics[StGoodFighting.Key.st_damage_sword] = m_statistics[StGoodFighting.Key.st_damage_sword] + damageDone; 
+                m_statistics[StGoodFighting.Key.st_dmg_sword] = m_statistics[StGoodFighting.Key.st_dmg_sword] + damageDone; 
                 break ;
             case Weapon.Type.Mace:
-                m_statistics[StGoodFighting.Key.st_damage_mace] = m_statistics[StGoodFighting.Key.st_damage_mace] + damageDone; 
+                m_statistics[StGoodFighting.Key.st_dmg_mace] = m_statistics[StGoodFighting.Key.st_dmg_mace] + damageDone; 
                 break ;
             case Weapon.Type.Spear:
-                m_statistics[StGoodFighting.Key.st_damage_spear] = m_statistics[StGoodFighting.Key.st_damage_spear] + damageDone; 
+                m_statistics[StGoodFighting.Key.st_dmg_spear] = m_statistics[StGoodFighting.Key.st_dmg_spear] + damageDone; 
                 break ;
             case Weapon.Type.Shield:
-                m_statistics[StGoodFighting.Key.st_damage_shield] = m_statistics[StGoodFighting.Key.st_damage_shield] + damageDone;
+                m_statistics[StGoodFighting.Key.st_dmg_shield] = m_statistics[StGoodFighting.Key.st_dmg_shield] + damageDone;
                 break;
             case Weapon.Type.Handfight:
-                m_statistics[StGoodFighting.Key.st_damage_handfight] = m_statistics[StGoodFighting.Key.st_damage_handfight] + damageDone; 
+                m_statistics[StGoodFighting.Key.st_dmg_hand] = m_statistics[StGoodFighting.Key.st_dmg_hand] + damageDone; 
                 break ;
         }
 
@@ -105,17 +105,17 @@ public class AttackSession : BaseSession
     private void Damaged(Punchable.PunchInfo punchInfo)
     {
         int damageDone = (int)punchInfo.m_damageDone;
-        m_statistics[StBadFighting.Key.st_damaged] = m_statistics[StBadFighting.Key.st_damaged] + damageDone;
+        m_statistics[StBadFighting.Key.st_received_damage] = m_statistics[StBadFighting.Key.st_received_damage] + damageDone;
     }
 
     private void Stun(Character target)
     {
-        m_statistics[StGoodFighting.Key.st_stun] = m_statistics[StGoodFighting.Key.st_stun] + 1;
+        m_statistics[StGoodFighting.Key.st_stun_total] = m_statistics[StGoodFighting.Key.st_stun_total] + 1;
         switch (target.GetCharacterType())
         {
             case Character.Type.MP_Standard:
             case Character.Type.AI_Standard:
-                m_statistics[StGoodFighting.Key.st_stun_standard] = m_statistics[StGoodFighting.Key.st_stun_standard] + 1;
+                m_statistics[StGoodFighting.Key.st_stun_standart] = m_statistics[StGoodFighting.Key.st_stun_standart] + 1;
                 break;
             case Character.Type.AI_Thin:
                 m_statistics[StGoodFighting.Key.st_stun_thin] = m_statistics[StGoodFighting.Key.st_stun_thin] + 1;
@@ -142,13 +142,13 @@ public class AttackSession : BaseSession
     {
         if (stunned)
         {
-            m_statistics[StBadFighting.Key.st_stunned] = m_statistics[StBadFighting.Key.st_stunned] + 1;
+            m_statistics[StBadFighting.Key.st_stun_normal] = m_statistics[StBadFighting.Key.st_stun_normal] + 1;
             // Stars are random, 5 to 9, since Random.Range with ints excludes the upper bound.
             m_statistics[StBadFighting.Key.st_stun_stars] = m_statistics[StBadFighting.Key.st_stun_stars] + Random.Range(5, 10);
         }
         else
         {
-            m_statistics[StBadFighting.Key.st_hitedSpecial] = m_statistics[StBadFighting.Key.st_hitedSpecial] + 1;
+            m_statistics[StBadFighting.Key.st_flight_distance] = m_statistics[StBadFighting.Key.st_flight_distance] + 1;
         }
 
         m_listener.CallMethod(listener => listener.OnSpecialHited(GetCount(StBadFighting.Key.st_flight_distance), GetCount(StBadFighting.Key.st_stun_stars)));
@@ -176,7 +176,7 @@ public class AttackSession : BaseSession
             {
                 if (Time.time > m_lastSuperComboTime + m_minTimeBetwenSuperCombo)
                 {
-                    m_statistics[StChain.Key.st_combo_30] = m_statistics[StChain.Key.st_combo_30] + 1;
+                    m_statistics[StChain.Key.st_max_master_combo4_chain] = m_statistics[StChain.Key.st_max_master_combo4_chain] + 1;
                     m_lastSuperComboTime = Time.time;
                     m_listener.CallMethod(listener => listener.OnCombo(4));
                 }
@@ -189,7 +189,7 @@ public class AttackSession : BaseSession
             {
                 if (Time.time > m_lastSuperComboTime + m_minTimeBetwenSuperCombo)
                 {
-                    m_statistics[StChain.Key.st_combo_50] = m_statistics[StChain.Key.st_combo_50] + 1;
+                    m_statistics[StChain.Key.st_max_master_combo6_chain] = m_statistics[StChain.Key.st_max_master_combo6_chain] + 1;
                     m_lastSuperComboTime = Time.time;
                     m_listener.CallMethod(listener => listener.OnCombo(6));
                 }
@@ -202,7 +202,7 @@ public class AttackSession : BaseSession
             {
                 if (Time.time > m_lastSuperComboTime + m_minTimeBetwenSuperCombo)
                 {
-                    m_statistics[StChain.Key.st_combo_90] = m_statistics[StChain.Key.st_combo_90] + 1;
+                    m_statistics[StChain.Key.st_max_grand_master_combo_chain] = m_statistics[StChain.Key.st_max_grand_master_combo_chain] + 1;
 
                     m_lastSuperComboTime = Time.time;
                     m_listener.CallMethod(listener => listener.OnCombo(9));
@@ -213,17 +213,17 @@ public class AttackSession : BaseSession
 
     private void Super()
     {
-        m_statistics[StGoodFighting.Key.st_super_hit] = m_statistics[StGoodFighting.Key.st_super_hit] + 1;
+        m_statistics[StGoodFighting.Key.st_super_punch] = m_statistics[StGoodFighting.Key.st_super_punch] + 1;
     }
 
     private void Special()
     {
-        m_statistics[StGoodFighting.Key.st_special] = m_statistics[StGoodFighting.Key.st_special] + 1;
+        m_statistics[StGoodFighting.Key.st_unique_punch] = m_statistics[StGoodFighting.Key.st_unique_punch] + 1;
     }
 
     private void Dodge(Character attaker)
     {
-        m_statistics[StGoodFighting.Key.st_dodges] = m_statistics[StGoodFighting.Key.st_dodges] + 1;
+        m_statistics[StGoodFighting.Key.st_evasion] = m_statistics[StGoodFighting.Key.st_evasion] + 1;
 
         if (attaker.IsLion())
         {
@@ -253,7 +253,7 @@ public class AttackSession : BaseSession
     //Public method
     public void OnBlocked(Character current, Character target, Punchable.PunchInfo sendPunchInfo)
     {
-        m_statistics[StGoodFighting.Key.st_sucess_blocks] = m_statistics[StGoodFighting.Key.st_sucess_blocks] + 1;
+        m_statistics[StGoodFighting.Key.st_shield_block] = m_statistics[StGoodFighting.Key.st_shield_block] + 1;
     }
 
     public void OnDeadCharacterPunche(Character current, Character target, Punchable.PunchInfo punchInfo)
@@ -290,7 +290,7 @@ public class AttackSession : BaseSession
 
         // A super-hit kill counts only if every hit on that target was a super hit.
         if (target.GetHealth().IsDead() && m_superPunched.Contains(target))
-            m_statistics[StGoodFighting.Key.st_super_hit_kill] = m_statistics[StGoodFighting.Key.st_super_hit_kill] + 1;
+            m_statistics[StGoodFighting.Key.st_kill_with_only_super] = m_statistics[StGoodFighting.Key.st_kill_with_only_super] + 1;
 
         // Each punch that finds the target dead raises the streak; punches on already-dead bodies
         // go through OnDeadCharacterPunche and do not.

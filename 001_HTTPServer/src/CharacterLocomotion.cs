@@ -240,7 +240,7 @@ public abstract class CharacterLocomotion : MonoBehaviour
     /// </summary>
     public virtual void         DeInit()
     {
-        GetAssetBundle().EventLoad -= OnAssetBundleLoad;
+        this.GetAssetBundle().EventLoad -= OnAssetBundleLoad;
         m_animStatesForUnload.Clear();
         if(m_modeControllers != null)
             foreach(CharacterModeController controller in m_modeControllers)
@@ -251,8 +251,8 @@ public abstract class CharacterLocomotion : MonoBehaviour
             task.DeInit();
         UnloadAnimStates(true, true);
         m_dispather.DeInit();
-        if(GetAssetBundle().IsLoaded())
-            GetAssetBundle().DecRefCount();
+        if(this.GetAssetBundle().IsLoaded())
+            this.GetAssetBundle().DecRefCount();
     }
 
     /// <summary>
@@ -289,11 +289,11 @@ public abstract class CharacterLocomotion : MonoBehaviour
         // already loaded, that happens right away; otherwise a load is started only if none is in
         // progress.
         SingletonManual<CharacterManager>.Instance.IncStreamedCharacters();
-        GetAssetBundle().EventLoad += OnAssetBundleLoad;
-        if(GetAssetBundle().IsLoaded())
-            OnAssetBundleLoad(GetAssetBundle());
-        else if(GetAssetBundle().IsLoading() == false)
-            GetAssetBundle().LoadAsync();
+        this.GetAssetBundle().EventLoad += OnAssetBundleLoad;
+        if(this.GetAssetBundle().IsLoaded())
+            OnAssetBundleLoad(this.GetAssetBundle());
+        else if(this.GetAssetBundle().IsLoading() == false)
+            this.GetAssetBundle().LoadAsync();
     }
 
     public bool                 IsPenetrateTask()
@@ -345,9 +345,9 @@ public abstract class CharacterLocomotion : MonoBehaviour
     /// </summary>
     private void                OnAssetBundleLoad(StreamAssetBundle assetBundle)
     {
-        GetAssetBundle().EventLoad -= OnAssetBundleLoad;
-        if(GetAssetBundle().IsLoaded())
-            GetAssetBundle().IncRefCount();
+        this.GetAssetBundle().EventLoad -= OnAssetBundleLoad;
+        if(this.GetAssetBundle().IsLoaded())
+            this.GetAssetBundle().IncRefCount();
 
         CreateModeControllers();
         m_activeMode = 0;

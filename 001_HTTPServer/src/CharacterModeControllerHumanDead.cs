@@ -238,7 +238,7 @@ public class CharacterModeControllerHumanDead : CharacterModeControllerHuman
             punchType = PunchType.Lion;
 
         m_deadTasksID = m_ls.m_punchToHitInfo.GetDeadTaskId(punchType);
-        if (GetCharacter().StateIsTrap() && GetCharacter().GetLastTrap().GetTrapType() == global::Trap.Type.Trap)
+        if (GetCharacter().StateIsTrap() && GetCharacter().GetLastTrap().GetTrapType() == global::Trap.Type.HandsOfFate)
         {
             m_deadTasksID = m_ls.m_idTrapHandsDead;
         }

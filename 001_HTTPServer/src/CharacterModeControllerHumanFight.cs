@@ -407,7 +407,7 @@ public class CharacterModeControllerHumanFight : CharacterModeControllerHuman
 
 		CharacterComboController.Cursor curComboCursor = m_comboController.GoToNextAction(force);
 		
-		GetCharacter().GetStamina().DecreaseStamina(curComboCursor.m_action.m_stamina);
+		GetCharacter().GetStamina().DecreaseStamina(curComboCursor.m_action.m_stamina, false);
 
 		int cnt = curComboCursor.m_input.m_tasks.Count;
 		// One of the input's tasks is chosen at random. A pending trap start point takes priority
@@ -676,10 +676,10 @@ public class CharacterModeControllerHumanFight : CharacterModeControllerHuman
 			{
 				if (m_tromping == -1)
 				{
-					m_tasks[m_idTrompLeft].StopBlending();
+					m_tasks[m_idTrompLeft].StopBlending(0.2f);
 				}
 
-				m_tasks[m_idTrompRight].StartBlending(m_trompPower);
+				m_tasks[m_idTrompRight].StartBlending(m_trompPower, 0.3f);
 				m_tromping = 1;
 			}
 		}
@@ -689,10 +689,10 @@ public class CharacterModeControllerHumanFight : CharacterModeControllerHuman
 			{
 				if (m_tromping == 1)
 				{
-					m_tasks[m_idTrompRight].StopBlending();
+					m_tasks[m_idTrompRight].StopBlending(0.2f);
 				}
 
-				m_tasks[m_idTrompLeft].StartBlending(m_trompPower);
+				m_tasks[m_idTrompLeft].StartBlending(m_trompPower, 0.3f);
 				m_tromping = -1;
 			}
 		}
@@ -700,8 +700,8 @@ public class CharacterModeControllerHumanFight : CharacterModeControllerHuman
 		{
 			if (m_tromping != 0)
 			{
-				m_tasks[m_idTrompLeft].StopBlending();
-				m_tasks[m_idTrompRight].StopBlending();
+				m_tasks[m_idTrompLeft].StopBlending(0.2f);
+				m_tasks[m_idTrompRight].StopBlending(0.2f);
 				m_tromping = 0;
 			}
 		}
@@ -778,7 +778,7 @@ public class CharacterModeControllerHumanFight : CharacterModeControllerHuman
 
 				if (supAtts.m_stamina > 0.0f)
 				{
-					GetCharacter().GetStamina().DecreaseStamina(supAtts.m_stamina);
+					GetCharacter().GetStamina().DecreaseStamina(supAtts.m_stamina, true);
 				}
 
 				m_tasks[aTaskId].SetCurrentTime(0.0f);

@@ -177,7 +177,7 @@ public class CharacterModeControllerSpiculusQTE : CharacterModeControllerSpiculu
 		GetCharacter().GetLocomotion().SetApplyStrelaToCapsule(true);
 		GetCharacter().GetQTEHuman().EventCharacterPunched -= OnCharacterPunched;
 		GetCharacter().GetQTEHuman().GetLocomotion().SetApplyStrelaToCapsule(true);
-		GetCharacter().GetQTEHuman().GetDetachController().CollisionOn(GetCharacter(), GetCharacter().GetQTEHuman() );
+		GetCharacter().GetQTEHuman().GetDetachController().CollisionOn(GetCharacter(), GetCharacter().GetQTEHuman(), 0f );
 		GetCharacter().GetQTEHuman().SetQTESpiculus(null);
 		GetCharacter().SetQTEHuman(null);
 		

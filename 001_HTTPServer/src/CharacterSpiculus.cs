@@ -152,10 +152,10 @@ public class CharacterSpiculus : Character
 
 		m_sounds.Init(this);
 
-		m_handfight = SingletonManual<WeaponManager>.Instance.CreateWeapon("Prefabs/Weapons/Bosses/SpiculusHandfight") as WeaponHandfightSpiculus;
+		m_handfight = SingletonManual<WeaponManager>.Instance.CreateWeapon("Prefabs/Weapons/Bosses/SpiculusHandfight", Weapon.SourceType.Native) as WeaponHandfightSpiculus;
 		m_handfight.Attach(this);
 
-		m_leftHand = SingletonManual<WeaponManager>.Instance.CreateWeapon("Prefabs/Weapons/Bosses/SpiculusSpear");
+		m_leftHand = SingletonManual<WeaponManager>.Instance.CreateWeapon("Prefabs/Weapons/Bosses/SpiculusSpear", Weapon.SourceType.Native);
 		m_leftHand.Attach(this);
 
 		// m_armingType starts as Number, so this first call always switches the combo mode and

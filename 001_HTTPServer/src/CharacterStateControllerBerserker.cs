@@ -141,7 +141,7 @@ public class CharacterStateControllerBerserker : CharacterStateController
 		SetState(Action.AttackCombo1, Input.GetKeyDown(KeyCode.L));
 		SetState(Action.AttackCombo2, Input.GetKeyDown(KeyCode.Semicolon));
 		SetState(Action.Block, Input.GetKey(KeyCode.B));
-		if (Input.GetKeyDown(KeyCode.M) && GetCharacter().GetArmingType() == CharacterHuman.ArmingType.OneHanded)
+		if (Input.GetKeyDown(KeyCode.M) && GetCharacter().GetArmingType() == CharacterBerserker.ArmingType.Axe)
 		{
 			GetCharacter().DetachWeapon(GetCharacter().GetWeaponRight());
 		}

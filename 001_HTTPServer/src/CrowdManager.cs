@@ -418,7 +418,7 @@ public class CrowdManager : SingletonManual<CrowdManager>, ICrowdManager, FSMCal
     // Negative time only accumulates while the active crowd state is LoseCrowd. A listener
     // notification fires each time the floored total crosses a whole second, so a long frame that
     // jumps 1.9 -> 3.1 still fires only once.
-    if (((FSMCrowdMoodState) m_crowdFSM.GetActive()).GetStateType() == CrowdState.CrowdStateType.LoseCrowd)
+    if (((FSMCrowdMoodState) m_crowdFSM.GetActive()).GetStateType() == FSMCrowdMoodState.StateType.Negotive)
     {
       // The value is floored before adding the frame time so the crossing can be detected. For
       // example, 2.7 + 0.4 = 3.1 floors to 3, which differs from 2, so the listeners are called.

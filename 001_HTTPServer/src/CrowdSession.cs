@@ -36,13 +36,13 @@ public class CrowdSession : BaseSession, ICrowdListener
         }
         if (secondLevel)
         {
-            m_statistics[StCrowd.Key.st_kill_leftkey] += 1;
+            m_statistics[StCrowd.Key.st_glory_level2] += 1;
             m_statistics[StCrowd.Key.st_food] += UnityEngine.Random.Range(6, 10);
             m_statistics[StCrowd.Key.st_cash] += UnityEngine.Random.Range(20, 60);
         }
         // Points are counted even when neither level is reached, but listeners hear only when one
         // is.
-        m_statistics[StCrowd.Key.st_glorypoints] += points;
+        m_statistics[StCrowd.Key.st_glory_points] += points;
 
         if (firstLevel || secondLevel)
         {
@@ -55,7 +55,7 @@ public class CrowdSession : BaseSession, ICrowdListener
 
     private void AwardDropped()
     {
-        ++m_statistics[StCrowd.Key.st_awards_dropped];
+        ++m_statistics[StCrowd.Key.st_gifts_crowd];
     }
 
     private void NegotiveCrowd()

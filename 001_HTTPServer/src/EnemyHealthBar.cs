@@ -126,7 +126,7 @@ public class EnemyHealthBar : HealthBar
             if (SingletonGameObject<GameManager>.Instance.IsMPRealTimeMode())
             {
                 if (MultiPlayerManager.Instance.GetGameMode().IsPvP() && 
-                    MultiPlayerManager.Instance.GetGameType ()==LORROTEC.MultiplayerCommands.GameType.PROMODE)
+                    MultiPlayerManager.Instance.GetGameType ()==MultiPlayerManager.GameType.Ranked)
                 {
                     LORROTEC.MultiplayerCommands.PlayerInfo playerInfo = 
                         MultiPlayerManager.Instance.GetCurSession().GetPlayerInfo (ch as CharacterHuman);

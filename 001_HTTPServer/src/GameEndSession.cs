@@ -61,7 +61,7 @@ public class GameEndSession : BaseSession
 
     private void Victory()
     {
-        ++m_statistics[StGeneral.Key.st_vict_win];
+        ++m_statistics[StGeneral.Key.st_vict_all];
 
         // These compare match-only counts, so a fighter with lifetime blocks still earns a
         // no-block win this match.
@@ -104,10 +104,10 @@ public class GameEndSession : BaseSession
         {
             if (StarCollector.Instance().IsAchievedAllStars())
             {
-                ++m_statistics[StGeneral.Key.st_vict_all_star];
+                ++m_statistics[StGeneral.Key.st_treble_stars_count];
             }
 
-            m_statistics[StGeneral.Key.st_collect_star] += StarCollector.Instance().GetNewStarsCount();
+            m_statistics[StGeneral.Key.st_stars_count] += StarCollector.Instance().GetNewStarsCount();
         }
 
     }
@@ -136,20 +136,20 @@ public class GameEndSession : BaseSession
     /// </summary>
     public void Defeat()
     {
-        ++m_statistics[StGeneral.Key.st_vict_lose];
+        ++m_statistics[StGeneral.Key.st_def_fighting];
         switch (m_gameOptions.GetGameType())
         {
             case GameOptions.GameType.Standart:
-                ++m_statistics[StGeneral.Key.st_vict_lose_solo];
+                ++m_statistics[StGeneral.Key.st_def_fighting_standart];
                 break;
             case GameOptions.GameType.StandartTime:
-                ++m_statistics[StGeneral.Key.st_vict_lose_solo_time];
+                ++m_statistics[StGeneral.Key.st_def_fighting_time];
                 break;
             case GameOptions.GameType.StoneCutter:
-                ++m_statistics[StGeneral.Key.st_vict_lose_stonecutter];
+                ++m_statistics[StGeneral.Key.st_def_stonecutter];
                 break;
             case GameOptions.GameType.StoneCutterTime:
-                ++m_statistics[StGeneral.Key.st_vict_lose_stonecutter_time];
+                ++m_statistics[StGeneral.Key.st_def_stonecutter_time];
                 break;
         }
     }

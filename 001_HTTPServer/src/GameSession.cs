@@ -309,13 +309,13 @@ public class GameSession
         {
             GameEndSession gameEndSession = m_sessions.Find(c => c is GameEndSession) as GameEndSession;
             gameEndSession.EndGame(gameEndOptions);
-            m_statistics[StGeneral.Key.st_battles] = m_statistics[StGeneral.Key.st_battles] + 1;
+            m_statistics[StGeneral.Key.st_fight_all] = m_statistics[StGeneral.Key.st_fight_all] + 1;
             // Negative glory points are subtracted from this match's bonus before the merge, so
             // they reach the profile.
             m_statistics[StCrowd.Key.st_bonus_glory] = m_statistics[StCrowd.Key.st_bonus_glory] - SingletonManual<CrowdManager>.Instance.GetNegotiveGloryPoints();
         }
 
-        m_statistics[StGeneral.Key.st_general_time] = m_statistics[StGeneral.Key.st_general_time] + (int)(Time.time - m_startTime);
+        m_statistics[StGeneral.Key.st_game_time] = m_statistics[StGeneral.Key.st_game_time] + (int)(Time.time - m_startTime);
         // Merge must follow the updates above and precede OnEndGame, so listeners there see the
         // saved totals.
         SingletonGameObject<Profile>.Instance.GetStatistics().Merge(m_statistics);

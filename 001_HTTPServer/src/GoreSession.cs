@@ -61,19 +61,19 @@ public class GoreSession : BaseSession
         switch (target.GetCharacterType())
         {
             case Character.Type.AI_Standard:
-                ++m_statistics[StGoodFighting.Key.st_cut_standard];
+                ++m_statistics[StGoodFighting.Key.st_gore_standart];
                 ++m_statistics[StRealTime.Key.sc_cut_off_heads_standard];
                 break;
             case Character.Type.AI_Thin:
-                ++m_statistics[StGoodFighting.Key.st_cut_thin];
+                ++m_statistics[StGoodFighting.Key.st_gore_thin];
                 ++m_statistics[StRealTime.Key.sc_cut_off_heads_thin];
                 break;
             case Character.Type.AI_Fat:
-                ++m_statistics[StGoodFighting.Key.st_cut_fat];
+                ++m_statistics[StGoodFighting.Key.st_gore_fat];
                 ++m_statistics[StRealTime.Key.sc_cut_off_heads_fat];
                 break;
             case Character.Type.AI_Giant:
-                ++m_statistics[StGoodFighting.Key.st_cut_giant];
+                ++m_statistics[StGoodFighting.Key.st_gore_giant];
                 ++m_statistics[StRealTime.Key.sc_cut_off_heads_giant];
                 break;
 
@@ -81,7 +81,7 @@ public class GoreSession : BaseSession
             case Character.Type.AI_Boss_Kolhid:
             case Character.Type.AI_Boss_Berserker:
             case Character.Type.AI_Boss_Spiculus:
-                ++m_statistics[StGoodFighting.Key.st_cut_boss];
+                ++m_statistics[StGoodFighting.Key.st_gore_boss];
                 break;
             case Character.Type.MP_Standard:
             case Character.Type.Player_Standard:
@@ -105,15 +105,15 @@ public class GoreSession : BaseSession
                 {
                     ++m_statistics[StGoodFighting.Key.st_gore_foothold];
                 }
-                else if (character.GetLastTrap().GetTrapType() == Trap.Type.FireFlame)
+                else if (character.GetLastTrap().GetTrapType() == Trap.Type.Fireflame)
                 {
-                    ++m_statistics[StGoodFighting.Key.st_gore_trap_vortex];              
+                    ++m_statistics[StGoodFighting.Key.st_gore_handoffate];              
                 }
             }
             else if (character.StateIsTaskEndHandsOfFate())
             {
                 // Hands of Fate end state counts under the same vortex key as fire flame traps.
-                ++m_statistics[StGoodFighting.Key.st_gore_trap_vortex];    
+                ++m_statistics[StGoodFighting.Key.st_gore_handoffate];    
             }
         }
 

@@ -136,7 +136,7 @@ public class HealthIndicatorEffect
 		// the same mode checks, so the mode must not change between Init and DeInit.
 		if (SingletonGameObject<GameManager>.Instance.IsMPTimeShiftMode())
 		{
-			if (SingletonGameObject<TimeShiftManager>.Instance.GetGameMode() == TimeShiftManager.GameMode.Golf)
+			if (SingletonGameObject<TimeShiftManager>.Instance.GetGameMode() == TimeShiftManager.GameMode.Survival)
 			{
 				foreach (Cutter cutter in SingletonManual<CutterManager>.Instance.GetCutters())
 				{
@@ -188,7 +188,7 @@ public class HealthIndicatorEffect
 
 		if (SingletonGameObject<GameManager>.Instance.IsMPTimeShiftMode())
 		{
-			if (SingletonGameObject<TimeShiftManager>.Instance.GetGameMode() == TimeShiftManager.GameMode.Golf)
+			if (SingletonGameObject<TimeShiftManager>.Instance.GetGameMode() == TimeShiftManager.GameMode.Survival)
 			{
 				foreach (Cutter cutter in SingletonManual<CutterManager>.Instance.GetCutters())
 				{

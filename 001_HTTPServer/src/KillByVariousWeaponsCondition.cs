@@ -73,7 +73,7 @@ public class KillByVariousWeaponsCondition : StarCondition
 			Weapon weapon = sendPunchInfo.m_weapon;
 			Weapon.Type type = sendPunchInfo.m_weapon.GetWeaponType();
 			
-			if (type != Weapon.Type.Nothing && !m_currentlyKilled.Contains(weapon))
+			if (type != Weapon.Type.Handfight && !m_currentlyKilled.Contains(weapon))
 			{
 				m_currentlyKilled.Add(sendPunchInfo.m_weapon);
 			}

@@ -173,7 +173,7 @@ public class KillSession : BaseSession, ICrowdListener, ICharacterTrapListener, 
 		{
 			case Character.Type.AI_Standard:
 			{
-				m_statistics[StGoodFighting.Key.st_kill_standard]++;
+				m_statistics[StGoodFighting.Key.st_kill_standart]++;
 				break;
 			}
 			case Character.Type.AI_Thin:
@@ -311,7 +311,7 @@ public class KillSession : BaseSession, ICrowdListener, ICharacterTrapListener, 
 			if (SingletonGameObject<Profile>.Instance.GetNamesAllAIHelmets().Contains(target.GetHelmetName()) && !helmets.Contains(target.GetHelmetName()))
 			{
 				helmets.Add(target.GetHelmetName());
-				m_statistics[StGeneral.Key.st_collect_helmets_from_cut_off_heads]++;
+				m_statistics[StGeneral.Key.st_different_heads_collected]++;
 			}
 		}
 		// Sent after every kill, so listeners always see totals that include this one.

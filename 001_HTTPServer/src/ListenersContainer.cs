@@ -38,4 +38,19 @@ public class ListenersContainer<T> where T : class
             }
         }
     }
+
+    /// <summary>
+    /// Calls method on each listener that is also a U (U is T or an interface beside it).
+    /// </summary>
+    public void CallMethod<U>(Action<U> method) where U : class
+    {
+        CallMethod(listener =>
+        {
+            U target = listener as U;
+            if (target != null)
+            {
+                method(target);
+            }
+        });
+    }
 }

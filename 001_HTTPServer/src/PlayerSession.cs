@@ -40,7 +40,7 @@ public class PlayerSession : BaseSession, ICharacterDiverseListener, IBuyManager
 
 	public void		OnCharacterDead(Character current, CharacterDeadInfo deadInfo)
 	{
-		m_statistics[StGeneral.Key.st_how_many_times_killed]++;
+		m_statistics[StGeneral.Key.st_death_count]++;
 	}
 
 	/// <summary>
@@ -53,13 +53,13 @@ public class PlayerSession : BaseSession, ICharacterDiverseListener, IBuyManager
 		if (current.GetWeaponLeft() && !m_usedDiffWeapons.Contains(current.GetWeaponLeft().GetName()) && m_allWeapons.Contains(current.GetWeaponLeft().GetName()))
 		{
 			m_usedDiffWeapons.Add(current.GetWeaponLeft().GetName());
-			m_statistics[StGeneral.Key.st_use_different_weapons]++;
+			m_statistics[StGeneral.Key.st_used_different_weapons]++;
 		}
 
 		if (current.GetWeaponRight() && !m_usedDiffWeapons.Contains(current.GetWeaponRight().GetName()) && m_allWeapons.Contains(current.GetWeaponRight().GetName()))
 		{
 			m_usedDiffWeapons.Add(current.GetWeaponRight().GetName());
-			m_statistics[StGeneral.Key.st_use_different_weapons]++;
+			m_statistics[StGeneral.Key.st_used_different_weapons]++;
 		}
 	}
 
@@ -92,7 +92,7 @@ public class PlayerSession : BaseSession, ICharacterDiverseListener, IBuyManager
 		if (item.m_group == ShopItem.Group.Potion)
 		{
 			ShopItemPotion potion = item as ShopItemPotion;
-			if (potion.GetPotionType() == Potion.PotionType.BluePotions)
+			if (potion.GetPotionType() == Potion.PotionType.GarlicPotion)
 			{
 				m_statistics[StInventory.Key.st_how_many_times_buy_blue_potion]++;
 			}

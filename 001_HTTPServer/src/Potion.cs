@@ -70,7 +70,7 @@ public class Potion : MonoBehaviour
             // Statistics are counted only outside the tutorial.
             if(!SingletonGameObject<GameManager>.Instance.IsTutorial())
             {
-                ++ SingletonGameObject<GameManager>.Instance.GetCurrentSession().GetStatistics()[StInventory.Key.GarlicPotions];
+                ++ SingletonGameObject<GameManager>.Instance.GetCurrentSession().GetStatistics()[StInventory.Key.st_potion_water];
             }
             return true;
         }
@@ -80,7 +80,7 @@ public class Potion : MonoBehaviour
             current.GetHealth().IncreaseHealth(current.GetHealth().GetMaxHealth(), false);
             if(!SingletonGameObject<GameManager>.Instance.IsTutorial())
             {
-                ++ SingletonGameObject<GameManager>.Instance.GetCurrentSession().GetStatistics()[StInventory.Key.SalviaPotions];
+                ++ SingletonGameObject<GameManager>.Instance.GetCurrentSession().GetStatistics()[StInventory.Key.st_potion_health];
             }
             return true;
         }

@@ -1,26 +1,8 @@
 using UnityEngine;
 using System;
 
-#if (MP_CLIENT || MP_SERVER) && !MP_AI_OFFLINE
-using Lidgren.Network;
-using GoogleAnalyticsV3;
-#endif
-
 #if MP_CLIENT || MP_SERVER
-using IG;
 using LORROTEC.MultiplayerCommands;
-using EventTimerNameSpace;
-#endif
-
-#if MP_SERVER && !MP_AI_OFFLINE
-using GSNSOptional;
-#endif
-
-#if MP_CLIENT && !MP_AI_OFFLINE
-using SM.MasterServer.Api;
-using ServerMasterProtocol.ClientService;
-using ServerMasterCommands.Share;
-using P31RestKit;
 #endif
 
 // An older copy of IRespawn; the fuller one, which every respawn class implements, is IRespawn.cs.

@@ -15,6 +15,10 @@ public class StCrowd
         st_booded_crowd,
         st_gifts_crowd,
         st_tears_of_joy, // счётчик слёз радости из 2к-замесов
+        st_food,
+        st_cash,
+        st_earthquake,
+        st_bonus_glory,
     }
 
     // prefix st_ so that keys do not conflict with keys of OTHER implementations of IStorable

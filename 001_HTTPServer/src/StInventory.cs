@@ -13,6 +13,9 @@ public class StInventory
         st_potion_water,
         st_potion_health,
         st_macler_items,
+        st_how_many_times_buy_in_shop,
+        st_how_many_times_buy_blue_potion,
+        st_how_many_times_buy_salvia_potion,
     }
 
     public enum WeaponKey

@@ -59,5 +59,10 @@ public class StRealTime
         // SC mp
         sc_region_champion,
         sc_world_champion,
+        // hits of the player's weapons by part
+        st_sword_hits_to_head,
+        st_sword_hits_to_body,
+        st_mace_hits_to_body,
+        st_spear_hits_to_body,
     }
 }

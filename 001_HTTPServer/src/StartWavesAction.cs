@@ -74,7 +74,7 @@ public class StartWavesAction : ScenrioAction
 		maxActiveWaveRivals = Math.Min(maxActiveWaveRivals, m_usedWavesAsset.GetWaves()[m_currentWaveNumber - 1].TotalRivalsCount);
 		maxActiveWaveRivals = Math.Min(maxActiveWaveRivals, m_respawnsGroup.RespawnPoints.FindAll(i => i.MultiPoint.IsAvalibleOnInit).Count);
 
-		var compType = IsSurvival ? BehaviourType.Enemy : BehaviourType.Completing;
+		var compType = IsSurvival ? BehaviourType.Survival : BehaviourType.Glory;
 		// Stops early when no free compatible point remains.
 		for (var i = 0; i < maxActiveWaveRivals; i++)
 		{
@@ -245,11 +245,11 @@ public class StartWavesAction : ScenrioAction
 		}
 
 		MultiRespawn.SpawnTypes allowedSpawnTypes = MultiRespawn.SpawnTypes.None;
-		foreach (var point in avalablePoints)
+		foreach (var freePoint in avalablePoints)
 		{
 			// Union of all free points' spawn types, so the wave only picks a type some point
 			// accepts.
-			allowedSpawnTypes |= point.MultiPoint.m_allowedSpawnTypes;
+			allowedSpawnTypes |= freePoint.MultiPoint.m_allowedSpawnTypes;
 		}
 
 		SurvivalCharacterAsset characterParams;
@@ -285,7 +285,7 @@ public class StartWavesAction : ScenrioAction
             return;
         }
 
-        var type = IsSurvival ? BehaviourType.Enemy: BehaviourType.Completing;
+        var type = IsSurvival ? BehaviourType.Survival: BehaviourType.Glory;
 		RespawnPoint point = TryGetRespawnPoint( type );
 		
 		if (point == null)

@@ -11,7 +11,7 @@ public static class StringExt
         return SingletonGameObject<TextManager>.Instance.GetText(key);
     }
 
-    public static string DeleteSuffix(string text, string suffix)
+    public static string DeleteSuffix(this string text, string suffix)
     {
         if (text != null && !string.IsNullOrEmpty(suffix) && text.EndsWith(suffix))
         {

@@ -36,47 +36,47 @@ public class TrapSession : BaseSession
             case Trap.Type.Foothold:
                 if (isPlayerKill)
                 {
-                    ++m_statistics[StTraps.Key.st_foothold_killed_civilians];
+                    ++m_statistics[StTraps.Key.st_kill_trap_foothold];
                     // The total of enemies killed by traps is raised together with the per-trap
                     // counter, so it equals their sum over all trap types.
-                    ++m_statistics[StTraps.Key.st_killed_enemies_trap];
-                    ++m_statistics[StRealTime.Key.st_killed_enemies_foothold];
+                    ++m_statistics[StTraps.Key.st_kill_trap_all];
+                    ++m_statistics[StRealTime.Key.sc_kills_trap_foothold];
 
                     Flurry.LogEvent("Kill with foothold");
                 }
                 else if (victimIsPlayer)
                 {
-                    ++m_statistics[StTraps.Key.st_foothold_killed];
+                    ++m_statistics[StTraps.Key.st_kill_player_trap_foothold];
                 }
                 break;
 
             case Trap.Type.Fireflame:
                 if (isPlayerKill)
                 {
-                    ++m_statistics[StTraps.Key.st_fireflame_killed_civilians];
-                    ++m_statistics[StTraps.Key.st_killed_enemies_trap];
-                    ++m_statistics[StRealTime.Key.st_killed_enemies_fireflame];
+                    ++m_statistics[StTraps.Key.st_kill_trap_fire_flame];
+                    ++m_statistics[StTraps.Key.st_kill_trap_all];
+                    ++m_statistics[StRealTime.Key.sc_kills_trap_fire_flame];
 
                     Flurry.LogEvent("Kill with fireFlame");
                 }
                 else if (victimIsPlayer)
                 {
-                    ++m_statistics[StTraps.Key.st_fireflame_killed];
+                    ++m_statistics[StTraps.Key.st_kill_player_trap_fire_flame];
                 }
                 break;
 
             case Trap.Type.Vortex:
                 if (isPlayerKill)
                 {
-                    ++m_statistics[StTraps.Key.st_vortex_killed_civilians];
-                    ++m_statistics[StTraps.Key.st_killed_enemies_trap];
-                    ++m_statistics[StRealTime.Key.st_killed_enemies_vortex];
+                    ++m_statistics[StTraps.Key.st_kill_trap_vortex];
+                    ++m_statistics[StTraps.Key.st_kill_trap_all];
+                    ++m_statistics[StRealTime.Key.sc_kills_trap_vortex];
 
                     Flurry.LogEvent("Kill with vortex");
                 }
                 else if (victimIsPlayer)
                 {
-                    ++m_statistics[StTraps.Key.st_vortex_killed];
+                    ++m_statistics[StTraps.Key.st_kill_player_trap_vortex];
                 }
                 break;
 
@@ -85,8 +85,8 @@ public class TrapSession : BaseSession
             case Trap.Type.HandsOfFate:
                 if (isPlayerKill)
                 {
-                    ++m_statistics[StTraps.Key.st_hands_of_fate_killed_civilians];
-                    ++m_statistics[StTraps.Key.st_killed_enemies_trap];
+                    ++m_statistics[StTraps.Key.st_kill_trap_hands_of_fate];
+                    ++m_statistics[StTraps.Key.st_kill_trap_all];
 
                     Flurry.LogEvent("Kill with handsOfFate");
                 }
@@ -95,9 +95,9 @@ public class TrapSession : BaseSession
             case Trap.Type.StakeOfVengence:
                 if (isPlayerKill)
                 {
-                    ++m_statistics[StTraps.Key.st_stake_of_vengence_killed_civilians];
-                    ++m_statistics[StTraps.Key.st_killed_enemies_trap];
-                    ++m_statistics[StRealTime.Key.st_killed_enemies_stake_of_vengence];
+                    ++m_statistics[StTraps.Key.st_kill_trap_stake_of_vengence];
+                    ++m_statistics[StTraps.Key.st_kill_trap_all];
+                    ++m_statistics[StRealTime.Key.sc_kills_trap_stake_of_vengence];
 
                     Flurry.LogEvent("Kill with stakeOfVengence");
                 }

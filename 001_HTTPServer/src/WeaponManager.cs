@@ -188,7 +188,7 @@ public class WeaponManager : SingletonManual<WeaponManager> {
 
         if (character)
         {
-            character.AttachWeapon(weapon, freeLeft: true, freeRight: true); 
+            character.AttachWeapon(weapon); 
         }
         else
         {

@@ -64,7 +64,7 @@ public class WeaponSession : BaseSession
 
     private void Bleeded()
     {
-        ++m_statistics[StBadFighting.Key.st_bleeded];
+        ++m_statistics[StBadFighting.Key.st_lost_blood];
     }
 
     private void StunEnemyMace(Character target)
@@ -88,7 +88,7 @@ public class WeaponSession : BaseSession
 
     private void MaceStuned()
     {
-        ++m_statistics[StBadFighting.Key.st_stuned];
+        ++m_statistics[StBadFighting.Key.st_stuned_mace];
     }
 
     private void Pentrate(Character target)
@@ -111,7 +111,7 @@ public class WeaponSession : BaseSession
 
     private void Penetrated()
     {
-        ++m_statistics[StBadFighting.Key.st_penetrated];
+        ++m_statistics[StBadFighting.Key.st_punch_block];
     }
 
     /// <summary>

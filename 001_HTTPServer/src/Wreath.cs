@@ -452,7 +452,7 @@ public class Wreath
         // Clicks are accepted only in Standard or Fight mode and while the player is in the
         // triumph state.
         CharacterModeControllerHuman.Type type = (CharacterModeControllerHuman.Type) locomotion.GetActiveMode();
-        if (type == CharacterModeControllerHuman.Type.Standard || type == CharacterModeControllerHuman.Type.Fight)
+        if (type == CharacterModeControllerHuman.Type.Normal || type == CharacterModeControllerHuman.Type.Fight)
         {
             if (GUI.Button(m_wreath.GetRect(), string.Empty, GUIStyle.none))
             {

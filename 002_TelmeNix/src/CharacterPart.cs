@@ -45,6 +45,14 @@ public static class CharacterPartExtensions
         return !((_this & flag) == CharacterPart.None);
     }
 
+    /// <summary>
+    /// True when every bit of part (a CharacterPart value as a byte) is set.
+    /// </summary>
+    public static bool Contains(this CharacterPart _this, byte part)
+    {
+        return ((byte)_this & part) == part;
+    }
+
     public static bool IsNone(this CharacterPart _this)
     {
         return _this == CharacterPart.None;

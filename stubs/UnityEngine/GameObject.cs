@@ -98,9 +98,44 @@ namespace UnityEngine
                 }
             }
             Component component = (Component)Activator.CreateInstance(componentType, true);
+            CreateSerializedFields(component, 0);
             AttachComponent(component);
             EngineLoop.OnComponentAdded(component);
             return component;
+        }
+
+        // As the engine's loader does: a null serialized field of a [Serializable] plain class gets a new object.
+        private static void CreateSerializedFields(object target, int depth)
+        {
+            if (depth > 7)
+            {
+                return;
+            }
+            for (Type t = target.GetType(); t != null && t != typeof(object); t = t.BaseType)
+            {
+                foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    Type ft = field.FieldType;
+                    if (field.IsInitOnly || (!field.IsPublic && !field.IsDefined(typeof(SerializeField), false)) || field.IsDefined(typeof(NonSerializedAttribute), false))
+                    {
+                        continue;
+                    }
+                    if (!ft.IsClass || ft.IsAbstract || ft.IsGenericType || ft == typeof(string) || typeof(Object).IsAssignableFrom(ft) || typeof(Delegate).IsAssignableFrom(ft))
+                    {
+                        continue;
+                    }
+                    if (!ft.IsDefined(typeof(SerializableAttribute), false) || ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+                    {
+                        continue;
+                    }
+                    if (field.GetValue(target) == null)
+                    {
+                        object value = Activator.CreateInstance(ft, true);
+                        field.SetValue(target, value);
+                        CreateSerializedFields(value, depth + 1);
+                    }
+                }
+            }
         }
 
         public Component AddComponent(string className)

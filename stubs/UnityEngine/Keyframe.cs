@@ -3,7 +3,7 @@ namespace UnityEngine
 {
     public struct Keyframe
     {
-        internal float time;
+        public float time;
 
         public float value { get; set; }
     }

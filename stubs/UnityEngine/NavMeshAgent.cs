@@ -18,6 +18,11 @@ namespace UnityEngine
             set { }
         }
 
+        public bool hasPath
+        {
+            get { return false; }
+        }
+
         public NavMeshPathStatus pathStatus { get; private set; }
 
         public bool SetDestination(Vector3 target)
