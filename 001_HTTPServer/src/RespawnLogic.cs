@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using LORROTEC.MultiplayerCommands;
 
 #if (MP_CLIENT || MP_SERVER) && !MP_AI_OFFLINE
 using Lidgren.Network;
@@ -468,7 +469,6 @@ public class MPRespawn : IRespawn
 		}
 	}
 
-#if MP_CLIENT || MP_SERVER
 	public void InitAI()
 	{
 		m_cameraAnimationAction.Init();
@@ -513,7 +513,6 @@ public class MPRespawn : IRespawn
         set;
     }
     public RespawnData RespawnData { get; set; }
-#endif
 
 	public ChangeStateAction MoveToPointAction
 	{
