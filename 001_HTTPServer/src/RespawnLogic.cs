@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using LORROTEC.MultiplayerCommands;
 
 #if MP_CLIENT || MP_SERVER
 using LORROTEC.MultiplayerCommands;
@@ -450,7 +451,6 @@ public class MPRespawn : IRespawn
 		}
 	}
 
-#if MP_CLIENT || MP_SERVER
 	public void InitAI()
 	{
 		m_cameraAnimationAction.Init();
@@ -495,7 +495,6 @@ public class MPRespawn : IRespawn
         set;
     }
     public RespawnData RespawnData { get; set; }
-#endif
 
 	public ChangeStateAction MoveToPointAction
 	{
