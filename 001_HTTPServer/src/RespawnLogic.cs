@@ -2,10 +2,6 @@ using UnityEngine;
 using System;
 using LORROTEC.MultiplayerCommands;
 
-#if MP_CLIENT || MP_SERVER
-using LORROTEC.MultiplayerCommands;
-#endif
-
 // An older copy of IRespawn; the fuller one, which every respawn class implements, is IRespawn.cs.
 #if false
 public interface IRespawn
