@@ -16,7 +16,7 @@ public class CutsceneTitleManager : SingletonGameObject<CutsceneTitleManager>
 	static CutsceneTitleManager()
 	{
 		// Titles belong to one cutscene scene, so the manager is not kept across scene loads.
-		sm_dontDestoyOnLoad = false;
+		IsDestroyOnLoad = true;
 	}
 
 	protected override void Init()

@@ -4,5 +4,11 @@ namespace UnityEngine
     public sealed class Font : Object
     {
         public Material material { get; set; }
+
+        // No glyph tables: every character counts as present.
+        public bool HasCharacter(char c)
+        {
+            return true;
+        }
     }
 }
