@@ -1018,7 +1018,7 @@ public class CurrentSettings : IStorable
 	{
 		// Mouse input uses the larger selection scale, and every other input type uses the
 		// keyboard scale.
-		if (SingletonGameObject<CursorController>.Instance.LastInputType == ControllerInput.InputType.Mouse)
+		if (SingletonGameObject<CursorController>.Instance.LastInputType == CursorController.InputType.MouseKeyboard)
 			return	m_selectionScale;
 		return m_selectionScaleKeyboard;
 	}

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using HTTPServer;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 [System.Serializable]

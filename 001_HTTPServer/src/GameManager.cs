@@ -1125,7 +1125,7 @@ public class GameManager : SingletonGameObject<GameManager>
     /// </summary>
     public void QuitApplication()
     {
-        Bunners.BunnersManager.Instance.OnPause(true);
+        BunnersManager.Instance.OnPause(true);
         SNManager.Instance.OnPause(true);
         Profile.Instance.SaveAll();
         Application.Quit();

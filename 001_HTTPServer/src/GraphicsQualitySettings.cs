@@ -19,7 +19,7 @@ public class GraphicsQualitySettings : IStorable
         public void Set(QualityManager.Quality q)
         { 
             // Any scene quality type other than High maps to the lower arena setting.
-            m_arenaQuality = (QualityManager.SceneQualityType.High == q.m_sceneQualityType) ? 0 : 1;
+            m_arenaQuality = (QualityManager.QualityType.High == q.m_sceneQualityType) ? 0 : 1;
 
             Predicate<QualityManager.AssetsQuality> aqo = (aq) =>
                 {

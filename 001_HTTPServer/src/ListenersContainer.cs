@@ -38,4 +38,19 @@ public class ListenersContainer<T> where T : class
             }
         }
     }
+
+    /// <summary>
+    /// The form with the listener type named: calls each listener that is a U.
+    /// </summary>
+    public void CallMethod<U>(Action<U> method) where U : class
+    {
+        CallMethod(delegate(T listener)
+        {
+            U typed = listener as U;
+            if (typed != null)
+            {
+                method(typed);
+            }
+        });
+    }
 }

@@ -18,19 +18,19 @@ public class MaterialsQuereHardSeting : MonoBehaviour
 	{
 		for (int i = 0; i < this.m_geometryMaterials.Length; i++)
 		{
-			Console.WriteLine("solid {0:d} {1:d}", i, this.m_geometryMaterials[i].renderQueue);
+			System.Console.WriteLine("solid {0:d} {1:d}", i, this.m_geometryMaterials[i].renderQueue);
 			if (this.m_changeQueue)
 			{
 				// Entry i drops by (count minus i) times 50; with 3 materials that is 150, 100 and
 				// 50. Shared materials keep the change for the session, and repeated Starts apply
 				// it again.
 				this.m_geometryMaterials[i].renderQueue -= (this.m_geometryMaterials.Length - i) * 50;
-				Console.WriteLine("solid {0:d} {1:d} new", i, this.m_geometryMaterials[i].renderQueue);
+				System.Console.WriteLine("solid {0:d} {1:d} new", i, this.m_geometryMaterials[i].renderQueue);
 			}
 		}
 		for (int j = 0; j < this.m_alphaMaterials.Length; j++)
 		{
-			Console.WriteLine("alpha {0:d} {1:d}", j, this.m_alphaMaterials[j].renderQueue);
+			System.Console.WriteLine("alpha {0:d} {1:d}", j, this.m_alphaMaterials[j].renderQueue);
 		}
 	}
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
+using HTTPServer;
 using Prime31;
 using System.Diagnostics;
 

@@ -27,7 +27,7 @@ public class SceneHelper : SingletonGameObject<SceneHelper>
 
     private List<ScheduledAction> m_actions = new List<ScheduledAction>();
 
-    public void ScheduleAction(Action action, float delay, ActionType type)
+    public void ScheduleAction(Action action, float delay, ActionType type = ActionType.Simple)
     {
         Add(action, delay, type, false);
     }

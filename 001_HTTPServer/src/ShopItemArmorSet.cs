@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Xml;
+using System.Linq;
 
 /// <summary>
 /// Shop entry for an armor with its helmet, both referenced by shop item id.
@@ -10,6 +11,9 @@ public class ShopItemArmorSet : ShopItem
     const string sm_paramDescription = "Description";
     const string sm_paramArmorItemID = "ArmorItemId";
     const string sm_paramHelmetItemID = "HelmetItemId";
+    const string sm_paramCheckPointID = "CheckPoint";
+
+    ArmorSet m_armorSet = null;
 
     public ShopItemArmorSet()
         : base(Group.ArmorSet)
@@ -17,11 +21,13 @@ public class ShopItemArmorSet : ShopItem
         Description = string.Empty;
         ArmorItemID = -1;
         HelmetItemID = -1;
+        CheckPoint = string.Empty;
     }
 
     public string Description { get; set; }
     public int ArmorItemID { get; set; }
     public int HelmetItemID { get; set; }
+    public string CheckPoint { get; set; }
 
     public override void LoadFromNode(XmlNode node)
     {
@@ -29,6 +35,7 @@ public class ShopItemArmorSet : ShopItem
         Description = XmlUtils.GetStringParam(node, sm_paramDescription);
         ArmorItemID = XmlUtils.GetIntParam(node, sm_paramArmorItemID);
         HelmetItemID = XmlUtils.GetIntParam(node, sm_paramHelmetItemID);
+        CheckPoint = XmlUtils.GetStringParam(node, sm_paramCheckPointID);
     }
 
     public override XmlNode GetXmlNode(XmlDocument doc)
@@ -37,6 +44,7 @@ public class ShopItemArmorSet : ShopItem
         XmlUtils.AppendChild(node, sm_paramDescription, Description);
         XmlUtils.AppendChild(node, sm_paramArmorItemID, ArmorItemID.ToString());
         XmlUtils.AppendChild(node, sm_paramHelmetItemID, HelmetItemID.ToString());
+        XmlUtils.AppendChild(node, sm_paramCheckPointID, CheckPoint);
         return node;
     }
 
@@ -49,6 +57,7 @@ public class ShopItemArmorSet : ShopItem
         file.Write(Description);
         file.Write((UInt16)ArmorItemID);
         file.Write((UInt16)HelmetItemID);
+        file.Write(CheckPoint);
     }
 
     public override void ReadFromBin(BinaryReader file)
@@ -61,6 +70,35 @@ public class ShopItemArmorSet : ShopItem
         HelmetItemID = file.ReadUInt16();
         if (HelmetItemID == UInt16.MaxValue)
             HelmetItemID = -1;
+        CheckPoint = file.ReadString();
+    }
+
+    /// <summary>
+    /// Loaded on first use and cached for later calls.
+    /// </summary>
+    public ArmorSet GetArmorSet()
+    {
+        if (m_armorSet == null)
+        {
+            m_armorSet = (ArmorSet)ResourcesProvider.LoadSync(m_prefabName.ToResourcePath(), typeof(ArmorSet));
+        }
+        return m_armorSet;
+    }
+
+    /// <summary>
+    /// CheckPoint is a semicolon-separated list of 1-based numbers, the argument 0-based, as for
+    /// the weapon sets.
+    /// </summary>
+    public bool IsAvailableForCheckpoint(int checkPoint)
+    {
+        string[] checkPoints = CheckPoint.Split(';');
+        return checkPoints.Any(c => c == (checkPoint + 1).ToString());
+    }
+
+    public bool IsAvailableForPVP(int checkPoint)
+    {
+        // Matched by prefab name: 3 looks for "PVP_03_ArmorSet_".
+        return m_prefabName.Contains("PVP_0" + checkPoint + "_ArmorSet_");
     }
 
     /// <summary>

@@ -214,7 +214,7 @@ public class ShopManager : Singleton<ShopManager>
 			Assert.Throw("LoadEncryptedXML. Wrong signature?");
 			return null;
 		}
-		BalanceShopParsingItem balanceShopParsingItem = BalanceShopParsingItem.CreateFromDictionary(dict);
+		BalanceShopParsingItem balanceShopParsingItem = BalanceShopParsingItem.CreateFromDictionary(dict, text);
 		if (balanceShopParsingItem == null)
 		{
 			Assert.Throw("LoadEncryptedXML. Missed fields in Dictionary?");

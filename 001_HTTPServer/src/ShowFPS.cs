@@ -420,7 +420,7 @@ public class ShowFPS : MonoBehaviour
           "\nMonoUsedSize: " + HUDSurvivalMode.GetFormattedPoints((int)Profiler.GetMonoUsedSize()) + "\n" + m_gui.text;
       }
       if (this.m_usePrintf)
-        Console.WriteLine("fps {0:f} time {1:f} AVG fps {2:f} time {3:f}", (object) num1, (object) num2, (object) num3, 
+        System.Console.WriteLine("fps {0:f} time {1:f} AVG fps {2:f} time {3:f}", (object) num1, (object) num2, (object) num3, 
                           (object) num4);
       // Resets the per-interval counter and start time only after a refresh, so num1 always covers
       // exactly one interval.

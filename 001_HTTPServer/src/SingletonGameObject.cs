@@ -7,8 +7,9 @@ using UnityEngine;
 /// </summary>
 public abstract class SingletonGameObject<T> : MonoBehaviour where T : SingletonGameObject<T>
 {
-    private static T sm_instance;
-    private static bool sm_isDestroyOnLoad = false;
+    protected static T sm_instance;
+    // A derived class may set it in its static constructor (false: the object goes with its level).
+    protected static bool sm_dontDestoyOnLoad = true;
 
     private bool m_isInited = false;
 
@@ -44,10 +45,10 @@ public abstract class SingletonGameObject<T> : MonoBehaviour where T : Singleton
     /// </summary>
     public static bool IsDestroyOnLoad
     {
-        get { return sm_isDestroyOnLoad; }
+        get { return !sm_dontDestoyOnLoad; }
         set
         {
-            sm_isDestroyOnLoad = value;
+            sm_dontDestoyOnLoad = !value;
             if (!value && sm_instance != null)
             {
                 DontDestroyOnLoad(sm_instance.gameObject);
@@ -108,7 +109,7 @@ public abstract class SingletonGameObject<T> : MonoBehaviour where T : Singleton
             instance = go.AddComponent<T>();
         }
         sm_instance = instance;
-        if (!sm_isDestroyOnLoad)
+        if (sm_dontDestoyOnLoad)
         {
             DontDestroyOnLoad(instance.gameObject);
         }

@@ -22,4 +22,12 @@ public class SpecialAchievements
             m_bribe,
         };
     }
+
+    /// <summary>
+    /// The days in a row the player has played, as the profile statistics count them.
+    /// </summary>
+    public int GetDaysForAchievement()
+    {
+        return Profile.Instance.GetStatistics()[StGeneral.Key.st_day_in_row];
+    }
 }

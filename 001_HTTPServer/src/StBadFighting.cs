@@ -16,6 +16,14 @@ public class StBadFighting
         st_flight_distance,
         st_stun_stars,
 
+        // Counted by the battle sessions; added after the stored ones, so earlier indexes keep their meaning.
+        st_bleeded,
+        st_damaged,
+        st_hitedSpecial,
+        st_penetrated,
+        st_stuned,
+        st_stunned,
+
     }
 
     // prefix st_ so that keys do not conflict with keys of OTHER implementations of IStorable

@@ -18,6 +18,11 @@ public class StChain
         st_max_master_combo4_chain,
         st_max_master_combo6_chain,
         st_max_grand_master_combo_chain,
+
+        // Counted by the battle sessions; added after the stored ones, so earlier indexes keep their meaning.
+        st_combo_30,
+        st_combo_50,
+        st_combo_90,
     }
 
     // prefix st_ so that keys do not conflict with keys of OTHER implementations of IStorable

@@ -15,6 +15,15 @@ public class StCrowd
         st_booded_crowd,
         st_gifts_crowd,
         st_tears_of_joy, // счётчик слёз радости из 2к-замесов
+
+        // Counted by the battle sessions; added after the stored ones, so earlier indexes keep their meaning.
+        st_awards_dropped,
+        st_bonus_glory,
+        st_cash,
+        st_earthquake,
+        st_food,
+        st_glorypoints,
+        st_kill_leftkey,
     }
 
     // prefix st_ so that keys do not conflict with keys of OTHER implementations of IStorable

@@ -45,7 +45,25 @@ public class StGeneral
 		st_day_in_row,
 
 	    st_used_different_weapons, 
-	    st_different_heads_collected, 
+	    st_different_heads_collected,
+
+        // Counted by the battle sessions; added after the stored ones, so earlier indexes keep their meaning.
+        Bribes,
+        CountAllStarsInOneBattle,
+        Stars,
+        st_battles,
+        st_collect_helmets_from_cut_off_heads,
+        st_collect_star,
+        st_general_time,
+        st_how_many_times_killed,
+        st_use_different_weapons,
+        st_vict_all_star,
+        st_vict_lose,
+        st_vict_lose_solo,
+        st_vict_lose_solo_time,
+        st_vict_lose_stonecutter,
+        st_vict_lose_stonecutter_time,
+        st_vict_win,
     }
 
     private DateTime m_dayBegin;

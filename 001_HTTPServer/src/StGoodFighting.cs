@@ -61,6 +61,28 @@ public class StGoodFighting
         st_penetrate_block_different,
         st_stun_mace,
         st_stun_mace_different,
+
+        // Counted by the battle sessions; added after the stored ones, so earlier indexes keep their meaning.
+        st_cut_boss,
+        st_cut_fat,
+        st_cut_giant,
+        st_cut_standard,
+        st_cut_thin,
+        st_damage,
+        st_damage_handfight,
+        st_damage_mace,
+        st_damage_shield,
+        st_damage_spear,
+        st_damage_sword,
+        st_dodges,
+        st_gore_trap_vortex,
+        st_kill_standard,
+        st_special,
+        st_stun,
+        st_stun_standard,
+        st_sucess_blocks,
+        st_super_hit,
+        st_super_hit_kill,
     }
 
     // prefix st_ so that keys do not conflict with keys of OTHER implementations of IStorable

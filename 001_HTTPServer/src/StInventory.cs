@@ -13,6 +13,14 @@ public class StInventory
         st_potion_water,
         st_potion_health,
         st_macler_items,
+
+        // Counted by the battle sessions; added after the stored ones, so earlier indexes keep their meaning.
+        GarlicPotions,
+        SalviaPotions,
+        st_how_many_times_buy_blue_potion,
+        st_how_many_times_buy_in_shop,
+        st_how_many_times_buy_salvia_potion,
+        st_last_inventory,
     }
 
     public enum WeaponKey

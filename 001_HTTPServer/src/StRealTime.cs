@@ -59,5 +59,15 @@ public class StRealTime
         // SC mp
         sc_region_champion,
         sc_world_champion,
+
+        // Counted by the battle sessions; added after the stored ones, so earlier indexes keep their meaning.
+        st_killed_enemies_fireflame,
+        st_killed_enemies_foothold,
+        st_killed_enemies_stake_of_vengence,
+        st_killed_enemies_vortex,
+        st_mace_hits_to_body,
+        st_spear_hits_to_body,
+        st_sword_hits_to_body,
+        st_sword_hits_to_head,
     }
 }

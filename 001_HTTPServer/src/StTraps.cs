@@ -16,6 +16,17 @@ public class StTraps
         st_kill_player_trap_fire_flame,
         st_kill_player_trap_vortex,
         st_kill_player_trap_foothold,
+
+        // Counted by the battle sessions; added after the stored ones, so earlier indexes keep their meaning.
+        st_fireflame_killed,
+        st_fireflame_killed_civilians,
+        st_foothold_killed,
+        st_foothold_killed_civilians,
+        st_hands_of_fate_killed_civilians,
+        st_killed_enemies_trap,
+        st_stake_of_vengence_killed_civilians,
+        st_vortex_killed,
+        st_vortex_killed_civilians,
     }
 
     private Dictionary<Key, int> m_values = new Dictionary<Key, int>();

@@ -38,6 +38,11 @@ public class TextManager : SingletonGameObject<TextManager>
         return key;
     }
 
+    public bool HasText(string key)
+    {
+        return key != null && m_texts.ContainsKey(key);
+    }
+
     private void LoadTexts()
     {
         m_texts.Clear();

@@ -29,9 +29,10 @@ public static class Utils
         return null;
     }
 
-    public static Transform FindChildRecursive(GameObject root, string name)
+    public static GameObject FindChildRecursive(GameObject root, string name)
     {
-        return FindChildRecursive(root.transform, name);
+        Transform found = FindChildRecursive(root.transform, name);
+        return found != null ? found.gameObject : null;
     }
 
     /// <summary>
