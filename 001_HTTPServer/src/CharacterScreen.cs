@@ -206,7 +206,7 @@ public class CharacterScreen : FrontendPanel
 
         foreach (ShopItemMoney moneyPack in payList)
         {
-            if (moneyPack.m_type == ShopItemMoney.MoneyType.SoftMoney)
+            if (moneyPack.m_type == MoneyPack.MoneyType.Denarius)
             {
                 // Keyed by discounted price, so two soft-money packs with the same price throw on
                 // Add.

@@ -48,6 +48,14 @@ public abstract class FrontendSubpanel : IPanel
         return m_isHiding;
     }
 
+    /// <summary>
+    /// Fading in: shown and not yet at full alpha.
+    /// </summary>
+    public bool IsAppearing()
+    {
+        return m_active && !m_isHiding && m_curAlpha < 1.0f;
+    }
+
     public float GetCurAlpha()
     {
         return m_curAlpha;

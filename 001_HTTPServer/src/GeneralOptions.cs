@@ -160,7 +160,7 @@ public class GeneralOptions : FrontendSubpanel
 		// drawing is not dimmed.
 		Color tempColor = GUI.color;
 		float initAlpha = tempColor.a;
-		tempColor.a = m_alpha;
+		tempColor.a = m_curAlpha;
 		GUI.color = tempColor;
 
 		DrawMusic();

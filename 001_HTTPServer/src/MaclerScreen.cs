@@ -277,7 +277,7 @@ public class MaclerScreen : IPanel, IBuyManagerListener
 
 		foreach(ShopItemMoney itemMoney in shopItemMoneys)
 		{
-			if(itemMoney.m_type == ShopItemMoney.Type.Gold)
+			if(itemMoney.m_type == MoneyPack.MoneyType.Gold)
 				m_payDictionary.Add(itemMoney.DiscountedGoldPrice, itemMoney.m_shopItemId);
 		}
 

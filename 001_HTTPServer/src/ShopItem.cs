@@ -221,7 +221,7 @@ public abstract class ShopItem
     /// <summary>
     /// Hands the bought item over: to owner when one is given, else to the profile.
     /// </summary>
-    public abstract void Buy(CharacterHuman owner);
+    public abstract void Buy(CharacterHuman owner = null);
 
     public override string ToString()
     {

@@ -98,11 +98,11 @@ public class ShopItemWeaponSet : ShopItem
             Weapon weaponRight = owner.GetWeaponLeft();
             if (weaponLeft != null)
             {
-                SingletonManual<WeaponManager>.Instance.DestroyWeapon(weaponLeft, immediate: true);
+                SingletonManual<WeaponManager>.Instance.DestroyWeapon(weaponLeft, force: true);
             }
             if (weaponRight != null)
             {
-                SingletonManual<WeaponManager>.Instance.DestroyWeapon(weaponRight, immediate: true);
+                SingletonManual<WeaponManager>.Instance.DestroyWeapon(weaponRight, force: true);
             }
 
             ShopItemWeapon firstWeapon = ShopManager.Instance.GetItemById<ShopItemWeapon>(FirstWeaponId);

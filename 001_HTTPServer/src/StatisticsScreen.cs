@@ -306,7 +306,7 @@ public class StatisticsScreen : FrontendSubpanel
         }
 
         // Only alpha changes, so the whole list fades with the panel.
-        m_tmpColor.a = m_alpha;
+        m_tmpColor.a = m_curAlpha;
         GUI.color = m_tmpColor;
 
         GUI.BeginGroup(m_scrollList.GetFrame());

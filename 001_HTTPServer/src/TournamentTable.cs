@@ -273,7 +273,7 @@ public class TournamentTable : FrontendSubpanel {
     /// </summary>
     public override void Draw()
     {
-        m_tmpColor.a = m_alpha;
+        m_tmpColor.a = m_curAlpha;
         GUI.color = m_tmpColor;
 
         m_frame.Set(m_position.x * Screen.width, m_position.y * Screen.height, m_position.width * Screen.width, m_position.height * Screen.height);
@@ -306,7 +306,6 @@ public class TournamentTable : FrontendSubpanel {
                         m_selectionItems[row][column].Rect = new Rect(m_rect.x + m_frame.x, m_rect.y + m_frame.y, m_rect.width, m_rect.height);
 
                         GUI.BeginGroup(m_rect);
-                        {
                             // Inside the inner group, coordinates are relative to the shield. The
                             // next iteration sets x and y again.
                             m_rect.x = 0.0f;
@@ -366,7 +365,6 @@ public class TournamentTable : FrontendSubpanel {
                             {
                                 branch.Draw();
                             }
-                        }
                         GUI.EndGroup();
 
                         // A tap on a shield, or a gamepad activation, chooses that shield.

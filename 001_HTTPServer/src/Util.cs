@@ -26,7 +26,7 @@ public static class Util
     /// The rect scaled by scale.x and scale.y about its centre. (0, 0, 100, 50) by (0.5, 0.5)
     /// gives (25, 12.5, 50, 25).
     /// </summary>
-    public static Rect ScaleCenter(Rect rect, Vector2 scale)
+    public static Rect ScaleCenter(this Rect rect, Vector2 scale)
     {
         float width = rect.width * scale.x;
         float height = rect.height * scale.y;
