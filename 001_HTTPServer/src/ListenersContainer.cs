@@ -40,16 +40,16 @@ public class ListenersContainer<T> where T : class
     }
 
     /// <summary>
-    /// The form with the listener type named: calls each listener that is a U.
+    /// Calls method on each listener that is also a U (U is T or an interface beside it).
     /// </summary>
     public void CallMethod<U>(Action<U> method) where U : class
     {
-        CallMethod(delegate(T listener)
+        CallMethod(listener =>
         {
-            U typed = listener as U;
-            if (typed != null)
+            U target = listener as U;
+            if (target != null)
             {
-                method(typed);
+                method(target);
             }
         });
     }
