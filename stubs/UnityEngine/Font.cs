@@ -5,10 +5,10 @@ namespace UnityEngine
     {
         public Material material { get; set; }
 
-        // No glyph tables: every character counts as present.
+        // The stand-in font draws every printable character.
         public bool HasCharacter(char c)
         {
-            return true;
+            return !char.IsControl(c);
         }
     }
 }
