@@ -16,7 +16,7 @@ public class CutsceneTitleManager : SingletonGameObject<CutsceneTitleManager>
 	static CutsceneTitleManager()
 	{
 		// Titles belong to one cutscene scene, so the manager is not kept across scene loads.
-		IsDestroyOnLoad = true;
+		sm_dontDestoyOnLoad = false;
 	}
 
 	protected override void Init()

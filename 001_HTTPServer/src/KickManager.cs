@@ -24,7 +24,7 @@ public class KickManager : SingletonGameObject<KickManager>
     static KickManager()
     {
         // Set in the static constructor so it is in place before the first instance exists.
-        IsDestroyOnLoad = false;
+        sm_dontDestoyOnLoad = true;
     }
 
     [Conditional("DEBUG_KICK_MANAGER")]
