@@ -17,6 +17,7 @@ public abstract class DebugMenuItem
     public virtual string Name
     {
         get { return m_name; }
+        protected set { m_name = value; }
     }
 
     public virtual void Draw(float height)

@@ -46,6 +46,11 @@ public abstract class FillingScreen
     /// <summary>
     /// Запустить плавное уменьшение
     /// </summary>
+    public void Disable(float smoothSpeed)
+    {
+        Disable(smoothSpeed, 0f);
+    }
+
     public void Disable(float smoothSpeed, float minTime)
     {
         m_active = false;

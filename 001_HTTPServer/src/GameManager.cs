@@ -569,7 +569,7 @@ public class GameManager : SingletonGameObject<GameManager>
             LoadingScreen.Instance.Load("cs0" + (int)m_curCutscene);
     }
 
-    public void PlayLevel(int level, bool handfight, bool showSplash, bool withCutscenes, bool isTournament)
+    public void PlayLevel(int level, bool handfight, bool showSplash = true, bool withCutscenes = true, bool isTournament = false)
     {
         m_currentLevel = level;
         m_handfight = handfight;
@@ -738,7 +738,7 @@ public class GameManager : SingletonGameObject<GameManager>
         PlayMainMenu(FrontendManager.Panels.IngameWorkshopScreen);
     }
 
-    public void RestartCurrentLevel(bool withMacler, bool levelUp, bool defeat)
+    public void RestartCurrentLevel(bool withMacler = false, bool levelUp = false, bool defeat = false)
     {
         if (!m_gameEnded)
         {

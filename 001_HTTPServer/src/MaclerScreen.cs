@@ -337,7 +337,7 @@ public class MaclerScreen : IPanel, IBuyManagerListener
 				{
 					var potion = m_items[curItem] as ShopItemPotion;
 
-					if(potion.GetPotionType() == Potion.PotionType.Health)
+					if(potion.GetPotionType() == Potion.PotionType.GarlicPotion)
 					{
 						// Only the text differs: health potions show +30%, every other potion
 						// +100%.

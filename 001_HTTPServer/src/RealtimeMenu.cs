@@ -356,7 +356,7 @@ public class RealtimeMenu : FrontendPanel
                 // On any result other than success or old version, the controller stays non-null.
                 // The not-found board then either restarts the search on OK or clears it on
                 // cancel.
-                if (m_findGameController.GameFound == MultiPlayerAsync.FindGameController.GameFoundResult.AllOk)
+                if (m_findGameController.GameFound == MultiPlayerAsync.FindGameController.GameFoundResult.Found)
                 {
                     m_buttons.OnHide();
                     if (SingletonGameObject<MessageBoardManager>.Instance.IsActive())

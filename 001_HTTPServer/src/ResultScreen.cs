@@ -525,7 +525,7 @@ public class ResultScreen : IPanel, IBuyManagerListener, IExperienceListener
 
         List<ShopItemMoney> list = Singleton<ShopManager>.Instance.GetMoneyPackages();
         foreach (ShopItemMoney item in list) {
-            if (item.m_type == DenominationType.GoldBribery) {
+            if (item.m_type == MoneyPack.MoneyType.Gold) {
                 // Keys are gold prices. Dictionary.Add throws if two bribery packs share the same
                 // GoldPrice.
                 m_payDictionary.Add(item.GoldPrice, item.m_shopItemId);

@@ -112,7 +112,7 @@ public class StatisticsScreen : FrontendSubpanel
 
     public static StInventory.Key[] sm_stInventory =
     {
-        StInventory.Key.st_last_inventory
+        StInventory.Key.st_macler_items
     };
 
     /// <summary>

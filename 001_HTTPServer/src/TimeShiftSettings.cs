@@ -598,6 +598,14 @@ public class TimeShiftSettings : ModeSettingsBase, IStorable
         SetModeUnlocked((TimeShiftManager.GameMode)mode, reason);
     }
 
+    /// <summary>
+    /// A mode the server already reports unlocked: no reason, so nothing is sent back.
+    /// </summary>
+    public void SetModeUnlocked(TimeShiftManager.GameMode mode)
+    {
+        SetModeUnlocked(mode, string.Empty);
+    }
+
     public void SetModeUnlocked(TimeShiftManager.GameMode mode, string reason)
     {
         switch (mode)

@@ -107,7 +107,7 @@ public class UserStatistics
 				"&ven_id=",
 				InfoHelper.VendorId,
 				"&mpu_id=",
-                SingletonGameObject<Profile>.Instance.GetOnlineSetting().PlayerId
+                SingletonGameObject<Profile>.Instance.GetOnlineSetting().PlayerId.ToString()
 			}));
 			yield return m_load;
 			if (m_load.error != null)

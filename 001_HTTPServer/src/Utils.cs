@@ -163,7 +163,12 @@ public static class Utils
     /// The number with its digits in groups of groupSize from the right: 1234567 by 3 gives
     /// "1 234 567".
     /// </summary>
-    public static string FormatNumberByDigitNumber(long number, int groupSize)
+    public static string FormatNumberByDigitNumber(this int number, int groupSize)
+    {
+        return FormatNumberByDigitNumber((long)number, groupSize);
+    }
+
+    public static string FormatNumberByDigitNumber(this long number, int groupSize)
     {
         string digits = (number < 0 ? -number : number).ToString();
         StringBuilder result = new StringBuilder();
