@@ -185,13 +185,13 @@ public class DetectLeaks : MonoBehaviour
 			dump += objName;
 			
 			if( withDebugLog )
-				LogSys.Log( objName );
+				DebugUtils.Log( objName );
 		}
 
 		string totalDebug = string.Format("{0}. Count: {1}.  Size: {2:N0}\n", typeof(T).ToString(), objects.Length, dumpLenght);
 		
 		if( withDebugLog )
-			LogSys.Log( totalDebug );
+			DebugUtils.Log( totalDebug );
 		
 		// The header goes in front only after the loop, because the total is known only then.
 		dump = totalDebug + dump;

@@ -79,7 +79,7 @@ public class UniversalScrollList : IInputableGamepadItem
         return true;
     }
 
-    public void Init(int count, int countStringsInOneStr, List<float> lenghts = null)
+    public void Init(int count, int countStringsInOneStr = 1, List<float> lenghts = null)
     {
         m_curSlidePos = m_nextSlidePos = m_prevSlidePos = 0f;
 

@@ -88,6 +88,16 @@ namespace UnityEngine
             Debug.Log("Application.OpenURL: " + url);
         }
 
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        internal static LogCallback sm_logCallback;
+
+        // The handler gets every message written through Debug.
+        public static void RegisterLogCallback(LogCallback handler)
+        {
+            sm_logCallback = handler;
+        }
+
         public static void Quit()
         {
             Debug.Log("Application.Quit");
