@@ -255,5 +255,139 @@ namespace Tests
             Assert.Single(collector.GetActions<StepAction>());
             Object.Destroy(holder);
         }
+
+        // A fighter with no body, brain or stamina: enough of a character to take hits.
+        private class Dummy : Character
+        {
+            protected override CharacterLocomotion GetLocomotionInside()
+            {
+                return null;
+            }
+
+            protected override StaminaController GetStaminaInside()
+            {
+                return null;
+            }
+
+            protected override CharacterStateController GetStateControllerInside()
+            {
+                return null;
+            }
+        }
+
+        // Character.Init would also bind the mesh and the level; only the health controller is bound here.
+        private static Dummy MakeDummy(float maxHealth)
+        {
+            GameObject go = new GameObject("dummy");
+            HealthController health = go.AddComponent<HealthController>();
+            Dummy dummy = go.AddComponent<Dummy>();
+            typeof(Character).GetField("m_healthController", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dummy, health);
+            health.Init(dummy, false);
+            health.SetMaxHealth(maxHealth);
+            health.SetCurrentHealth(maxHealth);
+            return dummy;
+        }
+
+        private static Punchable.PunchInfo Hit(float damage)
+        {
+            Punchable.PunchInfo hit = new Punchable.PunchInfo();
+            hit.m_valid = true;
+            hit.m_type = PunchType.PunchNormal;
+            hit.m_damageDone = damage;
+            return hit;
+        }
+
+        [Fact]
+        public void CharacterLosesHealthByEachHitAndDiesOnceAtZero()
+        {
+            Dummy dummy = MakeDummy(100.0f);
+            int deaths = 0;
+            int hits = 0;
+            dummy.EventCharacterDead += (c, info) => ++deaths;
+            dummy.EventCharacterHitted += (c, enemy, info) => ++hits;
+
+            // Applied here, as a single-player level does (no host to relay the hit to).
+            dummy.TakeHit(Hit(30.0f), true);
+
+            Assert.Equal(70.0f, dummy.GetHealth().GetCurrentHealth());
+            Assert.False(dummy.GetHealth().IsDead());
+            Assert.Equal(0, deaths);
+
+            dummy.TakeHit(Hit(500.0f), true);
+            dummy.TakeHit(Hit(10.0f), true);
+
+            Assert.Equal(0.0f, dummy.GetHealth().GetCurrentHealth());
+            Assert.True(dummy.GetHealth().IsDead());
+            Assert.Equal(1, deaths);
+            Assert.Equal(2, hits);
+            Object.Destroy(dummy.gameObject);
+        }
+
+        // The owner's stock of boosters, by shop id.
+        private class Stock : IBoosterCountController
+        {
+            public Dictionary<int, int> m_counts = new Dictionary<int, int>();
+
+            public int GetCount(int shopId)
+            {
+                int count;
+                return m_counts.TryGetValue(shopId, out count) ? count : 0;
+            }
+
+            public void IncCount(int shopId)
+            {
+                m_counts[shopId] = GetCount(shopId) + 1;
+            }
+
+            public void DecCount(int shopId)
+            {
+                m_counts[shopId] = GetCount(shopId) - 1;
+            }
+
+            public int[] GetBootersIDs()
+            {
+                return new List<int>(m_counts.Keys).ToArray();
+            }
+        }
+
+        [Fact]
+        public void InvincibleBoosterGuardsItsOwnerUntilItCompletesThenCoolsDown()
+        {
+            GameObject go = new GameObject("owner");
+            CharacterHuman owner = go.AddComponent<CharacterHuman>();
+            Stock stock = new Stock();
+            stock.m_counts[7] = 2;
+            InvincibleBooster booster = ScriptableObject.CreateInstance<InvincibleBooster>();
+            booster.Init(owner, null, stock, 7, 0);
+
+            Assert.True(booster.TryActivate());
+            Assert.True(booster.IsActive);
+            Assert.True(owner.BoosterHitImmune);
+            Assert.Equal(1, stock.GetCount(7));
+            Assert.False(booster.TryActivate());
+
+            // Within its duration (10 s by default) it keeps running.
+            Application.RunFrame();
+            booster.Tick();
+            Assert.True(booster.IsActive);
+            Assert.True(booster.CurTime > 0.0f);
+
+            // Completed and readied as the host does (mpForce), without asking for a match.
+            booster.Complete(true);
+
+            Assert.False(booster.IsActive);
+            Assert.False(owner.BoosterHitImmune);
+            Assert.True(booster.IsCooldown);
+            Assert.False(booster.TryActivate());
+
+            booster.Ready(true);
+
+            Assert.False(booster.IsCooldown);
+            Assert.True(booster.TryActivate());
+            Assert.Equal(0, stock.GetCount(7));
+            booster.DeInit();
+            Assert.False(owner.BoosterHitImmune);
+            Object.Destroy(go);
+        }
     }
 }

@@ -11,6 +11,7 @@ using TelmeNix;
 namespace Tests
 {
     using Assert = Xunit.Assert;
+    using CrashReporter = TelmeNix.CrashReporter;
 
     // Descriptions of the test assembly, registered through their own container.
     [AssemblyIndexOrder(0)]

@@ -8,8 +8,13 @@ namespace UnityEngine
         {
         }
 
+        // As the engine does, a null style copies the default one.
         public GUIStyle(GUIStyle other)
         {
+            if (other == null)
+            {
+                return;
+            }
             normal.textColor = other.normal.textColor;
             font = other.font;
             fontSize = other.fontSize;

@@ -104,7 +104,7 @@ namespace UnityEngine
             return component;
         }
 
-        // As the engine's loader does: a null serialized field of a [Serializable] plain class gets a new object.
+        // As the engine's loader does: a null serialized field of a [Serializable] plain class gets a new object, down the nested fields.
         private static void CreateSerializedFields(object target, int depth)
         {
             if (depth > 7)
@@ -128,12 +128,13 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    if (field.GetValue(target) == null)
+                    object value = field.GetValue(target);
+                    if (value == null)
                     {
-                        object value = Activator.CreateInstance(ft, true);
+                        value = Activator.CreateInstance(ft, true);
                         field.SetValue(target, value);
-                        CreateSerializedFields(value, depth + 1);
                     }
+                    CreateSerializedFields(value, depth + 1);
                 }
             }
         }

@@ -3,7 +3,19 @@ namespace UnityEngine
 {
     public static class Random
     {
-        private static readonly System.Random sm_random = new System.Random();
+        private static System.Random sm_random = new System.Random();
+        private static int sm_seed;
+
+        // Setting the seed restarts the sequence.
+        public static int seed
+        {
+            get { return sm_seed; }
+            set
+            {
+                sm_seed = value;
+                sm_random = new System.Random(value);
+            }
+        }
 
         public static float value
         {
