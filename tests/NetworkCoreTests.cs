@@ -216,12 +216,12 @@ namespace Tests
             string dir = Path.GetDirectoryName(Path.GetFullPath(prefix));
             string pattern = Path.GetFileName(prefix) + "*.txt";
             string[] before = Directory.GetFiles(dir, pattern);
-            CrashReporter.InitInstance();
+            TelmeNix.CrashReporter.InitInstance();
             try
             {
                 Logger.LogError("arena", "cutter broke " + Guid.NewGuid());
                 Logger.Log("arena", "only a note");
-                CrashReporter.Instance.SaveCurrentLog();
+                TelmeNix.CrashReporter.Instance.SaveCurrentLog();
 
                 string report = Directory.GetFiles(dir, pattern).Except(before).Select(File.ReadAllText).Single();
                 Assert.Contains("LogError", report);
@@ -230,7 +230,7 @@ namespace Tests
             }
             finally
             {
-                CrashReporter.FreeInstance();
+                TelmeNix.CrashReporter.FreeInstance();
                 foreach (string file in Directory.GetFiles(dir, pattern).Except(before))
                 {
                     File.Delete(file);

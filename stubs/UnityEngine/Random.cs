@@ -3,7 +3,13 @@ namespace UnityEngine
 {
     public static class Random
     {
-        private static readonly System.Random sm_random = new System.Random();
+        private static System.Random sm_random = new System.Random();
+
+        // Setting the seed restarts the sequence, so the same seed gives the same values.
+        public static int seed
+        {
+            set { sm_random = new System.Random(value); }
+        }
 
         public static float value
         {
