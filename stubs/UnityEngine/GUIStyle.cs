@@ -2,6 +2,7 @@
 namespace UnityEngine
 {
     // Keeps the text settings; sizes are measured at a fixed width per character, as no font is rasterised.
+    [System.Serializable]
     public sealed class GUIStyle
     {
         public GUIStyle()

@@ -104,7 +104,8 @@ namespace UnityEngine
             return component;
         }
 
-        // As the engine's loader does: a null serialized field of a [Serializable] plain class gets a new object.
+        // As the engine's loader does: a null serialized field of a [Serializable] plain class gets a new object (and the
+        // fields of such objects are filled the same way); a null serialized list or array is loaded empty.
         private static void CreateSerializedFields(object target, int depth)
         {
             if (depth > 7)
@@ -120,6 +121,22 @@ namespace UnityEngine
                     {
                         continue;
                     }
+                    if (ft.IsArray && ft.GetArrayRank() == 1)
+                    {
+                        if (field.GetValue(target) == null)
+                        {
+                            field.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+                        }
+                        continue;
+                    }
+                    if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
+                    {
+                        if (field.GetValue(target) == null)
+                        {
+                            field.SetValue(target, Activator.CreateInstance(ft));
+                        }
+                        continue;
+                    }
                     if (!ft.IsClass || ft.IsAbstract || ft.IsGenericType || ft == typeof(string) || typeof(Object).IsAssignableFrom(ft) || typeof(Delegate).IsAssignableFrom(ft))
                     {
                         continue;
@@ -128,12 +145,13 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    if (field.GetValue(target) == null)
+                    object value = field.GetValue(target);
+                    if (value == null)
                     {
-                        object value = Activator.CreateInstance(ft, true);
+                        value = Activator.CreateInstance(ft, true);
                         field.SetValue(target, value);
-                        CreateSerializedFields(value, depth + 1);
                     }
+                    CreateSerializedFields(value, depth + 1);
                 }
             }
         }
