@@ -104,7 +104,8 @@ namespace UnityEngine
             return component;
         }
 
-        // As the engine's loader does: a null serialized field of a [Serializable] plain class gets a new object, down the nested fields.
+        // As the engine's loader does: a null serialized field of a [Serializable] plain class gets a new object (and the
+        // fields of such objects are filled the same way); a null serialized list or array is loaded empty.
         private static void CreateSerializedFields(object target, int depth)
         {
             if (depth > 7)
@@ -118,6 +119,22 @@ namespace UnityEngine
                     Type ft = field.FieldType;
                     if (field.IsInitOnly || (!field.IsPublic && !field.IsDefined(typeof(SerializeField), false)) || field.IsDefined(typeof(NonSerializedAttribute), false))
                     {
+                        continue;
+                    }
+                    if (ft.IsArray && ft.GetArrayRank() == 1)
+                    {
+                        if (field.GetValue(target) == null)
+                        {
+                            field.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+                        }
+                        continue;
+                    }
+                    if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
+                    {
+                        if (field.GetValue(target) == null)
+                        {
+                            field.SetValue(target, Activator.CreateInstance(ft));
+                        }
                         continue;
                     }
                     if (!ft.IsClass || ft.IsAbstract || ft.IsGenericType || ft == typeof(string) || typeof(Object).IsAssignableFrom(ft) || typeof(Delegate).IsAssignableFrom(ft))

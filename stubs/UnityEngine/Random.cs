@@ -4,17 +4,11 @@ namespace UnityEngine
     public static class Random
     {
         private static System.Random sm_random = new System.Random();
-        private static int sm_seed;
 
-        // Setting the seed restarts the sequence.
+        // Setting the seed restarts the sequence, so the same seed gives the same values.
         public static int seed
         {
-            get { return sm_seed; }
-            set
-            {
-                sm_seed = value;
-                sm_random = new System.Random(value);
-            }
+            set { sm_random = new System.Random(value); }
         }
 
         public static float value
