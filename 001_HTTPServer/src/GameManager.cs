@@ -569,7 +569,7 @@ public class GameManager : SingletonGameObject<GameManager>
             LoadingScreen.Instance.Load("cs0" + (int)m_curCutscene);
     }
 
-    public void PlayLevel(int level, bool handfight, bool showSplash, bool withCutscenes, bool isTournament)
+    public void PlayLevel(int level, bool handfight, bool showSplash = true, bool withCutscenes = true, bool isTournament = false)
     {
         m_currentLevel = level;
         m_handfight = handfight;
@@ -738,7 +738,7 @@ public class GameManager : SingletonGameObject<GameManager>
         PlayMainMenu(FrontendManager.Panels.IngameWorkshopScreen);
     }
 
-    public void RestartCurrentLevel(bool withMacler, bool levelUp, bool defeat)
+    public void RestartCurrentLevel(bool withMacler = false, bool levelUp = false, bool defeat = false)
     {
         if (!m_gameEnded)
         {
@@ -1125,7 +1125,7 @@ public class GameManager : SingletonGameObject<GameManager>
     /// </summary>
     public void QuitApplication()
     {
-        Bunners.BunnersManager.Instance.OnPause(true);
+        BunnersManager.Instance.OnPause(true);
         SNManager.Instance.OnPause(true);
         Profile.Instance.SaveAll();
         Application.Quit();

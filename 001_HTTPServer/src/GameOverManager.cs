@@ -865,15 +865,15 @@ public class GameOverManager : SingletonManual<GameOverManager>,
 		StarCollector.Instance().OnBribe();
 		GameManager.Instance.GetExperienceCollector().OnBribe();
 
-		++Profile.Instance.GetStatistics().GetGeneral().GetValues()[StGeneral.Key.Bribes];
+		++Profile.Instance.GetStatistics().GetGeneral().GetValues()[StGeneral.Key.st_remit];
 
 		// Star statistics change only when this battle gained new stars.
 		if (StarCollector.Instance().GetNewStarsCount() > 0)
 		{
 			if (StarCollector.Instance().IsAchievedAllStars())
-				++Profile.Instance.GetStatistics().GetGeneral().GetValues()[StGeneral.Key.CountAllStarsInOneBattle];
+				++Profile.Instance.GetStatistics().GetGeneral().GetValues()[StGeneral.Key.st_treble_stars_count];
 
-			Profile.Instance.GetStatistics().GetGeneral().GetValues()[StGeneral.Key.Stars] += StarCollector.Instance().GetNewStarsCount();
+			Profile.Instance.GetStatistics().GetGeneral().GetValues()[StGeneral.Key.st_stars_count] += StarCollector.Instance().GetNewStarsCount();
 		}
 		// ------------------
 

@@ -277,7 +277,7 @@ public class MaclerScreen : IPanel, IBuyManagerListener
 
 		foreach(ShopItemMoney itemMoney in shopItemMoneys)
 		{
-			if(itemMoney.m_type == ShopItemMoney.Type.Gold)
+			if(itemMoney.m_type == MoneyPack.MoneyType.Gold)
 				m_payDictionary.Add(itemMoney.DiscountedGoldPrice, itemMoney.m_shopItemId);
 		}
 
@@ -337,7 +337,7 @@ public class MaclerScreen : IPanel, IBuyManagerListener
 				{
 					var potion = m_items[curItem] as ShopItemPotion;
 
-					if(potion.GetPotionType() == Potion.PotionType.Health)
+					if(potion.GetPotionType() == Potion.PotionType.GarlicPotion)
 					{
 						// Only the text differs: health potions show +30%, every other potion
 						// +100%.

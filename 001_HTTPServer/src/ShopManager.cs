@@ -146,6 +146,12 @@ public class ShopManager : Singleton<ShopManager>
 		{
 			asset = ResourcesProvider.LoadSync(sm_itemsConfig + "Bin");
 			TextAsset textAsset = asset as TextAsset;
+			// Without the bundled shop data the shop stays empty.
+			if (textAsset == null || textAsset.bytes.Length < 2)
+			{
+				Assert.Throw("ShopManager: no shop data in " + sm_itemsConfig + "Bin");
+				return new List<ShopItem>();
+			}
 			binaryReader = new BinaryReader(new MemoryStream(textAsset.bytes));
 		}
 		else
@@ -214,7 +220,7 @@ public class ShopManager : Singleton<ShopManager>
 			Assert.Throw("LoadEncryptedXML. Wrong signature?");
 			return null;
 		}
-		BalanceShopParsingItem balanceShopParsingItem = BalanceShopParsingItem.CreateFromDictionary(dict);
+		BalanceShopParsingItem balanceShopParsingItem = BalanceShopParsingItem.CreateFromDictionary(dict, text);
 		if (balanceShopParsingItem == null)
 		{
 			Assert.Throw("LoadEncryptedXML. Missed fields in Dictionary?");

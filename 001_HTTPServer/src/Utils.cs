@@ -29,9 +29,10 @@ public static class Utils
         return null;
     }
 
-    public static Transform FindChildRecursive(GameObject root, string name)
+    public static GameObject FindChildRecursive(GameObject root, string name)
     {
-        return FindChildRecursive(root.transform, name);
+        Transform found = FindChildRecursive(root.transform, name);
+        return found != null ? found.gameObject : null;
     }
 
     /// <summary>
@@ -162,7 +163,12 @@ public static class Utils
     /// The number with its digits in groups of groupSize from the right: 1234567 by 3 gives
     /// "1 234 567".
     /// </summary>
-    public static string FormatNumberByDigitNumber(long number, int groupSize)
+    public static string FormatNumberByDigitNumber(this int number, int groupSize)
+    {
+        return FormatNumberByDigitNumber((long)number, groupSize);
+    }
+
+    public static string FormatNumberByDigitNumber(this long number, int groupSize)
     {
         string digits = (number < 0 ? -number : number).ToString();
         StringBuilder result = new StringBuilder();

@@ -2,14 +2,20 @@
 namespace UnityEngine
 {
     // Keeps the text settings; sizes are measured at a fixed width per character, as no font is rasterised.
+    [System.Serializable]
     public sealed class GUIStyle
     {
         public GUIStyle()
         {
         }
 
+        // As the engine does, a null style copies the default one.
         public GUIStyle(GUIStyle other)
         {
+            if (other == null)
+            {
+                return;
+            }
             normal.textColor = other.normal.textColor;
             font = other.font;
             fontSize = other.fontSize;

@@ -98,9 +98,62 @@ namespace UnityEngine
                 }
             }
             Component component = (Component)Activator.CreateInstance(componentType, true);
+            CreateSerializedFields(component, 0);
             AttachComponent(component);
             EngineLoop.OnComponentAdded(component);
             return component;
+        }
+
+        // As the engine's loader does: a null serialized field of a [Serializable] plain class gets a new object (and the
+        // fields of such objects are filled the same way); a null serialized list or array is loaded empty.
+        private static void CreateSerializedFields(object target, int depth)
+        {
+            if (depth > 7)
+            {
+                return;
+            }
+            for (Type t = target.GetType(); t != null && t != typeof(object); t = t.BaseType)
+            {
+                foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    Type ft = field.FieldType;
+                    if (field.IsInitOnly || (!field.IsPublic && !field.IsDefined(typeof(SerializeField), false)) || field.IsDefined(typeof(NonSerializedAttribute), false))
+                    {
+                        continue;
+                    }
+                    if (ft.IsArray && ft.GetArrayRank() == 1)
+                    {
+                        if (field.GetValue(target) == null)
+                        {
+                            field.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+                        }
+                        continue;
+                    }
+                    if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
+                    {
+                        if (field.GetValue(target) == null)
+                        {
+                            field.SetValue(target, Activator.CreateInstance(ft));
+                        }
+                        continue;
+                    }
+                    if (!ft.IsClass || ft.IsAbstract || ft.IsGenericType || ft == typeof(string) || typeof(Object).IsAssignableFrom(ft) || typeof(Delegate).IsAssignableFrom(ft))
+                    {
+                        continue;
+                    }
+                    if (!ft.IsDefined(typeof(SerializableAttribute), false) || ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+                    {
+                        continue;
+                    }
+                    object value = field.GetValue(target);
+                    if (value == null)
+                    {
+                        value = Activator.CreateInstance(ft, true);
+                        field.SetValue(target, value);
+                    }
+                    CreateSerializedFields(value, depth + 1);
+                }
+            }
         }
 
         public Component AddComponent(string className)
