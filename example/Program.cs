@@ -1,5 +1,4 @@
 using System.Diagnostics;
-
 using System.Threading;
 using Servers.Http;
 using UnityEngine;
