@@ -18,6 +18,9 @@ namespace Tests
         public CrashReportTests()
         {
             IGCryptoUtils.Init();
+            // The profile is loaded first, as at the game's start, so the address it keeps does not
+            // replace the stand-in's during the test.
+            SingletonGameObject<Profile>.Instance.GetCurrentSettings();
             m_server.Start();
             HTTPServer.Utils.ServerUrl = m_server.Url;
         }
@@ -33,6 +36,9 @@ namespace Tests
         {
             string path = Path.GetFullPath(Environment.GetCommandLineArgs()[0]) + "_player_5_crash_report_2026-01-01 00.00.00.txt";
             File.WriteAllText(path, "boom\n");
+            // The scene's reporter takes the place of a plain one an earlier start made.
+            SingletonGameObject<CrashReporter>.FreeInstance();
+            UnityEngine.Application.RunFrame();
             new GameObject("CrashReportTests").AddComponent<IGCrashReporter>();
 
             SingletonGameObject<CrashReporter>.Instance.CheckForNewCrashLogs();

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -129,6 +130,94 @@ namespace Tests
             hall.UpgradeHallOfFame();
             Assert.False(hall.IsNeedUpgrade);
             Assert.Equal(Trophy.Material.Bronze, raised[0].GetMaterial());
+        }
+        // Values the scene gives these serialized fields.
+        private static void SetSerialized(object target, string field, object value)
+        {
+            FieldInfo info = null;
+            for (System.Type t = target.GetType(); info == null && t != null; t = t.BaseType)
+            {
+                info = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            }
+            info.SetValue(target, value);
+        }
+
+        private static Profile FreshProfile()
+        {
+            BinaryStorage.Clear();
+            Singleton<BinaryStorage>.FreeInstance();
+            Profile profile = SingletonGameObject<Profile>.Instance;
+            profile.ResetAll();
+            return profile;
+        }
+
+        [Fact]
+        public void BuyingWithGameMoneyTakesThePriceAndFillsTheInventory()
+        {
+            Profile profile = FreshProfile();
+            ShopItemHelmet helmet = new ShopItemHelmet();
+            helmet.m_id = 4242;
+            helmet.GoldPrice = 120;
+            profile.GetMoney().AddGold(200 - profile.GetMoney().GetGold());
+
+            Assert.True(Singleton<BuyManager>.Instance.Buy(helmet, null, false));
+            Assert.Equal(80, profile.GetMoney().GetGold());
+            Assert.True(profile.GetInventory().IsOwned(4242));
+
+            // 80 left: a second one is refused, nothing is taken and nothing added.
+            ShopItemHelmet second = new ShopItemHelmet();
+            second.m_id = 4243;
+            second.GoldPrice = 120;
+            Assert.False(Singleton<BuyManager>.Instance.Buy(second, null, false));
+            Assert.Equal(80, profile.GetMoney().GetGold());
+            Assert.False(profile.GetInventory().IsOwned(4243));
+        }
+
+        [Fact]
+        public void ExperiencePastTheThresholdRaisesTheLevel()
+        {
+            Profile profile = FreshProfile();
+            Experience experience = profile.GetExperience();
+            SetSerialized(experience, "m_expForLvl", new List<int> { 100, 300, 600, 1000 });
+            int skillPoints = experience.GetSkillPoints();
+
+            Assert.False(experience.AddExperience(60));
+            Assert.Equal(0, experience.GetLevel());
+            Assert.True(experience.AddExperience(90));
+            Assert.Equal(1, experience.GetLevel());
+            Assert.Equal(50, experience.GetExperience());
+            Assert.Equal(skillPoints + experience.GetSkillPointsPerLevel(), experience.GetSkillPoints());
+
+            // One large gain carries over through two thresholds.
+            Assert.True(experience.AddExperience(900));
+            Assert.Equal(3, experience.GetLevel());
+            Assert.Equal(50, experience.GetExperience());
+        }
+
+        [Fact]
+        public void GrantedAchievementIsKeptAfterSaveAndLoad()
+        {
+            BinaryStorage.Clear();
+            Singleton<BinaryStorage>.FreeInstance();
+            Singleton<BinaryStorage>.Instance.Create();
+            BribeAchievement bribe = new BribeAchievement();
+            SetSerialized(bribe, "m_achievementID", "ach_bribe");
+            Achievements progress = new Achievements();
+            progress.GetAchievementsProgress(new List<Achievement> { bribe });
+            Assert.False(bribe.IsAchieved());
+
+            bribe.OnBribe();
+            Assert.True(bribe.IsAchieved());
+            progress.ReportAchieve(bribe);
+            Assert.True(Singleton<BinaryStorage>.Instance.Save());
+
+            // Next start: the save is read from the file into new achievements.
+            Singleton<BinaryStorage>.FreeInstance();
+            BribeAchievement loaded = new BribeAchievement();
+            SetSerialized(loaded, "m_achievementID", "ach_bribe");
+            new Achievements().GetAchievementsProgress(new List<Achievement> { loaded });
+            Assert.True(loaded.IsAchieved());
+            BinaryStorage.Clear();
         }
     }
 }

@@ -29,7 +29,7 @@ public class GraphicsQualitySettings : IStorable
             // Assumes the quality has a Character entry; with none, FindIndex returns -1 and the
             // indexer throws.
             int index = q.m_assetsQuality.FindIndex(aqo);
-            m_characterQuality = q.m_assetsQuality[index].m_lodNumber;
+            m_characterQuality = index >= 0 ? q.m_assetsQuality[index].m_lodNumber : 0;
             
             // в QualityManager highestLOD у персонажа равен -1. В UI это равносильно LOD 0
             if (-1 == m_characterQuality)

@@ -1306,10 +1306,11 @@ public class QualityManager : SingletonGameObject<QualityManager>
                 }
             }
 
-            // No profile matched, so the last, least demanding entry is used.
+            // No profile matched, so the last, least demanding entry is used (a plain one when the
+            // scene gives no table).
             if (m_defaultQuality == null)
             {
-                m_defaultQuality = m_androidQuality[m_androidQuality.Length - 1];
+                m_defaultQuality = m_androidQuality.Length > 0 ? m_androidQuality[m_androidQuality.Length - 1] : new Quality();
             }
         }
         return m_defaultQuality;
@@ -1334,6 +1335,11 @@ public class QualityManager : SingletonGameObject<QualityManager>
 
     private void ParseXML(TextAsset xml, string header, string nodeName, ref Dictionary<string, string> dictionary)
     {
+        // A scene without the quality table keeps the names unchanged.
+        if (xml == null || string.IsNullOrEmpty(xml.text))
+        {
+            return;
+        }
         XmlDocument xmlDocument = new XmlDocument();
         xmlDocument.LoadXml(xml.text);
         XmlNode mainnode = xmlDocument[header];
@@ -1520,7 +1526,7 @@ public class QualityManager : SingletonGameObject<QualityManager>
         }
         // An unknown graphics card gets the points of the last table entry, and the 10 set above
         // is overwritten. The table must never be empty or indexing length - 1 throws.
-        if (!foundPoints)
+        if (!foundPoints && length > 0)
         {
             points = m_pointsForGraphicsCards[length - 1].m_points;
         }
