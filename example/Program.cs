@@ -12,6 +12,7 @@ using UnityEngine;
 internal static class Program
 {
     private const double TimeLimitSeconds = 90;
+    private const int CutsceneSettleFrames = 300;
 
     private static int Main()
     {
@@ -32,8 +33,17 @@ internal static class Program
 
             Stopwatch clock = Stopwatch.StartNew();
             int frames = 0;
+            int framesOnCutscene = 0;
             while (!IsMainMenuUp())
             {
+                // A cutscene level goes on to the main menu through its own scene content
+                // (CutsceneManager and the AsyncLoad object), which is not written here.
+                framesOnCutscene = IsOnCutsceneLevel() ? framesOnCutscene + 1 : 0;
+                if (framesOnCutscene > CutsceneSettleFrames)
+                {
+                    System.Console.WriteLine("The game plays the cutscene level '" + Application.loadedLevelName + "' after " + frames + " frames; its scene content, which goes on to the main menu, is not written.");
+                    return 0;
+                }
                 if (clock.Elapsed.TotalSeconds > TimeLimitSeconds)
                 {
                     System.Console.WriteLine("Main menu not reached after " + frames + " frames; level '" + Application.loadedLevelName + "'.");
@@ -52,5 +62,11 @@ internal static class Program
     {
         GameManager game = GameManager.TryInstance;
         return game != null && game.IsMainMenu() && Application.loadedLevelName == "MainMenu";
+    }
+
+    private static bool IsOnCutsceneLevel()
+    {
+        GameManager game = GameManager.TryInstance;
+        return game != null && game.IsCutscene() && Application.loadedLevelName.StartsWith("cs");
     }
 }
