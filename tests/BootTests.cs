@@ -1,0 +1,32 @@
+using System.Diagnostics;
+using System.IO;
+
+namespace Tests
+{
+    using Assert = Xunit.Assert;
+    using Xunit;
+
+    public class BootTests
+    {
+        /// <summary>
+        /// The start as `dotnet run --project example` runs it, in its own process, since the boot
+        /// makes the game's singletons for good: update check, profile, GameManager, first level.
+        /// </summary>
+        [Fact]
+        public void BootRunsFromBuildLoaderToTheFirstLevel()
+        {
+            ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(System.AppContext.BaseDirectory, "Example.dll") + "\"");
+            start.RedirectStandardOutput = true;
+            start.UseShellExecute = false;
+            using (Process example = Process.Start(start))
+            {
+                string output = example.StandardOutput.ReadToEnd();
+                Assert.True(example.WaitForExit(180000));
+
+                Assert.Equal(0, example.ExitCode);
+                Assert.Contains("EventTrackerManager: started", output);
+                Assert.Contains("cutscene level 'cs01'", output);
+            }
+        }
+    }
+}
