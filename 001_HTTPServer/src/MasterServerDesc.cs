@@ -32,7 +32,7 @@ public class MasterServerDesc
         set { m_hostDataUpdateTime = value; }
     }
 
-    [SerializeField] private string m_masterServerIP = "127.0.0.1";
+    [SerializeField] private string m_masterServerIP = "192.168.0.161";
     [SerializeField] private int m_masterServerPort = 27001;
     /// <summary>
     /// Both intervals are float values with a default of 3.0.
