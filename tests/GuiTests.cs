@@ -238,5 +238,66 @@ namespace Tests
 
             Assert.Equal(new List<int> { -1, -1, 1 }, steps);
         }
-    }
+    
+        // A screen with no buttons of its own; the manager hears its presses through its listeners.
+        private class Screen : FrontendPanel
+        {
+            public int m_starts;
+
+            public Screen()
+            {
+                m_buttons = new FEButtons();
+                typeof(FEButtons).GetField("m_buttons", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .SetValue(m_buttons, new FrontendButton[0]);
+            }
+
+            public override void OnStart()
+            {
+                ++m_starts;
+                base.OnStart();
+            }
+
+            public override ISelectableItem GetStartSelectableItem()
+            {
+                return null;
+            }
+
+            public override void Draw()
+            {
+            }
+
+            public void Press(FrontendManager.Panels next)
+            {
+                m_listener.CallMethod(i => i.OnButtonPressed(next, FrontendManager.SoundType.MoveForward));
+            }
+        }
+
+        [Fact]
+        public void ButtonPressHidesThePanelThenStartsTheNextOneWhenTheHidingEnds()
+        {
+            GameObject go = new GameObject("FrontendManager");
+            FrontendManager manager = go.AddComponent<FrontendManager>();
+            Screen menu = new Screen();
+            Screen options = new Screen();
+            manager.RegisterPanel(FrontendManager.Panels.MainMenu, menu);
+            manager.RegisterPanel(FrontendManager.Panels.Options, options);
+            manager.StartFrontend(FrontendManager.Panels.MainMenu);
+
+            menu.Press(FrontendManager.Panels.Options);
+            Assert.True(menu.IsHiding());
+            Assert.Equal(FrontendManager.Panels.MainMenu, manager.CurrentPanel);
+            Assert.Equal(FrontendManager.SoundType.MoveForward, manager.LastSound);
+
+            // The menu stays for its second after the choice, then the options start.
+            manager.Tick(0.6f);
+            Assert.Equal(0, options.m_starts);
+            manager.Tick(0.6f);
+
+            Assert.Equal(FrontendManager.Panels.Options, manager.CurrentPanel);
+            Assert.Same(options, manager.GetCurrentPanel());
+            Assert.Equal(1, options.m_starts);
+            Assert.Equal(FrontendManager.Panels.MainMenu, options.GetPrevPanel());
+            UnityEngine.Object.DestroyImmediate(go);
+        }
+}
 }

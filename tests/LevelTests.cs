@@ -323,6 +323,40 @@ namespace Tests
             Object.Destroy(dummy.gameObject);
         }
 
+        [Fact]
+        public void PickedUpPotionHealsThenLeavesTheArena()
+        {
+            Dummy dummy = MakeDummy(200.0f);
+            dummy.GetHealth().SetCurrentHealth(50.0f);
+            PotionManager potions = new PotionManager();
+            Potion garlic = new GameObject("garlic").AddComponent<Potion>();
+            Potion salvia = new GameObject("salvia").AddComponent<Potion>();
+            garlic.Init(Potion.PotionType.GarlicPotion);
+            salvia.Init(Potion.PotionType.SalviaPotions);
+
+            // The match's session counts the potions drunk outside the tutorial.
+            GameSession session = new GameSession();
+            FieldInfo current = typeof(GameManager).GetField("m_currentSession", BindingFlags.NonPublic | BindingFlags.Instance);
+            current.SetValue(SingletonGameObject<GameManager>.Instance, session);
+            try
+            {
+                // Garlic gives back 0.3 of max health, salvia all of it (up to the max).
+                potions.PickUp(dummy, garlic);
+                Assert.Equal(110.0f, dummy.GetHealth().GetCurrentHealth());
+                Assert.False(garlic.IsRegistered());
+
+                potions.PickUp(dummy, salvia);
+                Assert.Equal(200.0f, dummy.GetHealth().GetCurrentHealth());
+                Assert.Equal(1, session.GetStatistics()[StInventory.Key.st_potion_water]);
+                Assert.Equal(1, session.GetStatistics()[StInventory.Key.st_potion_health]);
+            }
+            finally
+            {
+                current.SetValue(SingletonGameObject<GameManager>.Instance, null);
+                Object.Destroy(dummy.gameObject);
+            }
+        }
+
         // The owner's stock of boosters, by shop id.
         private class Stock : IBoosterCountController
         {
