@@ -259,9 +259,12 @@ namespace Tests
         // A fighter with no body, brain or stamina: enough of a character to take hits.
         private class Dummy : Character
         {
+            public CharacterLocomotion m_legs;
+            public CharacterStateController m_mind;
+
             protected override CharacterLocomotion GetLocomotionInside()
             {
-                return null;
+                return m_legs;
             }
 
             protected override StaminaController GetStaminaInside()
@@ -271,7 +274,52 @@ namespace Tests
 
             protected override CharacterStateController GetStateControllerInside()
             {
+                return m_mind;
+            }
+        }
+
+        // Legs without moves and a mind that never blocks.
+        private class Legs : CharacterLocomotion
+        {
+            protected override void CreateModeControllers()
+            {
+            }
+
+            protected override Character GetCharacterInside()
+            {
                 return null;
+            }
+        }
+
+        private class Mind : CharacterStateController
+        {
+            protected override Character GetCharacterInside()
+            {
+                return null;
+            }
+        }
+
+        // A sword whose swing has reached its hit window: Tick would call OnCharacterHit for a
+        // target in the sector; the test strikes directly.
+        private class Blade : Weapon
+        {
+            public Blade() : base(Weapon.Type.Sword)
+            {
+            }
+
+            // The prefab would give the blade its collider and its hit sound.
+            public void Arm()
+            {
+                m_colliders = new Transform[] { transform };
+                m_sounds.m_hitBody = new MultiSound();
+                m_sounds.m_hitBody.m_audioSource = gameObject.AddComponent<AudioSource>();
+                typeof(MultiSound).GetField("m_clipPath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(m_sounds.m_hitBody, new List<string> { "Sounds/hit" });
+                m_sounds.m_hitBody.Init();
+            }
+
+            public void Strike(Character target)
+            {
+                OnCharacterHit(target);
             }
         }
 
@@ -334,10 +382,14 @@ namespace Tests
             garlic.Init(Potion.PotionType.GarlicPotion);
             salvia.Init(Potion.PotionType.SalviaPotions);
 
-            // The match's session counts the potions drunk outside the tutorial.
+            // A single-player match, whose session counts the potions drunk.
+            GameManager game = SingletonGameObject<GameManager>.Instance;
             GameSession session = new GameSession();
             FieldInfo current = typeof(GameManager).GetField("m_currentSession", BindingFlags.NonPublic | BindingFlags.Instance);
-            current.SetValue(SingletonGameObject<GameManager>.Instance, session);
+            FieldInfo state = typeof(GameManager).GetField("m_state", BindingFlags.NonPublic | BindingFlags.Instance);
+            object oldState = state.GetValue(game);
+            current.SetValue(game, session);
+            state.SetValue(game, GameManager.State.SingleMode);
             try
             {
                 // Garlic gives back 0.3 of max health, salvia all of it (up to the max).
@@ -352,9 +404,52 @@ namespace Tests
             }
             finally
             {
-                current.SetValue(SingletonGameObject<GameManager>.Instance, null);
+                current.SetValue(game, null);
+                state.SetValue(game, oldState);
                 Object.Destroy(dummy.gameObject);
             }
+        }
+
+        [Fact]
+        public void SwordHitTakesHealthByItsPowerLessArmourAndHelmetButNeverBelowTheMinimum()
+        {
+            Dummy attacker = MakeDummy(100.0f);
+            attacker.m_legs = attacker.gameObject.AddComponent<Legs>();
+            attacker.SetAttackPoints(20.0f);
+            attacker.SetSendPunchType(PunchType.FightFinal);
+            Blade blade = attacker.gameObject.AddComponent<Blade>();
+            blade.Attach(attacker);
+            blade.Arm();
+            blade.SetPower(100.0f);
+            blade.SetMinimalDamage(50.0f);
+            // The swing OnStartAttack would begin, at full strength.
+            CharacterTaskDesc desc = new CharacterTaskDesc();
+            desc.SetID(1);
+            typeof(Weapon).GetField("m_curTask", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(blade, new CharacterTask(attacker.m_legs, desc));
+            typeof(Weapon).GetField("m_attackAmplifier", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(blade, 1.0f);
+            Dummy knight = Armoured(30.0f, 10.0f);
+            Dummy tank = Armoured(30.0f, 60.0f);
+
+            // Power 100 with 20 attack points is 120; armour 30 and helmet 10 with 50 defence points are 60.
+            blade.Strike(knight);
+            // Armour above the power leaves the minimal damage.
+            blade.Strike(tank);
+
+            Assert.Equal(140.0f, knight.GetHealth().GetCurrentHealth());
+            Assert.Equal(150.0f, tank.GetHealth().GetCurrentHealth());
+            Object.Destroy(attacker.gameObject);
+            Object.Destroy(knight.gameObject);
+            Object.Destroy(tank.gameObject);
+        }
+
+        private static Dummy Armoured(float armour, float helmet)
+        {
+            Dummy target = MakeDummy(200.0f);
+            target.m_mind = target.gameObject.AddComponent<Mind>();
+            target.SetArmorDefence(armour);
+            target.SetHelmetDefence(helmet);
+            target.SetDefencePoints(50.0f);
+            return target;
         }
 
         // The owner's stock of boosters, by shop id.
