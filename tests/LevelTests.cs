@@ -52,6 +52,21 @@ namespace Tests
         }
 
         [Fact]
+        public void LevelStartHandsItsManagersToTheirSingletons()
+        {
+            GameObject level = new GameObject("MainManager");
+            MainManager main = level.AddComponent<MainManager>();
+            Application.RunFrame();
+            PauseManager pause = main.m_pauseManager;
+            CrowdManager crowd = main.m_crowdManager;
+
+            Assert.Same(pause, SingletonManual<PauseManager>.Instance);
+            Assert.Same(crowd, SingletonManual<CrowdManager>.Instance);
+            Object.Destroy(level);
+            Application.RunFrame();
+        }
+
+        [Fact]
         public void PauseStopsTheLevelClockAndResumeGivesItBack()
         {
             PauseManager pause = new PauseManager();
