@@ -200,21 +200,23 @@ namespace Tests
             BinaryStorage.Clear();
             Singleton<BinaryStorage>.FreeInstance();
             Singleton<BinaryStorage>.Instance.Create();
-            BribeAchievement bribe = new BribeAchievement();
-            SetSerialized(bribe, "m_achievementID", "ach_bribe");
+            CaloriesAchievement calories = new CaloriesAchievement();
+            SetSerialized(calories, "m_achievementID", "ach_calories");
+            SetSerialized(calories, "m_caloriesToAchieve", 100);
             Achievements progress = new Achievements();
-            progress.GetAchievementsProgress(new List<Achievement> { bribe });
-            Assert.False(bribe.IsAchieved());
+            progress.GetAchievementsProgress(new List<Achievement> { calories });
+            calories.OnWeightLoss(60);
+            Assert.False(calories.IsAchieved());
 
-            bribe.OnBribe();
-            Assert.True(bribe.IsAchieved());
-            progress.ReportAchieve(bribe);
+            calories.OnWeightLoss(120);
+            Assert.True(calories.IsAchieved());
+            progress.ReportAchieve(calories);
             Assert.True(Singleton<BinaryStorage>.Instance.Save());
 
             // Next start: the save is read from the file into new achievements.
             Singleton<BinaryStorage>.FreeInstance();
-            BribeAchievement loaded = new BribeAchievement();
-            SetSerialized(loaded, "m_achievementID", "ach_bribe");
+            CaloriesAchievement loaded = new CaloriesAchievement();
+            SetSerialized(loaded, "m_achievementID", "ach_calories");
             new Achievements().GetAchievementsProgress(new List<Achievement> { loaded });
             Assert.True(loaded.IsAchieved());
             BinaryStorage.Clear();

@@ -1,26 +1,17 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// The special achievements: quick multi-kills and the crowd bribe.
+/// Groups the special achievements; which achievements and their thresholds come from serialized data.
 /// </summary>
 [System.Serializable]
 public class SpecialAchievements
 {
     [UnityEngine.SerializeField]
-    KillAchievement m_kill3in40seconds = new KillAchievement(KillAchievement.Counter.ThreeIn40Seconds, 1);
-    [UnityEngine.SerializeField]
-    KillAchievement m_kill4in30seconds = new KillAchievement(KillAchievement.Counter.FourIn30Seconds, 1);
-    [UnityEngine.SerializeField]
-    BribeAchievement m_bribe = new BribeAchievement();
+    List<Achievement> m_achievements = new List<Achievement>();
 
     public List<Achievement> GetAchiements()
     {
-        return new List<Achievement>
-        {
-            m_kill3in40seconds,
-            m_kill4in30seconds,
-            m_bribe,
-        };
+        return new List<Achievement>(m_achievements);
     }
 
     /// <summary>
