@@ -8,7 +8,7 @@ using UnityEngine;
 /// the rects into texture coordinates.
 /// </summary>
 [Serializable]
-public partial class Atlas
+public class Atlas
 {
     [Serializable]
     public class Entry
@@ -150,5 +150,24 @@ public partial class Atlas
             return null;
         }
         return m_entriesByName[name.ToLower()];
+    }
+
+    /// <summary>
+    /// Loads the high resolution copy of the texture when the preference (or, without a manual
+    /// preference, the device's quality) asks for it, else the small one. A null preference takes
+    /// the small texture.
+    /// </summary>
+    public void Init(QualityManager.TexturePreference texturePreference)
+    {
+        string path = m_textureName;
+        if (texturePreference != null && !string.IsNullOrEmpty(path) && SingletonGameObject<QualityManager>.TryInstance != null)
+        {
+            string highPath = path;
+            if (SingletonGameObject<QualityManager>.Instance.GetTexturePath(ref highPath, texturePreference))
+            {
+                path = highPath;
+            }
+        }
+        Init(path);
     }
 }
