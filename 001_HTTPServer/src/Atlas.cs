@@ -96,11 +96,6 @@ public class Atlas
         m_isInited = true;
     }
 
-    public string GetTextureName()
-    {
-        return m_textureName;
-    }
-
     private void BuildEntries()
     {
         m_entriesByName.Clear();

@@ -81,19 +81,9 @@ public class FacebookFriendItem : FacebookScrollItem
         m_isGifted = isGifted;
     }
 
-    public bool IsGifted()
-    {
-        return m_isGifted;
-    }
-
     public void SetGiftButtonVisible(bool visible)
     {
         m_isGiftButtonVisible = visible;
-    }
-
-    public bool IsGiftButtonVisible()
-    {
-        return m_isGiftButtonVisible;
     }
 
     public void SetGiftSending(bool sending)

@@ -55,11 +55,6 @@ public class FacebookScrollItem
         UpdateTimer();
     }
 
-    public void SetAtlas(Atlas atlas)
-    {
-        m_atlas = atlas;
-    }
-
     public void SetActive(bool active)
     {
         m_active = active;
@@ -96,11 +91,6 @@ public class FacebookScrollItem
         m_fotoRequest = string.IsNullOrEmpty(url) ? null : new WWW(url);
     }
 
-    public Texture2D GetFoto()
-    {
-        return m_foto;
-    }
-
     /// <summary>
     /// Seconds until the friend can be asked again; -1 (or less) for no countdown.
     /// </summary>
@@ -108,11 +98,6 @@ public class FacebookScrollItem
     {
         m_remainingTime = seconds;
         UpdateTimer();
-    }
-
-    public float GetRemainingTime()
-    {
-        return m_remainingTime;
     }
 
     public bool IsTimerRunning()

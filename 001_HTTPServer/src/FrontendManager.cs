@@ -173,11 +173,6 @@ public class FrontendManager : MonoBehaviour, IFrontendButtonListener
         get { return m_lastSound; }
     }
 
-    public bool IsButtonsShown
-    {
-        get { return m_buttonsShown; }
-    }
-
     /// <summary>
     /// Adds a panel under its Panels value; the manager listens to its button presses.
     /// </summary>
@@ -210,11 +205,6 @@ public class FrontendManager : MonoBehaviour, IFrontendButtonListener
     public GameManager.State GetPlayMode()
     {
         return m_playMode;
-    }
-
-    public void SetPlayMode(GameManager.State playMode)
-    {
-        m_playMode = playMode;
     }
 
     public Camera GetCurrentCamera()

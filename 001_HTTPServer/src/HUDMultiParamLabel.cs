@@ -70,11 +70,6 @@ public class HUDMultiParamLabel
         }
     }
 
-    public List<HUDLabel> GetLabels()
-    {
-        return m_paramLabels;
-    }
-
     public void Draw()
     {
         foreach (HUDLabel label in m_paramLabels)

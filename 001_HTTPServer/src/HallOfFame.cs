@@ -27,7 +27,6 @@ public class HallOfFame : IStorable
     public int CurrentHallLevel { get { return m_currentHallLevel; } }
     public int MaxHallLevel { get { return m_maxHallLevel; } }
     public int CurrentHallProgress { get { return m_currentHallProgress; } }
-    public int NeededForCurrentHallLevel { get { return m_neededForCurrentHallLevel; } }
     public int NeededForNextHallLevel { get { return m_neededForNextHallLevel; } }
     public int FamePoints { get { return m_famePoints; } }
 
@@ -52,11 +51,6 @@ public class HallOfFame : IStorable
         Trophy trophy;
         m_trophies.TryGetValue(type, out trophy);
         return trophy;
-    }
-
-    public List<Trophy> GetTrophies()
-    {
-        return new List<Trophy>(m_trophies.Values);
     }
 
     /// <summary>

@@ -60,18 +60,6 @@ public class HealthBar
         return Mathf.Clamp01(m_prev * m_maxInvert);
     }
 
-    public Rect GetBarGroupRect()
-    {
-        return m_barGroupRect;
-    }
-
-    public void SetValues(float current, float max)
-    {
-        m_cur = current;
-        m_max = max > 0 ? max : 1.0f;
-        m_maxInvert = 1.0f / m_max;
-    }
-
     public virtual void SetPrevValue()
     {
         m_prev = m_cur;

@@ -100,11 +100,6 @@ public class JoystickInputController : SingletonGameObject<JoystickInputControll
         m_isVibrationEnabled = enabled;
     }
 
-    public bool IsVibrationOn()
-    {
-        return m_isVibrateInited && m_isVibrationEnabled;
-    }
-
     public void Update()
     {
         Tick(Time.deltaTime);

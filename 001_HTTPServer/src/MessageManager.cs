@@ -94,16 +94,6 @@ public class MessageManager : SingletonGameObject<MessageManager>
         }
     }
 
-    public List<Message> GetShownMessages()
-    {
-        return m_shown;
-    }
-
-    public int GetWaitingCount()
-    {
-        return m_waiting.Count;
-    }
-
     public void AddMessage(MessageTypes type, int exp)
     {
         Add(Kind.Experience, ("msg_" + type.ToString().ToLower()).Translate() + " +" + exp, null);

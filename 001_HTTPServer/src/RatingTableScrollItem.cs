@@ -54,7 +54,6 @@ public class RatingTableScrollItem
 
     public int GetUniqueID() { return m_uniqueId; }
     public void SetUniqueID(int id) { m_uniqueId = id; }
-    public int GetMpuID() { return m_mpuId; }
     public void SetMpuID(int id) { m_mpuId = id; }
     public int GetScore() { return m_score; }
     public int GetWins() { return m_wins; }
@@ -76,11 +75,6 @@ public class RatingTableScrollItem
     private void UpdateName()
     {
         m_nameLabel.SetText(string.IsNullOrEmpty(m_platform) ? m_name : m_name + " (" + m_platform + ")");
-    }
-
-    public string GetNameText()
-    {
-        return m_nameLabel.GetText();
     }
 
     public void SetNameColor(Color color)

@@ -144,11 +144,6 @@ public abstract class ShopItem
         return m_promotionDiscount != null;
     }
 
-    public PromotionDiscountDesc GetPromotionDiscount()
-    {
-        return m_promotionDiscount;
-    }
-
     /// <summary>
     /// Null ends the promotion.
     /// </summary>

@@ -28,11 +28,6 @@ public class Tail2D : MonoBehaviour
         m_points.Clear();
     }
 
-    public int GetPointCount()
-    {
-        return m_points.Count;
-    }
-
     /// <summary>
     /// A GUI point (top-left origin) the finger passed now.
     /// </summary>

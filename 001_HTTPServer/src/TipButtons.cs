@@ -56,11 +56,6 @@ public class TipButtons
         m_skipEnabled = enable;
     }
 
-    public bool IsSkipEnabled()
-    {
-        return m_skipEnabled;
-    }
-
     /// <summary>
     /// Shows or hides the speed-up button; hiding it puts the time back to normal.
     /// </summary>
@@ -72,11 +67,6 @@ public class TipButtons
             m_isAccelerated = false;
             Time.timeScale = 1.0f;
         }
-    }
-
-    public bool IsAccelerated()
-    {
-        return m_isAccelerated;
     }
 
     /// <summary>

@@ -58,7 +58,6 @@ namespace SM_MasterServer
         public static float ReconnectTime { get; set; }
 
         public static bool IsStarted { get { return sm_started; } }
-        public static bool IsHostRegistered { get { return sm_registered; } }
 
         private static IAdapter sm_adapter;
         private static Socket sm_connectingSocket;
@@ -237,19 +236,9 @@ namespace SM_MasterServer
             }
         }
 
-        public static void UnregisterHost()
-        {
-            if (sm_started && sm_registered)
-            {
-                SendNow(CmdDesc.Get<CmdUnregisterHostDesc>());
-            }
-            sm_registered = false;
-            sm_registering = false;
-            sm_hostInfo = null;
-        }
-
         /// <summary>
-        /// Asks for the hosts of this game type every HostListUpdateTime seconds.
+        /// Asks for the hosts of this game type every HostListUpdateTime seconds, until
+        /// StopRequiringHostList.
         /// </summary>
         public static void RequireHostList(int gameType)
         {
