@@ -57,11 +57,6 @@ namespace UnityEngine
             return m_states.ToArray().GetEnumerator();
         }
 
-        public int GetClipCount()
-        {
-            return m_states.Count;
-        }
-
         public AnimationClip GetClip(string name)
         {
             AnimationState s = Find(name);

@@ -118,14 +118,6 @@ namespace UnityEngine
             return Find(name);
         }
 
-        public void DetachChildren()
-        {
-            foreach (Transform child in m_children.ToArray())
-            {
-                child.parent = null;
-            }
-        }
-
         public Vector3 localPosition
         {
             get { return m_localPosition; }
