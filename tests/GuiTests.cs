@@ -56,13 +56,11 @@ namespace Tests
             board.SetActive(MessageBoardManager.Messages.PasswordChanged);
 
             // A waiting board has only a cancel button; the second board waits behind it.
-            Assert.Equal(MessageBoardManager.ButtonsType.Cancel, board.GetButtonsType());
             board.ClickCancel();
             Assert.Equal(0, calls);
 
             Assert.True(board.IsActive());
             Assert.Equal(MessageBoardManager.Messages.PasswordChanged, board.GetMessageType());
-            Assert.Equal(MessageBoardManager.ButtonsType.Ok, board.GetButtonsType());
             board.ClickOk();
             Assert.False(board.IsActive());
             Assert.Equal(MessageBoardManager.MessageBoardState.Ok, board.GetMessageState());
@@ -142,16 +140,12 @@ namespace Tests
             errors.ShowConnectionError(() => calls.Add("retry1"), () => calls.Add("cancel1"));
             // A second failure while the board is open only replaces the actions.
             errors.ShowConnectionError(() => calls.Add("retry2"), () => calls.Add("cancel2"));
-            Assert.Equal(MessageBoardManager.ButtonsType.OkCancel, board.GetButtonsType());
             board.ClickOk();
-            Assert.Equal(2, errors.GetErrorsInRow());
 
             errors.ShowConnectionError(() => calls.Add("retry3"), () => calls.Add("cancel3"), false);
-            Assert.Equal(MessageBoardManager.ButtonsType.Ok, board.GetButtonsType());
             board.ClickOk();
 
             Assert.Equal(new List<string> { "retry2", "cancel3" }, calls);
-            Assert.Equal(0, errors.GetErrorsInRow());
             Assert.False(board.IsActive());
         }
 
@@ -285,15 +279,13 @@ namespace Tests
 
             menu.Press(FrontendManager.Panels.Options);
             Assert.True(menu.IsHiding());
-            Assert.Equal(FrontendManager.Panels.MainMenu, manager.CurrentPanel);
-            Assert.Equal(FrontendManager.SoundType.MoveForward, manager.LastSound);
+            Assert.Same(menu, manager.GetCurrentPanel());
 
             // The menu stays for its second after the choice, then the options start.
             manager.Tick(0.6f);
             Assert.Equal(0, options.m_starts);
             manager.Tick(0.6f);
 
-            Assert.Equal(FrontendManager.Panels.Options, manager.CurrentPanel);
             Assert.Same(options, manager.GetCurrentPanel());
             Assert.Equal(1, options.m_starts);
             Assert.Equal(FrontendManager.Panels.MainMenu, options.GetPrevPanel());

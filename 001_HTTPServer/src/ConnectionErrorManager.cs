@@ -20,15 +20,6 @@ public class ConnectionErrorManager : SingletonGameObject<ConnectionErrorManager
         return m_isShown;
     }
 
-    /// <summary>
-    /// Failures since the last answer to retry; a success resets the count through
-    /// OnConnectionRestored.
-    /// </summary>
-    public int GetErrorsInRow()
-    {
-        return m_errorsInRow;
-    }
-
     public void ShowConnectionError(Action retry, Action cancel = null, bool withRetry = true)
     {
         ++m_errorsInRow;

@@ -101,7 +101,6 @@ public class FrontendManager : MonoBehaviour, IFrontendButtonListener
     private readonly Dictionary<Panels, FrontendPanel> m_panels = new Dictionary<Panels, FrontendPanel>();
     private Panels m_curPanel = Panels.Number;
     private Panels m_nextPanel = Panels.Number;
-    private SoundType m_lastSound = SoundType.Number;
     private bool m_buttonsShown = false;
     private GameManager.State m_playMode = GameManager.State.Number;
     private UIJoystickProcessor m_joystickProcessor = new UIJoystickProcessor();
@@ -158,19 +157,9 @@ public class FrontendManager : MonoBehaviour, IFrontendButtonListener
         get { return m_joystickProcessor; }
     }
 
-    public Panels CurrentPanel
-    {
-        get { return m_curPanel; }
-    }
-
     public Panels NextPanel
     {
         get { return m_nextPanel; }
-    }
-
-    public SoundType LastSound
-    {
-        get { return m_lastSound; }
     }
 
     /// <summary>
@@ -227,7 +216,6 @@ public class FrontendManager : MonoBehaviour, IFrontendButtonListener
 
     public void PlaySound(SoundType type)
     {
-        m_lastSound = type;
         foreach (SoundSetup sound in m_sounds)
         {
             if (sound.m_type == type && sound.m_clip != null)

@@ -279,11 +279,6 @@ public class MessageBoardManager : SingletonGameObject<MessageBoardManager>
         return m_current != null ? m_current.m_text : null;
     }
 
-    public ButtonsType GetButtonsType()
-    {
-        return m_current != null ? m_current.m_buttons : ButtonsType.Ok;
-    }
-
     public void SetActive(Messages type)
     {
         Show(type, null, null, false);
