@@ -152,25 +152,35 @@ namespace Tests
         }
 
         [Fact]
-        public void BuyingWithGameMoneyTakesThePriceAndFillsTheInventory()
+        public void BuyingFromTheShippedCatalogueTakesThePriceAndFillsTheInventory()
         {
             Profile profile = FreshProfile();
-            ShopItemHelmet helmet = new ShopItemHelmet();
-            helmet.m_id = 4242;
-            helmet.GoldPrice = 120;
-            profile.GetMoney().AddGold(200 - profile.GetMoney().GetGold());
+            ShopManager shop = Singleton<ShopManager>.Instance;
+            Assert.Equal(13, ShopManager.ShopItemsList.Count);
+            ShopItemArmor armor = shop.GetItems<ShopItemArmor>()[0];
+            ShopItemHelmet helmet = shop.GetItems<ShopItemHelmet>()[0];
+            Assert.Contains(armor, shop.GetWorkshopItems());
+            profile.GetMoney().AddGold(armor.GoldPrice + helmet.GoldPrice - 1 - profile.GetMoney().GetGold());
 
-            Assert.True(Singleton<BuyManager>.Instance.Buy(helmet, null, false));
-            Assert.Equal(80, profile.GetMoney().GetGold());
-            Assert.True(profile.GetInventory().IsOwned(4242));
+            Assert.True(Singleton<BuyManager>.Instance.Buy(armor, null, false));
+            Assert.Equal(helmet.GoldPrice - 1, profile.GetMoney().GetGold());
+            Assert.True(profile.GetInventory().IsOwned(armor.m_id));
 
-            // 80 left: a second one is refused, nothing is taken and nothing added.
-            ShopItemHelmet second = new ShopItemHelmet();
-            second.m_id = 4243;
-            second.GoldPrice = 120;
-            Assert.False(Singleton<BuyManager>.Instance.Buy(second, null, false));
-            Assert.Equal(80, profile.GetMoney().GetGold());
-            Assert.False(profile.GetInventory().IsOwned(4243));
+            // One gold short: the helmet is refused, nothing is taken and nothing added.
+            Assert.False(Singleton<BuyManager>.Instance.Buy(helmet, null, false));
+            Assert.Equal(helmet.GoldPrice - 1, profile.GetMoney().GetGold());
+            Assert.False(profile.GetInventory().IsOwned(helmet.m_id));
+        }
+
+        [Fact]
+        public void TimeshiftOfflineOpponentIsTheFirstOneAboveTheScore()
+        {
+            TimeShiftOfflineDB db = SingletonGameObject<TimeShiftManager>.Instance.OfflineDB;
+
+            TimeShiftOfflineDB.OpponentInfo opponent = db.FindOpponent(TimeShiftManager.GameMode.Survival, GameManager.LevelType.Desert, 2, 1000);
+
+            Assert.Equal(1500, opponent.m_totalScore);
+            Assert.NotEmpty(opponent.m_timeLine);
         }
 
         [Fact]

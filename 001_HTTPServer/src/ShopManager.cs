@@ -146,12 +146,6 @@ public class ShopManager : Singleton<ShopManager>
 		{
 			asset = ResourcesProvider.LoadSync(sm_itemsConfig + "Bin");
 			TextAsset textAsset = asset as TextAsset;
-			// Without the bundled shop data the shop stays empty.
-			if (textAsset == null || textAsset.bytes.Length < 2)
-			{
-				Assert.Throw("ShopManager: no shop data in " + sm_itemsConfig + "Bin");
-				return new List<ShopItem>();
-			}
 			binaryReader = new BinaryReader(new MemoryStream(textAsset.bytes));
 		}
 		else

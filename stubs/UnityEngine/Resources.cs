@@ -1,10 +1,12 @@
 // Stand-in for the Unity engine.
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace UnityEngine
 {
-    // No assets ship with the port: a load gives a blank placeholder of the asked type, or null for a prefab.
+    // A data file that ships under a part's Resources folder (copied beside the assemblies) loads as a
+    // TextAsset; any other load gives a blank placeholder of the asked type, or null for a prefab.
     public static class Resources
     {
         internal static Object Placeholder(string path, Type type)
@@ -47,6 +49,19 @@ namespace UnityEngine
 
         public static Object Load(string path, Type systemTypeInstance)
         {
+            if (path != null && (systemTypeInstance == typeof(Object) || systemTypeInstance == typeof(TextAsset)))
+            {
+                string file = Path.Combine(AppContext.BaseDirectory, "Resources", path);
+                string folder = Path.GetDirectoryName(file);
+                string[] found = Directory.Exists(folder) ? Directory.GetFiles(folder, Path.GetFileName(file) + ".*") : new string[0];
+                if (found.Length > 0)
+                {
+                    TextAsset asset = new TextAsset();
+                    asset.m_bytes = File.ReadAllBytes(found[0]);
+                    asset.name = Path.GetFileName(file);
+                    return asset;
+                }
+            }
             return Placeholder(path, systemTypeInstance);
         }
 
