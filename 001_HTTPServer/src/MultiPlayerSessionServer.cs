@@ -42,6 +42,13 @@ public abstract class MultiPlayerSessionServer : MultiPlayerSessionBase
 		// lobby connection keeps the same id.
 		m_hostInfo.Guid = StringUtils.RandomString(20);
 
+		MasterServerDesc masterServer = m_mpManager.GlobalMasterServerDesc;
+		MasterServerClient.IpAddress = masterServer.MasterServerIp;
+		MasterServerClient.Port = masterServer.MasterServerPort;
+		MasterServerClient.HostListUpdateTime = masterServer.HostListUpdateTime;
+		MasterServerClient.HostDataUpdateTime = masterServer.HostDataUpdateTime;
+		MasterServerClient.Start(m_mpManager);
+
 		// When the lobby-service client reconnects, the host registers again with the same host
 		// info.
 		MasterServerClient.EventClientRestored += ReRegisterHost;
@@ -53,6 +60,7 @@ public abstract class MultiPlayerSessionServer : MultiPlayerSessionBase
 		base.DeInit();
 
 		MasterServerClient.EventClientRestored -= ReRegisterHost;
+		MasterServerClient.Stop();
 		// OnServerShutdown is only subscribed after registration succeeds. Removing a handler that
 		// was never added has no effect in C#.
 		m_mpManager.Connection.EventServerShutdown -= OnServerShutdown;
@@ -79,9 +87,8 @@ public abstract class MultiPlayerSessionServer : MultiPlayerSessionBase
 		while (m_executeInMainThread.Count > 0)
 			m_executeInMainThread.Dequeue().SafeInvoke();
 
-		// The enqueued actions above must run before this check, because registration and
-		// StartHost are what bring the connection into ServerWork. Returning earlier would leave
-		// them stuck.
+		// The enqueued actions above must run before this check: registration and StartHost
+		// start the listening, and the connection is in ServerWork once the game has begun.
 		if (m_mpManager.Connection.State != NetworkState.ServerWork)
 			return;
 

@@ -97,10 +97,14 @@ public abstract class NetworkConnection : INetworkChecker
     }
 
     /// <summary>
-    /// The game has begun on this peer.
+    /// The game has begun on this peer: a listening host is connected from now on.
     /// </summary>
     public virtual void GameBegin()
     {
+        if (State == NetworkState.Listen)
+        {
+            State = NetworkState.Connected;
+        }
     }
 
     public abstract void StartHost(HostInfo hi, bool multithreaded = false);

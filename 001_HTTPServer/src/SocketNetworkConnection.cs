@@ -270,7 +270,7 @@ public class SocketNetworkConnection : NetworkConnection
 
     public override bool IsValid()
     {
-        return m_role != Role.None && State == NetworkState.Connected;
+        return m_role != Role.None && State != NetworkState.Connecting;
     }
 
     public override bool IsAvailable()
