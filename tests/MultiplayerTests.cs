@@ -299,5 +299,56 @@ namespace Tests
                 server.Stop();
             }
         }
+
+        [Fact]
+        public void ClientJoinsTheLobbyThroughTheConnectAnswerAndAsksToConnect()
+        {
+            SocketNetworkConnection host = new SocketNetworkConnection(new TestGame());
+            host.Init();
+            List<string> received = new List<string>();
+            int clientId = -1;
+            host.EventCmdReceived += cmd => { received.Add(cmd.GetType().Name); clientId = cmd.From; };
+            host.StartHost(new HostInfo());
+            // The client waits in the main menu, where the realtime screen connects; no level's
+            // managers are left (other tests may have made one).
+            UnityEngine.Application.LoadLevel("MainMenu");
+            UnityEngine.Application.RunFrame();
+            SingletonManual<ScenarioManager>.FreeInstance();
+            MultiPlayerManager game = SingletonGameObject<MultiPlayerManager>.Instance;
+            game.SetGameMode(MultiPlayerManager.GameMode.PvP, MultiPlayerManager.GameType.Ranked);
+            try
+            {
+                game.Connect(new IGHostInfo { IpAddres = new IpAddres("127.0.0.1"), Port = host.ListenPort }, false);
+                for (int i = 0; i < 1000 && !received.Contains("CmdConnectDesc"); ++i)
+                {
+                    UnityEngine.Application.RunFrame();
+                    host.Tick(0.01f);
+                    if (received.Contains("CmdCanConnectDesc"))
+                    {
+                        // The host's answer and its join notice, as CmdCanConnect and the host
+                        // session send them.
+                        CmdConnectAnswerDesc answer = CmdDesc.Get<CmdConnectAnswerDesc>();
+                        answer.CanConnect = CmdConnectAnswerDesc.CanConnectResult.CanConnectOK;
+                        answer.ClientId = clientId;
+                        answer.Players.Clear();
+                        answer.Players.Add(new PlayerInfo { Id = host.LocalId, Name = "host" });
+                        host.Send(answer, clientId);
+                        host.Send(new CmdPlayerAddedDesc { Player = new PlayerInfo { Id = clientId, Name = "client" } }, clientId);
+                        received.Clear();
+                    }
+                    Thread.Sleep(5);
+                }
+
+                Assert.Contains("CmdConnectDesc", received);
+                Assert.Equal(clientId, game.GetCurSession().LocalPlayerId);
+                Assert.Equal(new[] { "host", "client" }, game.GetCurSession().GetLobby().Players.ConvertAll(p => p.Name));
+            }
+            finally
+            {
+                game.StopConnection();
+                host.DeInit();
+                SingletonGameObject<MessageBoardManager>.Instance.ClickCancel();
+            }
+        }
     }
 }
