@@ -270,7 +270,7 @@ public class SocketNetworkConnection : NetworkConnection
 
     public override bool IsValid()
     {
-        return m_role != Role.None && State != NetworkState.Connecting;
+        return m_role != Role.None && (State == NetworkState.Connected || State == NetworkState.Listen);
     }
 
     public override bool IsAvailable()
