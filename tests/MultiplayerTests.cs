@@ -299,5 +299,101 @@ namespace Tests
                 server.Stop();
             }
         }
+
+        private static readonly System.Reflection.FieldInfo sm_gameState = typeof(GameManager).GetField("m_state", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        private static object sm_stateBeforeMatch;
+
+        // A friends match hosted as the game hosts it: the manager on the Chord channel (as the
+        // friends screen starts it), then a lobby of the mode, registered with the master server
+        // stand-in. The host goes on to its arena, whose scene content is not written.
+        private static MultiPlayerManager HostFriendsMatch(MultiPlayerManager.GameMode mode, MasterServerStandIn.MasterServer server)
+        {
+            UnityEngine.Application.LoadLevel("MainMenu");
+            UnityEngine.Application.RunFrame();
+            sm_stateBeforeMatch = sm_gameState.GetValue(SingletonGameObject<GameManager>.Instance);
+            MultiPlayerManager manager = SingletonGameObject<MultiPlayerManager>.Instance;
+            // The scene's inspector fills the default names.
+            manager.DefaultNames.Clear();
+            manager.DefaultNames.AddRange(new[] { "Gladiator", "Retiarius" });
+            server.Start(0);
+            MasterServerClient.IpAddress = "127.0.0.1";
+            MasterServerClient.Port = server.Port;
+            MasterServerClient.Start(manager);
+            manager.SetGameMode(mode, MultiPlayerManager.GameType.Friends);
+            manager.StartChordNetworking();
+            UnityEngine.Application.RunFrame();
+            manager.CreateLobby((int)GameManager.LevelType.Desert);
+            for (int i = 0; i < 200 && (!manager.IsServer() || SingletonGameObject<LoadingScreen>.Instance.IsLoading()); ++i)
+            {
+                UnityEngine.Application.RunFrame();
+                Thread.Sleep(5);
+            }
+            return manager;
+        }
+
+        private static void EndFriendsMatch(MultiPlayerManager manager, MasterServerStandIn.MasterServer server)
+        {
+            manager.GetCurSession().DeInit();
+            manager.StopConnection();
+            // Without the arena's scene content its start throws and leaves its level-load
+            // listeners behind: they go with the loading screen, the scenario as MainManager's goes.
+            SingletonGameObject<LoadingScreen>.FreeInstance();
+            SingletonManual<ScenarioManager>.FreeInstance();
+            UnityEngine.Application.RunFrame();
+            sm_gameState.SetValue(SingletonGameObject<GameManager>.Instance, sm_stateBeforeMatch);
+            MasterServerClient.Stop();
+            server.Stop();
+        }
+
+        [Fact]
+        public void FriendsOnTheChordChannelListTheHostOfAFriendsMatch()
+        {
+            // A friend's device: a node with the finder its manager makes. It joins first, so the
+            // host's node is Chord's current one.
+            ChordNetworkConnection friend = new ChordNetworkConnection(new TestGame());
+            friend.Init();
+            friend.Tick(0f);
+            ChordChannel friendNode = friend.Channel;
+            ChordHostFinder finder = new ChordHostFinder(friend);
+            MasterServerStandIn.MasterServer server = new MasterServerStandIn.MasterServer();
+            MultiPlayerManager host = HostFriendsMatch(MultiPlayerManager.GameMode.Glory, server);
+            try
+            {
+                for (int i = 0; i < 200 && finder.PollHostInfo().Length == 0; ++i)
+                {
+                    UnityEngine.Application.RunFrame();
+                    finder.Tick();
+                }
+
+                IGHostInfo listed = Assert.Single(finder.PollHostInfo());
+                Assert.Equal(ChordManager.GetName(), listed.Guid);
+                Assert.Equal((int)GameManager.LevelType.Desert, listed.ArenaType);
+            }
+            finally
+            {
+                EndFriendsMatch(host, server);
+                finder.DeInit();
+                ChordManager.TestOnlySelectNode(friendNode);
+                friend.DeInit();
+            }
+        }
+
+        [Fact]
+        public void UnnamedHostOfASurvivalMatchGetsADefaultName()
+        {
+            // A profile that kept the server's default name is sent unnamed.
+            OnlineSettings online = SingletonGameObject<Profile>.Instance.GetOnlineSetting();
+            online.PlayerName = online.PlayerDefaultName;
+            MasterServerStandIn.MasterServer server = new MasterServerStandIn.MasterServer();
+            MultiPlayerManager host = HostFriendsMatch(MultiPlayerManager.GameMode.Survival, server);
+            try
+            {
+                Assert.Contains(host.GetCurSession().GetLobby().GetLocalPlayer().Name, host.DefaultNames);
+            }
+            finally
+            {
+                EndFriendsMatch(host, server);
+            }
+        }
     }
 }

@@ -1,6 +1,7 @@
 /// <summary>
-/// The lobby of the cooperative modes (glory and survival): the players and nothing more.
+/// The lobby of the cooperative modes (glory and survival): a PvP lobby, as the game reads every
+/// lobby (default names, statistics).
 /// </summary>
-public class LobbyGlory : LobbyBase
+public class LobbyGlory : LobbyPvP
 {
 }

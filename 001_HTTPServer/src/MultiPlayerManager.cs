@@ -120,13 +120,24 @@ public class MultiPlayerManager : SingletonGameObject<MultiPlayerManager>, SM_Ma
     StopConnection();
     m_conectionType = ConectionType.Chord;
 
-    Connection = new SocketNetworkConnection(this);
+    Connection = new ChordNetworkConnection(this);
     Connection.Init();
+    Connection.EventServerInitialized += OnChordChannelJoined;
     Connection.EventPlayerDisconnected += OnPlayerDisconnected;
     Connection.EventCmdReceived += OnCmdReceived;
    
     CmdDesc.NetworkChecker = Connection;
     return true;
+  }
+
+  /// <summary>
+  /// The host finder listens on the channel once the connection has joined it (StartHost raises
+  /// the event again).
+  /// </summary>
+  private void OnChordChannelJoined()
+  {
+    if (m_hostFinder == null)
+      m_hostFinder = new ChordHostFinder((ChordNetworkConnection)Connection);
   }
 
   public void RestartConnection()
@@ -147,8 +158,14 @@ public class MultiPlayerManager : SingletonGameObject<MultiPlayerManager>, SM_Ma
 
   public void StopConnection()
   {
+    if (m_hostFinder != null)
+    {
+      m_hostFinder.DeInit();
+      m_hostFinder = null;
+    }
     if (Connection != null)
     {
+      Connection.EventServerInitialized -= OnChordChannelJoined;
       Connection.Disconnect();
       Connection.EventPlayerDisconnected -= OnPlayerDisconnected;
       Connection.EventCmdReceived -= OnCmdReceived;
@@ -352,6 +369,9 @@ public class MultiPlayerManager : SingletonGameObject<MultiPlayerManager>, SM_Ma
 
     if (Connection == null)
       return;
+
+    if (m_hostFinder != null)
+      m_hostFinder.Tick();
 
     if (m_curSession != null)
     {

@@ -61,9 +61,9 @@ namespace MultiPlayerAsync
                         // controllers only picks points whose character is null.
                         respawnPoint.Respawn.Character = character;
 
-                        // Only peers present now are waited for; peers that join later are not
-                        // added.
-                        List<int> players = manager.GetPlayers(CmdSendMode.Others);
+                        // Only peers present now are waited for, the host too (it prepares its
+                        // own copy below); peers that join later are not added.
+                        List<int> players = manager.GetPlayers(CmdSendMode.AllExceptMe);
                         // Dictionary.Add throws on a duplicate key. These lists are filled once,
                         // because the state leaves WaitForRespawnPoint straight away.
                         players.ForEach(c => m_loadedPlayers.Add(c, false));
@@ -71,6 +71,7 @@ namespace MultiPlayerAsync
 
                         manager.SendCmd(desc, CmdSendMode.Others);
                         EventSendCmdPrepareResources.SafeInvoke(desc);
+                        manager.GetCurSession().AsyncContainer.AddAsyncController(new ResourcesPreparingController(desc));
                     }
 
                     break;
@@ -90,6 +91,7 @@ namespace MultiPlayerAsync
 
                         RespawnPoint respawnPoint = MultiplayerHelper.GetRespawnPoint(RespawnPoint);
                         respawnPoint.MPPoint.EventMPEndActions += OnCharacterExitFromDoors;
+                        respawnPoint.MPPoint.StartActions();
                     }
 
                     foreach (int index in m_loadedPlayers.Keys)
@@ -122,6 +124,8 @@ namespace MultiPlayerAsync
             CmdPlayerStartDesc desc = CmdDesc.Get<CmdPlayerStartDesc>();
             desc.PlayerId = PlayerId;
             SingletonGameObject<MultiPlayerManager>.Instance.SendCmd(desc, CmdSendMode.Others);
+            rp.FinishActions(true);
+            SingletonGameObject<MultiPlayerManager>.Instance.GetCurSession().GetLobby().GetPlayerInfo(PlayerId).CurrentGameSate = PlayerInfo.GameState.InGame;
             Complete = true;
         }
 
