@@ -52,14 +52,18 @@ namespace Tests
         {
             MessageBoardManager board = CleanBoard();
             int calls = 0;
-            board.SetActive(MessageBoardManager.Messages.MPConnectingToServer, 0, 0, (m, s) => ++calls);
-            board.SetActive(MessageBoardManager.Messages.PasswordChanged);
+            board.SetActive(MessageBoardManager.Messages.PasswordChanged, 0, 0, (m, s) => ++calls);
+            board.SetActive(MessageBoardManager.Messages.MPConnectingToServer);
 
-            // A waiting board has only a cancel button; the second board waits behind it.
+            // The second board waits behind the first.
             board.ClickCancel();
             Assert.Equal(0, calls);
+            Assert.Equal(MessageBoardManager.Messages.MPConnectingToServer, board.GetMessageType());
 
-            Assert.True(board.IsActive());
+            // Shown again, the open board is updated, not queued; a waiting board gives way to the
+            // next board.
+            board.SetActive(MessageBoardManager.Messages.MPConnectingToServer);
+            board.SetActive(MessageBoardManager.Messages.PasswordChanged);
             Assert.Equal(MessageBoardManager.Messages.PasswordChanged, board.GetMessageType());
             board.ClickOk();
             Assert.False(board.IsActive());

@@ -383,8 +383,9 @@ public class MessageBoardManager : SingletonGameObject<MessageBoardManager>
             }
             Open(request);
         }
-        else if (m_current == null)
+        else if (m_current == null || m_current.m_type == type || sm_waiting.Contains(m_current.m_type))
         {
+            // A board shown again is updated in place; a waiting board gives way to what it waited for.
             Open(request);
         }
         else
