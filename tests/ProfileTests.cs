@@ -66,8 +66,7 @@ namespace Tests
         {
             BinaryStorage.Clear();
             BinaryStorage storage = Singleton<BinaryStorage>.Instance;
-            Assert.False(storage.IsAvailable());
-            storage.Create();
+            Assert.True(storage.IsAvailable());
 
             HallOfFame hall = new HallOfFame();
             hall.SetHallOfFameProgress(MakeProgress(4, 3), true);

@@ -7,7 +7,8 @@ using UnityEngine;
 
 /// <summary>
 /// The profile's save: typed key-value pairs kept in memory and written as one binary file under
-/// the persistent data folder. It is available once the file was read or created.
+/// the persistent data folder. It is available on a fresh install (empty until set) and once the
+/// file was read or created; a file that can't be read leaves it unavailable until Create.
 /// </summary>
 public class BinaryStorage : Singleton<BinaryStorage>, IStorage
 {
@@ -47,6 +48,7 @@ public class BinaryStorage : Singleton<BinaryStorage>, IStorage
     protected override void Init()
     {
         base.Init();
+        m_isAvailable = !File.Exists(GetFilePath());
         Load();
     }
 
@@ -56,11 +58,10 @@ public class BinaryStorage : Singleton<BinaryStorage>, IStorage
     }
 
     /// <summary>
-    /// Starts an empty save and writes it.
+    /// Makes the save available with the values set so far and writes it.
     /// </summary>
     public void Create()
     {
-        m_values.Clear();
         m_isAvailable = true;
         Save();
     }

@@ -474,6 +474,10 @@ public class FrontendManager : MonoBehaviour, IFrontendButtonListener
     private PregameMacler m_pregameMacler;
     [SerializeField]
     private WorkshopScreen m_workshopScreen;
+    [SerializeField]
+    private EquipmentMenu m_equipmentMenu;
+    [SerializeField]
+    private SkillsScreen m_skillsScreen;
 
     private void InitScreens(Atlas baseAtlas, Atlas newAtlas)
     {
@@ -511,6 +515,13 @@ public class FrontendManager : MonoBehaviour, IFrontendButtonListener
             RegisterPanel(Panels.Workshop, m_workshopScreen);
             RegisterPanel(Panels.IngameWorkshopScreen, m_workshopScreen);
         }
+        if (m_equipmentMenu != null)
+        {
+            m_equipmentMenu.Init(baseAtlas, newAtlas);
+            RegisterPanel(Panels.EquipmentMenu, m_equipmentMenu);
+            RegisterPanel(Panels.Single, m_equipmentMenu);
+        }
+        if (m_skillsScreen != null) { m_skillsScreen.Init(baseAtlas); RegisterPanel(Panels.SkillsScreen, m_skillsScreen); }
     }
 
     public FEMainMenu MainMenu

@@ -55,9 +55,10 @@ public class Profile : SingletonGameObject<Profile>
 		FacebookManager.receiveURLevent += ReciveURL;
 
 		base.Init();
-		if (!Singleton<BinaryStorage>.Instance.IsAvailable())
+		if (!Singleton<BinaryStorage>.Instance.GetBool(sm_profile_exist))
 		{
 			Singleton<BinaryStorage>.Instance.Create();
+			Singleton<BinaryStorage>.Instance.SetBool(sm_profile_exist, true);
 			SaveAll();
 		}
 

@@ -171,7 +171,11 @@ public class WorkshopScreen : FrontendPanel
         {
             return;
         }
-        item.Buy(null);
+        if (!Singleton<BuyManager>.Instance.Buy(item, null, false))
+        {
+            SingletonGameObject<MessageBoardManager>.Instance.SetActive(MessageBoardManager.Messages.BuyGoldMessageBuyItem, item, null);
+            return;
+        }
         SingletonGameObject<Profile>.Instance.SaveAll();
         m_listener.CallMethod(i => i.OnButtonPressed(FrontendManager.Panels.Default, FrontendManager.SoundType.MoneySound));
         UpdateTexts();

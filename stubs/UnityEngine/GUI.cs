@@ -91,6 +91,7 @@ namespace UnityEngine
 
         public static Rect Window(int id, Rect clientRect, WindowFunction func, string text, GUIStyle style)
         {
+            func(id);
             return clientRect;
         }
 

@@ -178,7 +178,10 @@ namespace UnityEngine
 
         public static Object[] FindObjectsOfType(Type type)
         {
-            return EngineLoop.FindObjects(type, false).ToArray();
+            Object[] found = EngineLoop.FindObjects(type, false).ToArray();
+            Object[] result = (Object[])Array.CreateInstance(type, found.Length);
+            Array.Copy(found, result, found.Length);
+            return result;
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object

@@ -73,7 +73,10 @@ namespace UnityEngine
 
         public static Object[] FindObjectsOfTypeAll(Type type)
         {
-            return EngineLoop.FindObjects(type, true).ToArray();
+            Object[] found = EngineLoop.FindObjects(type, true).ToArray();
+            Object[] result = (Object[])Array.CreateInstance(type, found.Length);
+            Array.Copy(found, result, found.Length);
+            return result;
         }
 
         public static void UnloadAsset(Object assetToUnload)

@@ -932,13 +932,19 @@ namespace Servers.Http
 
         private JObject StorageLog(GameHttpRequest request)
         {
-            JObject error;
-            GameHttpStore.Player player = Player(request, out error);
-            if (player == null)
+            string uid = request.Field("uid");
+            if (string.IsNullOrEmpty(uid))
             {
-                return error;
+                return Error(ErrorCodes.MissingField, "uid");
             }
-            player.m_storageLogs.Add(request.Field("messages") ?? request.Field("data") ?? string.Empty);
+            // The client names itself by its device id, registered or not.
+            List<string> logs;
+            if (!m_store.StorageLogs.TryGetValue(uid, out logs))
+            {
+                logs = new List<string>();
+                m_store.StorageLogs[uid] = logs;
+            }
+            logs.Add(request.Field("message_array") ?? string.Empty);
             return Ok();
         }
 

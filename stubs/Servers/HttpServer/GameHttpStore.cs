@@ -32,7 +32,6 @@ namespace Servers.Http
             public int m_hallScore;
             public int m_famePoints;
             public readonly List<TimelineRecord> m_records = new List<TimelineRecord>();
-            public readonly List<string> m_storageLogs = new List<string>();
         }
 
         private readonly object m_lock = new object();
@@ -40,6 +39,7 @@ namespace Servers.Http
         private int m_offlineDBVersion = 1;
         private readonly DateTime m_seasonStart = DateTime.UtcNow;
         private readonly List<string> m_crashLogs = new List<string>();
+        private readonly Dictionary<string, List<string>> m_storageLogs = new Dictionary<string, List<string>>();
 
         public int SeasonId { get; set; }
 
@@ -48,6 +48,8 @@ namespace Servers.Http
         public object Lock { get { return m_lock; } }
 
         public List<string> CrashLogs { get { return m_crashLogs; } }
+
+        public Dictionary<string, List<string>> StorageLogs { get { return m_storageLogs; } }
 
         public int OfflineDBVersion { get { return m_offlineDBVersion; } }
 
