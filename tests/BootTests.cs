@@ -18,6 +18,10 @@ namespace Tests
             ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(System.AppContext.BaseDirectory, "Example.dll") + "\"");
             start.RedirectStandardOutput = true;
             start.UseShellExecute = false;
+            // A first run: no saved data yet.
+            string home = Path.Combine(Path.GetTempPath(), "boot-" + System.Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(home);
+            start.Environment["HOME"] = home;
             using (Process example = Process.Start(start))
             {
                 string output = example.StandardOutput.ReadToEnd();
@@ -25,8 +29,11 @@ namespace Tests
 
                 Assert.Equal(0, example.ExitCode);
                 Assert.Contains("EventTrackerManager: started", output);
+                // The update check's first request got the stand-in's answer, which bears no maker's signature.
+                Assert.Contains("Undefined answer type: InvalidSignature", output);
                 Assert.Contains("cutscene level 'cs01'", output);
             }
+            Directory.Delete(home, true);
         }
     }
 }

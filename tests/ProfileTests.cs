@@ -151,25 +151,39 @@ namespace Tests
         }
 
         [Fact]
-        public void BuyingWithGameMoneyTakesThePriceAndFillsTheInventory()
+        public void BuyingInTheWorkshopTakesThePriceOrOffersGold()
         {
             Profile profile = FreshProfile();
+            MessageBoardManager board = GuiTests.CleanBoard();
+            List<ShopItem> shop = Singleton<ShopManager>.Instance.GetWorkshopItems();
             ShopItemHelmet helmet = new ShopItemHelmet();
             helmet.m_id = 4242;
             helmet.GoldPrice = 120;
-            profile.GetMoney().AddGold(200 - profile.GetMoney().GetGold());
-
-            Assert.True(Singleton<BuyManager>.Instance.Buy(helmet, null, false));
-            Assert.Equal(80, profile.GetMoney().GetGold());
-            Assert.True(profile.GetInventory().IsOwned(4242));
-
-            // 80 left: a second one is refused, nothing is taken and nothing added.
             ShopItemHelmet second = new ShopItemHelmet();
             second.m_id = 4243;
             second.GoldPrice = 120;
-            Assert.False(Singleton<BuyManager>.Instance.Buy(second, null, false));
+            shop.Add(helmet);
+            shop.Add(second);
+            WorkshopScreen workshop = new WorkshopScreen();
+            workshop.ReloadItems();
+            profile.GetMoney().AddGold(200 - profile.GetMoney().GetGold());
+
+            workshop.ShowItem(4242);
+            workshop.BuyCurrent();
+            board.ClickOk();
+            Assert.Equal(80, profile.GetMoney().GetGold());
+            Assert.True(profile.GetInventory().IsOwned(4242));
+
+            // 80 left: the second one is refused, nothing is taken and gold is offered.
+            workshop.ShowItem(4243);
+            workshop.BuyCurrent();
+            board.ClickOk();
+            shop.Remove(helmet);
+            shop.Remove(second);
             Assert.Equal(80, profile.GetMoney().GetGold());
             Assert.False(profile.GetInventory().IsOwned(4243));
+            Assert.Equal(MessageBoardManager.Messages.BuyGoldMessageBuyItem, board.GetMessageType());
+            board.ClickCancel();
         }
 
         [Fact]
