@@ -151,39 +151,25 @@ namespace Tests
         }
 
         [Fact]
-        public void BuyingInTheWorkshopTakesThePriceOrOffersGold()
+        public void BuyingWithGameMoneyTakesThePriceAndFillsTheInventory()
         {
             Profile profile = FreshProfile();
-            MessageBoardManager board = GuiTests.CleanBoard();
-            List<ShopItem> shop = Singleton<ShopManager>.Instance.GetWorkshopItems();
             ShopItemHelmet helmet = new ShopItemHelmet();
             helmet.m_id = 4242;
             helmet.GoldPrice = 120;
-            ShopItemHelmet second = new ShopItemHelmet();
-            second.m_id = 4243;
-            second.GoldPrice = 120;
-            shop.Add(helmet);
-            shop.Add(second);
-            WorkshopScreen workshop = new WorkshopScreen();
-            workshop.ReloadItems();
             profile.GetMoney().AddGold(200 - profile.GetMoney().GetGold());
 
-            workshop.ShowItem(4242);
-            workshop.BuyCurrent();
-            board.ClickOk();
+            Assert.True(Singleton<BuyManager>.Instance.Buy(helmet, null, false));
             Assert.Equal(80, profile.GetMoney().GetGold());
             Assert.True(profile.GetInventory().IsOwned(4242));
 
-            // 80 left: the second one is refused, nothing is taken and gold is offered.
-            workshop.ShowItem(4243);
-            workshop.BuyCurrent();
-            board.ClickOk();
-            shop.Remove(helmet);
-            shop.Remove(second);
+            // 80 left: a second one is refused, nothing is taken and nothing added.
+            ShopItemHelmet second = new ShopItemHelmet();
+            second.m_id = 4243;
+            second.GoldPrice = 120;
+            Assert.False(Singleton<BuyManager>.Instance.Buy(second, null, false));
             Assert.Equal(80, profile.GetMoney().GetGold());
             Assert.False(profile.GetInventory().IsOwned(4243));
-            Assert.Equal(MessageBoardManager.Messages.BuyGoldMessageBuyItem, board.GetMessageType());
-            board.ClickCancel();
         }
 
         [Fact]
@@ -233,6 +219,42 @@ namespace Tests
             new Achievements().GetAchievementsProgress(new List<Achievement> { loaded });
             Assert.True(loaded.IsAchieved());
             BinaryStorage.Clear();
+        }
+
+        [Fact]
+        public void BuyingInTheWorkshopTakesThePriceOrOffersGold()
+        {
+            Profile profile = FreshProfile();
+            MessageBoardManager board = GuiTests.CleanBoard();
+            List<ShopItem> shop = Singleton<ShopManager>.Instance.GetWorkshopItems();
+            ShopItemHelmet helmet = new ShopItemHelmet();
+            helmet.m_id = 4242;
+            helmet.GoldPrice = 120;
+            ShopItemHelmet second = new ShopItemHelmet();
+            second.m_id = 4243;
+            second.GoldPrice = 120;
+            shop.Add(helmet);
+            shop.Add(second);
+            WorkshopScreen workshop = new WorkshopScreen();
+            workshop.ReloadItems();
+            profile.GetMoney().AddGold(200 - profile.GetMoney().GetGold());
+
+            workshop.ShowItem(4242);
+            workshop.BuyCurrent();
+            board.ClickOk();
+            Assert.Equal(80, profile.GetMoney().GetGold());
+            Assert.True(profile.GetInventory().IsOwned(4242));
+
+            // 80 left: the second one is refused, nothing is taken and gold is offered.
+            workshop.ShowItem(4243);
+            workshop.BuyCurrent();
+            board.ClickOk();
+            shop.Remove(helmet);
+            shop.Remove(second);
+            Assert.Equal(80, profile.GetMoney().GetGold());
+            Assert.False(profile.GetInventory().IsOwned(4243));
+            Assert.Equal(MessageBoardManager.Messages.BuyGoldMessageBuyItem, board.GetMessageType());
+            board.ClickCancel();
         }
     }
 }
