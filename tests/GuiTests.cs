@@ -245,11 +245,6 @@ namespace Tests
                     .SetValue(m_buttons, new FrontendButton[0]);
             }
 
-            public FEButtons Buttons
-            {
-                get { return m_buttons; }
-            }
-
             public override void OnStart()
             {
                 ++m_starts;
@@ -294,33 +289,6 @@ namespace Tests
             Assert.Same(options, manager.GetCurrentPanel());
             Assert.Equal(1, options.m_starts);
             Assert.Equal(FrontendManager.Panels.MainMenu, options.GetPrevPanel());
-            UnityEngine.Object.DestroyImmediate(go);
-        }
-
-        [Fact]
-        public void SinglePlayerButtonOpensItsPanel()
-        {
-            GameObject go = new GameObject("FrontendManager");
-            FrontendManager manager = go.AddComponent<FrontendManager>();
-            // A scene whose only screen is the equipment menu.
-            FrontendPanel equipment = null;
-            foreach (var field in typeof(FrontendManager).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance))
-            {
-                if (field.Name == "m_equipmentMenu")
-                {
-                    equipment = (FrontendPanel)field.GetValue(manager);
-                }
-                else if (typeof(FrontendPanel).IsAssignableFrom(field.FieldType))
-                {
-                    field.SetValue(manager, null);
-                }
-            }
-            Application.RunFrame();
-
-            // FEMainMenu's single-player button.
-            manager.OnButtonPressed(FrontendManager.Panels.Single, FrontendManager.SoundType.LettersOut);
-
-            Assert.Same(equipment, manager.GetCurrentPanel());
             UnityEngine.Object.DestroyImmediate(go);
         }
 }

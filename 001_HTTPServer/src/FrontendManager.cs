@@ -489,6 +489,7 @@ public class FrontendManager : MonoBehaviour, IFrontendButtonListener
             m_characterScreen.Init(baseAtlas);
             RegisterPanel(Panels.CharacterScreen, m_characterScreen);
             RegisterPanel(Panels.IngameCharacterScreen, m_characterScreen);
+            RegisterPanel(Panels.Single, m_characterScreen);
         }
         if (m_optionsMenu != null)
         {
@@ -519,7 +520,6 @@ public class FrontendManager : MonoBehaviour, IFrontendButtonListener
         {
             m_equipmentMenu.Init(baseAtlas, newAtlas);
             RegisterPanel(Panels.EquipmentMenu, m_equipmentMenu);
-            RegisterPanel(Panels.Single, m_equipmentMenu);
         }
         if (m_skillsScreen != null) { m_skillsScreen.Init(baseAtlas); RegisterPanel(Panels.SkillsScreen, m_skillsScreen); }
     }
