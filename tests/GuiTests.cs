@@ -291,5 +291,46 @@ namespace Tests
             Assert.Equal(FrontendManager.Panels.MainMenu, options.GetPrevPanel());
             UnityEngine.Object.DestroyImmediate(go);
         }
+
+        // Scene content for the options menu: its scroll list's buttons and the music row's two choices.
+        private class OptionsSceneContent : MonoBehaviour
+        {
+            public FrontendButton m_account, m_general, m_help, m_support, m_statistics, m_credits, m_graphics;
+            public FrontendCombobox m_musicOn, m_musicOff;
+        }
+
+        [Fact]
+        public void MusicTurnedOffInTheOptionsOfAFirstRunStaysOffAfterARestart()
+        {
+            const System.Reflection.BindingFlags field = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            GameObject go = new GameObject("FrontendManager");
+            OptionsMenu options = go.AddComponent<FrontendManager>().GetOptionsMenu();
+            OptionsSceneContent scene = go.AddComponent<OptionsSceneContent>();
+            FEButtons scrollButtons = (FEButtons)typeof(OptionsMenu).GetField("m_scrollButtons", field).GetValue(options);
+            FrontendButton[] buttons = { scene.m_account, scene.m_general, scene.m_help, scene.m_support, scene.m_statistics, scene.m_credits, scene.m_graphics };
+            Array.ForEach(buttons, b => b.m_textureName = "button");
+            typeof(FEButtons).GetField("m_buttons", field).SetValue(scrollButtons, buttons);
+            GeneralOptions general = (GeneralOptions)typeof(OptionsMenu).GetField("m_generalOptions", field).GetValue(options);
+            FrontendRadioButton music = (FrontendRadioButton)typeof(GeneralOptions).GetField("m_musicButton", field).GetValue(general);
+            music.GetItems().AddRange(new[] { scene.m_musicOn, scene.m_musicOff });
+            SingletonGameObject<JoystickInputController>.Instance.IsKeyboardJoystickAvailable = false;
+            // A fresh install.
+            SingletonGameObject<Profile>.FreeInstance();
+            BinaryStorage.Clear();
+            Atlas atlas = new Atlas(null, new Vector2(256.0f, 256.0f), new List<Atlas.Entry> { new Atlas.Entry("button", new Rect(0.0f, 0.0f, 64.0f, 32.0f)) });
+            atlas.Init();
+            options.Init(atlas);
+            options.Start();
+
+            // Without a gamepad in use the menu opens on the general subpanel, which its window
+            // draws; the press on the music row comes as the selection's activation.
+            music.SetSelectionState(SelectionState.Activated);
+            options.Draw();
+            UnityEngine.Object.DestroyImmediate(go);
+
+            SingletonGameObject<Profile>.FreeInstance();
+            Singleton<BinaryStorage>.FreeInstance();
+            Assert.False(SingletonGameObject<Profile>.Instance.GetCurrentSettings().IsMusicOn());
+        }
 }
 }

@@ -256,19 +256,5 @@ namespace Tests
             Assert.Equal(MessageBoardManager.Messages.BuyGoldMessageBuyItem, board.GetMessageType());
             board.ClickCancel();
         }
-
-        [Fact]
-        public void SettingsOfTheFirstRunStayAfterARestart()
-        {
-            SingletonGameObject<Profile>.FreeInstance();
-            BinaryStorage.Clear();
-            SingletonGameObject<Profile>.Instance.GetCurrentSettings().SetMusic(false);
-            SingletonGameObject<Profile>.Instance.SaveAll();
-
-            // The next start reads the profile back instead of writing a new one.
-            SingletonGameObject<Profile>.FreeInstance();
-            Singleton<BinaryStorage>.FreeInstance();
-            Assert.False(SingletonGameObject<Profile>.Instance.GetCurrentSettings().IsMusicOn());
-        }
     }
 }
