@@ -317,6 +317,7 @@ namespace Tests
             // A fresh install.
             SingletonGameObject<Profile>.FreeInstance();
             BinaryStorage.Clear();
+            Application.RunFrame();
             Atlas atlas = new Atlas(null, new Vector2(256.0f, 256.0f), new List<Atlas.Entry> { new Atlas.Entry("button", new Rect(0.0f, 0.0f, 64.0f, 32.0f)) });
             atlas.Init();
             options.Init(atlas);
@@ -330,6 +331,7 @@ namespace Tests
 
             SingletonGameObject<Profile>.FreeInstance();
             Singleton<BinaryStorage>.FreeInstance();
+            Application.RunFrame();
             Assert.False(SingletonGameObject<Profile>.Instance.GetCurrentSettings().IsMusicOn());
         }
 }

@@ -134,5 +134,17 @@ namespace Tests
             Assert.Equal(700, neighbours[0].m_score);
             Assert.Equal(1, neighbours[0].m_rank);
         }
+
+        [Fact]
+        public void StorageLogIsKeptUnderTheDeviceIdTheClientSends()
+        {
+            StorageLogger.IDItem ids = new StorageLogger.IDItem();
+            HTTPServer.Error? error = null;
+
+            Run(Misc.SendStorageLogAsync(StorageLogger.MessageType.InfoSave, new ArrayList { "saved" }, ids, e => error = e), () => error.HasValue);
+
+            Assert.Equal(HTTPServer.Error.None, error.Value);
+            Assert.Contains("saved", m_server.Store.StorageLogs[ids.m_uid][0]);
+        }
     }
 }

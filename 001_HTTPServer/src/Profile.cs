@@ -58,7 +58,6 @@ public class Profile : SingletonGameObject<Profile>
 		if (!Singleton<BinaryStorage>.Instance.GetBool(sm_profile_exist))
 		{
 			Singleton<BinaryStorage>.Instance.Create();
-			Singleton<BinaryStorage>.Instance.SetBool(sm_profile_exist, true);
 			SaveAll();
 		}
 
@@ -101,6 +100,7 @@ public class Profile : SingletonGameObject<Profile>
 			return false;
 		}
 
+		storage.SetBool(sm_profile_exist, true);
 		SaveCurrentSettings(storage);
 		SaveStoryProgress(storage);
 		SaveMoney(storage);
