@@ -292,6 +292,34 @@ namespace Tests
             UnityEngine.Object.DestroyImmediate(go);
         }
 
+        [Fact]
+        public void SinglePlayerButtonOpensTheTournamentMenu()
+        {
+            GameObject go = new GameObject("FrontendManager");
+            FrontendManager manager = go.AddComponent<FrontendManager>();
+            // A scene whose only screen is the tournament menu.
+            FrontendPanel single = null;
+            foreach (var field in typeof(FrontendManager).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance))
+            {
+                if (field.Name == "m_tournamentMenu")
+                {
+                    single = (FrontendPanel)field.GetValue(manager);
+                }
+                else if (typeof(FrontendPanel).IsAssignableFrom(field.FieldType))
+                {
+                    field.SetValue(manager, null);
+                }
+            }
+            Application.RunFrame();
+
+            // FEMainMenu's single-player button.
+            manager.OnButtonPressed(FrontendManager.Panels.Single, FrontendManager.SoundType.LettersOut);
+            single.Draw();
+
+            Assert.Same(single, manager.GetCurrentPanel());
+            UnityEngine.Object.DestroyImmediate(go);
+        }
+
         // Scene content for the options menu: its scroll list's buttons and the music row's two choices.
         private class OptionsSceneContent : MonoBehaviour
         {

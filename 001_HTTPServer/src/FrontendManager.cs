@@ -478,6 +478,8 @@ public class FrontendManager : MonoBehaviour, IFrontendButtonListener
     private EquipmentMenu m_equipmentMenu;
     [SerializeField]
     private SkillsScreen m_skillsScreen;
+    [SerializeField]
+    private TournamentMenu m_tournamentMenu;
 
     private void InitScreens(Atlas baseAtlas, Atlas newAtlas)
     {
@@ -489,7 +491,6 @@ public class FrontendManager : MonoBehaviour, IFrontendButtonListener
             m_characterScreen.Init(baseAtlas);
             RegisterPanel(Panels.CharacterScreen, m_characterScreen);
             RegisterPanel(Panels.IngameCharacterScreen, m_characterScreen);
-            RegisterPanel(Panels.Single, m_characterScreen);
         }
         if (m_optionsMenu != null)
         {
@@ -522,6 +523,7 @@ public class FrontendManager : MonoBehaviour, IFrontendButtonListener
             RegisterPanel(Panels.EquipmentMenu, m_equipmentMenu);
         }
         if (m_skillsScreen != null) { m_skillsScreen.Init(baseAtlas); RegisterPanel(Panels.SkillsScreen, m_skillsScreen); }
+        if (m_tournamentMenu != null) { m_tournamentMenu.Init(baseAtlas); RegisterPanel(Panels.Single, m_tournamentMenu); }
     }
 
     public FEMainMenu MainMenu
