@@ -66,8 +66,7 @@ namespace Tests
         {
             BinaryStorage.Clear();
             BinaryStorage storage = Singleton<BinaryStorage>.Instance;
-            Assert.False(storage.IsAvailable());
-            storage.Create();
+            Assert.True(storage.IsAvailable());
 
             HallOfFame hall = new HallOfFame();
             hall.SetHallOfFameProgress(MakeProgress(4, 3), true);
@@ -230,6 +229,42 @@ namespace Tests
             new Achievements().GetAchievementsProgress(new List<Achievement> { loaded });
             Assert.True(loaded.IsAchieved());
             BinaryStorage.Clear();
+        }
+
+        [Fact]
+        public void BuyingInTheWorkshopTakesThePriceOrOffersGold()
+        {
+            Profile profile = FreshProfile();
+            MessageBoardManager board = GuiTests.CleanBoard();
+            List<ShopItem> shop = Singleton<ShopManager>.Instance.GetWorkshopItems();
+            ShopItemHelmet helmet = new ShopItemHelmet();
+            helmet.m_id = 4242;
+            helmet.GoldPrice = 120;
+            ShopItemHelmet second = new ShopItemHelmet();
+            second.m_id = 4243;
+            second.GoldPrice = 120;
+            shop.Add(helmet);
+            shop.Add(second);
+            WorkshopScreen workshop = new WorkshopScreen();
+            workshop.ReloadItems();
+            profile.GetMoney().AddGold(200 - profile.GetMoney().GetGold());
+
+            workshop.ShowItem(4242);
+            workshop.BuyCurrent();
+            board.ClickOk();
+            Assert.Equal(80, profile.GetMoney().GetGold());
+            Assert.True(profile.GetInventory().IsOwned(4242));
+
+            // 80 left: the second one is refused, nothing is taken and gold is offered.
+            workshop.ShowItem(4243);
+            workshop.BuyCurrent();
+            board.ClickOk();
+            shop.Remove(helmet);
+            shop.Remove(second);
+            Assert.Equal(80, profile.GetMoney().GetGold());
+            Assert.False(profile.GetInventory().IsOwned(4243));
+            Assert.Equal(MessageBoardManager.Messages.BuyGoldMessageBuyItem, board.GetMessageType());
+            board.ClickCancel();
         }
     }
 }

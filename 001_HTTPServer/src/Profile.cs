@@ -55,7 +55,7 @@ public class Profile : SingletonGameObject<Profile>
 		FacebookManager.receiveURLevent += ReciveURL;
 
 		base.Init();
-		if (!Singleton<BinaryStorage>.Instance.IsAvailable())
+		if (!Singleton<BinaryStorage>.Instance.GetBool(sm_profile_exist))
 		{
 			Singleton<BinaryStorage>.Instance.Create();
 			SaveAll();
@@ -100,6 +100,7 @@ public class Profile : SingletonGameObject<Profile>
 			return false;
 		}
 
+		storage.SetBool(sm_profile_exist, true);
 		SaveCurrentSettings(storage);
 		SaveStoryProgress(storage);
 		SaveMoney(storage);
