@@ -24,6 +24,7 @@ public class LoadingScreen : SingletonGameObject<LoadingScreen>
     private string m_levelName;
     private readonly int[] m_params = new int[2];
     private readonly Queue<string> m_pendingLevels = new Queue<string>();
+    private string m_loadedLevel;
 
     public bool IsLoading()
     {
@@ -67,7 +68,9 @@ public class LoadingScreen : SingletonGameObject<LoadingScreen>
     }
 
     /// <summary>
-    /// The empty scene is in: the asked level loads next. The asked level is in: the load ends.
+    /// The empty scene is in: the asked level loads next. The asked level is in: the load ends in
+    /// the next frame, once the level's objects have started (MainManager hands over its managers
+    /// in Start).
     /// </summary>
     public void OnLevelWasLoaded(int level)
     {
@@ -81,6 +84,17 @@ public class LoadingScreen : SingletonGameObject<LoadingScreen>
             Application.LoadLevel(m_pendingLevels.Peek());
             return;
         }
+        m_loadedLevel = loaded;
+    }
+
+    public void Update()
+    {
+        if (m_loadedLevel == null)
+        {
+            return;
+        }
+        string loaded = m_loadedLevel;
+        m_loadedLevel = null;
         m_isLoading = false;
         EventLevelLoad.SafeInvoke(loaded);
     }
