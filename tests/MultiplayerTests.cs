@@ -300,8 +300,10 @@ namespace Tests
             }
         }
 
-        [Fact]
-        public void ClientJoinsTheLobbyThroughTheConnectAnswerAndAsksToConnect()
+        [Theory]
+        [InlineData(CmdConnectAnswerDesc.CanConnectResult.CanConnectOK)]
+        [InlineData(CmdConnectAnswerDesc.CanConnectResult.CanNotConnect_WrongClientVersion)]
+        public void ClientJoinsTheLobbyThroughTheConnectAnswerOrShowsTheRefusal(CmdConnectAnswerDesc.CanConnectResult canConnect)
         {
             SocketNetworkConnection host = new SocketNetworkConnection(new TestGame());
             host.Init();
@@ -319,7 +321,7 @@ namespace Tests
             try
             {
                 game.Connect(new IGHostInfo { IpAddres = new IpAddres("127.0.0.1"), Port = host.ListenPort }, false);
-                for (int i = 0; i < 1000 && !received.Contains("CmdConnectDesc"); ++i)
+                for (int i = 0; i < 1000 && !received.Contains("CmdConnectDesc") && game.Connection != null; ++i)
                 {
                     UnityEngine.Application.RunFrame();
                     host.Tick(0.01f);
@@ -328,7 +330,7 @@ namespace Tests
                         // The host's answer and its join notice, as CmdCanConnect and the host
                         // session send them.
                         CmdConnectAnswerDesc answer = CmdDesc.Get<CmdConnectAnswerDesc>();
-                        answer.CanConnect = CmdConnectAnswerDesc.CanConnectResult.CanConnectOK;
+                        answer.CanConnect = canConnect;
                         answer.ClientId = clientId;
                         answer.Players.Clear();
                         answer.Players.Add(new PlayerInfo { Id = host.LocalId, Name = "host" });
@@ -339,6 +341,12 @@ namespace Tests
                     Thread.Sleep(5);
                 }
 
+                if (canConnect != CmdConnectAnswerDesc.CanConnectResult.CanConnectOK)
+                {
+                    Assert.Null(game.Connection);
+                    Assert.Equal(MessageBoardManager.Messages.TimeshiftOldProtocolVersion, SingletonGameObject<MessageBoardManager>.Instance.GetMessageType());
+                    return;
+                }
                 Assert.Contains("CmdConnectDesc", received);
                 Assert.Equal(clientId, game.GetCurSession().LocalPlayerId);
                 Assert.Equal(new[] { "host", "client" }, game.GetCurSession().GetLobby().Players.ConvertAll(p => p.Name));
