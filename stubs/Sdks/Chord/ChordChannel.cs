@@ -1,16 +1,26 @@
-// Stand-in for ChordChannel (a joined channel of the Samsung Chord peer-to-peer SDK). All nodes of
-// this process share one in-memory channel: SendData hands the bytes to the named node, which gets
-// them through EventOnDataReceived(fromNode, payloadType, data). As with the SDK, the events come
-// later on the main loop: deliveries wait in a queue that ChordDispatcher empties each frame (what
-// a handler sends in turn arrives on the next frame).
+// Stand-in for ChordChannel (a joined channel of the Samsung Chord peer-to-peer SDK). The nodes of
+// every process on this machine share one channel, the loopback standing for the Wlan interface:
+// each joined node has a UDP socket on 127.0.0.1 and a file named after the node in the channel's
+// folder (its process and port inside). SendData hands the bytes to the named node, which gets them
+// through EventOnDataReceived(fromNode, payloadType, data). As with the SDK, the events come later
+// on the main loop: ChordDispatcher reads each frame what arrived before that frame (what a handler
+// sends in turn arrives on the next frame).
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
 
 public class ChordChannel
 {
-    private static readonly object sm_lock = new object();
-    private static readonly Dictionary<string, ChordChannel> sm_joined = new Dictionary<string, ChordChannel>();
-    private static readonly Queue<Action> sm_deliveries = new Queue<Action>();
+    private const byte DataKind = 0;
+    private const byte LeftKind = 1;
+
+    private static readonly string sm_folder = Path.Combine(Path.GetTempPath(), "chord-channel");
+    private static readonly List<ChordChannel> sm_local = new List<ChordChannel>();
+
+    private Socket m_socket;
 
     public event Action<string, string, byte[]> EventOnDataReceived;
     public event Action<string> EventOnNodeLeft;
@@ -26,49 +36,58 @@ public class ChordChannel
     {
         ChordDispatcher.Ensure();
         var channel = new ChordChannel(nodeName);
-        lock (sm_lock)
+        channel.m_socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+        channel.m_socket.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+        channel.m_socket.Blocking = false;
+        Directory.CreateDirectory(sm_folder);
+        int port = ((IPEndPoint)channel.m_socket.LocalEndPoint).Port;
+        File.WriteAllText(Path.Combine(sm_folder, nodeName), Process.GetCurrentProcess().Id + " " + port);
+        lock (sm_local)
         {
-            sm_joined[nodeName] = channel;
+            sm_local.Add(channel);
         }
         return channel;
     }
 
     internal void Leave()
     {
-        List<ChordChannel> others;
-        lock (sm_lock)
+        if (m_socket == null)
         {
-            if (!sm_joined.Remove(NodeName))
-            {
-                return;
-            }
-            others = new List<ChordChannel>(sm_joined.Values);
+            return;
         }
-        string name = NodeName;
-        foreach (ChordChannel other in others)
+        File.Delete(Path.Combine(sm_folder, NodeName));
+        foreach (string other in GetJoinedNodeList())
         {
-            ChordChannel target = other;
-            Enqueue(() => target.RaiseNodeLeft(name));
+            Send(other, LeftKind, string.Empty, new byte[0]);
         }
+        lock (sm_local)
+        {
+            sm_local.Remove(this);
+        }
+        m_socket.Close();
+        m_socket = null;
     }
 
     /// <summary>
-    /// The other nodes of the channel (this node not included).
+    /// The other nodes of the channel (this node not included). A node whose process is gone is
+    /// dropped from the folder.
     /// </summary>
     public List<string> GetJoinedNodeList()
     {
-        lock (sm_lock)
+        var names = new List<string>();
+        if (!Directory.Exists(sm_folder))
         {
-            var names = new List<string>();
-            foreach (string name in sm_joined.Keys)
-            {
-                if (name != NodeName)
-                {
-                    names.Add(name);
-                }
-            }
             return names;
         }
+        foreach (string path in Directory.GetFiles(sm_folder))
+        {
+            string name = Path.GetFileName(path);
+            if (name != NodeName && FindPort(name) > 0)
+            {
+                names.Add(name);
+            }
+        }
+        return names;
     }
 
     /// <summary>
@@ -76,63 +95,114 @@ public class ChordChannel
     /// </summary>
     public bool SendData(string toNode, string payloadType, byte[] data)
     {
-        ChordChannel target;
-        lock (sm_lock)
+        return Send(toNode, DataKind, payloadType, data ?? new byte[0]);
+    }
+
+    private bool Send(string toNode, byte kind, string payloadType, byte[] data)
+    {
+        int port = toNode != null && m_socket != null ? FindPort(toNode) : 0;
+        if (port == 0)
         {
-            if (!sm_joined.ContainsKey(NodeName) || toNode == null || !sm_joined.TryGetValue(toNode, out target))
-            {
-                return false;
-            }
+            return false;
         }
 
-        byte[] copy = data != null ? (byte[])data.Clone() : new byte[0];
-        string from = NodeName;
-        Enqueue(() => target.RaiseDataReceived(from, payloadType, copy));
+        var stream = new MemoryStream();
+        var writer = new BinaryWriter(stream);
+        writer.Write(kind);
+        writer.Write(NodeName);
+        writer.Write(payloadType ?? string.Empty);
+        writer.Write(data.Length);
+        writer.Write(data);
+        m_socket.SendTo(stream.ToArray(), new IPEndPoint(IPAddress.Loopback, port));
         return true;
     }
 
-    private static void Enqueue(Action delivery)
+    /// <summary>
+    /// The node's port, or 0 when it is not in the channel.
+    /// </summary>
+    private static int FindPort(string nodeName)
     {
-        lock (sm_lock)
+        string path = Path.Combine(sm_folder, nodeName);
+        string[] entry;
+        try
         {
-            sm_deliveries.Enqueue(delivery);
+            entry = File.ReadAllText(path).Split(' ');
         }
+        catch (IOException)
+        {
+            return 0;
+        }
+        int processId;
+        int port;
+        if (entry.Length != 2 || !int.TryParse(entry[0], out processId) || !int.TryParse(entry[1], out port))
+        {
+            return 0;
+        }
+        try
+        {
+            if (!Process.GetProcessById(processId).HasExited)
+            {
+                return port;
+            }
+        }
+        catch (ArgumentException)
+        {
+        }
+        File.Delete(path);
+        return 0;
     }
 
     /// <summary>
-    /// Runs the deliveries queued before this call.
+    /// Reads what arrived for the nodes of this process, then hands it on.
     /// </summary>
     internal static void DeliverPending()
     {
-        int count;
-        lock (sm_lock)
+        var deliveries = new List<Action>();
+        ChordChannel[] local;
+        lock (sm_local)
         {
-            count = sm_deliveries.Count;
+            local = sm_local.ToArray();
         }
-
-        for (int i = 0; i < count; i++)
+        var buffer = new byte[65536];
+        foreach (ChordChannel channel in local)
         {
-            Action next;
-            lock (sm_lock)
+            while (channel.m_socket != null && channel.m_socket.Available > 0)
             {
-                if (sm_deliveries.Count == 0)
+                EndPoint from = new IPEndPoint(IPAddress.Any, 0);
+                int length;
+                try
                 {
-                    return;
+                    length = channel.m_socket.ReceiveFrom(buffer, ref from);
                 }
-                next = sm_deliveries.Dequeue();
+                catch (SocketException)
+                {
+                    break;
+                }
+                var reader = new BinaryReader(new MemoryStream(buffer, 0, length));
+                byte kind = reader.ReadByte();
+                string fromNode = reader.ReadString();
+                string payloadType = reader.ReadString();
+                byte[] data = reader.ReadBytes(reader.ReadInt32());
+                ChordChannel target = channel;
+                if (kind == LeftKind)
+                {
+                    deliveries.Add(() => target.RaiseNodeLeft(fromNode));
+                }
+                else
+                {
+                    deliveries.Add(() => target.RaiseDataReceived(fromNode, payloadType, data));
+                }
             }
-            next();
+        }
+        foreach (Action delivery in deliveries)
+        {
+            delivery();
         }
     }
 
     private void RaiseDataReceived(string fromNode, string payloadType, byte[] data)
     {
-        bool joined;
-        lock (sm_lock)
-        {
-            joined = sm_joined.ContainsKey(NodeName);
-        }
-        if (joined && EventOnDataReceived != null)
+        if (m_socket != null && EventOnDataReceived != null)
         {
             EventOnDataReceived(fromNode, payloadType, data);
         }

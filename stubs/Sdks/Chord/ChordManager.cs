@@ -1,6 +1,6 @@
-// Stand-in for ChordManager (the Samsung Chord peer-to-peer SDK). Nodes live in this process and
-// carry their data through an in-memory channel (see ChordChannel), the loopback standing for the
-// Wlan interface. Each successful start makes a new local node with its own name; the last one
+// Stand-in for ChordManager (the Samsung Chord peer-to-peer SDK). Nodes of the processes on this
+// machine carry their data through a loopback channel (see ChordChannel), the loopback standing for
+// the Wlan interface. Each successful start makes a new local node with its own name; the last one
 // started is the current node (Channel, GetName, StopChord). To run several nodes in one process
 // (a host and its clients), a test selects the current node with TestOnlySelectNode.
 using System;
