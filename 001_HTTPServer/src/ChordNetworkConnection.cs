@@ -431,6 +431,7 @@ public class ChordNetworkConnection : NetworkConnection
             CmdDesc cmd = UnpackData(data);
             // The sender id is set from the node map, so the value sent in the data is not used.
             cmd.From = m_chordNodeContainer.GetId(fromNode);
+            DelayController.PlayerDataReceived(cmd.From);
             if (cmd.From != LocalId)
             {
                 NetworkTraffic.PacketReceived(cmd.GetType(), data.Length);
