@@ -279,6 +279,8 @@ namespace Tests
             Screen options = new Screen();
             manager.RegisterPanel(FrontendManager.Panels.MainMenu, menu);
             manager.RegisterPanel(FrontendManager.Panels.Options, options);
+            // As the manager's Start does before its first panel.
+            manager.JoystickProcessor.Init(SingletonGameObject<JoystickInputController>.Instance, new SimpleDirectionSelector());
             manager.StartFrontend(FrontendManager.Panels.MainMenu);
 
             menu.Press(FrontendManager.Panels.Options);
@@ -322,6 +324,104 @@ namespace Tests
 
             Assert.Same(single, manager.GetCurrentPanel());
             UnityEngine.Object.DestroyImmediate(go);
+        }
+
+        // Scene content for the single-player menu: its back button.
+        private class SingleSceneContent : MonoBehaviour
+        {
+            public FrontendButton m_back;
+        }
+
+        [Fact]
+        public void GamepadMovesOverTheSinglePlayerShieldsAndPlaysOnlyAnOpenLevel()
+        {
+            const System.Reflection.BindingFlags field = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            GameManager game = SingletonGameObject<GameManager>.Instance;
+            JoystickInputController pad = SingletonGameObject<JoystickInputController>.Instance;
+            StoryProgress story = SingletonGameObject<Profile>.Instance.GetStoryProgress();
+            int profileLevel = story.GetCurrentLevel();
+            bool padUsed = pad.IsKeyboardJoystickAvailable;
+            string loaded = Application.loadedLevelName;
+            // Playing a level changes the game's level and mode, a gamepad the cursor's last input:
+            // all goes back at the end.
+            var restore = new List<Action>();
+            foreach (object owner in new object[] { game, SingletonGameObject<CursorController>.Instance })
+            {
+                foreach (System.Reflection.FieldInfo f in owner.GetType().GetFields(field))
+                {
+                    object value = f.GetValue(owner);
+                    restore.Add(() => f.SetValue(owner, value));
+                }
+            }
+            CleanBoard();
+            try
+            {
+                // The game's levels, the main menu, and a scene whose only screen is the tournament
+                // menu; the player is at level 2, so of the chapter's shields 1 and 2 are open, 3 locked.
+                typeof(GameManager).GetField("m_scenes", field).SetValue(game, new List<string> { "level00", "level01", "level02", "level03" });
+                typeof(GameManager).GetField("m_state", field).SetValue(game, GameManager.State.MainMenu);
+                story.SetNextLevel(2);
+                GameObject go = new GameObject("FrontendManager");
+                FrontendManager manager = go.AddComponent<FrontendManager>();
+                TournamentMenu single = null;
+                foreach (var f in typeof(FrontendManager).GetFields(field))
+                {
+                    if (f.Name == "m_tournamentMenu")
+                    {
+                        single = (TournamentMenu)f.GetValue(manager);
+                    }
+                    else if (f.FieldType == typeof(Atlas))
+                    {
+                        f.SetValue(manager, new Atlas(null, new Vector2(256.0f, 256.0f), new List<Atlas.Entry> { new Atlas.Entry("button", new Rect(0.0f, 0.0f, 64.0f, 32.0f)) }));
+                    }
+                    else if (typeof(FrontendPanel).IsAssignableFrom(f.FieldType))
+                    {
+                        f.SetValue(manager, null);
+                    }
+                }
+                FrontendButton back = go.AddComponent<SingleSceneContent>().m_back;
+                back.m_textureName = "button";
+                typeof(FEButtons).GetField("m_buttons", field).SetValue(typeof(FrontendPanel).GetField("m_buttons", field).GetValue(single), new[] { back });
+                TournamentTable table = (TournamentTable)typeof(TournamentMenu).GetField("m_table", field).GetValue(single);
+                typeof(TournamentTable).GetField("m_positionWide", field).SetValue(table, new Rect(0.3f, 0.1f, 0.6f, 0.8f));
+                Application.RunFrame();
+                List<ISelectableItem> shields = table.GetSelectableItems().FindAll(i => i is TournamentTable.VirtualShieldItem);
+                var moves = new List<ISelectableItem>();
+                manager.JoystickProcessor.EventItemChanged += moves.Add;
+
+                // A player on a gamepad opens the single-player menu: the table's first shield is selected.
+                pad.IsKeyboardJoystickAvailable = true;
+                manager.OnButtonPressed(FrontendManager.Panels.Single, FrontendManager.SoundType.LettersOut);
+                Application.RunFrame();
+                Assert.Equal(SelectionState.Selected, ((TournamentTable.VirtualShieldItem)shields[0]).CurrentState);
+
+                // Right twice to the locked level 3: A plays nothing. Left to level 2: A plays it.
+                pad.MoveStick("UILeftStickAxisX", "UILeftStickAxisY", new Vector3i(1, 0, 0), 0.0f);
+                Application.RunFrame();
+                pad.MoveStick("UILeftStickAxisX", "UILeftStickAxisY", new Vector3i(1, 0, 0), 0.0f);
+                pad.PressButton("UIButtonA");
+                pad.ReleaseButton("UIButtonA");
+                Application.RunFrame();
+                Assert.False(SingletonGameObject<LoadingScreen>.Instance.IsLoading());
+                pad.MoveStick("UILeftStickAxisX", "UILeftStickAxisY", new Vector3i(-1, 0, 0), 0.0f);
+                pad.PressButton("UIButtonA");
+                pad.ReleaseButton("UIButtonA");
+                Application.RunFrame();
+
+                Assert.Equal(new List<ISelectableItem> { shields[1], shields[2], shields[1] }, moves);
+                Assert.True(game.IsTournament());
+                Assert.Equal(SingletonGameObject<QualityManager>.Instance.GetLevelName("level02"), SingletonGameObject<LoadingScreen>.Instance.GetLevelName());
+            }
+            finally
+            {
+                // The level's start needs its scene content: the load stops here, with its listeners.
+                SingletonGameObject<LoadingScreen>.FreeInstance();
+                Application.LoadLevel(loaded);
+                Application.RunFrame();
+                pad.IsKeyboardJoystickAvailable = padUsed;
+                story.SetNextLevel(profileLevel);
+                restore.ForEach(r => r());
+            }
         }
 
         // Scene content for the options menu: its scroll list's buttons and the music row's two choices.

@@ -281,8 +281,8 @@ public class FrontendManager : MonoBehaviour, IFrontendButtonListener
         if (panel != null)
         {
             panel.SetPrevPanel(prev);
-            panel.Start();
             panel.InitSelectableItems(m_joystickProcessor);
+            panel.Start();
         }
         EventPanelSwitched.SafeInvoke(m_curPanel);
     }

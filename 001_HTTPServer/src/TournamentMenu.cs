@@ -22,6 +22,18 @@ public class TournamentMenu : FrontendPanel, ITournamentTableListener
         m_table.GetListeners().AddListener(this);
     }
 
+    public override void InitSelectableItems(UIJoystickProcessor processor)
+    {
+        base.InitSelectableItems(processor);
+        m_table.InitSelectableItems(processor);
+    }
+
+    public override void DeInitSelectableItems(UIJoystickProcessor processor)
+    {
+        m_table.DeInitSelectableItems(processor);
+        base.DeInitSelectableItems(processor);
+    }
+
     public override void OnStart()
     {
         base.OnStart();
