@@ -158,6 +158,13 @@ public class MultiPlayerManager : SingletonGameObject<MultiPlayerManager>, SM_Ma
 
   public void StopConnection()
   {
+    // The session goes with its connection: left behind, a client's would show its own leaving
+    // as a kick once a later connection ticks it.
+    if (m_curSession != null)
+    {
+      m_curSession.DeInit();
+      m_curSession = null;
+    }
     if (m_hostFinder != null)
     {
       m_hostFinder.DeInit();
