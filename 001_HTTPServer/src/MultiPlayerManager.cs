@@ -113,6 +113,13 @@ public class MultiPlayerManager : SingletonGameObject<MultiPlayerManager>, SM_Ma
   {
     StopConnection();
     m_conectionType = ConectionType.Unity;
+
+    Connection = new SocketNetworkConnection(this);
+    Connection.Init();
+    Connection.EventPlayerDisconnected += OnPlayerDisconnected;
+    Connection.EventCmdReceived += OnCmdReceived;
+
+    CmdDesc.NetworkChecker = Connection;
   }
 
   public bool StartChordNetworking()
