@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using LORROTEC.MultiplayerCommands;
+using SM_MasterServer;
+using SM_NetworkCore;
+using Xunit;
+
+namespace Tests
+{
+    using Assert = Xunit.Assert;
+
+    [Collection("Network")]
+    public class RealtimeJoinTests
+    {
+        static RealtimeJoinTests()
+        {
+            CmdDesc.LoadDescs(new MultiplayerCommands());
+        }
+
+        private static readonly System.Reflection.FieldInfo sm_gameState = typeof(GameManager).GetField("m_state", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+
+        [Fact]
+        public void RankedPlayerFindsTheGameServerAndJoinsItsLobby()
+        {
+            // The game's ranked server runs as its own program (a process has one
+            // MultiPlayerManager), with its own HOME, registered with the master server stand-in.
+            MasterServerStandIn.MasterServer server = new MasterServerStandIn.MasterServer();
+            server.Start(0);
+            string home = Path.Combine(Path.GetTempPath(), "game-server-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(home);
+            ProcessStartInfo start = new ProcessStartInfo("dotnet");
+            start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "GameServer.dll"));
+            start.ArgumentList.Add(server.Port.ToString());
+            start.ArgumentList.Add("PvP");
+            start.Environment["HOME"] = home;
+            start.Environment["TMPDIR"] = home;
+            start.RedirectStandardOutput = true;
+            start.RedirectStandardError = true;
+            Process gameServer = Process.Start(start);
+            gameServer.OutputDataReceived += (sender, line) => { };
+            gameServer.ErrorDataReceived += (sender, line) => { };
+            gameServer.BeginOutputReadLine();
+            gameServer.BeginErrorReadLine();
+
+            // The player in the main menu searches as RealtimeMenu does.
+            UnityEngine.Application.LoadLevel("MainMenu");
+            UnityEngine.Application.RunFrame();
+            SingletonManual<ScenarioManager>.FreeInstance();
+            GameManager game = SingletonGameObject<GameManager>.Instance;
+            object stateBefore = sm_gameState.GetValue(game);
+            MultiPlayerManager manager = SingletonGameObject<MultiPlayerManager>.Instance;
+            manager.GlobalMasterServerDesc.MasterServerIp = "127.0.0.1";
+            manager.GlobalMasterServerDesc.MasterServerPort = server.Port;
+            manager.SetGameMode(MultiPlayerManager.GameMode.PvP, MultiPlayerManager.GameType.Ranked);
+            List<string> received = new List<string>();
+            List<string> sent = new List<string>();
+            CmdConnectAnswerDesc.CanConnectResult answer = CmdConnectAnswerDesc.CanConnectResult.CanNotConnect_SessionFull;
+            try
+            {
+                MultiPlayerAsync.FindGameController search = manager.FindGame();
+                Stopwatch clock = Stopwatch.StartNew();
+                while (!search.Complete && clock.Elapsed.TotalSeconds < 30)
+                {
+                    UnityEngine.Application.RunFrame();
+                    Thread.Sleep(10);
+                }
+                Assert.Equal(MultiPlayerAsync.FindGameController.GameFoundResult.Found, search.GameFound);
+                Assert.Equal(manager.GetCurrentGameType(), search.HostInfo.GameType);
+
+                manager.Connect(search.HostInfo, false);
+                manager.Connection.EventCmdReceived += cmd =>
+                {
+                    received.Add(cmd.GetType().Name);
+                    if (cmd is CmdConnectAnswerDesc)
+                    {
+                        answer = ((CmdConnectAnswerDesc)cmd).CanConnect;
+                    }
+                };
+                manager.Connection.EventCmdSended += (cmd, to) => sent.Add(cmd.GetType().Name);
+                for (int i = 0; i < 1000 && !received.Contains("CmdStartLoadingDesc"); ++i)
+                {
+                    UnityEngine.Application.RunFrame();
+                    Thread.Sleep(5);
+                }
+
+                Assert.Equal(CmdConnectAnswerDesc.CanConnectResult.CanConnectOK, answer);
+                Assert.Contains("CmdConnectDesc", sent);
+                Assert.Contains("CmdStartLoadingDesc", received);
+                Assert.Equal(manager.Connection.LocalId, manager.GetCurSession().LocalPlayerId);
+                Assert.Contains(manager.GetCurSession().GetLobby().Players, p => p.Id == manager.Connection.ServerId);
+            }
+            finally
+            {
+                // The start-loading took the player to the arena, whose scene content is not
+                // written: the session, the loading screen and the scenario go, and the main menu
+                // is back.
+                if (manager.GetCurSession() != null)
+                {
+                    manager.GetCurSession().DeInit();
+                }
+                manager.StopConnection();
+                SingletonGameObject<LoadingScreen>.FreeInstance();
+                SingletonManual<ScenarioManager>.FreeInstance();
+                SingletonGameObject<MessageBoardManager>.Instance.ClickCancel();
+                UnityEngine.Application.LoadLevel("MainMenu");
+                UnityEngine.Application.RunFrame();
+                sm_gameState.SetValue(game, stateBefore);
+                MasterServerClient.Stop();
+                gameServer.Kill();
+                gameServer.WaitForExit();
+                Directory.Delete(home, true);
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void FriendHeardFromWithinTheDelayStaysOnTheChordHost()
+        {
+            ChordNetworkConnection host = new ChordNetworkConnection(new TestGame { MaxDelay = 0.3f, PingTime = 0f });
+            host.Init();
+            host.Tick(0f);
+            ChordChannel hostNode = host.Channel;
+            host.StartHost(new HostInfo());
+            ChordNetworkConnection friend = new ChordNetworkConnection(new TestGame { PingTime = 0f });
+            friend.Init();
+            friend.Tick(0f);
+            ChordChannel friendNode = friend.Channel;
+            List<int> left = new List<int>();
+            host.EventPlayerDisconnected += id => left.Add(id);
+            try
+            {
+                friend.Connect(hostNode.NodeName, 0, false);
+                for (int i = 0; i < 200 && friend.State != NetworkState.Connected; ++i)
+                {
+                    UnityEngine.Application.RunFrame();
+                    Thread.Sleep(5);
+                }
+                int id = friend.LocalId;
+
+                // A command every 0.1 s of the host's clock, 1 s in all: three times the delay.
+                for (int i = 0; i < 10; ++i)
+                {
+                    friend.Send(CmdDesc.Get<CmdLevelLoadedDesc>());
+                    for (int j = 0; j < 200 && host.DelayController.GetPlayerDelayIn(id) > 0f; ++j)
+                    {
+                        UnityEngine.Application.RunFrame();
+                        Thread.Sleep(1);
+                    }
+                    host.Tick(0.1f);
+                }
+                Assert.Empty(left);
+
+                host.Tick(0.3f);
+                Assert.Equal(new[] { id }, left);
+            }
+            finally
+            {
+                ChordManager.TestOnlySelectNode(hostNode);
+                host.DeInit();
+                ChordManager.TestOnlySelectNode(friendNode);
+                friend.DeInit();
+            }
+        }
+    }
+}
