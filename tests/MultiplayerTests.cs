@@ -391,7 +391,6 @@ namespace Tests
 
         private static void EndFriendsMatch(MultiPlayerManager manager, MasterServerStandIn.MasterServer server)
         {
-            manager.GetCurSession().DeInit();
             manager.StopConnection();
             // Without the arena's scene content its start throws and leaves its level-load
             // listeners behind: they go with the loading screen, the scenario as MainManager's goes.

@@ -97,10 +97,6 @@ namespace Tests
                 // The start-loading took the player to the arena, whose scene content is not
                 // written: the session, the loading screen and the scenario go, and the main menu
                 // is back.
-                if (manager.GetCurSession() != null)
-                {
-                    manager.GetCurSession().DeInit();
-                }
                 manager.StopConnection();
                 SingletonGameObject<LoadingScreen>.FreeInstance();
                 SingletonManual<ScenarioManager>.FreeInstance();
