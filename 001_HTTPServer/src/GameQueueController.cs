@@ -6,9 +6,8 @@ using SM_MasterServerCommands;
 
 /// <summary>
 /// Picks running games to join from the master server's game list: those of the player's level
-/// (arena) with a free place. RequestGames asks for the list; EventGamesInfoRecieved tells it
-/// came; ChooseCurrentLevelOrNew hands the picked games (none: a new game is to be made) to
-/// EventGamesSelected.
+/// (arena) with a free place. EventGamesInfoRecieved tells the list came; ChooseCurrentLevelOrNew
+/// hands the picked games (none: a new game is to be made) to EventGamesSelected.
 /// </summary>
 public class GameQueueController : Singleton<GameQueueController>
 {
@@ -33,11 +32,6 @@ public class GameQueueController : Singleton<GameQueueController>
     {
         MasterServerClient.EventGameListReceived -= OnGameListReceived;
         base.DeInit();
-    }
-
-    public void RequestGames()
-    {
-        MasterServerClient.RequestGameList();
     }
 
     public bool IsGamesForCurrentLevelExists()

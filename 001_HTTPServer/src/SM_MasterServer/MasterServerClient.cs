@@ -252,14 +252,6 @@ namespace SM_MasterServer
         }
 
         /// <summary>
-        /// Asks for the running games; EventGameListReceived follows.
-        /// </summary>
-        public static void RequestGameList()
-        {
-            Send(CmdDesc.Get<CmdRequestGameListDesc>());
-        }
-
-        /// <summary>
         /// Asks for a game of the adapter's game type: EventGameFound, EventHostsFound (hosts to
         /// ping, answered with FindGameByPing) or EventGameNotFound follows.
         /// </summary>
