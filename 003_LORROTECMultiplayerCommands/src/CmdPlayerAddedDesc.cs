@@ -5,24 +5,22 @@ using SM_NetworkCore;
 namespace LORROTEC.MultiplayerCommands
 {
     /// <summary>
-    /// The host tells the clients that a player joined. The host makes it by hand, with its key,
-    /// so it can change the player for one recipient without touching the registered instance.
+    /// The host tells the clients that a player joined. The host makes it by hand (the key names
+    /// the command), so it can change the player for one recipient without touching the
+    /// registered instance.
     /// </summary>
     public class CmdPlayerAddedDesc : CmdDesc
     {
-        public CmdKey Key { get; private set; }
         public PlayerInfo Player { get; set; }
 
         public CmdPlayerAddedDesc()
         {
-            Key = CmdKey.PlayerAdded;
             Player = new PlayerInfo();
         }
 
         public CmdPlayerAddedDesc(CmdKey key)
+            : this()
         {
-            Key = key;
-            Player = new PlayerInfo();
         }
 
         public override void WriteTo(DataWriter writer)
