@@ -8,14 +8,4 @@ public class RealTimeGlorySession : RealTimeBaseSession
         : base(character, statistic)
     {
     }
-
-    public override void Init()
-    {
-        base.Init();
-    }
-
-    public override void DeInit()
-    {
-        base.DeInit();
-    }
 }
