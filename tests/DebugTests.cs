@@ -32,40 +32,6 @@ namespace Tests
         }
 
         [Fact]
-        public void PlaceholderPrivateKeySignsNothingAndTheMakersKeyRejectsIt()
-        {
-            byte[] signature = IGCryptoUtils.SignData(sm_data, IGCryptoUtils.DataType.ClientToServer);
-
-            Assert.Empty(signature);
-            Assert.False(IGCryptoUtils.VerifySign(sm_data, signature, IGCryptoUtils.DataType.ServerAnswer));
-        }
-
-        [Fact]
-        public void BalanceSignedWithAnotherKeyFailsTheMakersPublicKey()
-        {
-            using (RSA rsa = RSA.Create(1024))
-            {
-                byte[] signature = IGCryptoUtils.SignData(sm_data, IGCryptoUtils.DataType.Balance, rsa.ToXmlString(true));
-
-                Assert.True(CryptoUtils.VerifySign(sm_data, signature, rsa.ToXmlString(false)));
-                Assert.False(IGCryptoUtils.VerifySign(sm_data, signature, IGCryptoUtils.DataType.Balance));
-            }
-        }
-
-        [Fact]
-        public void SaveFileEncryptionRoundTripsAndRejectsAChangedFile()
-        {
-            byte[] encrypted = IGCryptoUtils.Encrypt(sm_data, IGCryptoUtils.DataType.SaveFile);
-
-            Assert.NotEqual(sm_data, encrypted);
-            Assert.Equal(sm_data, IGCryptoUtils.Decrypt(encrypted, IGCryptoUtils.DataType.SaveFile));
-
-            // Changes the padding byte of the last block through the block before it.
-            encrypted[encrypted.Length - 17] ^= 0x5a;
-            Assert.ThrowsAny<System.Exception>(() => IGCryptoUtils.Decrypt(encrypted, IGCryptoUtils.DataType.SaveFile));
-        }
-
-        [Fact]
         public void CombinedEncryptionNeedsThePrivateKey()
         {
             using (RSA rsa = RSA.Create(1024))

@@ -4,31 +4,195 @@ namespace Tests
     using UnityEngine;
     using Xunit;
 
-    // The machine's own tests wait in tests/pending/FsmMachineTests.cs.pending until FSMCallback
-    // and the character classes it names build.
     public class FsmTests
     {
-        [Fact]
-        public void MoveTargetKeepsTheLastPlaceOfADestroyedTarget()
+        // The game's distance rule with a range of 2, as a prefab would set it.
+        private class InRangeRule : FSMDistanceRule
         {
+            public InRangeRule(string name) : base(name)
+            {
+            }
+
+            protected override float GetDistance()
+            {
+                return 2.0f;
+            }
+        }
+
+        private static FSMWaitState Wait(string name, float time)
+        {
+            FSMWaitState state = new FSMWaitState(name);
+            state.SetTime(time);
+            return state;
+        }
+
+        [Fact]
+        public void FighterMovesFromIdleToAttackAndBackAsTargetComesAndGoes()
+        {
+            PointPositionProvider self = new PointPositionProvider();
+            self.SetPosition(Vector3.zero);
             GameObject enemy = new GameObject("enemy");
-            enemy.transform.position = new Vector3(3.0f, 0.0f, 4.0f);
+            enemy.transform.position = new Vector3(10.0f, 0.0f, 0.0f);
             MoveTargetProvider target = new MoveTargetProvider();
-            target.SetTarget(enemy, true);
+            target.SetTarget(enemy);
 
-            Assert.True(target.IsValid());
-            Assert.True(target.IsForceMode());
-            Assert.True(target.IsRun());
-            Assert.Equal(new Vector3(3.0f, 0.0f, 4.0f), target.GetPosition());
+            FSM fsm = new FSM("fighter");
+            FSMWaitState idle = Wait("idle", 1.0f);
+            FSMWaitState attack = Wait("attack", 1.0f);
+            fsm.AddState(idle);
+            fsm.AddState(attack);
 
-            Object.DestroyImmediate(enemy);
+            InRangeRule inRange = new InRangeRule("in_range");
+            inRange.SetFrom(self);
+            inRange.SetTo(target);
+            inRange.SetPriority(-100);
+            FSMInvertRule outOfRange = new FSMInvertRule(inRange);
+            outOfRange.SetPriority(-100);
+            FSMTrueRule stay = new FSMTrueRule("true");
 
-            Assert.False(target.IsValid());
-            Assert.Equal(new Vector3(3.0f, 0.0f, 4.0f), target.GetPosition());
+            fsm.AddRuleToState(idle, attack, inRange);
+            fsm.AddRuleToState(idle, idle, stay);
+            fsm.AddRuleToState(attack, idle, outOfRange);
+            fsm.AddRuleToState(attack, attack, stay);
+            fsm.OnStateStarted();
 
-            // A plain target drops the forced walk or run.
-            target.SetTarget(new GameObject("point"));
-            Assert.False(target.IsForceMode());
+            fsm.Tick(0.1f);
+            Assert.Same(idle, fsm.GetActive());
+
+            enemy.transform.position = new Vector3(1.0f, 0.0f, 0.0f);
+            fsm.Tick(0.1f);
+            Assert.Same(attack, fsm.GetActive());
+
+            // Still in range after the attack's time: the true rule restarts the attack.
+            fsm.Tick(1.0f);
+            Assert.Same(attack, fsm.GetActive());
+            Assert.Equal(0.0f, attack.GetActiveTime());
+
+            enemy.transform.position = new Vector3(5.0f, 0.0f, 0.0f);
+            fsm.Tick(0.1f);
+            Assert.Same(idle, fsm.GetActive());
+        }
+
+        [Fact]
+        public void TimerRuleFiresAfterItsTimeAndRestartsOnReentry()
+        {
+            FSM fsm = new FSM("timer");
+            FSMWaitState guard = Wait("guard", 100.0f);
+            FSMWaitState warmUp = Wait("warm_up", 0.5f);
+            fsm.AddRuleToState(guard, warmUp, new FSMTimerRule("warm_up_timer"));
+            fsm.AddRuleToState(warmUp, guard, new FSMTrueRule("true"));
+            fsm.OnStateStarted();
+
+            for (int i = 0; i < 4; i++)
+            {
+                fsm.Tick(1.0f);
+                Assert.Same(guard, fsm.GetActive());
+            }
+            fsm.Tick(1.0f);
+            Assert.Same(warmUp, fsm.GetActive());
+
+            fsm.Tick(1.0f);
+            Assert.Same(guard, fsm.GetActive());
+            fsm.Tick(4.0f);
+            Assert.Same(guard, fsm.GetActive());
+            fsm.Tick(1.0f);
+            Assert.Same(warmUp, fsm.GetActive());
+        }
+
+        [Fact]
+        public void RandomRuleFiresAtItsChanceOnlyOnceTheStateHasFinished()
+        {
+            FSM fsm = new FSM("aggression");
+            FSMWaitState branch = Wait("branch", 0.0f);
+            FSMWaitState combo = Wait("combo", 1.0f);
+            FSMWaitState attack = Wait("attack", 1.0f);
+            FSMRandomRule comboRule = new FSMRandomRule("combo_rule");
+            comboRule.SetPriority(-600);
+            FSMTrueRule trueRule = new FSMTrueRule("true");
+            fsm.AddRuleToState(branch, combo, comboRule);
+            fsm.AddRuleToState(branch, attack, trueRule);
+            fsm.AddRuleToState(combo, branch, trueRule);
+            fsm.AddRuleToState(attack, branch, trueRule);
+            fsm.OnStateStarted();
+
+            int combos = 0;
+            for (int i = 0; i < 400; i++)
+            {
+                // Each tick ends the last choice, passes through the branch and draws once.
+                fsm.Tick(1.0f);
+                Assert.NotSame(branch, fsm.GetActive());
+                if (fsm.GetActive() == combo)
+                {
+                    combos++;
+                }
+            }
+            // The default chance is one half: 200 of 400, give or take eight deviations.
+            Assert.InRange(combos, 120, 280);
+
+            // Until its state has finished, the rule draws nothing.
+            FSM hold = new FSM("hold");
+            FSMWaitState wait = Wait("wait", 10.0f);
+            hold.AddRuleToState(wait, attack, new FSMRandomRule("random"));
+            hold.OnStateStarted();
+            for (int i = 0; i < 50; i++)
+            {
+                hold.Tick(0.1f);
+                Assert.Same(wait, hold.GetActive());
+            }
+        }
+
+        [Fact]
+        public void LowerPriorityValueWinsAndFinishRulesWaitForTheState()
+        {
+            FSM fsm = new FSM("boss");
+            FSMWaitState fight = Wait("fight", 2.0f);
+            FSMWaitState stageTwo = Wait("stage_two", 2.0f);
+            FSMWaitState dead = Wait("dead", 2.0f);
+            FSMSimpleRule stageRule = new FSMSimpleRule("stage_rule");
+            stageRule.SetPriority(-9000);
+            FSMSimpleRule deadRule = new FSMSimpleRule("dead_rule");
+            deadRule.SetPriority(-10000);
+            fsm.AddRuleToState(fight, stageTwo, stageRule);
+            fsm.AddRuleToState(fight, dead, deadRule);
+            fsm.OnStateStarted();
+
+            // A simple rule waits for its state to finish unless told otherwise.
+            stageRule.SetResult(true);
+            fsm.Tick(1.0f);
+            Assert.Same(fight, fsm.GetActive());
+            stageRule.SetOnFinish(false);
+            deadRule.SetOnFinish(false);
+            deadRule.SetResult(true);
+            fsm.Tick(0.1f);
+            Assert.Same(dead, fsm.GetActive());
+        }
+
+        [Fact]
+        public void TransitStatesPassInOneTickAndAFinishedSubMachineHandsBack()
+        {
+            FSM combat = new FSM("combat");
+            FSMWaitState init = Wait("init", -1.0f);
+            FSMWaitState qte = Wait("qte", 1.0f);
+            FSMWaitState end = Wait("end", -1.0f);
+            FSMTrueRule trueRule = new FSMTrueRule("true");
+            combat.SetInitial(init);
+            combat.AddRuleToState(init, qte, trueRule);
+            combat.AddRuleToState(qte, end, trueRule);
+
+            FSM lion = new FSM("lion");
+            FSMWaitState neutral = Wait("neutral", 5.0f);
+            lion.SetInitial(combat);
+            lion.AddRuleToState(combat, neutral, trueRule);
+            lion.OnStateStarted();
+
+            lion.Tick(0.5f);
+            Assert.Same(combat, lion.GetActive());
+            Assert.Same(qte, combat.GetActive());
+
+            // The end state has no way out, so the sub-machine has finished and the parent leaves it.
+            lion.Tick(1.0f);
+            Assert.Same(neutral, lion.GetActive());
+            Assert.Null(combat.GetActive());
         }
     }
 }

@@ -5,8 +5,8 @@ using System.Text;
 using SM_Core;
 using SM_MasterServerCommands;
 using SM_NetworkCore;
-using Xunit;
 using TelmeNix;
+using Xunit;
 
 namespace Tests
 {
@@ -217,12 +217,12 @@ namespace Tests
             string dir = Path.GetDirectoryName(Path.GetFullPath(prefix));
             string pattern = Path.GetFileName(prefix) + "*.txt";
             string[] before = Directory.GetFiles(dir, pattern);
-            TelmeNix.CrashReporter.InitInstance();
+            CrashReporter.InitInstance();
             try
             {
                 Logger.LogError("arena", "cutter broke " + Guid.NewGuid());
                 Logger.Log("arena", "only a note");
-                TelmeNix.CrashReporter.Instance.SaveCurrentLog();
+                CrashReporter.Instance.SaveCurrentLog();
 
                 string report = Directory.GetFiles(dir, pattern).Except(before).Select(File.ReadAllText).Single();
                 Assert.Contains("LogError", report);
@@ -231,7 +231,7 @@ namespace Tests
             }
             finally
             {
-                TelmeNix.CrashReporter.FreeInstance();
+                CrashReporter.FreeInstance();
                 foreach (string file in Directory.GetFiles(dir, pattern).Except(before))
                 {
                     File.Delete(file);
