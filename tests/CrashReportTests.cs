@@ -48,6 +48,7 @@ namespace Tests
                 UnityEngine.Application.RunFrame();
                 Thread.Sleep(2);
             }
+            SingletonGameObject<CrashReporter>.FreeInstance();
 
             Assert.True(File.Exists(path + ".sent"));
             File.Delete(path + ".sent");

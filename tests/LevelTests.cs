@@ -401,7 +401,7 @@ namespace Tests
             GameManager game = SingletonGameObject<GameManager>.Instance;
             GameSession session = new GameSession();
             FieldInfo current = typeof(GameManager).GetField("m_currentSession", BindingFlags.NonPublic | BindingFlags.Instance);
-            FieldInfo state = typeof(GameManager).GetField("m_state", BindingFlags.NonPublic | BindingFlags.Instance);
+            FieldInfo state = MultiplayerTests.sm_gameState;
             object oldState = state.GetValue(game);
             current.SetValue(game, session);
             state.SetValue(game, GameManager.State.SingleMode);

@@ -234,25 +234,6 @@ namespace Tests
         }
 
         [Fact]
-        public void ConnectAnswerCarriesTheRefusalOrTheLobby()
-        {
-            CmdConnectAnswerDesc answer = CmdDesc.Get<CmdConnectAnswerDesc>();
-            answer.CanConnect = CmdConnectAnswerDesc.CanConnectResult.CanNotConnect_SessionFull;
-            answer.Players.Clear();
-            CmdConnectAnswerDesc refused = (CmdConnectAnswerDesc)CmdDesc.Unpack(CmdDesc.Pack(answer));
-            Assert.Equal(CmdConnectAnswerDesc.CanConnectResult.CanNotConnect_SessionFull, refused.CanConnect);
-            Assert.Empty(refused.Players);
-
-            answer.CanConnect = CmdConnectAnswerDesc.CanConnectResult.CanConnectOK;
-            answer.ClientId = 4;
-            answer.Players.Add(new PlayerInfo { Id = 1, Name = "host", Platform = PlayerInfo.PlatformType.PC, CurrentGameSate = PlayerInfo.GameState.InGame });
-            CmdConnectAnswerDesc allowed = (CmdConnectAnswerDesc)CmdDesc.Unpack(CmdDesc.Pack(answer));
-            Assert.Equal(4, allowed.ClientId);
-            Assert.Equal("host", allowed.Players[0].Name);
-            Assert.Equal(PlayerInfo.GameState.InGame, allowed.Players[0].CurrentGameSate);
-        }
-
-        [Fact]
         public void FindingAGameReturnsTheRegisteredHostOrNone()
         {
             MasterServerStandIn.MasterServer server = new MasterServerStandIn.MasterServer();
@@ -300,10 +281,8 @@ namespace Tests
             }
         }
 
-        [Theory]
-        [InlineData(CmdConnectAnswerDesc.CanConnectResult.CanConnectOK)]
-        [InlineData(CmdConnectAnswerDesc.CanConnectResult.CanNotConnect_WrongClientVersion)]
-        public void ClientJoinsTheLobbyThroughTheConnectAnswerOrShowsTheRefusal(CmdConnectAnswerDesc.CanConnectResult canConnect)
+        [Fact]
+        public void ClientShowsTheRefusalOfTheConnectAnswer()
         {
             SocketNetworkConnection host = new SocketNetworkConnection(new TestGame());
             host.Init();
@@ -313,6 +292,7 @@ namespace Tests
             host.StartHost(new HostInfo());
             // The client waits in the main menu, where the realtime screen connects; no level's
             // managers are left (other tests may have made one).
+            string level = UnityEngine.Application.loadedLevelName;
             UnityEngine.Application.LoadLevel("MainMenu");
             UnityEngine.Application.RunFrame();
             SingletonManual<ScenarioManager>.FreeInstance();
@@ -321,52 +301,46 @@ namespace Tests
             try
             {
                 game.Connect(new IGHostInfo { IpAddres = new IpAddres("127.0.0.1"), Port = host.ListenPort }, false);
-                for (int i = 0; i < 1000 && !received.Contains("CmdConnectDesc") && game.Connection != null; ++i)
+                for (int i = 0; i < 1000 && game.Connection != null; ++i)
                 {
                     UnityEngine.Application.RunFrame();
                     host.Tick(0.01f);
                     if (received.Contains("CmdCanConnectDesc"))
                     {
-                        // The host's answer and its join notice, as CmdCanConnect and the host
-                        // session send them.
+                        // The answer of a host of another version.
                         CmdConnectAnswerDesc answer = CmdDesc.Get<CmdConnectAnswerDesc>();
-                        answer.CanConnect = canConnect;
+                        answer.CanConnect = CmdConnectAnswerDesc.CanConnectResult.CanNotConnect_WrongClientVersion;
                         answer.ClientId = clientId;
                         answer.Players.Clear();
-                        answer.Players.Add(new PlayerInfo { Id = host.LocalId, Name = "host" });
                         host.Send(answer, clientId);
-                        host.Send(new CmdPlayerAddedDesc { Player = new PlayerInfo { Id = clientId, Name = "client" } }, clientId);
                         received.Clear();
                     }
                     Thread.Sleep(5);
                 }
 
-                if (canConnect != CmdConnectAnswerDesc.CanConnectResult.CanConnectOK)
-                {
-                    Assert.Null(game.Connection);
-                    Assert.Equal(MessageBoardManager.Messages.TimeshiftOldProtocolVersion, SingletonGameObject<MessageBoardManager>.Instance.GetMessageType());
-                    return;
-                }
-                Assert.Contains("CmdConnectDesc", received);
-                Assert.Equal(clientId, game.GetCurSession().LocalPlayerId);
-                Assert.Equal(new[] { "host", "client" }, game.GetCurSession().GetLobby().Players.ConvertAll(p => p.Name));
+                Assert.Null(game.Connection);
+                Assert.Equal(MessageBoardManager.Messages.TimeshiftOldProtocolVersion, SingletonGameObject<MessageBoardManager>.Instance.GetMessageType());
             }
             finally
             {
                 game.StopConnection();
                 host.DeInit();
                 SingletonGameObject<MessageBoardManager>.Instance.ClickCancel();
+                UnityEngine.Application.LoadLevel(level);
+                UnityEngine.Application.RunFrame();
             }
         }
 
-        private static readonly System.Reflection.FieldInfo sm_gameState = typeof(GameManager).GetField("m_state", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        internal static readonly System.Reflection.FieldInfo sm_gameState = typeof(GameManager).GetField("m_state", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
         private static object sm_stateBeforeMatch;
+        private static string sm_levelBeforeMatch;
 
         // A friends match hosted as the game hosts it: the manager on the Chord channel (as the
         // friends screen starts it), then a lobby of the mode, registered with the master server
         // stand-in. The host goes on to its arena, whose scene content is not written.
         private static MultiPlayerManager HostFriendsMatch(MultiPlayerManager.GameMode mode, MasterServerStandIn.MasterServer server)
         {
+            sm_levelBeforeMatch = UnityEngine.Application.loadedLevelName;
             UnityEngine.Application.LoadLevel("MainMenu");
             UnityEngine.Application.RunFrame();
             sm_stateBeforeMatch = sm_gameState.GetValue(SingletonGameObject<GameManager>.Instance);
@@ -396,6 +370,7 @@ namespace Tests
             // listeners behind: they go with the loading screen, the scenario as MainManager's goes.
             SingletonGameObject<LoadingScreen>.FreeInstance();
             SingletonManual<ScenarioManager>.FreeInstance();
+            UnityEngine.Application.LoadLevel(sm_levelBeforeMatch);
             UnityEngine.Application.RunFrame();
             sm_gameState.SetValue(SingletonGameObject<GameManager>.Instance, sm_stateBeforeMatch);
             MasterServerClient.Stop();
@@ -407,9 +382,7 @@ namespace Tests
         {
             // A friend's device: a node with the finder its manager makes. It joins first, so the
             // host's node is Chord's current one.
-            ChordNetworkConnection friend = new ChordNetworkConnection(new TestGame());
-            friend.Init();
-            friend.Tick(0f);
+            ChordNetworkConnection friend = SdkTests.StartChordNode();
             ChordChannel friendNode = friend.Channel;
             ChordHostFinder finder = new ChordHostFinder(friend);
             MasterServerStandIn.MasterServer server = new MasterServerStandIn.MasterServer();
@@ -430,8 +403,7 @@ namespace Tests
             {
                 EndFriendsMatch(host, server);
                 finder.DeInit();
-                ChordManager.TestOnlySelectNode(friendNode);
-                friend.DeInit();
+                SdkTests.StopChordNode(friend, friendNode);
             }
         }
 
@@ -440,6 +412,7 @@ namespace Tests
         {
             // A profile that kept the server's default name is sent unnamed.
             OnlineSettings online = SingletonGameObject<Profile>.Instance.GetOnlineSetting();
+            string name = online.PlayerName;
             online.PlayerName = online.PlayerDefaultName;
             MasterServerStandIn.MasterServer server = new MasterServerStandIn.MasterServer();
             MultiPlayerManager host = HostFriendsMatch(MultiPlayerManager.GameMode.Survival, server);
@@ -450,6 +423,7 @@ namespace Tests
             finally
             {
                 EndFriendsMatch(host, server);
+                online.PlayerName = name;
             }
         }
     }

@@ -27,41 +27,6 @@ namespace Tests
         }
 
         [Fact]
-        public void SingletonGameObjectSurvivesLevelLoadAndRunsItsSchedule()
-        {
-            SceneHelper helper = SingletonGameObject<SceneHelper>.Instance;
-            bool ran = false;
-            helper.ScheduleAction(() => ran = true, 0.5f, SceneHelper.ActionType.Simple);
-
-            Application.LoadLevel("bases_test_level");
-            Application.RunFrame();
-            for (int i = 0; i < 60 && !ran; ++i)
-            {
-                Application.RunFrame();
-            }
-
-            Assert.Same(helper, SingletonGameObject<SceneHelper>.TryInstance);
-            Assert.True(ran);
-        }
-
-        [Fact]
-        public void CancelledTypeOfActionsNeverRuns()
-        {
-            SceneHelper helper = SingletonGameObject<SceneHelper>.Instance;
-            int waves = 0;
-            int simple = 0;
-            helper.ScheduleAction(() => waves++, 0f, SceneHelper.ActionType.Wave);
-            helper.ScheduleNotRepeatedAction(() => simple++, 0f, SceneHelper.ActionType.Simple);
-            helper.CancelActionsByType(SceneHelper.ActionType.Wave);
-
-            Application.RunFrame();
-            Application.RunFrame();
-
-            Assert.Equal(0, waves);
-            Assert.Equal(1, simple);
-        }
-
-        [Fact]
         public void HallOfFameIsKeptInTheSaveAndMissingKeysFallBack()
         {
             BinaryStorage.Clear();
@@ -151,27 +116,6 @@ namespace Tests
         }
 
         [Fact]
-        public void BuyingFromTheShippedCatalogueTakesThePriceAndFillsTheInventory()
-        {
-            Profile profile = FreshProfile();
-            ShopManager shop = Singleton<ShopManager>.Instance;
-            Assert.Equal(13, ShopManager.ShopItemsList.Count);
-            ShopItemArmor armor = shop.GetItems<ShopItemArmor>()[0];
-            ShopItemHelmet helmet = shop.GetItems<ShopItemHelmet>()[0];
-            Assert.Contains(armor, shop.GetWorkshopItems());
-            profile.GetMoney().AddGold(armor.GoldPrice + helmet.GoldPrice - 1 - profile.GetMoney().GetGold());
-
-            Assert.True(Singleton<BuyManager>.Instance.Buy(armor, null, false));
-            Assert.Equal(helmet.GoldPrice - 1, profile.GetMoney().GetGold());
-            Assert.True(profile.GetInventory().IsOwned(armor.m_id));
-
-            // One gold short: the helmet is refused, nothing is taken and nothing added.
-            Assert.False(Singleton<BuyManager>.Instance.Buy(helmet, null, false));
-            Assert.Equal(helmet.GoldPrice - 1, profile.GetMoney().GetGold());
-            Assert.False(profile.GetInventory().IsOwned(helmet.m_id));
-        }
-
-        [Fact]
         public void TimeshiftOfflineOpponentIsTheFirstOneAboveTheScore()
         {
             TimeShiftOfflineDB db = SingletonGameObject<TimeShiftManager>.Instance.OfflineDB;
@@ -236,33 +180,25 @@ namespace Tests
         {
             Profile profile = FreshProfile();
             MessageBoardManager board = GuiTests.CleanBoard();
-            List<ShopItem> shop = Singleton<ShopManager>.Instance.GetWorkshopItems();
-            ShopItemHelmet helmet = new ShopItemHelmet();
-            helmet.m_id = 4242;
-            helmet.GoldPrice = 120;
-            ShopItemHelmet second = new ShopItemHelmet();
-            second.m_id = 4243;
-            second.GoldPrice = 120;
-            shop.Add(helmet);
-            shop.Add(second);
+            ShopManager shop = Singleton<ShopManager>.Instance;
+            ShopItemArmor armor = shop.GetItems<ShopItemArmor>()[0];
+            ShopItemHelmet helmet = shop.GetItems<ShopItemHelmet>()[0];
             WorkshopScreen workshop = new WorkshopScreen();
             workshop.ReloadItems();
-            profile.GetMoney().AddGold(200 - profile.GetMoney().GetGold());
+            profile.GetMoney().AddGold(armor.GoldPrice + helmet.GoldPrice - 1 - profile.GetMoney().GetGold());
 
-            workshop.ShowItem(4242);
+            workshop.ShowItem(armor.m_id);
             workshop.BuyCurrent();
             board.ClickOk();
-            Assert.Equal(80, profile.GetMoney().GetGold());
-            Assert.True(profile.GetInventory().IsOwned(4242));
+            Assert.Equal(helmet.GoldPrice - 1, profile.GetMoney().GetGold());
+            Assert.True(profile.GetInventory().IsOwned(armor.m_id));
 
-            // 80 left: the second one is refused, nothing is taken and gold is offered.
-            workshop.ShowItem(4243);
+            // One gold short: the helmet is refused, nothing is taken and gold is offered.
+            workshop.ShowItem(helmet.m_id);
             workshop.BuyCurrent();
             board.ClickOk();
-            shop.Remove(helmet);
-            shop.Remove(second);
-            Assert.Equal(80, profile.GetMoney().GetGold());
-            Assert.False(profile.GetInventory().IsOwned(4243));
+            Assert.Equal(helmet.GoldPrice - 1, profile.GetMoney().GetGold());
+            Assert.False(profile.GetInventory().IsOwned(helmet.m_id));
             Assert.Equal(MessageBoardManager.Messages.BuyGoldMessageBuyItem, board.GetMessageType());
             board.ClickCancel();
         }

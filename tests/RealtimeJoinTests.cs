@@ -20,8 +20,6 @@ namespace Tests
             CmdDesc.LoadDescs(new MultiplayerCommands());
         }
 
-        private static readonly System.Reflection.FieldInfo sm_gameState = typeof(GameManager).GetField("m_state", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-
         [Fact]
         public void RankedPlayerFindsTheGameServerAndJoinsItsLobby()
         {
@@ -46,11 +44,12 @@ namespace Tests
             gameServer.BeginErrorReadLine();
 
             // The player in the main menu searches as RealtimeMenu does.
+            string level = UnityEngine.Application.loadedLevelName;
             UnityEngine.Application.LoadLevel("MainMenu");
             UnityEngine.Application.RunFrame();
             SingletonManual<ScenarioManager>.FreeInstance();
             GameManager game = SingletonGameObject<GameManager>.Instance;
-            object stateBefore = sm_gameState.GetValue(game);
+            object stateBefore = MultiplayerTests.sm_gameState.GetValue(game);
             MultiPlayerManager manager = SingletonGameObject<MultiPlayerManager>.Instance;
             manager.GlobalMasterServerDesc.MasterServerIp = "127.0.0.1";
             manager.GlobalMasterServerDesc.MasterServerPort = server.Port;
@@ -95,15 +94,15 @@ namespace Tests
             finally
             {
                 // The start-loading took the player to the arena, whose scene content is not
-                // written: the session, the loading screen and the scenario go, and the main menu
+                // written: the session, the loading screen and the scenario go, and the level found
                 // is back.
                 manager.StopConnection();
                 SingletonGameObject<LoadingScreen>.FreeInstance();
                 SingletonManual<ScenarioManager>.FreeInstance();
                 SingletonGameObject<MessageBoardManager>.Instance.ClickCancel();
-                UnityEngine.Application.LoadLevel("MainMenu");
+                UnityEngine.Application.LoadLevel(level);
                 UnityEngine.Application.RunFrame();
-                sm_gameState.SetValue(game, stateBefore);
+                MultiplayerTests.sm_gameState.SetValue(game, stateBefore);
                 MasterServerClient.Stop();
                 gameServer.Kill();
                 gameServer.WaitForExit();
@@ -115,14 +114,10 @@ namespace Tests
         [Fact]
         public void FriendHeardFromWithinTheDelayStaysOnTheChordHost()
         {
-            ChordNetworkConnection host = new ChordNetworkConnection(new TestGame { MaxDelay = 0.3f, PingTime = 0f });
-            host.Init();
-            host.Tick(0f);
+            ChordNetworkConnection host = SdkTests.StartChordNode(new TestGame { MaxDelay = 0.3f, PingTime = 0f });
             ChordChannel hostNode = host.Channel;
             host.StartHost(new HostInfo());
-            ChordNetworkConnection friend = new ChordNetworkConnection(new TestGame { PingTime = 0f });
-            friend.Init();
-            friend.Tick(0f);
+            ChordNetworkConnection friend = SdkTests.StartChordNode(new TestGame { PingTime = 0f });
             ChordChannel friendNode = friend.Channel;
             List<int> left = new List<int>();
             host.EventPlayerDisconnected += id => left.Add(id);
@@ -154,10 +149,8 @@ namespace Tests
             }
             finally
             {
-                ChordManager.TestOnlySelectNode(hostNode);
-                host.DeInit();
-                ChordManager.TestOnlySelectNode(friendNode);
-                friend.DeInit();
+                SdkTests.StopChordNode(host, hostNode);
+                SdkTests.StopChordNode(friend, friendNode);
             }
         }
     }

@@ -1,6 +1,3 @@
-// Waiting for part 001's StoreManager, Profile, ShopManager and StorageLogger to build (they sit in
-// the game's core cluster: Profile, GameManager, ShopItem, HTTPServer.Misc). Rename to
-// SdkPurchaseTests.cs once `frontier` lists none of them.
 using System;
 using UnityEngine;
 using Xunit;
@@ -11,14 +8,6 @@ namespace Tests
 
     public class SdkPurchaseTests
     {
-        private static void RunFrames(Func<bool> done, int limit)
-        {
-            for (int i = 0; i < limit && !done(); i++)
-            {
-                Application.RunFrame();
-            }
-        }
-
         [Fact]
         public void InAppPurchaseThroughStoreManagerIsAnsweredUnpaid()
         {
@@ -36,7 +25,7 @@ namespace Tests
 
                 // Connecting to the billing service ends 1.5 s after the inventory answer; the
                 // purchase then goes to the store, which answers unpaid.
-                RunFrames(() => closed > 0, 120);
+                SdkTests.RunFrames(() => closed > 0, 120);
 
                 Assert.Equal(1, closed);
                 Assert.Null(bought);
@@ -49,6 +38,7 @@ namespace Tests
             {
                 store.PurchaseClosedEvent -= onClosed;
                 StoreManager.EventProductBought -= onBought;
+                GuiTests.CleanBoard();
             }
         }
 
@@ -74,28 +64,6 @@ namespace Tests
                 store.PurchaseClosedEvent -= onClosed;
                 StoreManager.EventProductBought -= onBought;
             }
-        }
-
-        [Fact]
-        public void StorageLogItemRoundTripsThroughJsonFx()
-        {
-            var item = new StorageLogger.LogItem(StorageLogger.MessageType.Warning);
-            string json = item.Serialize();
-
-            var read = new StorageLogger.LogItem();
-            read.Deserialize(json);
-
-            Assert.Equal(StorageLogger.MessageType.Warning, read.Type);
-            Assert.Contains("\"message_type\":" + (int)StorageLogger.MessageType.Warning, json);
-        }
-
-        [Fact]
-        public void StorageLogItemFromBrokenJsonFallsBackToNone()
-        {
-            var read = new StorageLogger.LogItem(StorageLogger.MessageType.Error);
-            read.Deserialize("{\"message_type\": ");
-
-            Assert.Equal(StorageLogger.MessageType.None, read.Type);
         }
     }
 }

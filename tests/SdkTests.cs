@@ -11,21 +11,12 @@ namespace Tests
 
     public class SdkTests
     {
-        private class ChordGame : NetworkConnection.INetworkAdapter
-        {
-            private int m_nextId = 2;
-
-            public int GenNewId() { return m_nextId++; }
-            public float GetMaxDelayForPlayer(int playerId) { return 30f; }
-            public float GetTimeToPing() { return 3f; }
-        }
-
         static SdkTests()
         {
             CmdDesc.LoadDescs(new MultiplayerCommands());
         }
 
-        private static void RunFrames(Func<bool> done, int limit = 20)
+        internal static void RunFrames(Func<bool> done, int limit = 20)
         {
             for (int i = 0; i < limit && !done(); i++)
             {
@@ -33,16 +24,16 @@ namespace Tests
             }
         }
 
-        private static ChordNetworkConnection StartChordNode()
+        internal static ChordNetworkConnection StartChordNode(TestGame game = null)
         {
-            var connection = new ChordNetworkConnection(new ChordGame());
+            var connection = new ChordNetworkConnection(game ?? new TestGame());
             connection.Init();
             // The first tick starts Chord on this machine and joins the channel.
             connection.Tick(0f);
             return connection;
         }
 
-        private static void StopChordNode(ChordNetworkConnection connection, ChordChannel node)
+        internal static void StopChordNode(ChordNetworkConnection connection, ChordChannel node)
         {
             ChordManager.TestOnlySelectNode(node);
             connection.DeInit();
