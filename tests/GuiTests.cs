@@ -20,6 +20,29 @@ namespace Tests
         }
 
         [Fact]
+        public void MessageBoardQueuesBoardsAndSilentCancelSkipsTheCallback()
+        {
+            MessageBoardManager board = CleanBoard();
+            int calls = 0;
+            board.SetActive(MessageBoardManager.Messages.PasswordChanged, 0, 0, (m, s) => ++calls);
+            board.SetActive(MessageBoardManager.Messages.MPConnectingToServer);
+
+            // The second board waits behind the first.
+            board.ClickCancel();
+            Assert.Equal(0, calls);
+            Assert.Equal(MessageBoardManager.Messages.MPConnectingToServer, board.GetMessageType());
+
+            // Shown again, the open board is updated, not queued; a waiting board gives way to the
+            // next board.
+            board.SetActive(MessageBoardManager.Messages.MPConnectingToServer);
+            board.SetActive(MessageBoardManager.Messages.PasswordChanged);
+            Assert.Equal(MessageBoardManager.Messages.PasswordChanged, board.GetMessageType());
+            board.ClickOk();
+            Assert.False(board.IsActive());
+            Assert.Equal(MessageBoardManager.MessageBoardState.Ok, board.GetMessageState());
+        }
+
+        [Fact]
         public void ConnectionErrorRetriesOnOkAndGivesUpOnCancel()
         {
             MessageBoardManager board = CleanBoard();
