@@ -15,11 +15,6 @@ public class ConnectionErrorManager : SingletonGameObject<ConnectionErrorManager
     private bool m_isShown = false;
     private int m_errorsInRow = 0;
 
-    public bool IsShown()
-    {
-        return m_isShown;
-    }
-
     public void ShowConnectionError(Action retry, Action cancel = null, bool withRetry = true)
     {
         ++m_errorsInRow;
@@ -33,11 +28,6 @@ public class ConnectionErrorManager : SingletonGameObject<ConnectionErrorManager
         m_isShown = true;
         MessageBoardManager.Messages message = withRetry ? MessageBoardManager.Messages.ConnectionError : MessageBoardManager.Messages.ServerIsNotAvailable;
         SingletonGameObject<MessageBoardManager>.Instance.SetActive(message, m_errorsInRow, 0, OnAnswer);
-    }
-
-    public void OnConnectionRestored()
-    {
-        m_errorsInRow = 0;
     }
 
     private void OnAnswer(MessageBoardManager.Messages message, MessageBoardManager.MessageBoardState state)
