@@ -144,11 +144,6 @@ public static class Utils
     /// <summary>
     /// A HUD place given in fractions of the screen, in pixels.
     /// </summary>
-    public static void ToScreenPos(Vector3 pos, out Vector2 screenPos)
-    {
-        screenPos = new Vector2(pos.x * Screen.width, pos.y * Screen.height);
-    }
-
     public static void ToScreenPos(Vector2 pos, out Vector2 screenPos)
     {
         screenPos = new Vector2(pos.x * Screen.width, pos.y * Screen.height);
