@@ -46,16 +46,16 @@ public abstract class FillingScreen
     /// <summary>
     /// Запустить плавное уменьшение
     /// </summary>
-    public void Disable(float smoothSpeed)
-    {
-        Disable(smoothSpeed, 0f);
-    }
-
     public void Disable(float smoothSpeed, float minTime)
     {
         m_active = false;
         m_smoothSpeed = smoothSpeed;
         m_minTime = minTime;
+    }
+
+    public void Disable(float smoothSpeed)
+    {
+        Disable(smoothSpeed, 0f);
     }
 
     /// <summary>

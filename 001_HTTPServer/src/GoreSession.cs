@@ -112,7 +112,7 @@ public class GoreSession : BaseSession
             }
             else if (character.StateIsTaskEndHandsOfFate())
             {
-                // Hands of Fate end state counts under the same vortex key as fire flame traps.
+                // Hands of Fate end state counts under the same Hands of Fate key as fire flame traps.
                 ++m_statistics[StGoodFighting.Key.st_gore_handoffate];    
             }
         }

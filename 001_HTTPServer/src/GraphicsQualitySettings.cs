@@ -26,8 +26,7 @@ public class GraphicsQualitySettings : IStorable
                     return QualityManager.AssetType.Character == aq.m_assetType;
                 };
 
-            // Assumes the quality has a Character entry; with none, FindIndex returns -1 and the
-            // indexer throws.
+            // A quality without a Character entry (no table from the scene) gives LOD 0.
             int index = q.m_assetsQuality.FindIndex(aqo);
             m_characterQuality = index >= 0 ? q.m_assetsQuality[index].m_lodNumber : 0;
             

@@ -1525,7 +1525,7 @@ public class QualityManager : SingletonGameObject<QualityManager>
             if (foundPoints) break;
         }
         // An unknown graphics card gets the points of the last table entry, and the 10 set above
-        // is overwritten. The table must never be empty or indexing length - 1 throws.
+        // is overwritten; an empty table (none from the scene) keeps the 10.
         if (!foundPoints && length > 0)
         {
             points = m_pointsForGraphicsCards[length - 1].m_points;
