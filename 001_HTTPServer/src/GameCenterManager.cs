@@ -14,7 +14,6 @@ public class GameCenterManager : Singleton<GameCenterManager>
     private bool m_isAuthenticated = false;
     // Last progress in percent per service id, not yet sent.
     private Dictionary<string, float> m_pendingProgress = new Dictionary<string, float>();
-    private Dictionary<string, long> m_pendingScores = new Dictionary<string, long>();
 
     public bool IsAuthenticated()
     {
@@ -55,10 +54,9 @@ public class GameCenterManager : Singleton<GameCenterManager>
 
     public void ReportScore(string leaderboardId, long score)
     {
-        m_pendingScores[leaderboardId] = score;
         if (!m_isAuthenticated)
         {
-            Debug.Log("GameCenterManager: not signed in, score " + score + " for " + leaderboardId + " kept");
+            Debug.Log("GameCenterManager: not signed in, score " + score + " for " + leaderboardId + " not sent");
         }
     }
 
