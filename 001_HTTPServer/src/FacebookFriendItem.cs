@@ -22,7 +22,6 @@ public class FacebookFriendItem : FacebookScrollItem
 
     public event Action<FacebookFriendItem> OnSendGift;
 
-    private int m_rank = 0;
     private int m_rankingPoints = 0;
     private int m_wins = 0;
     private int m_battlesCount = 0;
@@ -56,11 +55,8 @@ public class FacebookFriendItem : FacebookScrollItem
 
     public void SetRank(int rank)
     {
-        m_rank = rank;
         m_rankLabel.SetText(rank.ToString());
     }
-
-    public int GetRank() { return m_rank; }
 
     public void SetRankingPoints(int points)
     {
@@ -123,15 +119,15 @@ public class FacebookFriendItem : FacebookScrollItem
         {
             return;
         }
-        DrawShifted(m_rankLabel, offset);
-        DrawShifted(m_pointsLabel, offset);
+        m_rankLabel.DrawShifted(offset);
+        m_pointsLabel.DrawShifted(offset);
         if (m_isGiftSending)
         {
-            DrawShifted(m_sendingLabel, offset);
+            m_sendingLabel.DrawShifted(offset);
         }
         if (m_isGifted)
         {
-            DrawShifted(m_giftedLabel, offset);
+            m_giftedLabel.DrawShifted(offset);
         }
         if (m_isGiftButtonVisible && m_giftButton.DrawWithText())
         {

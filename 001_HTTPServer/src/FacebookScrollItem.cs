@@ -60,11 +60,6 @@ public class FacebookScrollItem
         m_active = active;
     }
 
-    public bool IsActive()
-    {
-        return m_active;
-    }
-
     public string GetUID()
     {
         return m_uid;
@@ -73,11 +68,6 @@ public class FacebookScrollItem
     public void SetUID(string uid)
     {
         m_uid = uid != null ? uid : string.Empty;
-    }
-
-    public string GetName()
-    {
-        return m_nameLabel.GetText();
     }
 
     public void SetName(string name)
@@ -170,18 +160,7 @@ public class FacebookScrollItem
                                  m_fotoRect.width * m_itemSize.width, m_fotoRect.height * m_itemSize.height);
             GUI.DrawTexture(foto, m_foto);
         }
-        DrawShifted(m_nameLabel, offset);
-        DrawShifted(m_timerLabel, offset);
-    }
-
-    /// <summary>
-    /// Draws a label moved by the scroll offset and puts it back, so offsets do not add up.
-    /// </summary>
-    protected static void DrawShifted(HUDLabel label, Vector2 offset)
-    {
-        Rect rect = label.GetRect();
-        label.SetPos(rect.x + offset.x, rect.y + offset.y);
-        label.Draw();
-        label.SetPos(rect.x, rect.y);
+        m_nameLabel.DrawShifted(offset);
+        m_timerLabel.DrawShifted(offset);
     }
 }

@@ -101,14 +101,10 @@ public class FrontendManager : MonoBehaviour, IFrontendButtonListener
     private readonly Dictionary<Panels, FrontendPanel> m_panels = new Dictionary<Panels, FrontendPanel>();
     private Panels m_curPanel = Panels.Number;
     private Panels m_nextPanel = Panels.Number;
-    private bool m_buttonsShown = false;
     private GameManager.State m_playMode = GameManager.State.Number;
     private UIJoystickProcessor m_joystickProcessor = new UIJoystickProcessor();
 
     public event Action<bool> OnPauseEvent;
-    public event Action<Panels> EventPanelSwitched;
-    public event Action<SoundType> EventSoundPlayed;
-    public event Action EventButtonsShow;
 
     public static FrontendManager Instance()
     {
@@ -230,7 +226,6 @@ public class FrontendManager : MonoBehaviour, IFrontendButtonListener
                 break;
             }
         }
-        EventSoundPlayed.SafeInvoke(type);
     }
 
     /// <summary>
@@ -284,7 +279,6 @@ public class FrontendManager : MonoBehaviour, IFrontendButtonListener
             panel.InitSelectableItems(m_joystickProcessor);
             panel.Start();
         }
-        EventPanelSwitched.SafeInvoke(m_curPanel);
     }
 
     /// <summary>
@@ -321,13 +315,10 @@ public class FrontendManager : MonoBehaviour, IFrontendButtonListener
 
     public void OnButtonsShow()
     {
-        m_buttonsShown = true;
-        EventButtonsShow.SafeInvoke();
     }
 
     public void OnPanelStartWithNotSword()
     {
-        m_buttonsShown = true;
     }
 
     public void OnPlayTournament(int level)

@@ -20,14 +20,12 @@ public abstract class FrontendSubpanel : IPanel
     protected bool m_isHiding = false;
     protected float m_curAlpha = 0.0f;
     protected IPanel m_owner;
-    protected Atlas m_atlas;
 
     public event Action<IPanel> EventAppearStart;
     public event Action<IPanel> EventHideFinish;
 
     public virtual void Init(Atlas atlas)
     {
-        m_atlas = atlas;
         m_active = false;
         m_isHiding = false;
         m_curAlpha = 0.0f;
@@ -36,11 +34,6 @@ public abstract class FrontendSubpanel : IPanel
     public void SetOwner(IPanel owner)
     {
         m_owner = owner;
-    }
-
-    public bool IsActive()
-    {
-        return m_active;
     }
 
     public bool IsHiding()

@@ -27,8 +27,6 @@ public class HUDFont
     [SerializeField]
     private int m_minFontSize = 4;
 
-    private bool m_isInited = false;
-
     public HUDFont()
     {
     }
@@ -43,11 +41,6 @@ public class HUDFont
         m_minFontSize = font.m_minFontSize;
     }
 
-    public HUDFont(Color color)
-    {
-        m_color = color;
-    }
-
     public void Init()
     {
         if (m_charWidthCoef <= 0)
@@ -58,22 +51,11 @@ public class HUDFont
         {
             m_lineSpacing = 1.2f;
         }
-        m_isInited = true;
-    }
-
-    public bool IsInited()
-    {
-        return m_isInited;
     }
 
     public Color GetColor()
     {
         return m_color;
-    }
-
-    public void SetColor(Color color)
-    {
-        m_color = color;
     }
 
     public Font GetFont()

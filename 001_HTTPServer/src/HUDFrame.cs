@@ -45,17 +45,6 @@ public class HUDFrame
         m_body = atlas.GetEntry(m_bodyName);
     }
 
-    public Rect GetRect()
-    {
-        return m_rect;
-    }
-
-    public void SetRect(Rect rect)
-    {
-        m_rect = rect;
-        m_pos = new Rect(rect.x / Screen.width, rect.y / Screen.height, rect.width / Screen.width, rect.height / Screen.height);
-    }
-
     /// <summary>
     /// Inner rect left by the border. A frame (0, 0, 200, 100) with a 10 pixel border gives
     /// (10, 10, 180, 80).

@@ -152,6 +152,17 @@ public class HUDLabel : IDrawable
         GUI.Label(m_rect, msg, m_curStyle);
     }
 
+    /// <summary>
+    /// Draws the label moved by a scroll offset and puts it back, so offsets do not add up.
+    /// </summary>
+    public void DrawShifted(Vector2 offset)
+    {
+        Rect rect = m_rect;
+        SetPos(rect.x + offset.x, rect.y + offset.y);
+        Draw();
+        SetPos(rect.x, rect.y);
+    }
+
     public void DrawWithAlpha(float alpha)
     {
         Color guiColor = GUI.color;
@@ -232,11 +243,6 @@ public class HUDLabel : IDrawable
     public virtual void SetVisible(bool visible)
     {
         m_isVisible = visible;
-    }
-
-    public bool IsVisible()
-    {
-        return m_isVisible;
     }
 
     /// <summary>

@@ -96,19 +96,9 @@ public class HUDTexture
         return m_entry.m_sizeCoef;
     }
 
-    public Atlas.Entry GetEntry()
-    {
-        return m_entry;
-    }
-
     public void SetActive(bool active)
     {
         m_active = active;
-    }
-
-    public bool IsActive()
-    {
-        return m_active;
     }
 
     public void Draw()

@@ -56,11 +56,6 @@ public class HUDTextureWH
         m_rect = new Rect(m_pos.x * Screen.width, m_pos.y * Screen.height, m_wh.x * Screen.width, m_wh.y * Screen.height);
     }
 
-    public string GetName()
-    {
-        return m_name;
-    }
-
     public Vector2 GetPos()
     {
         return m_pos;

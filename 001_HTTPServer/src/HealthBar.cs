@@ -47,11 +47,6 @@ public class HealthBar
         m_active = false;
     }
 
-    public bool IsActive()
-    {
-        return m_active;
-    }
-
     /// <summary>
     /// Part of the bar filled, 0 to 1.
     /// </summary>

@@ -271,14 +271,6 @@ public class MessageBoardManager : SingletonGameObject<MessageBoardManager>
         return m_current != null ? m_current.m_type : m_type;
     }
 
-    /// <summary>
-    /// The text of the open board, or null.
-    /// </summary>
-    public string GetText()
-    {
-        return m_current != null ? m_current.m_text : null;
-    }
-
     public void SetActive(Messages type)
     {
         Show(type, null, null, false);

@@ -22,7 +22,6 @@ public class RatingTableScrollItem
     private int m_uniqueId = -1;
     private int m_mpuId = -1;
     private int m_score = 0;
-    private int m_wins = 0;
     private int m_famePoints = 0;
     private int m_level = 0;
     private string m_name = string.Empty;
@@ -56,8 +55,6 @@ public class RatingTableScrollItem
     public void SetUniqueID(int id) { m_uniqueId = id; }
     public void SetMpuID(int id) { m_mpuId = id; }
     public int GetScore() { return m_score; }
-    public int GetWins() { return m_wins; }
-    public bool IsUser() { return m_isUser; }
     public void SetUser(bool isUser) { m_isUser = isUser; }
 
     public void SetName(string name)
@@ -102,7 +99,6 @@ public class RatingTableScrollItem
 
     public void SetWins(int wins)
     {
-        m_wins = wins;
         m_winsLabel.SetText(wins.ToString());
     }
 
@@ -119,21 +115,10 @@ public class RatingTableScrollItem
 
     public void Draw(Vector2 offset)
     {
-        DrawShifted(m_nameLabel, offset);
-        DrawShifted(m_levelLabel, offset);
-        DrawShifted(m_famePointsLabel, offset);
-        DrawShifted(m_scoreLabel, offset);
-        DrawShifted(m_winsLabel, offset);
-    }
-
-    /// <summary>
-    /// Draws the label moved by the scroll offset and puts it back, so offsets do not add up.
-    /// </summary>
-    private static void DrawShifted(HUDLabel label, Vector2 offset)
-    {
-        Rect rect = label.GetRect();
-        label.SetPos(rect.x + offset.x, rect.y + offset.y);
-        label.Draw();
-        label.SetPos(rect.x, rect.y);
+        m_nameLabel.DrawShifted(offset);
+        m_levelLabel.DrawShifted(offset);
+        m_famePointsLabel.DrawShifted(offset);
+        m_scoreLabel.DrawShifted(offset);
+        m_winsLabel.DrawShifted(offset);
     }
 }

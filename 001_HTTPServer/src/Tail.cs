@@ -38,11 +38,6 @@ public class Tail : MonoBehaviour
         m_bodyTransform = null;
     }
 
-    public List<Point> GetPoints()
-    {
-        return m_points;
-    }
-
     public void Update()
     {
         Tick(Time.deltaTime);

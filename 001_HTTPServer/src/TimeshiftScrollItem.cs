@@ -39,11 +39,6 @@ public class TimeshiftScrollItem : LiteLeaderboardScrollItem
         return m_isUser;
     }
 
-    public bool IsFriend()
-    {
-        return m_isFriend;
-    }
-
     public void SetUser(bool isUser)
     {
         m_isUser = isUser;

@@ -27,11 +27,6 @@ public class UpdateScreen
         m_style.alignment = TextAnchor.MiddleCenter;
     }
 
-    public int GetPercents()
-    {
-        return m_percents;
-    }
-
     /// <summary>
     /// Adds a finished part; the total stays within 0 and 100.
     /// </summary>
