@@ -117,11 +117,6 @@ public class Atlas
         return m_texture;
     }
 
-    public int Count
-    {
-        get { return m_entries.Count; }
-    }
-
     public bool TryGetName(string name)
     {
         if (string.IsNullOrEmpty(name))

@@ -27,7 +27,6 @@ public class CreditsScreen : FrontendSubpanel
     private readonly List<string> m_lines = new List<string>();
     private float m_scroll = 0.0f;
     private bool m_isInGame = false;
-    private bool m_isFinished = false;
     private float m_prevRealTime = -1.0f;
     private GUIStyle m_style = new GUIStyle();
 
@@ -40,7 +39,6 @@ public class CreditsScreen : FrontendSubpanel
     public void Init(bool isInGame)
     {
         m_isInGame = isInGame;
-        m_isFinished = false;
         m_scroll = 0.0f;
         m_style.alignment = TextAnchor.MiddleCenter;
         m_lines.Clear();
@@ -53,7 +51,6 @@ public class CreditsScreen : FrontendSubpanel
     public override void OnAppearingStart()
     {
         m_scroll = 0.0f;
-        m_isFinished = false;
         m_prevRealTime = -1.0f;
         base.OnAppearingStart();
     }
@@ -66,11 +63,6 @@ public class CreditsScreen : FrontendSubpanel
         return m_pos.height + m_lines.Count * m_lineHeight;
     }
 
-    public bool IsFinished()
-    {
-        return m_isFinished;
-    }
-
     public override bool Tick(float delta)
     {
         if (m_active && !m_isHiding)
@@ -80,7 +72,6 @@ public class CreditsScreen : FrontendSubpanel
             {
                 if (m_isInGame)
                 {
-                    m_isFinished = true;
                     Hide();
                 }
                 else

@@ -53,11 +53,6 @@ public class WorkshopScreen : FrontendPanel
         SetCurrent(index >= 0 ? index : 0);
     }
 
-    public List<ShopItem> GetItems()
-    {
-        return m_items;
-    }
-
     public ShopItem GetCurrentItem()
     {
         return m_curItem >= 0 && m_curItem < m_items.Count ? m_items[m_curItem] : null;
