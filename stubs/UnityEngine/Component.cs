@@ -75,11 +75,6 @@ namespace UnityEngine
             return m_gameObject.GetComponentsInChildren<T>(includeInactive);
         }
 
-        public T GetComponentInParent<T>()
-        {
-            return m_gameObject.GetComponentInParent<T>();
-        }
-
         public Animation animation
         {
             get { return m_gameObject.animation; }

@@ -77,10 +77,6 @@ namespace UnityEngine
         {
         }
 
-        public static void Label(Rect position, string text)
-        {
-        }
-
         public static void Label(Rect position, string text, GUIStyle style)
         {
         }

@@ -239,19 +239,6 @@ namespace UnityEngine
             }
         }
 
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = m_transform; t != null; t = t.parent)
-            {
-                Component c = t.gameObject.GetComponent(typeof(T));
-                if (c != null)
-                {
-                    return (T)(object)c;
-                }
-            }
-            return default(T);
-        }
-
         internal static T[] Cast<T>(List<Component> list)
         {
             T[] result = new T[list.Count];
@@ -260,29 +247,6 @@ namespace UnityEngine
                 result[i] = (T)(object)list[i];
             }
             return result;
-        }
-
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, null);
-        }
-
-        // Calls the method on every behaviour of the object that has it; none having it is an error.
-        public void SendMessage(string methodName, object value)
-        {
-            bool received = false;
-            foreach (Component c in m_components.ToArray())
-            {
-                MonoBehaviour mb = c as MonoBehaviour;
-                if (mb != null && !mb.m_destroyed && EngineLoop.InvokeMessage(mb, methodName, value, true))
-                {
-                    received = true;
-                }
-            }
-            if (!received)
-            {
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-            }
         }
 
         public Animation animation

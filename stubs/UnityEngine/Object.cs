@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -171,27 +170,11 @@ namespace UnityEngine
             return null;
         }
 
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            return (T)FindObjectOfType(typeof(T));
-        }
-
         public static Object[] FindObjectsOfType(Type type)
         {
             Object[] found = EngineLoop.FindObjects(type, false).ToArray();
             Object[] result = (Object[])Array.CreateInstance(type, found.Length);
             Array.Copy(found, result, found.Length);
-            return result;
-        }
-
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            List<Object> found = EngineLoop.FindObjects(typeof(T), false);
-            T[] result = new T[found.Count];
-            for (int i = 0; i < result.Length; i++)
-            {
-                result[i] = (T)found[i];
-            }
             return result;
         }
     }

@@ -5,12 +5,6 @@ namespace UnityEngine
     {
         private static System.Random sm_random = new System.Random();
 
-        // Setting the seed restarts the sequence, so the same seed gives the same values.
-        public static int seed
-        {
-            set { sm_random = new System.Random(value); }
-        }
-
         public static float value
         {
             get { return (float)sm_random.NextDouble(); }

@@ -78,18 +78,6 @@ namespace UnityEngine
             return m_children.ToArray().GetEnumerator();
         }
 
-        internal IEnumerable<Transform> AllChildren()
-        {
-            foreach (Transform child in m_children.ToArray())
-            {
-                yield return child;
-                foreach (Transform t in child.AllChildren())
-                {
-                    yield return t;
-                }
-            }
-        }
-
         public Transform Find(string name)
         {
             Transform t = this;
