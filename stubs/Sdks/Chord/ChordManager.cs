@@ -11,18 +11,12 @@ public static class ChordManager
 {
     public enum InterfaceType
     {
-        Wlan,
-        WifiP2P,
-        WifiAP
+        Wlan
     }
 
     public enum StartErrorType
     {
-        NoErrors,
-        ServiceNotStarted,
-        AlreadyStarted,
-        NoSuitableInterface,
-        Failed
+        NoErrors
     }
 
     public static event Action<InterfaceType> EventOnDisconnected;

@@ -2,6 +2,5 @@
 public enum SunShaftsResolution
 {
     Low = 0,
-    Normal = 1,
-    High = 2,
+    Normal = 1
 }

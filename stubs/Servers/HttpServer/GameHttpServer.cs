@@ -364,11 +364,6 @@ namespace Servers.Http
             return list;
         }
 
-        private static string ModeType(GameHttpRequest request)
-        {
-            return request.Field("mp_mode_type") ?? request.Field("mode_type") ?? request.Query("mode");
-        }
-
         // ---------------------------------------------------------------- handlers
 
         private JObject Encrypted(GameHttpRequest request)
