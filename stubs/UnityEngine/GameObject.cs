@@ -249,6 +249,29 @@ namespace UnityEngine
             return result;
         }
 
+        public void SendMessage(string methodName)
+        {
+            SendMessage(methodName, null);
+        }
+
+        // Calls the method on every behaviour of the object that has it; none having it is an error.
+        public void SendMessage(string methodName, object value)
+        {
+            bool received = false;
+            foreach (Component c in m_components.ToArray())
+            {
+                MonoBehaviour mb = c as MonoBehaviour;
+                if (mb != null && !mb.m_destroyed && EngineLoop.InvokeMessage(mb, methodName, value, true))
+                {
+                    received = true;
+                }
+            }
+            if (!received)
+            {
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+            }
+        }
+
         public Animation animation
         {
             get { return GetComponent<Animation>(); }
