@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using SM_Core;
 using UnityEngine;
 using Xunit;
@@ -17,6 +18,16 @@ namespace Tests
             }
             board.ResetClick();
             return board;
+        }
+
+        // A 256x256 atlas with one 64x32 "button" picture, as the scene's inspector fills it.
+        private static Atlas ButtonAtlas()
+        {
+            Atlas atlas = new Atlas();
+            typeof(Atlas).GetField("m_textureSize", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(atlas, new Vector2(256.0f, 256.0f));
+            List<Atlas.Entry> entries = (List<Atlas.Entry>)typeof(Atlas).GetField("m_entries", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(atlas);
+            entries.Add(new Atlas.Entry { m_name = "button", m_pixelRect = new Rect(0.0f, 0.0f, 64.0f, 32.0f) });
+            return atlas;
         }
 
         [Fact]
@@ -37,7 +48,7 @@ namespace Tests
             board.SetActive(MessageBoardManager.Messages.MPConnectingToServer);
             board.SetActive(MessageBoardManager.Messages.PasswordChanged);
             Assert.Equal(MessageBoardManager.Messages.PasswordChanged, board.GetMessageType());
-            board.ClickOk();
+            board.Click(MessageBoardManager.MessageBoardState.Ok);
             Assert.False(board.IsActive());
             Assert.Equal(MessageBoardManager.MessageBoardState.Ok, board.GetMessageState());
         }
@@ -52,10 +63,10 @@ namespace Tests
             errors.ShowConnectionError(() => calls.Add("retry1"), () => calls.Add("cancel1"));
             // A second failure while the board is open only replaces the actions.
             errors.ShowConnectionError(() => calls.Add("retry2"), () => calls.Add("cancel2"));
-            board.ClickOk();
+            board.Click(MessageBoardManager.MessageBoardState.Ok);
 
             errors.ShowConnectionError(() => calls.Add("retry3"), () => calls.Add("cancel3"), false);
-            board.ClickOk();
+            board.Click(MessageBoardManager.MessageBoardState.Ok);
 
             Assert.Equal(new List<string> { "retry2", "cancel3" }, calls);
             Assert.False(board.IsActive());
@@ -199,7 +210,7 @@ namespace Tests
                     }
                     else if (f.FieldType == typeof(Atlas))
                     {
-                        f.SetValue(manager, new Atlas(null, new Vector2(256.0f, 256.0f), new List<Atlas.Entry> { new Atlas.Entry("button", new Rect(0.0f, 0.0f, 64.0f, 32.0f)) }));
+                        f.SetValue(manager, ButtonAtlas());
                     }
                     else if (typeof(FrontendPanel).IsAssignableFrom(f.FieldType))
                     {
@@ -237,7 +248,11 @@ namespace Tests
 
                 Assert.Equal(new List<ISelectableItem> { shields[1], shields[2], shields[1] }, moves);
                 Assert.True(game.IsTournament());
-                Assert.Equal(SingletonGameObject<QualityManager>.Instance.GetLevelName("level02"), SingletonGameObject<LoadingScreen>.Instance.GetLevelName());
+                for (int i = 0; i < 4 && Application.loadedLevelName == "Empty"; ++i)
+                {
+                    Application.RunFrame();
+                }
+                Assert.Equal(SingletonGameObject<QualityManager>.Instance.GetLevelName("level02"), Application.loadedLevelName);
             }
             finally
             {
@@ -279,7 +294,7 @@ namespace Tests
             SingletonGameObject<Profile>.FreeInstance();
             BinaryStorage.Clear();
             Application.RunFrame();
-            Atlas atlas = new Atlas(null, new Vector2(256.0f, 256.0f), new List<Atlas.Entry> { new Atlas.Entry("button", new Rect(0.0f, 0.0f, 64.0f, 32.0f)) });
+            Atlas atlas = ButtonAtlas();
             atlas.Init();
             options.Init(atlas);
             options.Start();

@@ -189,14 +189,14 @@ namespace Tests
 
             workshop.ShowItem(armor.m_id);
             workshop.BuyCurrent();
-            board.ClickOk();
+            board.Click(MessageBoardManager.MessageBoardState.Ok);
             Assert.Equal(helmet.GoldPrice - 1, profile.GetMoney().GetGold());
             Assert.True(profile.GetInventory().IsOwned(armor.m_id));
 
             // One gold short: the helmet is refused, nothing is taken and gold is offered.
             workshop.ShowItem(helmet.m_id);
             workshop.BuyCurrent();
-            board.ClickOk();
+            board.Click(MessageBoardManager.MessageBoardState.Ok);
             Assert.Equal(helmet.GoldPrice - 1, profile.GetMoney().GetGold());
             Assert.False(profile.GetInventory().IsOwned(helmet.m_id));
             Assert.Equal(MessageBoardManager.Messages.BuyGoldMessageBuyItem, board.GetMessageType());

@@ -31,16 +31,6 @@ public class Atlas
         /// </summary>
         [NonSerialized]
         public float m_sizeCoef = 1.0f;
-
-        public Entry()
-        {
-        }
-
-        public Entry(string name, Rect pixelRect)
-        {
-            m_name = name;
-            m_pixelRect = pixelRect;
-        }
     }
 
     [SerializeField]
@@ -53,17 +43,6 @@ public class Atlas
     private Texture2D m_texture;
     private bool m_isInited = false;
     private Dictionary<string, Entry> m_entriesByName = new Dictionary<string, Entry>();
-
-    public Atlas()
-    {
-    }
-
-    public Atlas(string textureName, Vector2 textureSize, List<Entry> entries)
-    {
-        m_textureName = textureName;
-        m_textureSize = textureSize;
-        m_entries = entries;
-    }
 
     public bool IsInited()
     {

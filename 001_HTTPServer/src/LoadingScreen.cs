@@ -36,11 +36,6 @@ public class LoadingScreen : SingletonGameObject<LoadingScreen>
         return m_isLoading && m_showSplash;
     }
 
-    public string GetLevelName()
-    {
-        return m_levelName;
-    }
-
     public int GetParam(int index)
     {
         return index >= 0 && index < m_params.Length ? m_params[index] : 0;

@@ -426,11 +426,6 @@ public class MessageBoardManager : SingletonGameObject<MessageBoardManager>
         }
     }
 
-    public void ClickOk()
-    {
-        Click(MessageBoardState.Ok);
-    }
-
     /// <summary>
     /// Closes the open board with Cancel. A silent close (the default: the program closes a board
     /// that is no longer needed) does not call the board's callback; the back key closes it as
