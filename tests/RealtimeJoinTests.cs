@@ -38,7 +38,16 @@ namespace Tests
             start.RedirectStandardOutput = true;
             start.RedirectStandardError = true;
             Process gameServer = Process.Start(start);
-            gameServer.OutputDataReceived += (sender, line) => { };
+            // The host listens only once the master has answered its registration: the search
+            // starts after the game server says so, as the README's order by hand has it.
+            ManualResetEventSlim listening = new ManualResetEventSlim();
+            gameServer.OutputDataReceived += (sender, line) =>
+            {
+                if (line.Data != null && line.Data.Contains("listening on port"))
+                {
+                    listening.Set();
+                }
+            };
             gameServer.ErrorDataReceived += (sender, line) => { };
             gameServer.BeginOutputReadLine();
             gameServer.BeginErrorReadLine();
@@ -56,9 +65,10 @@ namespace Tests
             manager.SetGameMode(MultiPlayerManager.GameMode.PvP, MultiPlayerManager.GameType.Ranked);
             List<string> received = new List<string>();
             List<string> sent = new List<string>();
-            CmdConnectAnswerDesc.CanConnectResult answer = CmdConnectAnswerDesc.CanConnectResult.CanNotConnect_SessionFull;
+            CmdConnectAnswerDesc.CanConnectResult? answer = null;
             try
             {
+                Assert.True(listening.Wait(TimeSpan.FromSeconds(30)), "the game server never listened");
                 MultiPlayerAsync.FindGameController search = manager.FindGame();
                 Stopwatch clock = Stopwatch.StartNew();
                 while (!search.Complete && clock.Elapsed.TotalSeconds < 30)
