@@ -52,13 +52,16 @@ namespace Tests
             gameServer.BeginOutputReadLine();
             gameServer.BeginErrorReadLine();
 
-            // The player in the main menu searches as RealtimeMenu does.
+            // The player in the main menu searches as RealtimeMenu does. The GameManager is in the
+            // main menu's state before the first frame, which still runs on the level found: it does
+            // not take that level for a battle scene, whatever state an earlier test left.
             string level = UnityEngine.Application.loadedLevelName;
+            GameManager game = SingletonGameObject<GameManager>.Instance;
+            object stateBefore = MultiplayerTests.sm_gameState.GetValue(game);
+            MultiplayerTests.sm_gameState.SetValue(game, GameManager.State.MainMenu);
             UnityEngine.Application.LoadLevel("MainMenu");
             UnityEngine.Application.RunFrame();
             SingletonManual<ScenarioManager>.FreeInstance();
-            GameManager game = SingletonGameObject<GameManager>.Instance;
-            object stateBefore = MultiplayerTests.sm_gameState.GetValue(game);
             MultiPlayerManager manager = SingletonGameObject<MultiPlayerManager>.Instance;
             manager.GlobalMasterServerDesc.MasterServerIp = "127.0.0.1";
             manager.GlobalMasterServerDesc.MasterServerPort = server.Port;
