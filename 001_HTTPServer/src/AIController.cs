@@ -53,7 +53,7 @@ public class AIController : CharacterStateControllerHuman, IController, FSMCallb
         {
             // A dead character keeps its machine as it was; only a living one that was disabled
             // goes back to its start.
-            if (!GetCharacter().GetHealth().IsDead())
+            if (!GetCharacter().GetHealth().IsDead() && (bool)m_fsm)
             {
                 m_fsm.Reset();
             }
