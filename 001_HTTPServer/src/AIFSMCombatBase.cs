@@ -171,6 +171,8 @@ public class AIFSMCombatBase : FSM
             AddRuleToState(m_strafeState, underLion, underLionRule);
             AddRuleToState(m_strafeState, m_init, m_trueRule);
 
+            AddRuleToState(m_takeWeaponState, m_init, m_trueRule);
+
             AddRuleToState(underLion, m_init, m_trueRule);
         }
     }
