@@ -194,7 +194,7 @@ public class AIRespawn : IRespawn
 		else
 		{
 			Cutter cutter = GetTargetAsCutter();
-			if(!cutter.IsBroken())
+			if(cutter != null && !cutter.IsBroken())
 			{
                 SingletonManual<Distributor>.Instance.SetTarget(Character, cutter);				
 			}
