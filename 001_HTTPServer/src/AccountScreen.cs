@@ -1117,7 +1117,7 @@ public class AccountScreen : FrontendSubpanel
             if (m_renameBox.IsVisible())
             {
                 UpdateScreenState();
-                OnRenameBoxButtonPressed(0);
+                m_renameBox.ClearEdits();
             }
         }
         else
