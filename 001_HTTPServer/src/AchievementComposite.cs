@@ -19,6 +19,8 @@ public abstract class AchievementComposite : Achievement, IAchievementListener
 
     public override void Init()
     {
+        base.Init();
+
         // Each name is resolved through the manager, so the manager's list must already hold the
         // sub-achievements; an unknown name yields null and the next line throws.
         foreach (string i in m_subAchievements)
