@@ -229,6 +229,7 @@ public class AdvertisementManager : SingletonGameObject<AdvertisementManager>
         // handlers.
         if (m_adsSdk.sdk.FullscreenIsReady())
         {
+            WaitingManager.Instance.SetActive(false);
             ShowPluginFullscreenAdvertisement();
         }
         else
@@ -264,7 +265,7 @@ public class AdvertisementManager : SingletonGameObject<AdvertisementManager>
                 // The server-supplied adsId goes into the top byte of the id; only its low 8 bits
                 // survive.
                 int id = GetAdvertisementId(m_currentPlace, AdsType.ExternalServer, adsId);
-                LogAdvertisementShow(m_currentPlace, AdsType.ExternalServer, id);
+                LogAdvertisementShow(m_currentPlace, AdsType.ExternalServer, adsId);
                 AdvertisementDesc advDesc = new AdvertisementDesc(id);
                 advDesc.EndTime = DateTime.Now.AddHours(1);
                 advDesc.AdvertisementTexture = texture;
