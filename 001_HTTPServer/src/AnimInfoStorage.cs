@@ -49,7 +49,7 @@ public class AnimInfoStorage : SingletonGameObject<AnimInfoStorage>
                 foreach (XmlNode marker in markers)
                 {
                     arr[i].m_name = marker.Attributes["Name"].Value;
-                    arr[i].m_frame = System.Convert.ToSingle(marker.Attributes["Frame"].Value);
+                    arr[i].m_frame = System.Convert.ToSingle(marker.Attributes["Frame"].Value, System.Globalization.CultureInfo.InvariantCulture);
                     i++;
                 }
 
