@@ -34,9 +34,15 @@ public class AnimationAction : ScenrioAction
 			Animation.Play();
 		}
 			
-		// Rewinds by the default clip's name, which is not necessarily the one just played under
-		// m_startAnimation.
-		Animation[Animation.clip.name].time = 0.0f;
+		// Rewinds the clip just played: the named start animation, or else the default clip.
+		if (m_startAnimation != string.Empty)
+		{
+			Animation[m_startAnimation].time = 0.0f;
+		}
+		else if (Animation.clip != null)
+		{
+			Animation[Animation.clip.name].time = 0.0f;
+		}
 	}
 
 	public override void Update()
