@@ -26,8 +26,8 @@ public class AnimationSync : LODSwitchingCallback
 	public void SetPlayPercent(float percent)
 	{
 		this.m_lengthInv = 1f / this.m_animatedPlane.m_length;
-		// Stores percent times the inverse length, not percent times the length.
-		this.m_playTime = percent * this.m_lengthInv;
+		// Stores percent times the length.
+		this.m_playTime = percent * this.m_animatedPlane.m_length;
 	}
 
 	private void Start()
