@@ -60,7 +60,7 @@ public class AttackEvent : SimpleEvent
 
     public void OnAttackStarted(Character current, PunchType type)
     {
-        if (current.GetOpponent().GetCharacter().IsPlayer())
+        if (current.GetOpponent() != null && current.GetOpponent().GetCharacter().IsPlayer())
         {
             var player = SingletonManual<CharacterManager>.Instance.GetPlayer();
 

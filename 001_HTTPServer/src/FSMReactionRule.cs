@@ -186,8 +186,7 @@ public class FSMReactionRule : FSMRule
         // The window resets on every attack by the watched character, even one not aimed at this
         // fighter.
         m_currTimer = m_timer;
-        // Assumes the attacker has an opponent target.
-        if (current.GetOpponent().GetCharacter() != m_our)
+        if (current.GetOpponent() == null || current.GetOpponent().GetCharacter() != m_our)
             return;
 
         if (GetState().GetCallback().GetChar().StateIsStunning())
