@@ -88,6 +88,9 @@ public class AttacksInfo
         // A repeated TaskName overwrites the earlier entry.
         foreach (XmlNode attack in rootNode)
         {
+            if (attack.NodeType != XmlNodeType.Element)
+                continue;
+
             Info attackInfo = new Info();
 
             string xmlValue = attack.Attributes["TaskName"].Value;
@@ -110,10 +113,10 @@ public class AttacksInfo
             }
 
             xmlValue = attack["SectorRange"].Attributes["Value"].Value;
-            attackInfo.m_sectorRange = Convert.ToSingle(xmlValue);
+            attackInfo.m_sectorRange = Convert.ToSingle(xmlValue, System.Globalization.CultureInfo.InvariantCulture);
 
             xmlValue = attack["SectorAngle"].Attributes["Value"].Value;
-            attackInfo.m_sectorAngle = Convert.ToSingle(xmlValue);
+            attackInfo.m_sectorAngle = Convert.ToSingle(xmlValue, System.Globalization.CultureInfo.InvariantCulture);
 
             m_attacks[taskId] = attackInfo;
         }

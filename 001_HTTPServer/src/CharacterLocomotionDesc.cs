@@ -89,9 +89,7 @@ public class CharacterLocomotionDesc
 
         // Read default curve damper
         XmlNode damper = animationSystem["DefaultCurveDamper"];
-        // float.Parse uses the current culture, so the decimal separator in the data must match
-        // it.
-        float switchingTime = float.Parse(damper["SwitchingTime"].Attributes["Value"].Value);
+        float switchingTime = float.Parse(damper["SwitchingTime"].Attributes["Value"].Value, System.Globalization.CultureInfo.InvariantCulture);
 
         // Read matrix relation
         m_matrix = new MatrixRelation(m_tasks.Length, switchingTime);
