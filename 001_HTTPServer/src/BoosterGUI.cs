@@ -38,6 +38,7 @@ public class BoosterGUI
 			// GUI.color is global IMGUI state, so it is saved and restored around the overlay.
 			m_normalColor = GUI.color;
 			m_image.Draw();
+			GUI.color = m_passiveColor;
 			
 			GUI.BeginGroup(m_groupRect);
 			m_imageInactive.Draw(m_passiveRect);
