@@ -215,7 +215,7 @@ public class CameraControllerFight : CameraController
 			m_sign = sign < 0.0f ? true : false;
 			LateTick();
 			// Set after LateTick so the next frame starts eased from this angle.
-			m_currentAngle = m_sign ? 2.0f * m_angleX : 0;
+			m_currentAngle = m_sign ? m_angleX : -m_angleX;
 		}
 	}
 
