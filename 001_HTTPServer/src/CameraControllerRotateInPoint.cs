@@ -114,9 +114,10 @@ public class CameraControllerRotateInPoint : CameraController
      	
 		Quaternion currentRotation = this.transform.rotation;
 		
-		// Euler components are in [0,360), so the yaw difference can be off by 360 and is used
-		// unwrapped.
+		// Euler components are in [0,360), so the yaw difference can be off by 360 and is
+		// wrapped into [-180,180].
 		Vector3 delta = currentRotation.eulerAngles - targetRotation.eulerAngles;
+		delta.y = Mathf.DeltaAngle(targetRotation.eulerAngles.y, currentRotation.eulerAngles.y);
 		
 		m_angleX -= delta.y;
 		
