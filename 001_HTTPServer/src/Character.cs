@@ -735,25 +735,25 @@ public abstract class Character : Punchable
                 }
             }
             // Unlike the block events above, this and the following stun and penetration events
-            // reach the enemy without a null check.
+            // still reach this character when there is no enemy.
             if (punchInfo.m_bleedingPower > 0.0f)
             {
-                enemy.EventBleed.SafeInvoke(enemy, this, punchInfo);
+                if (enemy != null) enemy.EventBleed.SafeInvoke(enemy, this, punchInfo);
                 EventBleeded.SafeInvoke(this, enemy, punchInfo);
             }
             if (punchInfo.m_stunningPower > 0.0f)
             {
-                enemy.EventCharacterMaceStun.SafeInvoke(enemy, this, punchInfo);
+                if (enemy != null) enemy.EventCharacterMaceStun.SafeInvoke(enemy, this, punchInfo);
                 EventCharacterMaceStuned.SafeInvoke(this, enemy, punchInfo);
             }
             if (punchInfo.m_stunningTime > 0.0f)
             {
-                enemy.EventCharacterStun.SafeInvoke(enemy, this, punchInfo);
+                if (enemy != null) enemy.EventCharacterStun.SafeInvoke(enemy, this, punchInfo);
                 EventCharacterStuned.SafeInvoke(this, enemy, punchInfo);
             }
             if (punchInfo.m_penetrationPower > 0.0f)
             {
-                enemy.EventBlockPenetrat.SafeInvoke(enemy, this, punchInfo);
+                if (enemy != null) enemy.EventBlockPenetrat.SafeInvoke(enemy, this, punchInfo);
                 EventBlockPenetrated.SafeInvoke(this, enemy, punchInfo);
             }
             // Gore is raised only when some part is hidden or cut off and an attacker exists.
