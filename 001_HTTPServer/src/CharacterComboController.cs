@@ -207,9 +207,9 @@ public class CharacterComboController
             }
           }
         }
-        // The jump target is tried only while no combo has matched yet. For example, with
+        // The jump target is tried only when this combo's next action did not match. For example, with
         // m_mayJump = 0 a chain can restart at its first action.
-        if (cursor1 == null && action.m_mayJump >= 0)
+        if (comboCursor.m_nextAction == -2 && action.m_mayJump >= 0)
         {
           CharacterComboControllerDesc.Action action1 = comboCursor.m_desc.m_actions[action.m_mayJump];
           using (List<CharacterComboControllerDesc.ActionInput>.Enumerator enumerator = action1.m_inputs.GetEnumerator())
