@@ -15,8 +15,8 @@ public class CharacterComboControllerDesc
   private Character.Type m_type = Character.Type.Number;
 
   /// <summary>
-  /// Loads the binary data only. Attack tasks are collected even when loading fails, so m_modes
-  /// must not be null at that point.
+  /// Loads the binary data only. Attack tasks are collected even when loading fails, and stay
+  /// empty if no modes were loaded.
   /// </summary>
   public bool Init(Character.Type charType)
   {
@@ -189,6 +189,8 @@ public class CharacterComboControllerDesc
   private void CollectAttackTasks()
   {
     this.m_attackTasks.Clear();
+    if (this.m_modes == null)
+      return;
     foreach (CharacterComboControllerDesc.Mode mode in this.m_modes)
     {
       using (List<CharacterComboControllerDesc.Combo>.Enumerator enumerator = mode.m_combos.GetEnumerator())
@@ -385,8 +387,10 @@ public class CharacterComboControllerDesc
     // Capacity is taken from the child node count, which includes any comments.
     deadGore = new CharacterComboControllerDesc.DeadGore(xmlElement.ChildNodes.Count);
     int index = 0;
-    foreach (XmlElement childNode1 in xmlElement)
+    foreach (XmlNode childNode1 in xmlElement)
     {
+      if (!(childNode1 is XmlElement))
+        continue;
       CharacterComboControllerDesc.GoreGroup goreGroup = new CharacterComboControllerDesc.GoreGroup();
       goreGroup.m_minValue = Convert.ToSingle(childNode1.Attributes["MinValue"].Value);
       // A group can list several parts of each kind, and they are OR-ed together as flags.
