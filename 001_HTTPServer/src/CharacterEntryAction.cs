@@ -37,7 +37,7 @@ public class CharacterEntryAction : ScenrioAction
 			}
 
 			// Once past the suicide marker the character takes a head hit equal to its current
-			// health. The marker is not cleared, so the hit repeats every frame after it.
+			// health. The hit happens only once, because the marker is reset to -1.
 			if ( m_mrkSuicide >= 0 && task.GetCurrentTime() > m_mrkSuicide )
 			{
 				Punchable.PunchInfo hit		= GetCharacter().GetSendPunch();
@@ -49,6 +49,7 @@ public class CharacterEntryAction : ScenrioAction
 				hit.m_weapon				= GetCharacter().GetWeaponMain();
 				hit.m_partPrecut			= CharacterPart.Head;
 				GetCharacter().TakeHit( hit, false );
+				m_mrkSuicide				= -1;
 			}
 			
 			// The entry sound plays on the second AudioSource, and only once, because the marker
