@@ -49,17 +49,19 @@ public class CharacterMeshController
             m_torque = torque;
         }
         /// <summary>
-        /// Assumes a precut renderer exists; PrepareParts disables any part that lacks one, but
-        /// this call does not check.
+        /// Does nothing when no precut renderer exists; PrepareParts disables any part that lacks
+        /// one.
         /// </summary>
         public void LoadPrecut()
         {
-            m_precutRenderer.Load();
+            if (m_precutRenderer != null)
+                m_precutRenderer.Load();
         }
 
         public void UnloadPrecut()
         {
-            m_precutRenderer.Unload();
+            if (m_precutRenderer != null)
+                m_precutRenderer.Unload();
         }
 
         public void LoadCutoff()
@@ -209,14 +211,15 @@ public class CharacterMeshController
         if (countSplittedParts > 0)
         {
             // Disabled parts are also visited here; their gore type is normally None, so this
-            // branch needs their precut renderer.
+            // branch uses their precut renderer when they have one.
             foreach (Part part in m_parts)
             {
                 switch (part.m_goreType)
                 {
                     case CharacterMeshController.GoreType.None:
                     case CharacterMeshController.GoreType.Precut:
-                        part.m_precutRenderer.GameObject.SetActive(true);
+                        if (part.m_precutRenderer != null)
+                            part.m_precutRenderer.GameObject.SetActive(true);
                         part.LoadPrecut();
                         part.UnloadCutoff();
                         break;
@@ -322,7 +325,8 @@ public class CharacterMeshController
         {
             // Every part drops its precut mesh; only parts that took gore also need their cutoff
             // reset to its original local pose and physics restored.
-            part.m_precutRenderer.GameObject.SetActive(false);
+            if (part.m_precutRenderer != null)
+                part.m_precutRenderer.GameObject.SetActive(false);
             part.UnloadPrecut();
             if (part.m_goreType != CharacterMeshController.GoreType.None)
             {

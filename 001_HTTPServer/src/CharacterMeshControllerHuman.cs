@@ -179,7 +179,10 @@ public class CharacterMeshControllerHuman : CharacterMeshController
 				{
 					part.m_cutoffRenderer.SetData(SingletonGameObject<StreamingManager>.Instance.GetMesh(meshPath2, true), material2, null);
 				}
-				part.m_precutRenderer.SetData(m_rootMesh, meshPath.GetBonesOrder(), SingletonGameObject<StreamingManager>.Instance.GetMesh(meshPath.m_meshPath, true), material3);
+				if (part.m_precutRenderer != null)
+				{
+					part.m_precutRenderer.SetData(m_rootMesh, meshPath.GetBonesOrder(), SingletonGameObject<StreamingManager>.Instance.GetMesh(meshPath.m_meshPath, true), material3);
+				}
 			}
 			m_solidMeshRenderers.ForEach(delegate(StreamSkinnedMeshRenderer r)
 			{
