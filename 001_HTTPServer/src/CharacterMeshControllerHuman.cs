@@ -154,9 +154,9 @@ public class CharacterMeshControllerHuman : CharacterMeshController
 			QualityManager instance = SingletonGameObject<QualityManager>.Instance;
 			// The armour's meshes are aligned to the end of the renderer list. With 3 meshes and 2
 			// renderers, num is 1 and meshes 1 and 2 fill renderers 0 and 1. With fewer meshes
-			// than renderers, num is negative and the loop starts below zero.
+			// than renderers, num is negative and the loop starts at zero.
 			int num = solidMeshes.Length - m_solidMeshRenderers.Count;
-			for (int i = num; i < solidMeshes.Length; i++)
+			for (int i = Mathf.Max(num, 0); i < solidMeshes.Length; i++)
 			{
 				int index = i - num;
 				StreamAssetFromResources<Mesh> mesh = SingletonGameObject<StreamingManager>.Instance.GetMesh(solidMeshes[i].m_meshPath, true);
