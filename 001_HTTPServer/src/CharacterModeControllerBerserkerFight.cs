@@ -223,7 +223,7 @@ public class CharacterModeControllerBerserkerFight : CharacterModeControllerBers
 
 	private bool ProcessMoveTask()
 	{
-		if (m_input.StateMoveX() == 0f && m_input.StateMoveY() == 0f)
+		if (m_input.StateMoveX() == 0f && m_input.StateMoveY() <= 0f)
 		{
 			return false;
 		}
@@ -242,7 +242,7 @@ public class CharacterModeControllerBerserkerFight : CharacterModeControllerBers
 		}
 		else
 		{
-			// Unreachable, because the early return already excludes zero on both axes.
+			// Unreachable, because the early return already excludes zero sideways input without forward input.
 			Assert.Throw("logic error!", null);
 			return false;
 		}

@@ -213,7 +213,7 @@ public class CharacterModeControllerKolhidFight : CharacterModeControllerKolhid
 
 	private bool ProcessMoveTask()
 	{
-		if (m_input.StateMoveX() == 0 && m_input.StateMoveY() == 0)
+		if (m_input.StateMoveX() == 0 && m_input.StateMoveY() <= 0)
 			return false;
 		
 		if (m_input.StateMoveY() > 0)

@@ -294,11 +294,11 @@ public class CharacterModeControllerSpiculusFight : CharacterModeControllerSpicu
 	private bool ProcessMoveTask()
 	{
 		if (0f == m_input.StateMoveX()
-			&& 0f == m_input.StateMoveY())
+			&& 0f >= m_input.StateMoveY())
 			return false;
 
 		// Forward input takes precedence over strafing. Backward input with no sideways part
-		// reaches the assert branch.
+		// queues no move.
 		if (0f < m_input.StateMoveY())
 		{
 			QueueTask(m_idWalkFront);
