@@ -142,8 +142,8 @@ public abstract class CharacterModeControllerDruid : CharacterModeController
 				// example, a drop from 80 to 40 with a maximum of 100 gives 0.4.
 				bool isCorrectCombo = (attacker.GetComboController().GetComboCounter() > 3);
 
-				float stpaff = attackWeapon.GetSuperStaminaStart();
-				float spfall = attackWeapon.GetSuperStaminaEnd();
+				float stpaff = attackWeapon ? attackWeapon.GetSuperStaminaStart() : 0f;
+				float spfall = attackWeapon ? attackWeapon.GetSuperStaminaEnd() : 0f;
 				float staminamax = attacker.GetStamina().GetMaxStamina();
 				
 				float staminadiff = (stpaff - spfall) / staminamax;
