@@ -549,6 +549,6 @@ public class CharacterModeControllerLionQTE : CharacterModeControllerLion
 
 	public override bool IsAttack(int taskID)
 	{
-		return base.IsStand(taskID) || taskID == this.m_idAttackFromStand || taskID == this.m_idAttackFromRun || taskID == this.m_idAttackSuccessful || taskID == this.m_idFighting || taskID == this.m_idFightingDefeat;
+		return base.IsAttack(taskID) || taskID == this.m_idAttackFromStand || taskID == this.m_idAttackFromRun || taskID == this.m_idAttackSuccessful || taskID == this.m_idFighting || taskID == this.m_idFightingDefeat;
 	}
 }
