@@ -204,12 +204,12 @@ public class CharacterModeControllerSpiculusDaggerQTE : CharacterModeControllerS
                 {
                     QueueTask(m_idAttack, true);
                 }
-                else if (m_curID == m_idAttack && GetCharacter().GetDaggerQTEHuman().GetQTESpiculusDagger() == null)
+                else if (m_curID == m_idAttack)
                 {
                     float currentTime = m_curTask.GetCurrentTime();
                     float attachFrame = CharacterTaskHelper.GetMarkerFrame(m_curTask, "mrk_attach");
 
-                    if (currentTime > attachFrame)
+                    if (currentTime > attachFrame && GetCharacter().GetDaggerQTEHuman().GetQTESpiculusDagger() == null)
                     {
                         DeferredAttach();
                     }
