@@ -33,6 +33,15 @@ public class DetachController
 
         if (m_collisionOnMode)
         {
+            if (m_firstCharacter == null || m_secondCharacter == null)
+            {
+                m_collisionOnMode = false;
+                m_firstCharacter = null;
+                m_secondCharacter = null;
+                m_timer = 0;
+                return;
+            }
+
             // get radiuses
             float firstRadios = m_firstChar.GetLocomotion().GetCharacterRadius();
             float secondRadios = m_secondChar.GetLocomotion().GetCharacterRadius();
