@@ -365,6 +365,9 @@ public class ChordSubpanel : FrontendSubpanel
                 {
                     m_hosts.Clear();
                     m_hosts.AddRange(m_mpManager.ChordHostFinder.PollHostInfo());
+                    m_scrollList.Init(m_hosts.Count, 1);
+                    while (m_buttons.Count < m_hosts.Count)
+                        m_buttons.Add(new ButtonOneStateWithoutTexture());
                     int index = m_hosts.FindIndex(delegate(IGHostInfo c) { return c.Guid == m_choosedGuid; });
                     if (index >= 0)
                     {
