@@ -467,19 +467,18 @@ public class CompareItemHelper : Singleton<CompareItemHelper> {
             		if(m_ingameCompare){
 						Weapon rightHand = m_character.GetWeaponRight();
 						if (weapon.m_name != rightHand.GetName())  {
-							// Unlike the other styles, a different sword here shows its raw stats
-							// as the gain rather than the difference from the equipped sword. The
-							// same holds for the catalogue path below.
-							dif = weapon.m_power;
-							difAbility = weapon.m_abilityChance;
-							difStrength = weapon.m_durability;
+							// As in the other styles, a different sword here shows the difference
+							// from the equipped sword. The same holds for the catalogue path below.
+							dif = weapon.m_power - rightHand.GetPower();
+							difAbility = weapon.m_abilityChance - rightHand.GetAbilityChance();
+							difStrength = weapon.m_durability - rightHand.GetDurability();
 						}
             		} else {
 						ShopItemWeapon rightHand = (ShopItemWeapon)m_shopManager.GetItemById(SingletonGameObject<Profile>.Instance.GetInventory().GetRightHand().GetID());
 						if (weapon.m_id != rightHand.m_id) {
-							dif = weapon.m_power;
-							difAbility = weapon.m_abilityChance;
-							difStrength = weapon.m_durability;
+							dif = weapon.m_power - rightHand.m_power;
+							difAbility = weapon.m_abilityChance - rightHand.m_abilityChance;
+							difStrength = weapon.m_durability - rightHand.m_durability;
 						}
             		}
             		break;
