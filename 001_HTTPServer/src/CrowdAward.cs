@@ -333,7 +333,12 @@ public class CrowdAward : CrowdAwardBase
         }
         else
         {
-            dropPotionChance = m_curentLevelList.m_dropPotionChanceOnPvP;
+            if (SingletonGameObject<GameManager>.Instance.IsSurvival())
+                dropPotionChance = m_curentLevelList.m_dropPotionChanceOnSurvival;
+            else if (SingletonGameObject<GameManager>.Instance.IsGlory())
+                dropPotionChance = m_curentLevelList.m_dropPotionChanceOnGlory;
+            else
+                dropPotionChance = m_curentLevelList.m_dropPotionChanceOnPvP;
             // Each hall of fame level adds a flat bonus: with 0.15 base, 0.03 per level and hall
             // level 5 the chance is 0.15 + 0.15 = 0.30.
             dropPotionChance += m_addDropPotionChanseForHallLevel * SingletonGameObject<Profile>.Instance.GetOnlineSetting().GetHallOfFame().CurrentHallLevel;
