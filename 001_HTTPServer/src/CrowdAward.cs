@@ -474,6 +474,7 @@ public class CrowdAward : CrowdAwardBase
     /// </summary>
     public MoneyPack DropMoneyForGlory(bool isFirstLG, bool isSecondLG, int mood, int maxMood)
     {
+        FinishPendingDrop();
         m_createdMoneyPack = SingletonManual<MoneyPackManager>.Instance.CreateMoneyPack("DenariusPackage01");
         m_awardItem = m_createdMoneyPack.gameObject;
         m_createdMoneyPack.SetSpun(true);

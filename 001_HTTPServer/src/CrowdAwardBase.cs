@@ -70,6 +70,7 @@ public class CrowdAwardBase
   /// </summary>
   public void DropRTWeapon()
   {
+    FinishPendingDrop();
     m_createdWeapon = CreateRTWeapon();
     m_createdWeapon.WeaponUID = SingletonManual<WeaponManager>.Instance.LastWeaponUID;
     ++SingletonManual<WeaponManager>.Instance.LastWeaponUID;
@@ -96,6 +97,7 @@ public class CrowdAwardBase
 
   protected void DropWeaponAward(string prefabParh)
   {
+    FinishPendingDrop();
     m_createdWeapon = SingletonManual<WeaponManager>.Instance.CreateWeapon(prefabParh, Weapon.SourceType.CrowdAward);
     
     m_awardItem = m_createdWeapon.gameObject;
@@ -119,6 +121,7 @@ public class CrowdAwardBase
 
   public void DropAward(DropType award)
   {
+    FinishPendingDrop();
     switch (award)
     {
       case DropType.Potion:
@@ -136,6 +139,7 @@ public class CrowdAwardBase
 
   protected void DropMoneyPackAward(int amountOfMoney)
   {
+    FinishPendingDrop();
     m_createdMoneyPack = SingletonManual<MoneyPackManager>.Instance.CreateMoneyPack("DenariusPackage01");
     m_awardItem = m_createdMoneyPack.gameObject;
     m_createdMoneyPack.SetSpun(true);
@@ -285,6 +289,19 @@ public class CrowdAwardBase
         m_awardItem = null;
       }
     }
+  }
+
+  protected void FinishPendingDrop()
+  {
+    if (!m_beDroped)
+    {
+      return;
+    }
+
+    // Lands the item still in the air so Tick restores it and clears every reference.
+    m_timeDelay = 0.0f;
+    m_awardItem.transform.position = m_dropPos;
+    Tick();
   }
 
   public Potion GetPotionAward()
