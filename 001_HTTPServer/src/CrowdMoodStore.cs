@@ -157,7 +157,7 @@ public class CrowdMoodStore : ICrowdManager
     public int GetGloryPoints()
     {
         // Example: the first level with mood 4 gives 19.
-        return m_mood + (m_triumphFirstLevelActive ? 15 : 0) + (m_triumphSecondLevelActive ? 30 : 0) ;
+        return m_mood + (m_triumphFirstLevelActive ? m_maxMood : 0) + (m_triumphSecondLevelActive ? m_maxMood * 2 : 0) ;
     }
 
     public int GetMinMood()
