@@ -77,7 +77,7 @@ public class CutterButton : Button
 
             // The cooldown must drop below zero before the button can be re-enabled; a cooldown of
             // exactly 0 counts as ready on the next tick.
-            if (m_curCooldownTime > 0)
+            if (m_curCooldownTime >= 0)
             {
                 m_curCooldownTime -= Time.deltaTime;
             }
