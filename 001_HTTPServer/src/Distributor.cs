@@ -1118,7 +1118,7 @@ public class Distributor : SingletonManual<Distributor>, ILockListener, ICutterL
 
         //Automatically call counterLock on the other side.
         Character recipient = opponent.GetCharacter();
-        if ( recipient.GetHealth().IsDead() )
+        if ( recipient == null || recipient.GetHealth().IsDead() )
             return;
         if ( recipient.GetOpponent() != null )
             return;
@@ -1151,7 +1151,7 @@ public class Distributor : SingletonManual<Distributor>, ILockListener, ICutterL
 
         //Automatically call counterLock on the other side.
         Character recipient = found.GetCharacter();
-        if (recipient.GetHealth().IsDead())
+        if (recipient == null || recipient.GetHealth().IsDead())
             return;
 
         List<Item> opponents = found.GetOpponents().FindAll(i => i.GetCharacter().GetHealth().IsAlive());
