@@ -523,7 +523,9 @@ public class EffectManager : SingletonGameObject<EffectManager>
 
                 for (var j = needCnt; j < curEffectInfo.Length; j++)
                 {
-                    Destroy(curEffectInfo[j].m_gameObject);
+                    EffectsInfo dropped = curEffectInfo[j];
+                    m_activeEffectsInfo.RemoveAll(e => e == dropped);
+                    Destroy(dropped.m_gameObject);
                 }
             }
             else
