@@ -41,8 +41,8 @@ public class EnableIncidentAction : ScenrioAction
 			// The index is clamped to the valid range; with an empty list it becomes -1.
 			m_incidentIndex = Mathf.Min(Mathf.Max(m_incidentIndex, 0), incedents.Count - 1);
 
-			// Index 0 is never picked by this check, only indices from 1 upward.
-			if(m_incidentIndex > 0 && m_incidentIndex < incedents.Count)
+			// Any index from 0 upward within the list is picked by this check.
+			if(m_incidentIndex >= 0 && m_incidentIndex < incedents.Count)
 			{
 				m_incident = incedents[m_incidentIndex];
 			}
