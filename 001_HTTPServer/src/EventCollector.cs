@@ -214,7 +214,7 @@ public class EventCollector : MonoBehaviour, ICollector
     void CheckGameStart() 
     {
         var gameBegin = m_events.Find(c => (c.m_name == sm_gameBegin));
-        if (gameBegin != null) 
+        if (gameBegin != null && !SingletonGameObject<GameManager>.Instance.IsMPRealTimeMode()) 
         {
             gameBegin.m_finished = true;
         }
