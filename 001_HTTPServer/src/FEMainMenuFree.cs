@@ -288,7 +288,8 @@ public class FEMainMenuFree : FrontendPanel
 		if (timeShiftSettings.ArmorSetID == -1)
 		{
 			List<ShopItem> list2 = Singleton<ShopManager>.Instance.GetTimeshiftShopItems().FindAll((ShopItem s) => s is ShopItemArmorSet);
-			// The armor set is drawn at random from all armor sets in the shop.
+			list2.RemoveAll((ShopItem item) => SingletonGameObject<Profile>.Instance.GetCurrentSettings().IsLocked(item.m_id));
+			// The armor set is drawn at random from the unlocked armor sets in the shop.
 			timeShiftSettings.ArmorSetID = list2[UnityEngine.Random.Range(0, list2.Count)].m_id;
 		}
 	}
