@@ -334,6 +334,7 @@ public class FEProgressBar : CompositeGUIElement
 		this.m_FEProgressLine.SetNameOfElement("Progress line");
 		this.m_FEProgressLine.SetImage(this.m_lineImage);
 		this.m_FEProgressLine.SetPercentageFieldPlacement(this.m_field);
+		this.m_allElementsList.Add(this.m_FEProgressLine);
 	}
 
 	private void FECompleteLineSetup()
