@@ -17,7 +17,7 @@ public class FSMChangeCutterTargetRule : FSMRule
         if ( active )
         {
             Target opponent = state.GetCallback().GetController().GetTarget();
-            m_targetCutter  = opponent.GetCutter();
+            m_targetCutter  = opponent != null ? opponent.GetCutter() : null;
         }
         else
         {
