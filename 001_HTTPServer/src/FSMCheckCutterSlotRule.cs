@@ -50,9 +50,8 @@ public class FSMCheckCutterSlotRule : FSMRule
 
             // Check slot
             CutterButton first = buttons.First();
-            if ( d.GetCharacterAssoc( first ) != null )
+            if ( d.GetCharacterAssoc( first ) == null )
             {
-                UnityEngine.Debug.Break();
                 d.SetCharacterAssoc( first, character );
             }
             else if ( d.GetCharacterAssoc( first ) != character )
