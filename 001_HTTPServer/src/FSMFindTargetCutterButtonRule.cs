@@ -9,9 +9,14 @@ public class FSMFindTargetCutterButtonRule : FSMRule
 
     protected override bool CheckTriggered(FSMState state)
     {
-        // Assumes the controller always has a target; the rule fails when that target is not a
+        // The rule fails when the controller has no target or that target is not a
         // cutter.
-        Cutter cutter = state.GetCallback().GetController().GetTarget().GetCutter();
+        var target = state.GetCallback().GetController().GetTarget();
+        if (target == null)
+        {
+            return false;
+        }
+        Cutter cutter = target.GetCutter();
         if (cutter == null)
         {
             return false;
