@@ -15,10 +15,10 @@ public class FSMTargetFallDownRule : FSMRule
 
     protected override bool CheckTriggered(FSMState state)
     {
-        // Assumes a target object is present. The flying state is taken to mean the target was
+        // Returns false when no target object is present. The flying state is taken to mean the target was
         // knocked down.
         Target target = state.GetCallback().GetController().GetTarget();
-        if (target.GetCharacter() == null)
+        if (target == null || target.GetCharacter() == null)
             return false;
 
         return target.GetCharacter().StateIsFlying();
