@@ -13,9 +13,12 @@ public class FSMTargetFightRule : FSMRule
 
     protected override bool CheckTriggered(FSMState state)
     {
-        // Assumes a target object is present. Any non-normal state of the target counts as a
+        // Returns false when there is no target. Any non-normal state of the target counts as a
         // fight.
-        Character character = state.GetCallback().GetController().GetTarget().GetCharacter();
+        var target = state.GetCallback().GetController().GetTarget();
+        if (target == null)
+            return false;
+        Character character = target.GetCharacter();
         if (character == null)
             return false;
 
