@@ -32,7 +32,7 @@ public class FSMUniqueState : FSMState
         // The started flag is then set so that no further kick is issued.
         if (!m_started)
         {
-            if (!DoKick())
+            if (DoKick())
             {
                 m_started = true;
             }
