@@ -230,7 +230,7 @@ public class FacebookInviteScreen : FrontendPanel, IExperienceListener
 
         if(m_waiting) m_waitLabel.Draw();
 
-        if(m_sendInvites.DrawWithText())
+        if(m_sendInvites.DrawWithText() && m_curInviteUIDs.Count == 0)
         {
             // The checked UIDs are kept until a result arrives. Checked items are unchecked and
             // start showing their timer.
@@ -491,9 +491,11 @@ public class FacebookInviteScreen : FrontendPanel, IExperienceListener
         {
             SingletonGameObject<ConnectionErrorManager>.Instance.ShowConnectionError(delegate {
                 // The retry resends the same UID string. m_curInviteUIDs is kept until success so
-                // the loop below still finds the items.
+                // the loop below still finds the items; a cancel drops it so a new send can go.
                 HTTPServer.Facebook.SetFriendsInvited(friends, OnSetFriendsInvited);
-            }, null);
+            }, delegate {
+                m_curInviteUIDs.Clear();
+            });
         }
         else
         {
