@@ -28,6 +28,11 @@ public class FadeSound : Sound
 
 	public override void Play()
 	{
+		if (m_fadeOut)
+		{
+			m_fadeOut = false;
+			m_audioSource.volume = m_audioVolume;
+		}
 		if (m_needFadeIn)
 		{
 			m_fadeIn = true;
@@ -37,6 +42,10 @@ public class FadeSound : Sound
 			m_audioSource.volume = 0f;
 		}
 		base.Play();
+		if (m_needFadeIn)
+		{
+			m_audioSource.volume = 0f;
+		}
 	}
 
 	public override void Tick()
