@@ -36,7 +36,7 @@ public class FriendsDiffTimesParsingItem
             {
                 // A value that cannot be read as a number discards the whole result, not just this
                 // friend.
-                timeDiff = (int)System.Convert.ToDouble(player.GetString("timeDiff"));
+                timeDiff = (int)System.Convert.ToDouble(player.GetString("timeDiff"), System.Globalization.CultureInfo.InvariantCulture);
             }
             catch
             {
