@@ -906,9 +906,9 @@ public class FrontendButton: ISelectableItem
 		if( m_curTime < m_choosedScaleTime )
 		{
 			// The button grows linearly to 1 + m_choosedScale over m_choosedScaleTime. The text
-			// factor uses m_choosedScaleTime as its growth amount.
+			// factor uses m_textChoosedScale as its growth amount.
 			m_curChoosedScale = 1+m_curTime/m_choosedScaleTime*m_choosedScale;
-			m_curTextChoosedScale = 1+m_curTime/m_choosedScaleTime*m_choosedScaleTime;
+			m_curTextChoosedScale = 1+m_curTime/m_choosedScaleTime*m_textChoosedScale;
 		}
 		else if( m_recovering && m_curTime >= m_choosedDeltaTime + m_choosedDeltaTime )
 		{
@@ -928,7 +928,13 @@ public class FrontendButton: ISelectableItem
 		if( m_curTime < m_choosedScaleTime )
 		{
 			m_curChoosedScale = 1+(1-m_curTime/m_choosedScaleTime)*m_choosedScale;
-			m_curTextChoosedScale = 1+(1-m_curTime/m_choosedScaleTime)*m_choosedScaleTime;
+			m_curTextChoosedScale = 1+(1-m_curTime/m_choosedScaleTime)*m_textChoosedScale;
+		}
+		else
+		{
+			m_curChoosedScale = 1f;
+			m_curTextChoosedScale = 1f;
+			m_state = State.Normal;
 		}
 	}
 	
