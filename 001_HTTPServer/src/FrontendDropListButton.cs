@@ -202,10 +202,13 @@ public class FrontendDropListButton : ISelectableItem
 			}
 			else if (touch.phase == TouchPhase.Canceled || touch.phase == TouchPhase.Ended)
 			{
-				if (this.m_fingerId == touch.fingerId && this.m_rect.Contains(this.m_touchPos))
+				if (this.m_fingerId == touch.fingerId)
 				{
 					this.m_fingerId = -1;
-					this.m_pressed = true;
+					if (this.m_rect.Contains(this.m_touchPos))
+					{
+						this.m_pressed = true;
+					}
 				}
 			}
 		}
