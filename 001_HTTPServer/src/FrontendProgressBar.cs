@@ -170,6 +170,10 @@ public class FrontendProgressBar
         m_startXp = profile.GetExperience().GetExperience();
         m_levelUpXp = profile.GetExperience().GetExperianceForLevel();
         m_currentXp = m_startXp;
+        m_minusXp = 0;
+        m_wasLevelTransition = false;
+        m_curTime = 0;
+        m_curArrowAlpha = 0;
 
         SetLevel( profile.GetExperience().GetLevel());
     }
