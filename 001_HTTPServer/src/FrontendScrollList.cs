@@ -588,6 +588,8 @@ public class FrontendScrollList : IInputableGamepadItem
 	if ( m_secondItems[m_curItem + 1] != null)
 	{
 		DrawSecondTexture( m_curItem + 1, m_cur);
+
+		GUI.matrix = prevMatrix2;
 	}
 	
 	GUI.color = optimaColor;
