@@ -14,6 +14,7 @@ namespace HTTPServer {
 			/// the inner coroutine yields lasts just one frame before the next step.
 			/// </summary>
 			public static IEnumerator Create(IEnumerator en) {
+				bool started = false;
 				while (true) {
 					// Current is null before the first MoveNext, so the first pass falls through
 					// and simply advances the inner coroutine.
@@ -29,7 +30,10 @@ namespace HTTPServer {
 						while (!yieldInstr.IsDone) {
 							yield return 0;
 						}
+					} else if (started) {
+						yield return en.Current;
 					}
+					started = true;
 					if (!en.MoveNext()) {
 						yield break;
 					}
