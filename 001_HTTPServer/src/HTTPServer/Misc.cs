@@ -1779,10 +1779,10 @@ namespace HTTPServer
             string platform = UnityEngine.Application.platform.ToString();            
             string storeType = StoreManager.GetStoreType().ToString();
             Hashtable data = new Hashtable();
-            data.Add("log_advirtesment_click", adsId);
+            data.Add("advirtement_id", adsId);
 
-            // Uses the same event mode as LogAdvirtsmentClick but stores the id under the key
-            // log_advirtesment_click.
+            // Uses the same event mode as LogAdvirtsmentClick and stores the id under the same key
+            // advirtement_id.
             Utils.StartCoroutine(LogEventAsync("log_advirtesment_click", data, mpuId, advId, venId, platform, storeType, callback));
         }
 
