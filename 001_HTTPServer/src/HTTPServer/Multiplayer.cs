@@ -375,6 +375,12 @@ namespace HTTPServer
                 yield break;
             }
 
+            if (answer.m_error != Error.None)
+            {
+                callback(answer.m_error, null);
+                yield break;
+            }
+
             // The answer data is read with CreateFromFreeDictionary, not the CreateFromDictionary
             // used for the multiplayer season.
             var curSeason = CurrentSeasonParsingItem.CreateFromFreeDictionary(answer.m_data);
