@@ -246,7 +246,7 @@ namespace HTTPServer
 			dataHashTable.Add("token", token);
 			dataHashTable.Add("tg_friends_ids", tangoFriendsIDs);
 			WWWForm form = PackDataSign(dataHashTable, IGCryptoUtils.DataType.ClientToServer);
-			WWWTimeout www = new WWWTimeout(FriendsInfoUrl + "?mode=get_tg_ig_friends", form, 15f);
+			WWWTimeout www = new WWWTimeout(FriendsInfoUrl + "mode=get_tg_ig_friends", form, 15f);
 			while( !www.IsDone ) { yield return 0; }
 			
 			Answer answer;
