@@ -51,7 +51,7 @@ public class HUDButtonLabel : HUDLabel {
 					foreach(var t in touches)
 					{
 						Vector2 mousePos = new Vector2(t.position.x,Screen.height - t.position.y);
-						if(GetRect().Contains(mousePos))
+						if(t.phase == TouchPhase.Ended && GetRect().Contains(mousePos))
 						{
 							m_pressed = true;
 						}
