@@ -234,6 +234,7 @@ public class HUDMultiPlayer
 			m_controller.EventBoosterCompleteLast -= OnBoosterCompleteLast;
 			m_controller.EventBoosterAllowChange -= OnBoosterAllowChange;
 			m_controller.EventBoosterCooldownChange -= OnBoosterCooldownChange;
+			m_controller = null;
 		}
 		switch (m_state)
 		{
