@@ -169,12 +169,14 @@ public class HUDOverPlayerInfo
         CharacterHuman human = character as CharacterHuman;
         int indexOfHumanStatistic = MultiPlayerManager.Instance.GetCurSession().GetHumanIndex(human);
         string informationText = string.Empty;
-        // On a client, the local player's arrival triggers a full resync first; the insert below
-        // still adds one more entry after it.
+        // On a client, the local player's arrival triggers a full resync, which already builds
+        // every entry, so no insert follows it.
         if (IsPlayer(human) && MultiPlayerManager.Instance.IsClient())
         {
             informationText = FormatInfoString(m_playersStatisticList[indexOfHumanStatistic]);
             SyncPlayerStatisticWithInfoList();
+            CalcSizeCoefs();
+            return;
         }
 
         HUDStars hudStarsCopy = new HUDStars(m_HUDStars);
