@@ -502,9 +502,8 @@ public class HUDPvPMode : IFrontendButtonListener, IPanel
         }
         m_clickSound.Play();
 
-        // MoveForward only plays a sound; the switch for it has to go through OnPanelSwitch after
-        // the panel finishes hiding.
-        if(soundType == FrontendManager.SoundType.ButtonClick || soundType == FrontendManager.SoundType.MoveBack)
+        // The switch goes through OnPanelSwitch after the current panel finishes hiding.
+        if(soundType == FrontendManager.SoundType.ButtonClick || soundType == FrontendManager.SoundType.MoveForward || soundType == FrontendManager.SoundType.MoveBack)
         {
             m_nextPanel = nextPanel;
             m_curPanel.Hide();
