@@ -96,8 +96,11 @@ public class HUDStars
     private void OnTimerEnded()
     {
         m_timer.EventTimeEnd -= OnTimerEnded;
-        HUDStar lastFullStar = FindLastFullStar();
-        lastFullStar.CurrentState = HUDStar.StarState.Empty;
+        if (m_hudStarList[0].CurrentState != HUDStar.StarState.Empty)
+        {
+            HUDStar lastFullStar = FindLastFullStar();
+            lastFullStar.CurrentState = HUDStar.StarState.Empty;
+        }
         // start another decrement cycle 
         StartDecreaseStar();
     }
