@@ -364,6 +364,19 @@ public class HallCameraController
             }
         }
 
+        if (SingletonGameObject<CursorController>.Instance.LastInputType == CursorController.InputType.MouseKeyboard &&
+            Input.GetMouseButtonDown(0))
+        {
+            Ray r = m_camera.ScreenPointToRay(Input.mousePosition);
+            RaycastHit hit = new RaycastHit();
+            if (Physics.Raycast(r, out hit, Mathf.Infinity))
+            {
+                TrophyClicker click = new TrophyClicker(m_camera, Input.mousePosition, hit.transform.name,
+                        m_clickTerminateOffset, m_clickLifeTime);
+                m_clicks.Add(click);
+            }
+        }
+
         m_clicks.ForEach((c) =>
         {
             c.Tick(deltaTime);
