@@ -50,7 +50,7 @@ public class HealthController : MonoBehaviour {
     // extra health decrease interval
     private float m_interval = 1;
     //heal decrease at tick
-    private float m_healDec = 10;
+    private float m_healDec = 0.1f;
     //accumulated time
     private float m_time = 0;
     //amount heal
