@@ -176,7 +176,7 @@ public class HudManager : SingletonManual<HudManager>
 			m_resultScreen.DeInitSelectableItems(m_joystickProcessor);
 			m_resultScreen.DeInit();
 		}
-		else if(EnumHelpers.IsSingleMode(m_gameMode))
+		else if(EnumHelpers.IsSingleMode(m_gameMode) || EnumHelpers.IsTutorial(m_gameMode) || EnumHelpers.IsCutscene(m_gameMode))
 		{
 			m_maclerScreen.DeInitSelectableItems(m_joystickProcessor);
 			m_maclerScreen.DeInit();
