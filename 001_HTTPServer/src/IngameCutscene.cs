@@ -195,7 +195,7 @@ public class IngameCutscene : ScriptableObject
     /// </summary>
     public void Stop()
     {
-        if (m_currentAnim < m_animations.Count)
+        if (m_currentAnim < m_animations.Count && m_animations[m_currentAnim].IsLoaded())
         {
             AnimItem currentAnimItem = m_animations[m_currentAnim];
             currentAnimItem.Stop();
@@ -371,13 +371,16 @@ public class IngameCutscene : ScriptableObject
                 { m_animations[i].Load(); }
             }
         }
-        // Indexes the first clip, so a cutscene with no animations fails here.
+        // Plays the current clip if one remains; otherwise the Playing state moves on to the fade-out.
         if (blackScreen.IsEnabled() == false &&
             blackScreen.IsWaitingMinTime() == false)
         {
-            if (m_loadAnimsOneByOne)
-            { m_animations[m_currentAnim].Load(); }
-            m_animations[m_currentAnim].Play();
+            if (m_currentAnim < m_animations.Count)
+            {
+                if (m_loadAnimsOneByOne)
+                { m_animations[m_currentAnim].Load(); }
+                m_animations[m_currentAnim].Play();
+            }
             m_currentState = State.Playing;
         }
     }
@@ -462,10 +465,19 @@ public class IngameCutscene : ScriptableObject
             m_started = false;
             m_currentState = State.Finished;
 
-            // The unload is repeated here only when the closing black screen was skipped, since
-            // the black-screen block above did not run in that case.
+            // The restore and unload are repeated here only when the closing black screen was
+            // skipped, since the black-screen block above did not run in that case.
             if (m_needBlasckScreenOnEnd == false)
             {
+                if (m_needUnhideOnEnd)
+                {
+                    foreach (var go in m_gameobjectsToUnhide)
+                    { go.SetActive(true); }
+                }
+                m_gameobjectsToUnhide.Clear();
+                ShowAllCharcters();
+                if (m_needSkipButton)
+                { SingletonManual<HudManager>.Instance.SkipCutsceneEnabled(false); }
                 if (m_loadAnimsOneByOne == false)
                 {
                     for (int i = 0; i < m_animations.Count; ++i)
