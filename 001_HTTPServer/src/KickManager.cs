@@ -147,6 +147,7 @@ public class KickManager : SingletonGameObject<KickManager>
         SingletonGameObject<SceneHelper>.Instance.CancelNotRepeatedAction(OnInactive);
         SingletonGameObject<SceneHelper>.Instance.CancelNotRepeatedAction(OnKick);
         m_isInactive = false;
+        m_kickTimer = (int)m_kickTime;
 
         if (!pause && m_isStarted)
         {
