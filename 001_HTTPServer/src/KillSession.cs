@@ -326,10 +326,10 @@ public class KillSession : BaseSession, ICrowdListener, ICharacterTrapListener, 
 		{
 			if (sendPunchInfo.GetSummaryImmediateDamage() > 0)
 			{
-				// Once the target is marked, it unsubscribes, because further hits would change
-				// nothing.
-				target.EventCharacterPunched -= OnAICharacterPunched;
-				m_enemiesNotWithoutDamage.Add(target.GetInstanceID());
+				// The attacker is the enemy that dealt the damage; the target stays subscribed so
+				// that hits on it by other enemies are still seen.
+				if (attacker != null)
+					m_enemiesNotWithoutDamage.Add(attacker.GetInstanceID());
 			}
 		}
 	}
