@@ -85,8 +85,9 @@ public class LeaderBoardLiteParsingItem
                 lastUserData = userData;
             }
             // Friends outside the top list get ranks fixed up relative to the previous row: a tie
-            // with the previous score shares its rank, a lower score takes rank + 1. This needs a
-            // non-empty "players" list, because lastUserData starts as the last top entry.
+            // with the previous score shares its rank, a lower score takes rank + 1. With an empty
+            // "players" list the first friend keeps its own rank, as lastUserData starts as the
+            // last top entry.
             int currRank = obj.m_top10.Count;
 
             List<object> currParsedPlayers = new List<object>();
@@ -109,7 +110,7 @@ public class LeaderBoardLiteParsingItem
                 {
                     userData = existNeighbor;
                 }
-                else if (userData.m_rank <= currRank)
+                else if (lastUserData != null && userData.m_rank <= currRank)
                 {
                     if (lastUserData.m_score > userData.m_score)
                     {
