@@ -1145,6 +1145,11 @@ public class LeaderBoardScreen : FrontendPanel
                         modeRank = SingletonGameObject<Profile>.Instance.GetRealTimeSettings().PVPRankComparer; 
                         break; 
                     }
+                    case MultiplayerMode.RealtimeDefensoris:
+                    case MultiplayerMode.RealtimeTriumfales:
+                    {
+                        break;
+                    }
                     default: 
                     { 
                         Assert.Throw("Wrong mode " + m_curMode); 
@@ -1158,14 +1163,14 @@ public class LeaderBoardScreen : FrontendPanel
                 // Rows are sorted by rank before FillList, because FillList treats the first
                 // leadersCount rows as the leaders.
                 currentList = currentList.OrderBy(x => x.m_rank).ToList();
-                int comparer = DetectRankChanges(modeRank, currentList, true);
+                int comparer = modeRank != null ? DetectRankChanges(modeRank, currentList, true) : 0;
                 FillList(ref currentList, ref m_curBestShotList, m_bestshotLeadersCount, comparer);
 
                 currentList =
                     m_curLeaderBoardData[currentSeason].m_worldMarathon;
 
                 currentList = currentList.OrderBy(x => x.m_rank).ToList();
-                comparer = DetectRankChanges(modeRank, currentList, false);
+                comparer = modeRank != null ? DetectRankChanges(modeRank, currentList, false) : 0;
                 FillList(ref currentList, ref m_curMarathonList, m_marathonLeadersCount, comparer);
             }
             else if (m_previousSeasons.GetState())
