@@ -739,9 +739,8 @@ public class LiteLeaderBoardSubpanel : FrontendSubpanel
 
     private void PrepareCurrentLists()
     {
-        m_friendsListButton.SetVisible(false);
+        m_friendsListButton.SetVisible(m_currentStateOfMenu == State.Top);
 
-        m_currentStateOfMenu = State.TopOnly;
         m_topListButton.SetVisible(m_currentStateOfMenu == State.Friends);
 
         switch (m_currentStateOfMenu)
