@@ -252,6 +252,7 @@ public class MPDataProvider
                 if (msgRes.IsOk())
                 {
                     SingletonGameObject<WaitingManager>.Instance.SetActive(false);
+                    m_isFinish = true;
                     FrontendManager.Instance().ForceSwitchPanel(FrontendManager.Panels.Options);
                     FrontendManager.Instance().GetOptionsMenu().ShowAccountMenu();
                 }
