@@ -422,8 +422,7 @@ public class CharacterScreen : FrontendPanel
                         break;
                     case MessageBoardManager.Messages.BuyGoldMessageResetSkill:
                         // Picks the cheapest soft-money pack whose price plus current gold covers
-                        // the reset price. If none covers it, the key stays Int32.MaxValue and the
-                        // dictionary lookup throws.
+                        // the reset price. If none covers it, nothing is bought.
                         int payPackageCost = Int32.MaxValue;
                         foreach (int value in m_payDictionary.Keys)
                         {
@@ -433,6 +432,10 @@ public class CharacterScreen : FrontendPanel
                             }
                         }
 
+                        if (!m_payDictionary.ContainsKey(payPackageCost))
+                        {
+                            break;
+                        }
                         ShopItemMoney telemetryItem = Singleton<ShopManager>.Instance.GetItemById(m_payDictionary[payPackageCost]) as ShopItemMoney;
 
                         BuyProduct(Singleton<StoreManager>.Instance.GetStoreID(telemetryItem));
@@ -463,6 +466,10 @@ public class CharacterScreen : FrontendPanel
                             }
                         }
 
+                        if (!m_payDictionary.ContainsKey(payPackageCost2))
+                        {
+                            break;
+                        }
                         ShopItemMoney telemetryItem2 = Singleton<ShopManager>.Instance.GetItemById(m_payDictionary[payPackageCost2]) as ShopItemMoney;
 
                         BuyProduct(Singleton<StoreManager>.Instance.GetStoreID(telemetryItem2));

@@ -513,7 +513,12 @@ public class MaclerScreen : IPanel, IBuyManagerListener
 								delta = i;
 							}
 						}
-						ShopItemMoney select = Singleton<ShopManager>.Instance.GetItemById(m_payDictionary[delta]) as ShopItemMoney;
+						int packId;
+						if (!m_payDictionary.TryGetValue(delta, out packId))
+						{
+							break;
+						}
+						ShopItemMoney select = Singleton<ShopManager>.Instance.GetItemById(packId) as ShopItemMoney;
 						string id = Singleton<StoreManager>.Instance.GetStoreID(select);
 						Singleton<StoreManager>.Instance.BuyWithAskAlternativeInApp(id, null);
 					} 
@@ -688,7 +693,7 @@ public class MaclerScreen : IPanel, IBuyManagerListener
 
 	private void Reset()
 	{
-
+		m_lastItem = -1;
 
 		m_images.Clear();
 

@@ -772,6 +772,9 @@ public class ResultScreen : IPanel, IBuyManagerListener, IExperienceListener
                         }
                     }
 
+                    if (!m_payDictionary.ContainsKey(minAvaliable)) {
+                        break;
+                    }
                     ShopItemMoney shopItem = Singleton<ShopManager>.Instance.GetItemById(m_payDictionary[minAvaliable]) as ShopItemMoney;
                     string storeId = Singleton<StoreManager>.Instance.GetStoreID(shopItem);
                     StoreBuyingExt.BuyWithAskAlternativeInApp(Singleton<StoreManager>.Instance, storeId, null);
