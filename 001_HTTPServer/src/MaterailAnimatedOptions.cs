@@ -46,8 +46,8 @@ public class MaterailAnimatedOptions : MonoBehaviour
 
 	public void SetPlayPercent(float percent)
 	{
-		// Multiplies by the inverse length, so percent is scaled, not converted to seconds.
-		this.m_playTime = percent * this.m_lengthInverted;
+		// Multiplies by the length, so percent is converted to seconds.
+		this.m_playTime = percent * this.m_length;
 	}
 
 	public bool IsInited()
