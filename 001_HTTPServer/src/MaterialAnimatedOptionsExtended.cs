@@ -66,7 +66,7 @@ public class MaterialAnimatedOptionsExtended : MonoBehaviour
 
 	public void SetPlayPercent(float percent)
 	{
-		this.m_playTime = percent * this.m_lengthInverted;
+		this.m_playTime = percent * this.m_length;
 	}
 
 	public bool IsInited()
