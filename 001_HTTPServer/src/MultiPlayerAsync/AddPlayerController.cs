@@ -96,6 +96,8 @@ namespace MultiPlayerAsync
 
                     foreach (int index in m_loadedPlayers.Keys)
                     {
+                        if (!m_playersTimers.ContainsKey(index))
+                            continue;
                         m_playersTimers[index] += UnityEngine.Time.deltaTime;
                         if (!m_loadedPlayers[index] && m_playersTimers[index] > m_prepareResourcesTimeout)
                         {
@@ -175,8 +177,11 @@ namespace MultiPlayerAsync
             // peer just drops that peer from the wait lists.
             if (PlayerId == playerId)
             {
-                RespawnPoint respawnPoint = MultiplayerHelper.GetRespawnPoint(RespawnPoint);
-                respawnPoint.MPPoint.Character = null;
+                if (RespawnPoint != -1)
+                {
+                    RespawnPoint respawnPoint = MultiplayerHelper.GetRespawnPoint(RespawnPoint);
+                    respawnPoint.MPPoint.Character = null;
+                }
                 Complete = true;
             }
         }
