@@ -23,6 +23,8 @@ namespace MultiPlayerAsync {
 
       MultiPlayerManager mpManager = SingletonGameObject<MultiPlayerManager>.Instance as MultiPlayerManager;
       CmdLevelLoaded.EventExecute += OnCmdLevelLoaded;
+      CmdResourcesPrepared.EventExecute += OnCmdResourcesPrepared;
+      AddPlayerController.EventSendCmdPrepareResources += OnSendCmdPrepareResources;
 
       CmdStartLoadingDesc startLoading = CmdDesc.Get<CmdStartLoadingDesc>();
       startLoading.ArenaType = mpManager.GetCurSession().ArenaType;
