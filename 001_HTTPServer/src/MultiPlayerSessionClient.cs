@@ -70,8 +70,17 @@ public abstract class MultiPlayerSessionClient : MultiPlayerSessionBase
         base.Tick();
 
         // Actions enqueued while draining run in the same Tick, because the loop re-checks Count.
-        while (m_executeInMainThread.Count > 0)
-            m_executeInMainThread.Dequeue().SafeInvoke();
+        while (true)
+        {
+            Action action;
+            lock (m_executeInMainThread)
+            {
+                if (m_executeInMainThread.Count == 0)
+                    break;
+                action = m_executeInMainThread.Dequeue();
+            }
+            action.SafeInvoke();
+        }
     }
 
     public override void GameBegin()
@@ -145,7 +154,7 @@ public abstract class MultiPlayerSessionClient : MultiPlayerSessionBase
     public void OnConnectedToServer()
     {
         // Raised on the network side, so the handshake is deferred to the main thread.
-        m_executeInMainThread.Enqueue(() =>
+        lock (m_executeInMainThread) m_executeInMainThread.Enqueue(() =>
         {
             CmdCanConnectDesc desc = CmdDesc.Get<CmdCanConnectDesc>();
             desc.Version = 4;
@@ -158,7 +167,7 @@ public abstract class MultiPlayerSessionClient : MultiPlayerSessionBase
 
     public void OnDisconnectedFromServer()
     {
-        m_executeInMainThread.Enqueue(() =>
+        lock (m_executeInMainThread) m_executeInMainThread.Enqueue(() =>
         {
             // Stops the level-loaded report from going out after the link is lost.
             SingletonGameObject<LoadingScreen>.Instance.EventLevelLoad -= OnLevelLoaded;
@@ -168,7 +177,7 @@ public abstract class MultiPlayerSessionClient : MultiPlayerSessionBase
 
     void OnFailedToConnect()
     {
-        m_executeInMainThread.Enqueue(() =>
+        lock (m_executeInMainThread) m_executeInMainThread.Enqueue(() =>
         {
             SingletonGameObject<MessageBoardManager>.Instance.SetActiveWithArgs(MessageBoardManager.Messages.MPServerNotAvailable, OnOkPressed);
         });

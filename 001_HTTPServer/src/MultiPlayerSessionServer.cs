@@ -84,8 +84,17 @@ public abstract class MultiPlayerSessionServer : MultiPlayerSessionBase
 		// drained here on the Unity main thread, so scene and singleton access happens during Tick
 		// and never inside those callbacks. Anything queued by these actions also runs in this
 		// same loop.
-		while (m_executeInMainThread.Count > 0)
-			m_executeInMainThread.Dequeue().SafeInvoke();
+		while (true)
+		{
+			Action action;
+			lock (m_executeInMainThread)
+			{
+				if (m_executeInMainThread.Count == 0)
+					break;
+				action = m_executeInMainThread.Dequeue();
+			}
+			action.SafeInvoke();
+		}
 
 		// The enqueued actions above must run before this check: registration and StartHost
 		// start the listening, and the connection is in ServerWork once the game has begun.
@@ -155,7 +164,7 @@ public abstract class MultiPlayerSessionServer : MultiPlayerSessionBase
 
     private void ReRegisterHost()
     {
-        m_executeInMainThread.Enqueue(() =>
+        lock (m_executeInMainThread) m_executeInMainThread.Enqueue(() =>
         {
             // The host list request is stopped before registering, and success or reject handlers
             // are attached per attempt. Both handlers detach both events, so one attempt cannot
@@ -169,7 +178,7 @@ public abstract class MultiPlayerSessionServer : MultiPlayerSessionBase
 
     private void RegisterHostSuccess(string httpUrl)
     {
-        m_executeInMainThread.Enqueue(() =>
+        lock (m_executeInMainThread) m_executeInMainThread.Enqueue(() =>
         {
             MasterServerClient.EventRegisterHostSuccess -= RegisterHostSuccess;
             MasterServerClient.EventRegisterHostReject -= RegisterHostReject;
@@ -197,7 +206,7 @@ public abstract class MultiPlayerSessionServer : MultiPlayerSessionBase
 
     private void RegisterHostReject()
     {
-        m_executeInMainThread.Enqueue(() =>
+        lock (m_executeInMainThread) m_executeInMainThread.Enqueue(() =>
         {
             MasterServerClient.EventRegisterHostSuccess -= RegisterHostSuccess;
             MasterServerClient.EventRegisterHostReject -= RegisterHostReject;
@@ -407,7 +416,7 @@ public abstract class MultiPlayerSessionServer : MultiPlayerSessionBase
     private void OnPlayerDisconnected(int id)
     {
         int playerId = id;
-        m_executeInMainThread.Enqueue(() =>
+        lock (m_executeInMainThread) m_executeInMainThread.Enqueue(() =>
         {
             // The player id is copied before the lambda and checked again on the main thread. A
             // player who has already left the lobby does not start a second disconnect.
@@ -665,7 +674,7 @@ public abstract class MultiPlayerSessionServer : MultiPlayerSessionBase
 
 	private void OnServerShutdown()
 	{
-		m_executeInMainThread.Enqueue(() =>
+		lock (m_executeInMainThread) m_executeInMainThread.Enqueue(() =>
 		{
             SingletonGameObject<MessageBoardManager>.Instance.SetActiveWithArgs(
                 MessageBoardManager.Messages.MPKickedFromServer, OnOkPressed);
