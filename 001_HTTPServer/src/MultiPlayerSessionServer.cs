@@ -13,6 +13,8 @@ public abstract class MultiPlayerSessionServer : MultiPlayerSessionBase
 
     private IGHostInfo m_hostInfo;
 
+    private bool m_hostStarted;
+
 	private Queue<Action> m_executeInMainThread = new Queue<Action>();
 
     protected MultiPlayerSessionServer(int arenaType)
@@ -185,6 +187,9 @@ public abstract class MultiPlayerSessionServer : MultiPlayerSessionBase
 
             // Hosting starts only once the lobby service has accepted the registration. The local
             // player is then given the connection's server id before being added to the lobby.
+            if (m_hostStarted)
+                return;
+            m_hostStarted = true;
             m_mpManager.Connection.StartHost(m_hostInfo, false);
 
             IGPlayerInfo localPlayer = new IGPlayerInfo();
