@@ -88,11 +88,16 @@ public class MultiPlayerSessionServerPvPController
 			killerProgress = m_players.Find(c => c.m_player.Id == killerInfo.Id);
 		}
 
-		// A suicide by a player with a positive score removes their oldest kill time, lowering the
-		// count on the next recount.
+		// A suicide by a player with a positive score removes their oldest kill time still inside the
+		// score period, lowering the count on the next recount.
 		if ( killerInfo != null && victimInfo != null && killerInfo.Id == victimInfo.Id && killerProgress.m_score > 0 )
 		{
-			killerProgress.m_timeline.RemoveAt( 0 );
+			float now = Time.realtimeSinceStartup;
+			int liveIndex = killerProgress.m_timeline.FindIndex( t => now - t < m_pvpDesc.GetScorePeriod() );
+			if ( liveIndex >= 0 )
+			{
+				killerProgress.m_timeline.RemoveAt( liveIndex );
+			}
 		}
 
 		if (killerInfo != null && victimInfo.Id != killerInfo.Id)
