@@ -186,6 +186,7 @@ public class MultiplayerMenu : FrontendPanel
         // the message depend on the chosen button. Buttons 0 and 2 show nothing.
         if (Application.internetReachability != NetworkReachability.NotReachable)
         {
+            SingletonGameObject<WaitingManager>.Instance.SetActive(false);
             SingletonGameObject<MessageBoardManager>.Instance.SetActive(MessageBoardManager.Messages.ServerIsNotAvailable);
             return;
         }
