@@ -708,7 +708,14 @@ class MultiplayerScreen : FrontendSubpanel
         m_curMarathonWinner.SetText("---");
 
         m_playerNickname.SetText(m_playerNickname.GetID().Translate());
-        UpdateScoreLabels(SingletonGameObject<Profile>.Instance.GetTimeShiftSettings().ProgressOffline);
+        if (EnumHelpers.IsMPTimeShiftMode(GameState))
+        {
+            UpdateScoreLabels(SingletonGameObject<Profile>.Instance.GetTimeShiftSettings().ProgressOffline);
+        }
+        else if (EnumHelpers.IsMPRealTimeMode(GameState))
+        {
+            UpdateScoreLabels(SingletonGameObject<Profile>.Instance.GetRealTimeSettings().Progress);
+        }
     }
 
     private void GetOnlineResults()
