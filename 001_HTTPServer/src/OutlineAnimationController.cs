@@ -328,6 +328,11 @@ public class OutlineAnimationController : MonoBehaviour
 				objoutline.m_prop = new MaterialPropertyBlock();
 
 			}
+			else
+			{
+				m_outlineObjects.RemoveAt(i);
+				i--;
+			}
 		}
 	}
 
