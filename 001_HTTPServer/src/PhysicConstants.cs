@@ -54,14 +54,18 @@ public class NoCollisionTrigger : MonoBehaviour
     void OnTriggerEnter(Collider other)
     {
         var characterRigged = other.GetComponent<Character>();
-        // A character that already has a CapsuleCollider is skipped, so the collider and pusher
-        // are added only once.
+        // Turns off collision with the object on every entry.
+        if (characterRigged)
+        {
+            Physics.IgnoreCollision(characterRigged.collider, m_noCollisionObject.collider, true);
+        }
+        // A character that already has a CapsuleCollider does not get another one, so the collider
+        // and pusher are added only once.
         if (characterRigged && 
             characterRigged.GetComponent<CapsuleCollider>() == null)
         {
-            // Turns off collision with the object, then adds a trigger capsule and a
-            // CharacterCollision so the character pushes others instead.
-            Physics.IgnoreCollision(characterRigged.collider, m_noCollisionObject.collider, true);
+            // Adds a trigger capsule and a CharacterCollision so the character pushes others
+            // instead.
 
             characterRigged.gameObject.AddComponent<CharacterCollision>();
             
