@@ -205,10 +205,10 @@ public class PredictionManager : SingletonGameObject<PredictionManager>
 			if (StringUtils.IsEmpty(path))
 				return 0;
 
-			// Drops the final segment together with the character just before its slash, then
+			// Drops the final segment together with its slash, then
 			// keeps the new last segment. That segment must parse as a Weapon.Type name, or
 			// Enum.Parse throws.
-			path = path.Remove(path.LastIndexOf("/") - 1);
+			path = path.Remove(path.LastIndexOf("/"));
 			path = path.Substring(path.LastIndexOf("/") + 1);
 
 			Weapon.Type wtype = (Weapon.Type)Enum.Parse(typeof(Weapon.Type), path);
@@ -872,6 +872,10 @@ public class PredictionManager : SingletonGameObject<PredictionManager>
 	{
 		// weapon from profile
 		if (Weapon.SourceType.Native == w.GetSourceType())
+			return;
+
+		// imitator's weapons were never counted
+		if (Weapon.SourceType.Executor == w.GetSourceType())
 			return;
 
 		DecAssetsRefCount(RespawnPointAssetsIDs.GetWeaponRenderID(w.name), w.name);
