@@ -28,6 +28,7 @@ public class Promotions
 	public void ResetPromotions()
 	{
 		m_promotions.Clear();
+		m_promotionsDiscount.Clear();
 		if (EventOnPromotionListChange != null)
 		{
 			EventOnPromotionListChange();
