@@ -615,8 +615,9 @@ public class QualityManager : SingletonGameObject<QualityManager>
             render.sharedMaterials = materials;
             // Old low materials are released only when a replacement was loaded. Instances are
             // destroyed, and shared assets are unloaded through ResourcesProvider.
-            for (int j = 0; j < materialsToUnload.Length && hasChanged; j++)
+            for (int j = 0; j < materialsToUnload.Length; j++)
             {
+                if (materials[j] == materialsToUnload[j]) continue;
                 if (materialsToUnload[j].name.EndsWith("_L"))
                 {
                     UnloadMaterial(materialsToUnload[j], false);
@@ -1220,11 +1221,11 @@ public class QualityManager : SingletonGameObject<QualityManager>
             }
         }
 
-        // If no profile matches, this falls back to the first entry of the LOD array.
-        // GetDefaultQuality falls back to the last entry instead.
+        // If no profile matches, this falls back to the last, least demanding entry of the LOD
+        // array, as GetDefaultQuality does.
         if (device == null)
         {
-            device = androidLODQuality[0];
+            device = androidLODQuality[androidLODQuality.Length - 1];
         }
 
         return device;
