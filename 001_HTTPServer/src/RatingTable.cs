@@ -386,9 +386,9 @@ public class RatingTable : FrontendPanel
     private void UpdateStatistic()
     {
         LobbyPvP lobby = (LobbyPvP)SingletonGameObject<MultiPlayerManager>.Instance.GetCurSession().GetLobby();
-        // Drops items whose ids are still in the lobby statistic, so the loop below rebuilds them
-        // fresh; items for ids no longer there stay.
-        m_curPlayersItems.RemoveAll(i => lobby.Statistic.Find(j => j.Id == i.GetUniqueID()) != null);
+        // Drops all items, so the loop below rebuilds fresh those whose ids are in the lobby
+        // statistic; items for ids no longer there are not rebuilt.
+        m_curPlayersItems.Clear();
 
         foreach (var elem in lobby.Statistic)
         {
