@@ -24,8 +24,7 @@ public abstract class RealTimeBaseSession
 	public virtual void		Init()
 	{
 		SingletonManual<CharacterManager>.Instance.EventCharacterDeath += OnCharacterDeath;
-		// These two punch handlers are never removed in DeInit; only the death handler is
-		// unsubscribed.
+		// These two punch handlers are removed again in DeInit, along with the death handler.
 		Character.EventCharacterPunch += OnCharacterPunch;
 		Character.EventDeadCharacterPunch += OnDeadCharacterPunch;
 	}
@@ -33,6 +32,8 @@ public abstract class RealTimeBaseSession
 	public virtual void		DeInit()
 	{
 		SingletonManual<CharacterManager>.Instance.EventCharacterDeath -= OnCharacterDeath;
+		Character.EventCharacterPunch -= OnCharacterPunch;
+		Character.EventDeadCharacterPunch -= OnDeadCharacterPunch;
 	}
 
 	protected virtual void		OnCharacterDeath(Character character, CharacterDeadInfo deadInfo)
