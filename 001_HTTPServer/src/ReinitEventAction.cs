@@ -20,8 +20,8 @@ public class ReinitEventAction : ScenrioAction {
 
             // Clamps the index to the list; on an empty list it becomes -1 and nothing is picked.
             m_incidentIndex = Math.Min( Math.Max( m_incidentIndex, 0 ), events.Count - 1);
-            // Only indexes above zero select an event.
-            if ( m_incidentIndex > 0 && m_incidentIndex < events.Count)
+            // Only indexes within the list select an event.
+            if ( m_incidentIndex >= 0 && m_incidentIndex < events.Count)
             {
                 m_event = events[m_incidentIndex];
             }
