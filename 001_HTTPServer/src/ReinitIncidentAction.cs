@@ -38,8 +38,8 @@ public class ReinitIncidentAction : ScenrioAction {
 
             // Clamps the index to the list; on an empty list it becomes -1.
             m_incidentIndex = Math.Min( Math.Max( m_incidentIndex, 0 ), incidents.Count - 1);
-            // Only indexes above zero select an incident.
-            if ( m_incidentIndex > 0 && m_incidentIndex < incidents.Count)
+            // Only indexes inside the list select an incident.
+            if ( m_incidentIndex >= 0 && m_incidentIndex < incidents.Count)
             {
                 m_incident = incidents[m_incidentIndex];
             }
