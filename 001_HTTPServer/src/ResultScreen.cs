@@ -385,7 +385,7 @@ public class ResultScreen : IPanel, IBuyManagerListener, IExperienceListener
             SetupConditionLabel(m_mediumConditionLabel, starModifier.GetMediumCondition());
             SetupConditionLabel(m_hardConditionLabel, starModifier.GetHardCondition());
             // Rewards are captured only on the first activation. Later calls take the live profile
-            // totals as the start, so amounts already added are not counted twice.
+            // totals minus the win as the start, so amounts already added are not counted twice.
             if (m_firstOn) {
                 m_winXp = experienceModifier.GetExperience();
                 // Sets the rate per second so the counter ends after about m_upTimeXp seconds. For
@@ -413,8 +413,8 @@ public class ResultScreen : IPanel, IBuyManagerListener, IExperienceListener
 
                 m_firstOn = false;
             } else {
-                m_startGold = SingletonGameObject<Profile>.Instance.GetMoney().GetGold();
-                m_startDinarius = SingletonGameObject<Profile>.Instance.GetMoney().GetDenarius();
+                m_startGold = SingletonGameObject<Profile>.Instance.GetMoney().GetGold() - m_winGold;
+                m_startDinarius = SingletonGameObject<Profile>.Instance.GetMoney().GetDenarius() - m_winDinarius;
             }
         }
     }
