@@ -623,8 +623,11 @@ public class ShopManager : Singleton<ShopManager>
 			if (item.IsValid())
 			{
 				ShopItem itemById = GetItemById(item.ShopItemId);
-				itemById.SetPromotionDiscount(item);
-				m_promotionsShopItems.Add(itemById);
+				if (itemById != null)
+				{
+					itemById.SetPromotionDiscount(item);
+					m_promotionsShopItems.Add(itemById);
+				}
 			}
 		}
 	}

@@ -240,7 +240,7 @@ public class PromotionDiscountDesc : PromotionDesc
 	public override string ToString()
 	{
 		return base.ToString() + "\n" +
-		"   ShopItem: " + ShopItemId + " (" + Singleton <ShopManager>.Instance.GetItemById(ShopItemId).m_name + ")" + "\n" +
+		"   ShopItem: " + ShopItemId + " (" + Singleton <ShopManager>.Instance.GetItemById(ShopItemId)?.m_name + ")" + "\n" +
 		"   Discount Denarius: " + DiscountedDenariusPrice + "\n" +
 		"   Discount Gold: " + DiscountedGoldPrice;
 	}
