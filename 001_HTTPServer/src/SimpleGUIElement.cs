@@ -109,6 +109,10 @@ public abstract class SimpleGUIElement : SMGUIElement
                             m_firstTouchFingerID = -1;
                         }
                     }
+                    else if (touch.fingerId == m_firstTouchFingerID)
+                    {
+                        m_firstTouchFingerID = -1;
+                    }
                     m_isClicked = false;
                     break;
             }
