@@ -91,13 +91,15 @@ public class SoundControllerBoss
 	}
 
 	/// <summary>
-	/// Only attack, death and step clips are collected; hit and fallOnGround are left out of the
+	/// Attack, hit, death, fallOnGround and step clips are collected into the
 	/// lock set.
 	/// </summary>
 	public HashSet<StreamAssetFromResources<AudioClip>> GetAudioClipsForLock()
 	{
 		HashSet<StreamAssetFromResources<AudioClip>> hashSet = new HashSet<StreamAssetFromResources<AudioClip>>();
 		hashSet.UnionWith(m_attack.GetAudioClips());
+		hashSet.UnionWith(m_hit.GetAudioClips());
+		hashSet.UnionWith(m_fallOnGround.GetAudioClips());
 		hashSet.UnionWith(m_death.GetAudioClips());
 		hashSet.UnionWith(m_step.GetAudioClips());
 		return hashSet;
