@@ -35,11 +35,14 @@ public class StartCutsceneAction : ScenrioAction {
         if (m_cutscene.IsFinished())
         {
             m_finished = true;
-            // Assumes a crowd manager exists here even though start checks for one.
-            CrowdManager crowdManager = SingletonManual<CrowdManager>.Instance;
+            // The crowd is restored only when a crowd manager exists, as start checks.
+            if (SingletonManual<CrowdManager>.TryInstance != null)
+            {
+                CrowdManager crowdManager = SingletonManual<CrowdManager>.Instance;
 
-            crowdManager.EnableFSMCrowd(true);
-            crowdManager.PlayAudioWithFade(m_cutscene.GetBlackScreenOut());
+                crowdManager.EnableFSMCrowd(true);
+                crowdManager.PlayAudioWithFade(m_cutscene.GetBlackScreenOut());
+            }
             SingletonManual<SoundManager>.Instance.Resume();
             SingletonManual<SoundManager>.Instance.SetFade(true);
         }
