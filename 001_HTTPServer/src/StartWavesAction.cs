@@ -35,6 +35,7 @@ public class StartWavesAction : ScenrioAction
 		// needs at least three waves in range.
 		if( IsSurvival )
 		{
+			m_wavesSpecializations.Clear();
 			List<int> indexes = new List<int>();
 			// Keys are zero-based wave indexes, so waves 1 to 10 use keys 0 to 9.
 			for ( int i = m_startWaveNumber-1 ; i < m_endWaveNumber; i++ ) {
