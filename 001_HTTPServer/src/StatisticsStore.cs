@@ -70,32 +70,23 @@ public class StatisticsStore : Statistics, IStorable
 		storage.SetString (StGeneral.sm_lastDayGame, m_general.GetLastDayGame().Date.ToShortDateString());
 
 		List<string> helmetsFromCatoffHeadsCollected = SingletonGameObject<Profile>.Instance.GetStatistics().GetCollectedHelmetsFromCutoffHeads();
-		// Only names that appear in the full weapon list are saved. A helmet flag is written only
-		// when set, so a cleared entry is never overwritten with 0 in storage.
-		foreach (var helmetAI in SingletonGameObject<Profile>.Instance.GetNamesAllWeapons())
+		// Names from the AI helmet list are saved, the same list that loading reads. Every helmet
+		// flag is written, so a cleared entry is overwritten with 0 in storage.
+		foreach (var helmetAI in SingletonGameObject<Profile>.Instance.GetNamesAllAIHelmets())
 		{
-			if (helmetsFromCatoffHeadsCollected.Contains(helmetAI))
-			{
-				storage.SetInt(helmetAI, 1);
-			}
+			storage.SetInt(helmetAI, helmetsFromCatoffHeadsCollected.Contains(helmetAI) ? 1 : 0);
 		}
 
 		List<string> diff_used = SingletonGameObject<Profile>.Instance.GetNamesDifferentUsedWeapons();
 		foreach (var diffU in SingletonGameObject<Profile>.Instance.GetNamesAllWeapons())
 		{
-			if (diff_used.Contains(diffU))
-			{
-				storage.SetInt("diff_used_" + diffU, 1);
-			}
+			storage.SetInt("diff_used_" + diffU, diff_used.Contains(diffU) ? 1 : 0);
 		}
 
 		List<string> diff_killed = SingletonGameObject<Profile>.Instance.GetNamesDifferentWeaponsKilled();
 		foreach (var diffU in SingletonGameObject<Profile>.Instance.GetNamesAllWeapons())
 		{
-			if (diff_killed.Contains(diffU))
-			{
-				storage.SetInt("diff_killed_" + diffU, 1);
-			}
+			storage.SetInt("diff_killed_" + diffU, diff_killed.Contains(diffU) ? 1 : 0);
 		}
 	}
 	
@@ -140,9 +131,13 @@ public class StatisticsStore : Statistics, IStorable
             if (item.Value.Count != 0)
             {
                 // Names are joined with ';', which loading splits back apart. A name that contains
-                // ';' would come back split. Empty lists are skipped and load as empty.
+                // ';' would come back split. Empty lists are stored as an empty string and load as empty.
                 string res = item.Value.Aggregate((c, v) => c + ";" + v);
                 storage.SetString(item.Key.ToString(), res);
+            }
+            else
+            {
+                storage.SetString(item.Key.ToString(), "");
             }
         }
     }    
@@ -184,8 +179,7 @@ public class StatisticsStore : Statistics, IStorable
 		m_general.SetLastDayGame (lastDayGame);
 		List<string> helmetsFromCatoffHeads = SingletonGameObject<Profile>.Instance.GetStatistics().GetCollectedHelmetsFromCutoffHeads();
 		helmetsFromCatoffHeads.Clear();
-		// Helmets are loaded from the AI helmet list but saved against the weapon list, so a name
-		// must be in both to survive a round trip.
+		// Helmets are loaded from the AI helmet list, the same list they are saved against.
 		foreach (var helmetAI in SingletonGameObject<Profile>.Instance.GetNamesAllAIHelmets())
         {
 			if (storage.GetInt(helmetAI, 0) == 1)
