@@ -26,7 +26,7 @@ public class StreamAssetMaterial : StreamAssetFromResources<Material>
             Texture mainTexture;
             StreamAssetFromResources<Texture> saTexture;
 
-            if (GetData().HasProperty("_BumpMap"))
+            if (GetData().HasProperty("_BumpMap") && GetData().GetTexture("_BumpMap") != null)
             {
                 m_textures = new StreamAssetFromResources<Texture>[2];
 
