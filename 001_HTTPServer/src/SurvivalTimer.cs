@@ -122,8 +122,12 @@ public class SurvivalTimer
 			}
 		}
 
-		// Reached whenever no timer is running, so EventTimeEnd fires on every unpaused tick while
-		// idle, not just once.
+		// Reached whenever no timer is running; EventTimeEnd fires once, when a timer stops.
+		if( m_currentTime == -1 && !m_isTimerStarted )
+		{
+			return;
+		}
+
 		m_currentTime = -1;
 
 		m_isTimerStarted = false;
