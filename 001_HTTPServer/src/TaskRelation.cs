@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 
 /// <summary>
 /// Relation between two locomotion tasks: either a single blend or, once converted, a set of
@@ -107,7 +108,7 @@ public class TaskRelation
         // Missing CurveDamper falls back to the default; the other blend attributes are required
         // and throw if absent.
         if (blendDamper != null)
-            m_blend.m_damper = Convert.ToSingle(blendDamper["SwitchingTime"].Attributes["Value"].Value);
+            m_blend.m_damper = Convert.ToSingle(blendDamper["SwitchingTime"].Attributes["Value"].Value, CultureInfo.InvariantCulture);
         else
             m_blend.m_damper = defDamper;
 
@@ -154,13 +155,13 @@ public class TaskRelation
 
         XmlNode transitDamperBegin = xml["CurveDamperBegin"];
         if (transitDamperBegin != null)
-            m_transitsSet.m_damperBegin = Convert.ToSingle(transitDamperBegin["SwitchingTime"].Attributes["Value"].Value);
+            m_transitsSet.m_damperBegin = Convert.ToSingle(transitDamperBegin["SwitchingTime"].Attributes["Value"].Value, CultureInfo.InvariantCulture);
         else
             m_transitsSet.m_damperBegin = defDamper;
         
         XmlNode transitDamperEnd = xml["CurveDamperEnd"];
         if (transitDamperEnd != null)
-            m_transitsSet.m_damperEnd = Convert.ToSingle(transitDamperEnd["SwitchingTime"].Attributes["Value"].Value);
+            m_transitsSet.m_damperEnd = Convert.ToSingle(transitDamperEnd["SwitchingTime"].Attributes["Value"].Value, CultureInfo.InvariantCulture);
         else
             m_transitsSet.m_damperEnd = defDamper;
 
@@ -169,7 +170,7 @@ public class TaskRelation
         {
             foreach (XmlNode breakDamper in breakDampers)
             {
-                float damper = Convert.ToSingle(breakDamper["SwitchingTime"].Attributes["Value"].Value);
+                float damper = Convert.ToSingle(breakDamper["SwitchingTime"].Attributes["Value"].Value, CultureInfo.InvariantCulture);
                 string taskType = breakDamper.Attributes["BreakingTask"].Value;
                 // Keyed by task id, so a repeated BreakingTask keeps the last damper.
                 m_transitsSet.m_breakDampers[m_locomotion.GetTaskIDByName(taskType)] = damper;
