@@ -71,7 +71,7 @@ public class TimeShiftManager : SingletonGameObject<TimeShiftManager>
         if(IsStartedAsOnline())
         {
             OnlineSettings onlineSettings = SingletonGameObject<Profile>.Instance.GetOnlineSetting();
-            HTTPServer.TimeShift.FindOpponent(onlineSettings.PlayerId, onlineSettings.PlayerToken, m_gameMode, m_sessionSurvival.LevelType, m_sessionSurvival.CurCheckPoint, OnFindOpponent);                            
+            HTTPServer.TimeShift.FindOpponent(onlineSettings.PlayerId, onlineSettings.PlayerToken, m_gameMode, EnumHelpers.IsGlory(m_gameMode) ? m_sessionGlory.LevelType : m_sessionSurvival.LevelType, m_sessionSurvival.CurCheckPoint, OnFindOpponent);                            
         }
         else
             FindOpponentOffline();        
