@@ -404,6 +404,7 @@ public class TimeShiftResultSceenFree : IPanel
         // Cancelling a Twitter board also hides any waiting overlay left from a login.
         if(state == MessageBoardManager.MessageBoardState.Cancel)
         {
+            UnSubscribeTwitterEvents();
             SingletonGameObject<WaitingManager>.Instance.SetActive(false);
             return;
         }
