@@ -40,8 +40,9 @@ public class TimeShiftSessionGlory : TimeShiftSessionBase
 
         var timerActions = SingletonManual<ScenarioManager>.Instance.Incidents.GetActions<StartTimerAction>();
         float timerInterval = 0f;
-        // Only a timer with NeedShow is taken, the last one wins. If none qualifies, m_timer keeps
-        // its earlier value and is null on a fresh session, so the read below throws.
+        m_timer = null;
+        // Only a timer with NeedShow is taken, the last one wins. If none qualifies, m_timer
+        // stays null and the opponent frequency is left as it is.
         foreach (StartTimerAction action in timerActions)
         {
             if (action.m_timer.NeedShow)
@@ -51,8 +52,11 @@ public class TimeShiftSessionGlory : TimeShiftSessionBase
         }
         // The opponent replay is driven at the same interval as the visible timer, so both
         // timelines advance in step.
-        timerInterval = m_timer.Interval;
-        (OpponentTimeLine as TimeShiftTimeLineControllerGlory).SetFrequency(timerInterval);
+        if (m_timer != null)
+        {
+            timerInterval = m_timer.Interval;
+            (OpponentTimeLine as TimeShiftTimeLineControllerGlory).SetFrequency(timerInterval);
+        }
     }
 
     public override void OnGameEnd(GameEndOptions options)
@@ -104,8 +108,8 @@ public class TimeShiftSessionGlory : TimeShiftSessionBase
     public override void Tick(float delta)
     {
         // Nothing advances, including the base session, until the shown timer has started, so both
-        // timelines begin at the same moment.
-        if (m_timer.Started)
+        // timelines begin at the same moment. Without a shown timer they advance at once.
+        if (m_timer == null || m_timer.Started)
         {
             base.Tick(delta);
             PlayerTimeLine.Tick(delta);
