@@ -28,8 +28,8 @@ public class TimeShiftTimeLineControllerGlory : TimeShiftTimeLineController
         CurScore = m_values[m_snapshotNumber];
 
         // Rescales the samples to run from 0 at the first sample up to TotalScore minus the
-        // starting score at the last. If the first and last samples are equal, the float division
-        // gives NaN or infinity before the cast.
+        // starting score at the last. If the first and last samples are equal, every sample
+        // becomes 0.
         FixTimeLine(m_values, CurScore, SingletonGameObject<TimeShiftManager>.Instance.Opponent.TotalScore);
     }
 
@@ -38,10 +38,11 @@ public class TimeShiftTimeLineControllerGlory : TimeShiftTimeLineController
         float firstValue = values[0];
         float finalValue = values[values.Length - 1];
         float valueRange = resultScore - maxScore;
+        float sampleSpan = finalValue - firstValue;
 
         for(int index = 0; index < values.Length; ++index)
         {
-            values[index] = (int)(valueRange * (values[index] - firstValue) / (finalValue - firstValue));
+            values[index] = sampleSpan != 0f ? (int)(valueRange * (values[index] - firstValue) / sampleSpan) : 0;
         }
     }
 
