@@ -66,7 +66,7 @@ public class TimeShiftTimeLineControllerSurvival : TimeShiftTimeLineController
     private void OnNextWave(int waveNumber, CharacterHuman.ArmingType waveType, StartWavesAction curWave)
     {
         // The wave number indexes samples directly; sample 0 is the start, so wave n reads the
-        // value after n waves. A wave number at or past the sample count throws.
-        CurScore = m_values[waveNumber];
+        // value after n waves. A wave number at or past the sample count reads the last sample.
+        CurScore = m_values[Math.Min(waveNumber, m_values.Length - 1)];
     }
 }
