@@ -84,6 +84,8 @@ public class Timer
                 }
 				m_alpha -= Time.deltaTime;
 			}
+			else
+				m_alpha = 1f;
 		}
 		else
 		{
