@@ -579,6 +579,16 @@ public class TimeshiftResultScreen : IPanel
 			m_startGold = money.GetGold();
 			m_startDinarius = money.GetDenarius();
 			
+			m_winGold = 0.0f;
+			m_addedGold = 0.0f;
+			m_addedDinarius = 0.0f;
+			m_addedXp = 0.0f;
+			m_currentGold = 0.0f;
+			m_currentDinarius = 0.0f;
+			m_currentXP = 0.0f;
+			m_startGoldAnimate = false;
+			m_startDinariusAnimate = false;
+			
 			m_winDinarius = money.GetDenariiForTimeshift(level);
 			
 			// The reward is credited to the profile right away. The animation below only changes
