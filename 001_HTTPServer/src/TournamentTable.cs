@@ -381,10 +381,10 @@ public class TournamentTable : FrontendSubpanel {
                             else
                             {
                                 // Locked levels ignore the tap, and the stored tap position is
-                                // left unchanged.
+                                // cleared.
+                                m_touchPosition.Set(0, 0);
                                 if (currentLevel <= SingletonGameObject<Profile>.Instance.GetStoryProgress().GetCurrentLevel())
                                 {
-                                    m_touchPosition.Set(0, 0);
                                     combobox.SetState(true);
 
                                     m_listener.CallMethod(m => m.OnLevelChoosed(currentLevel));
