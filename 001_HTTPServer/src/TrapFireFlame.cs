@@ -65,8 +65,7 @@ public class TrapFireFlame : Trap
         : base(Trap.Type.Fireflame)
     {
         // Squared radius is taken here from the field initialiser value, before serialized values
-        // are applied; with the default 1 it is 1, so a damage radius changed in the inspector
-        // does not change this square.
+        // are applied; Init takes the square again once a damage radius from the inspector is set.
         this.m_sqrDamageRadius = this.m_damageRadius * this.m_damageRadius;
     }
 
@@ -92,6 +91,7 @@ public class TrapFireFlame : Trap
     public override void Init()
     {
         base.Init();
+        this.m_sqrDamageRadius = this.m_damageRadius * this.m_damageRadius;
 
         if (this.m_activeAlways)
         {
@@ -198,7 +198,7 @@ public class TrapFireFlame : Trap
         {
             for (int i = 0; i < this.m_targets.Count; i++)
             {
-                this.FreeTarget(this.m_targets[i]);
+                if (!this.m_targets[i].m_free) this.FreeTarget(this.m_targets[i]);
             }
         }
     }
@@ -501,6 +501,7 @@ public class TrapFireFlame : Trap
 
         if (!active)
         {
+            if (m_audioSource) m_audioSource.Stop();
             foreach(Targets t in m_targets)
             {
                 if (t.m_damaging)
