@@ -197,7 +197,7 @@ public class TrapFoothold : Trap
                     }
                 }
 
-                if (m_detach && victimHuman.StateIsTaskEnd())
+                if (m_detach && m_victim != null && victimHuman.StateIsTaskEnd())
                 {
                     float time = victimHuman.GetLocomotion().GetTaskDispather().GetCurrentTask().GetCurrentTime();
                     float marker = CharacterTaskHelper.GetMarkerFrame(victimHuman.GetLocomotion().GetTaskDispather().GetCurrentTask(),
