@@ -252,8 +252,8 @@ public class TrapHandsOfFate : Trap
 								{
 									Vector3 damageDir = m_target[i].GetReceivePunch().m_enemy.GetPosition() - m_target[i].GetPosition();
 									Vector3 delta1 = m_target[i].GetPosition() - otherTrap.transform.position;
-									float angle1 = Vector3.Angle(delta.normalized, -damageDir.normalized);
-									float angle2 = Vector3.Angle(delta1.normalized, -damageDir.normalized);
+									float angle1 = Vector3.Angle(delta.normalized, damageDir.normalized);
+									float angle2 = Vector3.Angle(delta1.normalized, damageDir.normalized);
 									if (angle1 < angle2)
 									{
 										SingletonManual<TrapManager>.Instance.Bind(this, m_target[i], false);
