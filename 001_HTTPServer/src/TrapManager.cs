@@ -412,8 +412,8 @@ public class TrapManager : SingletonManual<TrapManager>
             if ( charIndex < 0 )
                 continue;
 
-            // The initiator index is taken from kvp.Key, so it always equals the victim index.
-            int initIndex = characters.IndexOf( kvp.Key );
+            // The initiator index is taken from the recorded initiator, kvp.Value.Value.
+            int initIndex = characters.IndexOf( kvp.Value.Value );
             if ( initIndex < 0 )
                 continue;
 
