@@ -79,12 +79,14 @@ public class TrapVortex : Trap
 			m_damageEndTime     = Time.time + m_invertRate;
 		}
 
-		EnableEffects();
+		if (active == true)
+			EnableEffects();
+		else
+			DisableEffects();
 
 		m_canDamage         	= active;
-        // The collider is switched on even when active is false; only DisableEffects turns it off
-        // again.
-        m_boxCollider.enabled   = true;
+        // The collider follows the requested state; DisableEffects also turns it off.
+        m_boxCollider.enabled   = active;
         
 		base.SetActive(active);
 	}
