@@ -119,6 +119,7 @@ public class TutorialTaskCombo : TutorialTask
 				
 				SingletonManual<SlowmotionManager>.Instance.Reset ();
 				SingletonGameObject<MessageManager>.Instance.SetActive ( true );
+				return;
 			}
 
 			//twicks
