@@ -123,6 +123,7 @@ public class TutorialTaskFightMove : TutorialTask
 						// Example: at 1080 px high the accumulated slide must reach 270 px.
 						if (m_offsetSlide >= 0.25f * m_resolution.height && m_errorInput == false)
 						{
+							m_isUpSlide = m_deltaPosition.y > 0.0f;
 							m_done = true;
 							return true;
 						}
@@ -136,8 +137,7 @@ public class TutorialTaskFightMove : TutorialTask
 		int joystickAxisRaw = InputUtils.GetAxisRawInt(CharacterStateControllerHuman.Action.MoveY.ToString());
 		if (!m_isJoystickPressed && joystickAxisRaw != 0)
 		{
-			// A touch swipe leaves m_isUpSlide false, so a touch completion always forces the
-			// downward MoveY.
+			// The joystick axis sign decides the forced MoveY direction.
 			m_isUpSlide = joystickAxisRaw > 0;
 
 			return true;
@@ -191,7 +191,7 @@ public class TutorialTaskFightMove : TutorialTask
 				SingletonManual<SlowmotionManager>.Instance.Reset();
 				SingletonGameObject<MessageManager>.Instance.SetActive(true);
 
-				// Positive MoveY for an upward joystick input, negative otherwise.
+				// Positive MoveY for an upward swipe or joystick input, negative otherwise.
 				if (m_isUpSlide)
 					SingletonManual<CharacterManager>.Instance.GetPlayer().GetStateController().SetForceState(m_action, 1.0f);
 				else
