@@ -135,6 +135,16 @@ public class UIJoystickProcessor
 			{
 				DisappearElements(owner);
 			}
+			if (m_panelStack.Contains(owner))
+			{
+				List<IPanel> rest = new List<IPanel>(m_panelStack);
+				rest.RemoveAll((IPanel p) => p == owner);
+				m_panelStack.Clear();
+				for (int i = rest.Count - 1; i >= 0; i--)
+				{
+					m_panelStack.Push(rest[i]);
+				}
+			}
 			m_panelItems[owner].DeRegister();
 			m_panelItems.Remove(owner);
 		}
@@ -201,14 +211,14 @@ public class UIJoystickProcessor
 
 	private void AppearElements(IPanel panel)
 	{
+		if (m_currentItem != null)
+		{
+			DisappearElements(m_panelStack.Peek());
+		}
 		m_panelItems[panel].AppearElements(m_inputController);
 		foreach (ISelectableItem selectableItem in m_panelItems[panel].SelectableItems)
 		{
 			selectableItem.EventAvailableForSelectChanged += OnAvailableForSelectChanged;
-		}
-		if (m_currentItem != null)
-		{
-			DisappearElements(m_panelStack.Peek());
 		}
 		m_currentItem = m_panelItems[panel].GetStartSelectableItem();
 		if (!m_currentItem.IsAvailableForSelect())
