@@ -25,6 +25,8 @@ public class UniversalScrollList : IInputableGamepadItem
     [SerializeField]
     private int m_itemsCount;
 
+    private int m_configuredItemsCount;
+
     private Vector2 m_prevMousePos;
     private Vector2 m_prevMousePosForSliding;
     private float m_curSlidePos;
@@ -83,9 +85,13 @@ public class UniversalScrollList : IInputableGamepadItem
     {
         m_curSlidePos = m_nextSlidePos = m_prevSlidePos = 0f;
 
-        // m_itemsCount is divided by itself on every call, so repeated Init calls keep shrinking
-        // it.
-        m_itemsCount = m_itemsCount / countStringsInOneStr;
+        // The configured count is kept from the first call, so repeated Init calls divide the same
+        // value.
+        if (m_configuredItemsCount == 0)
+        {
+            m_configuredItemsCount = m_itemsCount;
+        }
+        m_itemsCount = m_configuredItemsCount / countStringsInOneStr;
 
         m_items.Clear();
 
