@@ -223,9 +223,8 @@ public class UpdaterLoader : MonoBehaviour {
 			EventEndOfUpdatePart.SafeInvoke(0, true);
 			return;
 		}
-		// A failed ping ends the run here without steps 2 and 3 and without running
-		// CompleteUpdate.
-		m_isUpdateComplete = true;
+		// A failed ping ends the run here without steps 2 and 3.
+		CompleteUpdate();
 	}
 
 	private void OnUpdaterLoader(HTTPServer.Error errorType, UpdaterLoaderParsingItem result)
