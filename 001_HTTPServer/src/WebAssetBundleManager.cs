@@ -167,9 +167,9 @@ public class WebAssetBundleManager : Singleton<WebAssetBundleManager>
 			string resourceFullPath = string.Format(StreamingWebPlayerAssets + "{0}.unity3d", abContainer.AssetBundleName.Replace("/", string.Empty));
 			foreach (string assetPath in AssetsInAssetBundle[abContainer.AssetBundleName].Key)
 			{
-				// The extension is stripped to match LoadSync keys: "Prefabs/Sword.prefab" becomes
-				// "Prefabs/Sword". The first bundle to claim an asset path keeps it.
-				string correctPath = assetPath.Substring(0, assetPath.Length - Path.GetExtension(assetPath).Length);
+				// The extension is stripped and the path formatted to match LoadSync keys: "Prefabs/Sword.prefab" becomes
+				// "prefabs/sword". The first bundle to claim an asset path keeps it.
+				string correctPath = FormatString(assetPath.Substring(0, assetPath.Length - Path.GetExtension(assetPath).Length));
 				if (!m_assetsList.ContainsKey(correctPath))
 				{
 					m_assetsList.Add(correctPath, abContainer);
@@ -276,7 +276,14 @@ public class WebAssetBundleManager : Singleton<WebAssetBundleManager>
 				yield break;
 			}
 			
-			assetBundleContainer.AssetBundle = www.assetBundle;
+			if (m_assetsBundleList.ContainsValue(assetBundleContainer) || m_sceneAssetsBundleList.ContainsValue(assetBundleContainer))
+			{
+				assetBundleContainer.AssetBundle = www.assetBundle;
+			}
+			else if (www.assetBundle != null)
+			{
+				www.assetBundle.Unload(true);
+			}
 			m_loadedAssetBundles++;
 			if (IsLoaded)
 			{

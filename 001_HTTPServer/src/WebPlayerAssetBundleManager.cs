@@ -297,7 +297,7 @@ public class WebPlayerAssetBundleManager : Singleton<WebPlayerAssetBundleManager
             {
                 // Strips the extension, e.g. "weapons/sword.prefab" becomes "weapons/sword". The
                 // first bundle to claim a path keeps it.
-                string relAssetPath = assetPath.Substring(0, assetPath.Length - Path.GetExtension(assetPath).Length);
+                string relAssetPath = FormatString(assetPath.Substring(0, assetPath.Length - Path.GetExtension(assetPath).Length));
                 if (!m_assetsList.ContainsKey(relAssetPath))
                 {
                     m_assetsList.Add(relAssetPath, assetBundleContainer);
@@ -404,9 +404,13 @@ public class WebPlayerAssetBundleManager : Singleton<WebPlayerAssetBundleManager
                 // exists.
                 Assert.Throw("WWW download had an error:" + www.error, null);
             }
-            else
+            else if (m_assetsBundleList.ContainsValue(assetBundleContainer) || m_sceneAssetsBundleList.ContainsValue(assetBundleContainer))
             {
                 assetBundleContainer.AssetBundle = www.assetBundle;
+            }
+            else if (www.assetBundle != null)
+            {
+                www.assetBundle.Unload(true);
             }
 
         }
