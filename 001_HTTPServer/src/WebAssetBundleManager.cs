@@ -436,12 +436,23 @@ public class WebAssetBundleManager : Singleton<WebAssetBundleManager>
 	#endregion
 	
 	/// <summary>
-	/// Returns the first bundle with an asset path containing the formatted path as a substring, in
-	/// dictionary enumeration order. Returns an empty string when none matches.
+	/// Returns the first bundle with an asset path equal to the formatted path, with or without its
+	/// extension, else the first with one containing it as a substring, in dictionary enumeration
+	/// order. Returns an empty string when none matches.
 	/// </summary>
 	public string GetAssetBundle(string path)
 	{
 		string correctPath = FormatString(path);
+		foreach (KeyValuePair<string, KeyValuePair<List<string>, List<string>>> assetBundleItem in AssetsInAssetBundle)
+		{
+			foreach (string assetItem in assetBundleItem.Value.Key)
+			{
+				if (assetItem == correctPath || assetItem.Substring(0, assetItem.Length - Path.GetExtension(assetItem).Length) == correctPath)
+				{
+					return assetBundleItem.Key;
+				}
+			}
+		}
 		foreach (KeyValuePair<string, KeyValuePair<List<string>, List<string>>> assetBundleItem in AssetsInAssetBundle)
 		{
 			foreach (string assetItem in assetBundleItem.Value.Key)

@@ -572,11 +572,22 @@ public class WebPlayerAssetBundleManager : Singleton<WebPlayerAssetBundleManager
         string relPath = FormatString(path);
         foreach (var assetBundle in AssetsInAssetBundle)
         {
+            foreach (string asset in assetBundle.Value.Key)
+            {
+                // An asset path equal to the query, with or without its extension, wins first.
+                if (asset == relPath || asset.Substring(0, asset.Length - Path.GetExtension(asset).Length) == relPath)
+                {
+                    return assetBundle.Key;
+                }
+            }
+        }
+        foreach (var assetBundle in AssetsInAssetBundle)
+        {
             var assets = assetBundle.Value.Key;
             foreach (string asset in assets)
             {
-                // This is a substring match, so the first bundle whose asset path contains the
-                // query wins.
+                // Otherwise this is a substring match, so the first bundle whose asset path
+                // contains the query wins.
                 if (asset.Contains(relPath))
                 {
                     return assetBundle.Key;
