@@ -354,8 +354,8 @@ public class CharacterComboControllerDesc
         action.m_mayJump = Convert.ToInt32(xmlAttribute.Value);
       // Power and Stamina are required attributes on every action, while Type and MayJumpToAction
       // are optional.
-      action.m_power = Convert.ToSingle(current1.Attributes["Power"].Value);
-      action.m_stamina = Convert.ToSingle(current1.Attributes["Stamina"].Value);
+      action.m_power = Convert.ToSingle(current1.Attributes["Power"].Value, System.Globalization.CultureInfo.InvariantCulture);
+      action.m_stamina = Convert.ToSingle(current1.Attributes["Stamina"].Value, System.Globalization.CultureInfo.InvariantCulture);
       foreach (XmlNode current2 in current1)
       {
         CharacterComboControllerDesc.ActionInput actionInput = new CharacterComboControllerDesc.ActionInput();
@@ -392,7 +392,7 @@ public class CharacterComboControllerDesc
       if (!(childNode1 is XmlElement))
         continue;
       CharacterComboControllerDesc.GoreGroup goreGroup = new CharacterComboControllerDesc.GoreGroup();
-      goreGroup.m_minValue = Convert.ToSingle(childNode1.Attributes["MinValue"].Value);
+      goreGroup.m_minValue = Convert.ToSingle(childNode1.Attributes["MinValue"].Value, System.Globalization.CultureInfo.InvariantCulture);
       // A group can list several parts of each kind, and they are OR-ed together as flags.
       foreach (XmlElement childNode2 in childNode1)
       {
@@ -432,10 +432,10 @@ public class CharacterComboControllerDesc
   private bool ParseSuperAttacks(XmlNode xmlCombo, CharacterComboControllerDesc.Mode mode, CharacterLocomotionDesc locomotion)
   {
     bool flag = true;
-    mode.m_super.m_power = Convert.ToSingle(xmlCombo.Attributes["Power"].Value);
-    mode.m_super.m_stamina = Convert.ToSingle(xmlCombo.Attributes["Stamina"].Value);
-    mode.m_super.m_staminaBurn = Convert.ToSingle(xmlCombo.Attributes["StaminaBurn"].Value);
-    mode.m_super.m_amplifier = Convert.ToSingle(xmlCombo.Attributes["Amplifier"].Value);
+    mode.m_super.m_power = Convert.ToSingle(xmlCombo.Attributes["Power"].Value, System.Globalization.CultureInfo.InvariantCulture);
+    mode.m_super.m_stamina = Convert.ToSingle(xmlCombo.Attributes["Stamina"].Value, System.Globalization.CultureInfo.InvariantCulture);
+    mode.m_super.m_staminaBurn = Convert.ToSingle(xmlCombo.Attributes["StaminaBurn"].Value, System.Globalization.CultureInfo.InvariantCulture);
+    mode.m_super.m_amplifier = Convert.ToSingle(xmlCombo.Attributes["Amplifier"].Value, System.Globalization.CultureInfo.InvariantCulture);
     foreach (XmlNode current in xmlCombo)
     {
       CharacterComboControllerDesc.SuperAttack superAttack;

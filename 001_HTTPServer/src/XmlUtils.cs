@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using UnityEngine;
@@ -59,7 +60,7 @@ public static class XmlUtils
     {
         string param = GetStringParam(parentNode, paramName);
         float value;
-        bool success = float.TryParse(param, out value);
+        bool success = float.TryParse(param, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value);
         return value;
     }
 
