@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class PromotionArenaExperienceDesc : PromotionDesc
 {
@@ -14,7 +15,7 @@ public class PromotionArenaExperienceDesc : PromotionDesc
 		PromotionArenaExperienceDesc tmpDesc = new PromotionArenaExperienceDesc();
 		try
 		{
-			tmpDesc.BonusCoeficient		= parames.GetInt("bonus_coeficient");
+			tmpDesc.BonusCoeficient		= float.Parse(parames.GetString("bonus_coeficient"), CultureInfo.InvariantCulture);
 		}
 		catch (Exception e)
 		{
@@ -42,7 +43,7 @@ public class PromotionArenaMoneyDesc : PromotionDesc
 		PromotionArenaMoneyDesc tmpDesc = new PromotionArenaMoneyDesc();
 		try
 		{
-			tmpDesc.BonusCoeficient		= parames.GetInt("bonus_coeficient");
+			tmpDesc.BonusCoeficient		= float.Parse(parames.GetString("bonus_coeficient"), CultureInfo.InvariantCulture);
 		}
 		catch (Exception e)
 		{
