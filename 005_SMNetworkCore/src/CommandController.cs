@@ -94,13 +94,13 @@ namespace SM_NetworkCore {
 
             foreach (Type descType in descTypes) {
                 CmdDesc duplicated = GetDesc(id);
-                // A clashing description is logged and skipped without taking an id, so later ones
-                // shift down by one.
+                // A clashing description is logged and skipped, and its id is passed over.
                 if (duplicated != null) {
                     Logger.LogError(string.Format("Desc '{0}' have same id with '{1}'. \n  Assembly for '{0}' is '{2}'\n  Assembly for '{1}' is '{3}'", 
                         descType.Name, duplicated.GetType().Name, 
                         descType.Assembly.FullName, duplicated.GetType().Assembly.FullName
                         ));
+                    id++;
                     continue;
                 }
                 m_typeToInt.Add(descType, id);
@@ -154,8 +154,8 @@ namespace SM_NetworkCore {
                 Log("No descs in '" + from.GetType().Name + "'");
                 return;
             }
-            // A skipped duplicate has no instance, so GetDesc(t) is null here and the call throws.
-            var s = descs.Aggregate("Loaded from '" + from.GetType().Name + "' Descs:" + Environment.NewLine, (current, t) => current + "\t" + t + " AssemblyType=" + GetDesc(t).AssembleType + "\n");
+            // A skipped duplicate has no instance, so GetDesc(t) is null here and is logged as such.
+            var s = descs.Aggregate("Loaded from '" + from.GetType().Name + "' Descs:" + Environment.NewLine, (current, t) => current + "\t" + t + " AssemblyType=" + (GetDesc(t) != null ? (object)GetDesc(t).AssembleType : "none") + "\n");
             Log(s);
         }
 
