@@ -19,6 +19,24 @@ namespace Tests
             }
         }
 
+        // The base combat graph as a holder builds it, with its states in reach.
+        private class Combat : AIFSMCombatBase
+        {
+            public Combat() : base("combat")
+            {
+            }
+
+            public FSMState InitState
+            {
+                get { return m_init; }
+            }
+
+            public FSMState TakeWeaponState
+            {
+                get { return m_takeWeaponState; }
+            }
+        }
+
         private static FSMWaitState Wait(string name, float time)
         {
             FSMWaitState state = new FSMWaitState(name);
@@ -71,6 +89,23 @@ namespace Tests
             enemy.transform.position = new Vector3(5.0f, 0.0f, 0.0f);
             fsm.Tick(0.1f);
             Assert.Same(idle, fsm.GetActive());
+        }
+
+        [Fact]
+        public void EnemyGoesBackToItsCombatStartOnceItHasTakenAWeapon()
+        {
+            GameObject fighter = new GameObject("fighter");
+            AIController brain = fighter.AddComponent<AIController>();
+            Combat combat = new Combat();
+            combat.SetCallback(brain);
+            combat.OnStateStarted();
+
+            // As when the find-weapon rule has passed: the enemy picks the weapon up, then goes on.
+            combat.ForceSwitchState(combat.TakeWeaponState);
+            combat.Tick(1.0f);
+
+            Assert.Same(combat.InitState, combat.GetActive());
+            Object.Destroy(fighter);
         }
 
         [Fact]
