@@ -387,6 +387,25 @@ namespace Tests
         }
 
         [Fact]
+        public void StunningHitWithoutAttackerStillStunsAndKills()
+        {
+            Dummy dummy = MakeDummy(100.0f);
+            int deaths = 0;
+            int stuns = 0;
+            dummy.EventCharacterDead += (c, info) => ++deaths;
+            dummy.EventCharacterStuned += (c, enemy, info) => ++stuns;
+
+            // No attacker is named in the hit, as with a hit from the arena itself.
+            Punchable.PunchInfo hit = Hit(500.0f);
+            hit.m_stunningTime = 1.0f;
+            dummy.TakeHit(hit, true);
+
+            Assert.Equal(1, stuns);
+            Assert.Equal(1, deaths);
+            Object.Destroy(dummy.gameObject);
+        }
+
+        [Fact]
         public void PickedUpPotionHealsThenLeavesTheArena()
         {
             Dummy dummy = MakeDummy(200.0f);
