@@ -406,6 +406,27 @@ namespace Tests
         }
 
         [Fact]
+        public void FighterTypeWithoutComboDataGetsNoAttacksInsteadOfAnError()
+        {
+            // No combo data ships with the tests, as when a type's binary asset is missing; a fresh
+            // manager loads it, and the one before (if any) comes back after.
+            FieldInfo manager = typeof(Singleton<CharacterLocomotionManager>).BaseType.GetField("sm_instance", BindingFlags.NonPublic | BindingFlags.Static);
+            object before = manager.GetValue(null);
+            manager.SetValue(null, null);
+            try
+            {
+                CharacterComboControllerDesc combos = Singleton<CharacterLocomotionManager>.Instance.GetComboControllerDesc(Character.Type.AI_Boss_Druid);
+
+                Assert.Null(combos.GetModes());
+                Assert.Empty(combos.GetAttackTasks());
+            }
+            finally
+            {
+                manager.SetValue(null, before);
+            }
+        }
+
+        [Fact]
         public void PickedUpPotionHealsThenLeavesTheArena()
         {
             Dummy dummy = MakeDummy(200.0f);
