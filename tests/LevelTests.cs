@@ -426,6 +426,67 @@ namespace Tests
             }
         }
 
+        // The clips a prefab's Animation component holds, in its order.
+        private static void AddClips(GameObject go, params string[] names)
+        {
+            Animation animation = go.AddComponent<Animation>();
+            foreach (string name in names)
+            {
+                AnimationClip clip = new AnimationClip();
+                clip.name = name;
+                clip.length = 0.1f;
+                animation.AddClip(clip, name);
+            }
+        }
+
+        [Fact]
+        public void CutterButtonWithoutCooldownCanBePressedAgainOnceItsStatueIsBackUp()
+        {
+            // A statue moved only by buttons (it starts up), with the capsule it hides when down.
+            GameObject statueObject = new GameObject("statue");
+            AddClips(statueObject, "up", "down");
+            new GameObject("capsule").AddComponent<CapsuleCollider>().transform.parent = statueObject.transform;
+            Cutter statue = statueObject.AddComponent<Cutter>();
+            statue.PostInit();
+            // The button that lowers it, set to no cooldown.
+            GameObject buttonObject = new GameObject("button");
+            AddClips(buttonObject, "start", "pressed", "release");
+            CutterButton button = buttonObject.AddComponent<CutterButton>();
+            button.SetAudio(buttonObject.AddComponent<AudioSource>());
+            button.SetCutters(new Dictionary<Cutter, bool> { { statue, false } });
+            button.Cooldown = 0.0f;
+            button.Init();
+            try
+            {
+                button.SetActive(null);
+                Assert.False(button.IsCanBePressed);
+                for (int i = 0; i < 50 && statue.GetState() != Cutter.StatueStates.StatueDown; ++i)
+                {
+                    Application.RunFrame();
+                    statue.Tick();
+                    button.Tick();
+                }
+
+                // Another button raises it; this one may lower it again.
+                statue.MoveUp();
+                for (int i = 0; i < 50 && !button.IsCanBePressed; ++i)
+                {
+                    Application.RunFrame();
+                    statue.Tick();
+                    button.Tick();
+                }
+
+                Assert.Equal(Cutter.StatueStates.StatueUp, statue.GetState());
+                Assert.True(button.IsCanBePressed);
+            }
+            finally
+            {
+                button.DeInit();
+                Object.Destroy(buttonObject);
+                Object.Destroy(statueObject);
+            }
+        }
+
         [Fact]
         public void PickedUpPotionHealsThenLeavesTheArena()
         {
