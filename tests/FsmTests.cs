@@ -109,6 +109,28 @@ namespace Tests
         }
 
         [Fact]
+        public void TargetRulesHoldTheStateOfAFighterWithoutATarget()
+        {
+            // A fighter between targets: the controller has none until the distributor gives one.
+            GameObject body = new GameObject("fighter");
+            AIController controller = body.AddComponent<AIController>();
+            FSM fsm = new FSM("fighter");
+            FSMWaitState guard = Wait("guard", 1.0f);
+            FSMWaitState fury = Wait("fury", 1.0f);
+            fsm.AddRuleToState(guard, fury, new FSMTargetFightRule("target_in_fight_rule"));
+            fsm.AddRuleToState(guard, fury, new FSMTargetFallDownRule("fury_rule"));
+            fsm.AddRuleToState(guard, fury, new FSMFindTargetCutterButtonRule("find_target_cutter_button_rule"));
+            fsm.AddRuleToState(guard, fury, new FSMChangeCutterTargetRule("change_target_rule"));
+            fsm.SetCallback(controller);
+            fsm.OnStateStarted();
+
+            fsm.Tick(0.1f);
+            Assert.Same(guard, fsm.GetActive());
+            Object.Destroy(body);
+            Application.RunFrame();
+        }
+
+        [Fact]
         public void TimerRuleFiresAfterItsTimeAndRestartsOnReentry()
         {
             FSM fsm = new FSM("timer");
