@@ -271,6 +271,32 @@ namespace Tests
             Object.Destroy(holder);
         }
 
+        [Fact]
+        public void RealtimeMatchLeavesGameBeginOpenUntilPlay()
+        {
+            // A realtime match: the level's scenario starts while the other players still load.
+            GameManager game = SingletonGameObject<GameManager>.Instance;
+            FieldInfo state = MultiplayerTests.sm_gameState;
+            object oldState = state.GetValue(game);
+            state.SetValue(game, GameManager.State.MPRealTimeMode);
+            GameObject holder = new GameObject("EventCollector");
+            try
+            {
+                EventCollector events = holder.AddComponent<EventCollector>();
+                events.Init();
+                OtherEvent gameBegin = events.GetEvents<OtherEvent>().Find(e => e.m_name == "GameBegin");
+                Assert.False(gameBegin.IsFinished());
+
+                events.Play();
+                Assert.True(gameBegin.IsFinished());
+            }
+            finally
+            {
+                state.SetValue(game, oldState);
+                Object.Destroy(holder);
+            }
+        }
+
         // A fighter with no body, brain or stamina: enough of a character to take hits.
         private class Dummy : Character
         {
