@@ -272,6 +272,39 @@ namespace Tests
         }
 
         [Fact]
+        public void EnableIncidentActionWithoutAReferenceEnablesTheFirstIncidentOfTheScene()
+        {
+            // The scene's collector holds a disabled incident; an action naming none takes index 0.
+            bool hadRoot = GameObject.Find("SceneEditor") != null;
+            IncidentCollector collector = SceneEditorUtils.GetCollector<IncidentCollector>();
+            Incident door = MakeIncident(new List<SimpleEvent>(), new List<ScenrioAction>());
+            door.m_enable = false;
+            collector.m_incidents.Insert(0, door);
+            EnableIncidentAction enable = ScriptableObject.CreateInstance<EnableIncidentAction>();
+            typeof(EnableIncidentAction).GetField("m_enable", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(enable, true);
+            OtherEvent condition = ScriptableObject.CreateInstance<OtherEvent>();
+            Incident trigger = MakeIncident(new List<SimpleEvent> { condition }, new List<ScenrioAction> { enable });
+            try
+            {
+                trigger.Init();
+                condition.m_finished = true;
+                trigger.Tick();
+
+                Assert.True(trigger.IsFinished());
+                Assert.True(door.m_enable);
+            }
+            finally
+            {
+                collector.m_incidents.Remove(door);
+                if (!hadRoot)
+                {
+                    Object.Destroy(SceneEditorUtils.RootObject);
+                    Application.RunFrame();
+                }
+            }
+        }
+
+        [Fact]
         public void RealtimeMatchLeavesGameBeginOpenUntilPlay()
         {
             // A realtime match: the level's scenario starts while the other players still load.
