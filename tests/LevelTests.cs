@@ -586,6 +586,26 @@ namespace Tests
         }
 
         [Fact]
+        public void ExtraHealthDrainsByATenthOfMaxHealthEachSecond()
+        {
+            Dummy dummy = MakeDummy(100.0f);
+            // Applied as the realtime client's command handler does (mpForce).
+            dummy.GetHealth().OverIncreaseHealth(30.0f, true);
+            Assert.Equal(30.0f, dummy.GetHealth().GetExtraHealth());
+
+            // A little over one second of frames, as the character ticks its health each update.
+            for (int i = 0; i < 35; ++i)
+            {
+                Application.RunFrame();
+                dummy.GetHealth().Tick();
+            }
+
+            Assert.Equal(20.0f, dummy.GetHealth().GetExtraHealth());
+            Assert.Equal(100.0f, dummy.GetHealth().GetCurrentHealth());
+            Object.Destroy(dummy.gameObject);
+        }
+
+        [Fact]
         public void SwordHitTakesHealthByItsPowerLessArmourAndHelmetButNeverBelowTheMinimum()
         {
             Dummy attacker = MakeDummy(100.0f);
