@@ -136,6 +136,57 @@ namespace Tests
         }
 
         [Fact]
+        public void EmptyLiteBoardOfANewSeasonIsReadBackFromTheCacheOffline()
+        {
+            // The profile is loaded first, as at the game's start, so the address it keeps does not
+            // replace the stand-in's during the test.
+            SingletonGameObject<Profile>.Instance.GetCurrentSettings();
+            HTTPServer.Utils.ServerUrl = m_server.Url;
+            // The parse keeps the last board in these PlayerPrefs keys; they are put back after.
+            string[] keys = { "friendsOfflineDBSeason", "rankFriendsOfflineDB" };
+            string[] kept = new string[keys.Length];
+            for (int i = 0; i < keys.Length; ++i)
+            {
+                kept[i] = PlayerPrefs.GetString(keys[i], null);
+            }
+            try
+            {
+                // Nobody has a score yet, so the board comes with no players and no friends.
+                LeaderBoardLiteParsingItem online = null;
+                HTTPServer.Error? error = null;
+                Multiplayer.GetLiteLeaderBoard(51, "token-51", -1, (e, board) => { error = e; online = board; });
+                DateTime limit = DateTime.UtcNow.AddSeconds(20);
+                while (!error.HasValue && DateTime.UtcNow < limit)
+                {
+                    UnityEngine.Application.RunFrame();
+                    Thread.Sleep(2);
+                }
+                Assert.Equal(HTTPServer.Error.None, error.Value);
+                Assert.Empty(online.m_top10);
+
+                LeaderBoardLiteParsingItem offline = LeaderBoardLiteParsingItem.GetDefaultLeaderBoard();
+
+                Assert.NotNull(offline);
+                Assert.Single(offline.m_friends);
+                Assert.Equal(SingletonGameObject<Profile>.Instance.GetOnlineSetting().PlayerId, offline.m_friends[0].m_uid);
+            }
+            finally
+            {
+                for (int i = 0; i < keys.Length; ++i)
+                {
+                    if (kept[i] == null)
+                    {
+                        PlayerPrefs.DeleteKey(keys[i]);
+                    }
+                    else
+                    {
+                        PlayerPrefs.SetString(keys[i], kept[i]);
+                    }
+                }
+            }
+        }
+
+        [Fact]
         public void StorageLogIsKeptUnderTheDeviceIdTheClientSends()
         {
             StorageLogger.IDItem ids = new StorageLogger.IDItem();
