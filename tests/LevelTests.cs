@@ -330,6 +330,37 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void ReinitActionWithIndexZeroReArmsTheFirstIncident()
+        {
+            List<string> log = new List<string>();
+            OtherEvent opened = ScriptableObject.CreateInstance<OtherEvent>();
+            Incident door = MakeIncident(new List<SimpleEvent> { opened }, new List<ScenrioAction> { Step("door", 0, log) });
+            OtherEvent reset = ScriptableObject.CreateInstance<OtherEvent>();
+            ReinitIncidentAction reinit = ScriptableObject.CreateInstance<ReinitIncidentAction>();
+            Incident again = MakeIncident(new List<SimpleEvent> { reset }, new List<ScenrioAction> { reinit });
+            bool hadRoot = GameObject.Find("SceneEditor") != null;
+            GameObject holder = new GameObject("IncidentCollector");
+            holder.transform.parent = SceneEditorUtils.RootObject.transform;
+            IncidentCollector collector = holder.AddComponent<IncidentCollector>();
+            collector.RegisterIncident(door);
+            collector.RegisterIncident(again);
+            collector.Init();
+
+            opened.m_finished = true;
+            collector.Tick();
+            Assert.True(door.IsFinished());
+
+            reset.m_finished = true;
+            collector.Tick();
+            Assert.False(door.IsFinished());
+
+            opened.m_finished = true;
+            collector.Tick();
+            Assert.Equal(new[] { "start door", "start door" }, log);
+            Object.Destroy(hadRoot ? holder : SceneEditorUtils.RootObject);
+        }
+
         // A fighter with no body, brain or stamina: enough of a character to take hits.
         private class Dummy : Character
         {
