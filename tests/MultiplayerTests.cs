@@ -426,5 +426,39 @@ namespace Tests
                 online.PlayerName = name;
             }
         }
+
+        [Fact]
+        public void SuicideTakesAKillFromTheScoreAfterOlderKillsAgedOut()
+        {
+            bool hadHelper = SingletonGameObject<SceneHelper>.TryInstance != null;
+            MultiPlayerSessionPvPDesc pvpDesc = new MultiPlayerSessionPvPDesc();
+            typeof(MultiPlayerSessionPvPDesc).GetField("m_scorePeriod", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(pvpDesc, 1f);
+            MultiPlayerSessionServerPvPController pvp = new MultiPlayerSessionServerPvPController();
+            pvp.Init(pvpDesc);
+            PlayerInfo killer = new PlayerInfo { Id = 2 };
+            PlayerInfo victim = new PlayerInfo { Id = 3 };
+            pvp.AddPlayer(killer);
+            pvp.AddPlayer(victim);
+
+            // The first kill ages out of the one-second score period.
+            pvp.PlayerDead(victim, killer);
+            for (int i = 0; i < 40; ++i)
+            {
+                UnityEngine.Application.RunFrame();
+            }
+            Assert.Equal(0, pvp.GetPlayerProgress(killer.Id).m_score);
+
+            pvp.PlayerDead(victim, killer);
+            Assert.Equal(1, pvp.GetPlayerProgress(killer.Id).m_score);
+            pvp.PlayerDead(killer, killer);
+            Assert.Equal(0, pvp.GetPlayerProgress(killer.Id).m_score);
+
+            pvp.RemovePlayer(killer);
+            pvp.RemovePlayer(victim);
+            if (!hadHelper)
+            {
+                SingletonGameObject<SceneHelper>.FreeInstance();
+            }
+        }
     }
 }
