@@ -176,6 +176,32 @@ namespace Tests
         }
 
         [Fact]
+        public void HelmetCollectedFromACutOffHeadIsKeptAfterSaveAndLoad()
+        {
+            Profile profile = FreshProfile();
+            FieldInfo names = typeof(Profile).GetField("m_namesAllAIHelmets", BindingFlags.Instance | BindingFlags.NonPublic);
+            object sceneNames = names.GetValue(profile);
+            names.SetValue(profile, new List<string> { "helmet_gaul", "helmet_thracian" });
+            try
+            {
+                profile.GetStatistics().GetCollectedHelmetsFromCutoffHeads().Add("helmet_gaul");
+                Assert.True(profile.SaveAll());
+
+                // Next start: the save is read from the file.
+                Singleton<BinaryStorage>.FreeInstance();
+                Assert.True(profile.LoadAll());
+
+                Assert.Equal(new[] { "helmet_gaul" }, profile.GetStatistics().GetCollectedHelmetsFromCutoffHeads());
+            }
+            finally
+            {
+                profile.GetStatistics().GetCollectedHelmetsFromCutoffHeads().Clear();
+                names.SetValue(profile, sceneNames);
+                BinaryStorage.Clear();
+            }
+        }
+
+        [Fact]
         public void BuyingInTheWorkshopTakesThePriceOrOffersGold()
         {
             Profile profile = FreshProfile();
