@@ -202,6 +202,33 @@ namespace Tests
         }
 
         [Fact]
+        public void DiscountForAnItemMissingFromTheShopLeavesTheOtherDiscountsApplied()
+        {
+            Profile profile = FreshProfile();
+            // The shop listens to the promotions of the profile it started with, which an earlier
+            // test may have replaced: it starts again with this one.
+            Singleton<ShopManager>.FreeInstance();
+            ShopItemArmor armor = Singleton<ShopManager>.Instance.GetItems<ShopItemArmor>()[0];
+            PromotionDiscountDesc ignored = new PromotionDiscountDesc();
+            ignored.ShopItemId = 301;
+            ignored.SetEndTime(System.DateTime.Now.AddDays(1));
+            PromotionDiscountDesc discount = new PromotionDiscountDesc();
+            discount.ShopItemId = armor.m_id;
+            discount.DiscountedGoldPrice = 1;
+            discount.SetEndTime(System.DateTime.Now.AddDays(1));
+            try
+            {
+                profile.GetPromotions().PromotionsList = new List<PromotionDesc> { ignored, discount };
+
+                Assert.Equal(1, armor.DiscountedGoldPrice);
+            }
+            finally
+            {
+                profile.GetPromotions().ResetPromotions();
+            }
+        }
+
+        [Fact]
         public void BuyingInTheWorkshopTakesThePriceOrOffersGold()
         {
             Profile profile = FreshProfile();
