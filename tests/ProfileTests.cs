@@ -148,6 +148,25 @@ namespace Tests
         }
 
         [Fact]
+        public void ArenaExperiencePromotionWithAFractionalBonusRaisesTheExperienceByIt()
+        {
+            Promotions promotions = SingletonGameObject<Profile>.Instance.GetPromotions();
+            List<PromotionDesc> before = new List<PromotionDesc>(promotions.GetPromotions());
+            // A promotion as the server lists it: half as much experience again.
+            PromotionDesc bonus = PromotionDesc.CreateFromDictionaryBase("{\"promotion_id\": 5, \"type\": \"ArenaExperience\", \"end_time\": \"2099-01-01 00:00:00\", \"bonus_coeficient\": 1.5}".DictionaryFromJson());
+            try
+            {
+                Assert.NotNull(bonus);
+                promotions.PromotionsList = new List<PromotionDesc> { bonus };
+                Assert.Equal(150.0f, promotions.GetExpWithPromotions(100.0f));
+            }
+            finally
+            {
+                promotions.PromotionsList = before;
+            }
+        }
+
+        [Fact]
         public void GrantedAchievementIsKeptAfterSaveAndLoad()
         {
             BinaryStorage.Clear();
