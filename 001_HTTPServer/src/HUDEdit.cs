@@ -142,30 +142,26 @@ public class HUDEdit
     }
 
     private static readonly string sm_shiftedDigits = ")!@#$%^&*(";
-    private const KeyCode LeftShift = (KeyCode)304;
 
-    /// <summary>
-    /// Key codes are the characters' ASCII codes for letters, digits and signs.
-    /// </summary>
     public static char KeyToChar(KeyCode key, bool shift)
     {
         int code = (int)key;
-        if (code >= 'a' && code <= 'z')
+        if (key >= KeyCode.A && key <= KeyCode.Z)
         {
             return shift ? char.ToUpper((char)code) : (char)code;
         }
-        if (code >= '0' && code <= '9')
+        if (key >= KeyCode.Alpha0 && key <= KeyCode.Alpha9)
         {
-            return shift ? sm_shiftedDigits[code - '0'] : (char)code;
+            return shift ? sm_shiftedDigits[code - (int)KeyCode.Alpha0] : (char)code;
         }
-        switch (code)
+        switch (key)
         {
-            case ' ':
-            case ',':
-            case '.':
-            case '/':
+            case KeyCode.Space:
+            case KeyCode.Comma:
+            case KeyCode.Period:
+            case KeyCode.Slash:
                 return (char)code;
-            case '-':
+            case KeyCode.Minus:
                 return shift ? '_' : '-';
             default:
                 return '\0';
@@ -177,7 +173,7 @@ public class HUDEdit
         Event e = Event.current;
         if (m_isFocused && e != null && e.type == EventType.KeyDown)
         {
-            bool shift = Input.GetKey(LeftShift) || Input.GetKey(KeyCode.RightShift);
+            bool shift = Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift);
             if (TypeKey(e.keyCode, shift))
             {
                 e.Use();

@@ -37,6 +37,12 @@ namespace UnityEngine
         U = 117,
         UpArrow = 273,
         V = 118,
-        Y = 121
+        Y = 121,
+        A = 97,
+        Z = 122,
+        Alpha0 = 48,
+        Alpha9 = 57,
+        Minus = 45,
+        LeftShift = 304
     }
 }
