@@ -46,9 +46,9 @@ public class JoystickInputController : SingletonGameObject<JoystickInputControll
     {
         new ButtonBinding("UIButtonA", KeyCode.Return),
         new ButtonBinding("UIButtonB", KeyCode.Escape),
-        new ButtonBinding("UIButtonLB", KeyCode.LeftBracket),
-        new ButtonBinding("UIButtonRB", KeyCode.RightBracket),
-        new ButtonBinding("UIButtonBack", KeyCode.Slash),
+        new ButtonBinding("UIButtonLB", KeyCode.Q),
+        new ButtonBinding("UIButtonRB", KeyCode.E),
+        new ButtonBinding("UIButtonBack", KeyCode.Tab),
         new ButtonBinding("UIButtonStart", KeyCode.Space),
     };
 

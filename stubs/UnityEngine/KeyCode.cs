@@ -43,6 +43,9 @@ namespace UnityEngine
         Alpha0 = 48,
         Alpha9 = 57,
         Minus = 45,
-        LeftShift = 304
+        LeftShift = 304,
+        Q = 113,
+        E = 101,
+        Tab = 9
     }
 }
