@@ -1,116 +1,73 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 [System.Serializable]
-public class GameEndConditionAchievements
+public class Achievements : IStorable
 {
-	[SerializeField] LooseAchievement m_looseChain1;
-	[SerializeField] LooseAchievement m_looseChain2;
-	[SerializeField] LooseAchievement m_looseChain3;
+#region IStorable implementation
+	
+	public List<Achievement> m_achievements = new List<Achievement>();
 
-	[SerializeField] FirstVictoryStandart m_firstWinStandart;
-	[SerializeField] FirstVictoryStandartTime m_firstWinStandartTime;
-	[SerializeField] FirstVictoryStonecater m_firstWinStonecatter;
-	[SerializeField] FirstVictoryStonecatterTime m_firstWinStonecatterTime;
-
-	[SerializeField] WinWithoutKillAchievement m_winWithNoKill;
-
-	/// <summary>
-	/// Returns a new list each call; unassigned serialized fields appear as null entries.
-	/// </summary>
-	public List<Achievement> GetAchiements()
+	public void Save (IStorage storage)
 	{
-		// The no-block victory achievement is not part of this list.
-		return new List<Achievement> {
-			m_looseChain1, 
-			m_looseChain2, 
-			m_looseChain3,
-			m_firstWinStandart,
-			m_firstWinStandartTime,
-			m_firstWinStonecatter,
-			m_firstWinStonecatterTime,
-			m_winWithNoKill,
-		};
-	}
-}
-
-[System.Serializable]
-public class LooseAchievement : Achievement, IGameSessionListener
-{
-	[SerializeField] int m_looseToAchieve;
-
-	public LooseAchievement() : base()
-	{
-		m_isIngame = true;
+		foreach( Achievement a in m_achievements ) {
+			// Achieved is stored as 100 and not achieved as 0. Reading treats any value of 100 or
+			// more as achieved.
+			storage.SetInt( a.GetAchievementId(), a.IsAchieved()?100:0 );
+		}
 	}
 
-	public override void Init()
+    public void GetAchievementsProgress(List<Achievement> allAchievements)
+    {
+        m_achievements.Clear();
+        m_achievements.AddRange(allAchievements);
+        
+        foreach (Achievement a in allAchievements)
+        {
+            a.SetIsAchieved(BinaryStorage.Instance.GetInt(a.GetAchievementId(), 0) >= 100);
+        }
+    }
+
+    public void ReportAchieve(Achievement achievement)
+    {
+        BinaryStorage.Instance.SetInt(achievement.GetAchievementId(), achievement.IsAchieved() ? 100 : 0);
+    }
+
+	public void Load (IStorage storage)
 	{
-		base.Init();
-		// Registers with the current session only; a session replaced after Init will not notify
-		// this achievement.
-		SingletonGameObject<GameManager>.Instance.GetCurrentSession().AddListener(this);
-		SetCurrentProgress(SingletonGameObject<GameManager>.Instance.GetCurrentSession().GetCount(StChain.Key.st_lose_chain));
-		SetTargetProgress(m_looseToAchieve);
 	}
+#endregion
 
-	public override void DeInit()
+    public void Reset()
+    {
+        foreach( Achievement a in m_achievements ) {
+            a.SetIsAchieved( false );
+        }
+        
+        // Subscribe before asking the game service to reset, so its completion event is not
+        // missed. The handler removes itself, so it runs once per Reset.
+        GameCenterManager.Instance.EventAchievementsReseted += OnAchievementsReseted;
+        
+        m_achievements.Clear();
+        AchievementManager.Instance.ResetAchievements();
+        // The manager stays freed until OnAchievementsReseted recreates it after the game service
+        // reports back.
+        AchievementManager.FreeInstance();
+        GameCenterManager.Instance.ResetAllAchievements();
+    }
+
+    private void OnAchievementsReseted( bool isReseted )
+    {
+        GameCenterManager.Instance.EventAchievementsReseted -= OnAchievementsReseted;
+        m_achievements.Clear();
+        
+        AchievementManager.InitInstance();
+    }
+    
+	[System.Diagnostics.Conditional("UNITY_EDITOR")]
+	public void SetAchives(List<Achievement> achievements)
 	{
-		SingletonGameObject<GameManager>.Instance.GetCurrentSession().RemoveListener(this);
+		m_achievements = achievements;
 	}
-
-	public void OnLooseChain(int count)
-	{
-		// Once achieved, later session events leave the stored progress untouched.
-		if (IsAchieved())
-			return;
-
-		SetCurrentProgress(count);
-
-		// Progress is recorded in any mode, but the achievement unlocks only in single-player; a
-		// chain already past the target unlocks on the next loss reported in single-player.
-		if (count >= m_looseToAchieve && SingletonGameObject<GameManager>.Instance.IsSingleMode())
-			Achieve();
-	}
-
-	public void OnVictory(VictoryDesc victoryDesc) { }
-}
-
-[System.Serializable]
-public class VictoryWithoutBlockAchievement : Achievement, IGameSessionListener
-{
-	[SerializeField] int m_victoryTimes;
-
-	public VictoryWithoutBlockAchievement() : base()
-	{
-		m_isIngame = true;
-	}
-
-	public override void Init()
-	{
-		base.Init();
-		SingletonGameObject<GameManager>.Instance.GetCurrentSession().AddListener(this);
-		SetCurrentProgress(SingletonGameObject<GameManager>.Instance.GetCurrentSession().GetCount(StGeneral.Key.st_vict_no_block));
-		SetTargetProgress(m_victoryTimes);
-	}
-
-	public override void DeInit()
-	{
-		SingletonGameObject<GameManager>.Instance.GetCurrentSession().RemoveListener(this);
-	}
-
-	public void OnVictory(VictoryDesc victoryDesc)
-	{
-		if (IsAchieved())
-			return;
-
-		// Progress is set to the session's running count rather than incremented, so repeated or
-		// duplicate callbacks cannot double-count.
-		SetCurrentProgress(victoryDesc.m_withNoBlockUsed);
-
-		if (victoryDesc.m_withNoBlockUsed >= m_victoryTimes)
-			Achieve();
-	}
-
-	public void OnLooseChain(int count) { }
 }
