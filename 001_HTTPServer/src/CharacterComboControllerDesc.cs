@@ -10,7 +10,7 @@ using UnityEngine;
 /// </summary>
 public class CharacterComboControllerDesc
 {
-  private CharacterComboControllerDesc.Mode[] m_modes = (CharacterComboControllerDesc.Mode[]) null;
+  private CharacterComboControllerDesc.Mode[] m_modes = null;
   private HashSet<int> m_attackTasks = new HashSet<int>();
   private Character.Type m_type = Character.Type.Number;
 
@@ -20,9 +20,9 @@ public class CharacterComboControllerDesc
   /// </summary>
   public bool Init(Character.Type charType)
   {
-    bool flag = this.InitFromBin(charType);
+    bool loaded = this.InitFromBin(charType);
     this.CollectAttackTasks();
-    return flag;
+    return loaded;
   }
 
   public bool InitFromXML(Character.Type charType)
@@ -30,22 +30,21 @@ public class CharacterComboControllerDesc
     this.m_type = charType;
     CharacterLocomotionDesc locomotionDesc = Singleton<CharacterLocomotionManager>.Instance.GetLocomotionDesc(this.m_type);
     UnityEngine.Object asset = ResourcesProvider.LoadSync(this.GetXmlPath());
-    if ((UnityEngine.Object) asset == (UnityEngine.Object) null)
+    if (asset == null)
       return false;
     XmlDocument xmlDocument = new XmlDocument();
     xmlDocument.LoadXml((asset as TextAsset).text);
     XmlNode xmlNode = xmlDocument["Combos"];
-    bool flag = true;
+    bool parsed = true;
     // Modes that are not named in the XML stay null in this array.
     this.m_modes = new CharacterComboControllerDesc.Mode[this.GetArmingTypeNumber()];
     foreach (XmlNode current in xmlNode)
     {
       string name = current.Attributes["Name"].Value;
-      flag &= this.ParseMode(current, out this.m_modes[this.GetArmingTypeByName(name)], locomotionDesc);
+      parsed &= this.ParseMode(current, out this.m_modes[this.GetArmingTypeByName(name)], locomotionDesc);
     }
     ResourcesProvider.UnloadAsset(asset);
-    asset = (UnityEngine.Object) null;
-    return flag;
+    return parsed;
   }
 
   private bool InitFromBin(Character.Type charType)
@@ -53,17 +52,16 @@ public class CharacterComboControllerDesc
     this.m_type = charType;
     CharacterLocomotionDesc locomotionDesc = Singleton<CharacterLocomotionManager>.Instance.GetLocomotionDesc(this.m_type);
     UnityEngine.Object asset = ResourcesProvider.LoadSync(string.Concat(this.GetXmlPath(), "Bin"));
-    if ((UnityEngine.Object) asset == (UnityEngine.Object) null)
+    if (asset == null)
       return false;
-    BinaryReader binaryReader = new BinaryReader((Stream) new MemoryStream((asset as TextAsset).bytes));
-    bool flag = true;
+    BinaryReader binaryReader = new BinaryReader(new MemoryStream((asset as TextAsset).bytes));
     this.m_modes = new CharacterComboControllerDesc.Mode[this.GetArmingTypeNumber()];
     // The file layout is: mode count (byte), then per mode four floats for power, stamina, stamina
     // burn and amplifier. Next come the super attacks, each as a start task byte, an end task byte
     // and a gore count byte. The combos follow as nested byte-counted lists of action, input and
     // task. The read order here must match the writer exactly.
-    int num1 = (int) binaryReader.ReadByte();
-    for (int index1 = 0; index1 < num1; ++index1)
+    int modeCount = binaryReader.ReadByte();
+    for (int index1 = 0; index1 < modeCount; ++index1)
     {
       // Binary modes are filled by position, unlike XML modes, which are placed by looking up
       // their name.
@@ -72,19 +70,19 @@ public class CharacterComboControllerDesc
       this.m_modes[index1].m_super.m_stamina = binaryReader.ReadSingle();
       this.m_modes[index1].m_super.m_staminaBurn = binaryReader.ReadSingle();
       this.m_modes[index1].m_super.m_amplifier = binaryReader.ReadSingle();
-      int num2 = (int) binaryReader.ReadByte();
-      for (int index2 = 0; index2 < num2; ++index2)
+      int superAttackCount = binaryReader.ReadByte();
+      for (int index2 = 0; index2 < superAttackCount; ++index2)
       {
         CharacterComboControllerDesc.SuperAttack superAttack;
-        superAttack.m_startTaskID = (int) binaryReader.ReadByte();
-        superAttack.m_endTaskID = (int) binaryReader.ReadByte();
+        superAttack.m_startTaskID = binaryReader.ReadByte();
+        superAttack.m_endTaskID = binaryReader.ReadByte();
         byte count = binaryReader.ReadByte();
         // A gore count of 0 means the attack has no gore, so m_deadGore stays null rather than
         // becoming an empty list.
-        if (count != (byte) 0)
+        if (count != 0)
         {
-          superAttack.m_deadGore = new CharacterComboControllerDesc.DeadGore((int) count);
-          for (byte index3 = (byte) 0; (int) index3 < (int) count; ++index3)
+          superAttack.m_deadGore = new CharacterComboControllerDesc.DeadGore(count);
+          for (byte index3 = 0; index3 < count; ++index3)
           {
             CharacterComboControllerDesc.GoreGroup goreGroup = new CharacterComboControllerDesc.GoreGroup();
             goreGroup.m_minValue = binaryReader.ReadSingle();
@@ -95,41 +93,41 @@ public class CharacterComboControllerDesc
           }
         }
         else
-          superAttack.m_deadGore = (CharacterComboControllerDesc.DeadGore) null;
+          superAttack.m_deadGore = null;
         this.m_modes[index1].m_super.m_attacks.Add(superAttack);
       }
-      int num3 = (int) binaryReader.ReadByte();
-      for (int index2 = 0; index2 < num3; ++index2)
+      int comboCount = binaryReader.ReadByte();
+      for (int index2 = 0; index2 < comboCount; ++index2)
       {
         CharacterComboControllerDesc.Combo combo = new CharacterComboControllerDesc.Combo();
-        int num4 = (int) binaryReader.ReadByte();
-        for (int index3 = 0; index3 < num4; ++index3)
+        int actionCount = binaryReader.ReadByte();
+        for (int index3 = 0; index3 < actionCount; ++index3)
         {
           CharacterComboControllerDesc.Action action = new CharacterComboControllerDesc.Action();
           // Type and jump target are read as signed bytes, so -1 (no jump) survives the read.
           action.m_type = (CharacterComboControllerDesc.ActionType) binaryReader.ReadSByte();
-          action.m_mayJump = (int) binaryReader.ReadSByte();
+          action.m_mayJump = binaryReader.ReadSByte();
           action.m_power = binaryReader.ReadSingle();
           action.m_stamina = binaryReader.ReadSingle();
-          int num5 = (int) binaryReader.ReadByte();
-          for (int index4 = 0; index4 < num5; ++index4)
+          int inputCount = binaryReader.ReadByte();
+          for (int index4 = 0; index4 < inputCount; ++index4)
           {
             CharacterComboControllerDesc.ActionInput actionInput = new CharacterComboControllerDesc.ActionInput();
-            actionInput.m_input = (int) binaryReader.ReadByte();
-            int num6 = (int) binaryReader.ReadByte();
-            for (int index5 = 0; index5 < num6; ++index5)
+            actionInput.m_input = binaryReader.ReadByte();
+            int taskCount = binaryReader.ReadByte();
+            for (int index5 = 0; index5 < taskCount; ++index5)
             {
               // Task ids and start points are stored as single bytes, which limits each to 0..255.
               CharacterComboControllerDesc.Task task;
-              task.m_id = (int) binaryReader.ReadByte();
-              task.m_startPoint = (int) binaryReader.ReadByte();
+              task.m_id = binaryReader.ReadByte();
+              task.m_startPoint = binaryReader.ReadByte();
               actionInput.m_tasks.Add(task);
             }
             byte count1 = binaryReader.ReadByte();
-            if (count1 != (byte) 0)
+            if (count1 != 0)
             {
-              actionInput.m_deadGore = new CharacterComboControllerDesc.DeadGore((int) count1);
-              for (byte index6 = (byte) 0; (int) index6 < (int) count1; ++index6)
+              actionInput.m_deadGore = new CharacterComboControllerDesc.DeadGore(count1);
+              for (byte index6 = 0; index6 < count1; ++index6)
               {
                 CharacterComboControllerDesc.GoreGroup goreGroup = new CharacterComboControllerDesc.GoreGroup();
                 goreGroup.m_minValue = binaryReader.ReadSingle();
@@ -140,7 +138,7 @@ public class CharacterComboControllerDesc
               }
             }
             else
-              actionInput.m_deadGore = (CharacterComboControllerDesc.DeadGore) null;
+              actionInput.m_deadGore = null;
             action.m_inputs.Add(actionInput);
           }
           combo.m_actions.Add(action);
@@ -149,10 +147,8 @@ public class CharacterComboControllerDesc
       }
     }
     binaryReader.Close();
-    binaryReader = (BinaryReader) null;
     ResourcesProvider.UnloadAsset(asset);
-    asset = (UnityEngine.Object) null;
-    return flag;
+    return true;
   }
 
   [Conditional("UNITY_EDITOR")]
@@ -167,7 +163,7 @@ public class CharacterComboControllerDesc
   /// </summary>
   private string GetXmlPath()
   {
-    string name = ((object) this.m_type).ToString();
+    string name = this.m_type.ToString();
     string str = name.Substring(name.LastIndexOf("_") + 1);
     return "Config/Characters/" + str + "/Combo";
   }
@@ -253,7 +249,7 @@ public class CharacterComboControllerDesc
       case Character.Type.AI_Boss_Spiculus:
         return CharacterStateControllerSpiculus.GetActionByName(name);
       default:
-        Assert.Throw("Unknown CharacterType '" + (object) this.m_type + "'!");
+        Assert.Throw("Unknown CharacterType '" + this.m_type + "'!");
         return 0;
     }
   }
@@ -265,10 +261,10 @@ public class CharacterComboControllerDesc
   {
     for (CharacterComboControllerDesc.ActionType actionType = CharacterComboControllerDesc.ActionType.Regular; actionType < CharacterComboControllerDesc.ActionType.Number; ++actionType)
     {
-      if (((object) actionType).ToString() == name)
+      if (actionType.ToString() == name)
         return actionType;
     }
-    Assert.Throw(string.Format("Unknown action type name '{0}'!", (object) name));
+    Assert.Throw(string.Format("Unknown action type name '{0}'!", name));
     return CharacterComboControllerDesc.ActionType.Number;
   }
 
@@ -297,7 +293,7 @@ public class CharacterComboControllerDesc
       case Character.Type.AI_Boss_Spiculus:
         return CharacterSpiculus.GetArmingTypeByName(name);
       default:
-        Assert.Throw("Unknown CharacterType '" + (object) this.m_type + "'!");
+        Assert.Throw("Unknown CharacterType '" + this.m_type + "'!");
         return 0;
     }
   }
@@ -324,7 +320,7 @@ public class CharacterComboControllerDesc
       case Character.Type.AI_Boss_Spiculus:
         return CharacterSpiculus.GetArmingTypeNumber();
       default:
-        Assert.Throw("Unknown CharacterType '" + (object) this.m_type + "'!");
+        Assert.Throw("Unknown CharacterType '" + this.m_type + "'!");
         return 0;
     }
   }
@@ -341,7 +337,7 @@ public class CharacterComboControllerDesc
 
   private bool ParseCombo(XmlNode xmlCombo, CharacterComboControllerDesc.Mode mode, CharacterLocomotionDesc locomotion)
   {
-    bool flag = true;
+    bool parsed = true;
     CharacterComboControllerDesc.Combo combo = new CharacterComboControllerDesc.Combo();
     foreach (XmlNode current1 in xmlCombo)
     {
@@ -376,13 +372,13 @@ public class CharacterComboControllerDesc
       combo.m_actions.Add(action);
     }
     mode.m_combos.Add(combo);
-    return flag;
+    return parsed;
   }
 
   private void ParseDeadGore(XmlNode xmlAttack, ref CharacterComboControllerDesc.DeadGore deadGore)
   {
     XmlElement xmlElement = xmlAttack["DeadGore"];
-    if ((XmlElement) null == xmlElement)
+    if (xmlElement == null)
       return;
     // Capacity is taken from the child node count, which includes any comments.
     deadGore = new CharacterComboControllerDesc.DeadGore(xmlElement.ChildNodes.Count);
@@ -414,7 +410,7 @@ public class CharacterComboControllerDesc
 
   private bool ParseMode(XmlNode xmlMode, out CharacterComboControllerDesc.Mode mode, CharacterLocomotionDesc locomotion)
   {
-    bool flag = true;
+    bool parsed = true;
     mode = new CharacterComboControllerDesc.Mode();
     foreach (XmlNode current in xmlMode)
     {
@@ -426,12 +422,12 @@ public class CharacterComboControllerDesc
       else if (!(current.Name == "#comment"))
         Assert.Throw("Unknown section in combo.xml '" + current.Name + "'!");
     }
-    return flag;
+    return parsed;
   }
 
   private bool ParseSuperAttacks(XmlNode xmlCombo, CharacterComboControllerDesc.Mode mode, CharacterLocomotionDesc locomotion)
   {
-    bool flag = true;
+    bool parsed = true;
     mode.m_super.m_power = Convert.ToSingle(xmlCombo.Attributes["Power"].Value, System.Globalization.CultureInfo.InvariantCulture);
     mode.m_super.m_stamina = Convert.ToSingle(xmlCombo.Attributes["Stamina"].Value, System.Globalization.CultureInfo.InvariantCulture);
     mode.m_super.m_staminaBurn = Convert.ToSingle(xmlCombo.Attributes["StaminaBurn"].Value, System.Globalization.CultureInfo.InvariantCulture);
@@ -443,11 +439,11 @@ public class CharacterComboControllerDesc
       superAttack.m_startTaskID = locomotion.GetTaskIDByName(name1);
       string name2 = current["EndTask"].Attributes["Name"].Value;
       superAttack.m_endTaskID = locomotion.GetTaskIDByName(name2);
-      superAttack.m_deadGore = (CharacterComboControllerDesc.DeadGore) null;
+      superAttack.m_deadGore = null;
       this.ParseDeadGore(current, ref superAttack.m_deadGore);
       mode.m_super.m_attacks.Add(superAttack);
     }
-    return flag;
+    return parsed;
   }
 
   public class GoreGroup
@@ -477,11 +473,11 @@ public class CharacterComboControllerDesc
         while (enumerator.MoveNext())
         {
           CharacterComboControllerDesc.GoreGroup current = enumerator.Current;
-          if ((double) value >= (double) current.m_minValue)
+          if (value >= current.m_minValue)
             return current;
         }
       }
-      return (CharacterComboControllerDesc.GoreGroup) null;
+      return null;
     }
   }
 
