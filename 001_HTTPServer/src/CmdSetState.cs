@@ -15,7 +15,7 @@ public class CmdSetState : CmdHandler<CmdSetStateDesc>
 			bool res = true;
 			res &= base.Validate();
 			res &= (this.ValidateHumanIndex((int)this.m_desc.HumanIndex) || (this.CheckForServer() && this.ValidatePlayerId((int)this.m_desc.From)));
-			res &= ((int)this.m_desc.Action < 34);
+			res &= ((int)this.m_desc.Action < (int)CharacterStateControllerHuman.Action.Number);
 			return res;
 		}
 
