@@ -20,10 +20,10 @@ public class FSMKolhidAttackState : FSMState
     {
         base.OnStateStarted();
 
-        CharacterKolhid thief = GetCallback().GetChar() as CharacterKolhid;
+        CharacterKolhid character = GetCallback().GetChar() as CharacterKolhid;
 
         // Both arming branches currently issue Attack1.
-        if (thief.GetArmingType() == CharacterKolhid.ArmingType.ClubShield)
+        if (character.GetArmingType() == CharacterKolhid.ArmingType.ClubShield)
         {
             Stage1Attack();
         }
@@ -33,7 +33,7 @@ public class FSMKolhidAttackState : FSMState
         }
 
 
-        thief.PlayVoice(VoiceController.VoiceType.AIGetPowerfullHit);
+        character.PlayVoice(VoiceController.VoiceType.AIGetPowerfullHit);
     }
 
     void Stage1Attack()

@@ -28,11 +28,11 @@ public class FSMKolhidComboState : FSMState
     {
         base.OnStateStarted();
 
-        CharacterKolhid thief = GetCallback().GetChar() as CharacterKolhid;
+        CharacterKolhid character = GetCallback().GetChar() as CharacterKolhid;
 
         // Stage1 alternates Combo1 and Combo2. Other stages cycle 1, 2, 3. The first entry steps
         // from Unknown (0) to Combo1.
-        if (thief.GetArmingType() == CharacterKolhid.ArmingType.ClubShield)
+        if (character.GetArmingType() == CharacterKolhid.ArmingType.ClubShield)
         {
             m_combo = m_combo + 1;
 

@@ -20,15 +20,15 @@ public class FSMSpiculusAttackState : FSMState
     {
         base.OnStateStarted();
 
-        CharacterSpiculus thief = GetCallback().GetChar() as CharacterSpiculus;
+        CharacterSpiculus character = GetCallback().GetChar() as CharacterSpiculus;
 
         // With a dagger, Attack1 or Attack2 is picked at random. The sword always uses Attack2.
         // Any other arming type picks at random, as with the dagger.
-        if (thief.GetArmingType() == CharacterSpiculus.ArmingType.Spear)
+        if (character.GetArmingType() == CharacterSpiculus.ArmingType.Spear)
         {
             Stage1Attack();
         }
-        else if (thief.GetArmingType() == CharacterSpiculus.ArmingType.Sword)
+        else if (character.GetArmingType() == CharacterSpiculus.ArmingType.Sword)
         {
             Stage2Attack();
         }
@@ -38,7 +38,7 @@ public class FSMSpiculusAttackState : FSMState
         }
 
 
-        thief.PlayVoice(VoiceController.VoiceType.AIGetPowerfullHit);
+        character.PlayVoice(VoiceController.VoiceType.AIGetPowerfullHit);
     }
 
     void Stage1Attack()

@@ -27,11 +27,11 @@ public class FSMSpiculusComboState : FSMState
     {
         base.OnStateStarted();
 
-        CharacterSpiculus thief = GetCallback().GetChar() as CharacterSpiculus;
+        CharacterSpiculus character = GetCallback().GetChar() as CharacterSpiculus;
 
         // A dagger alternates Combo1 and Combo2 on each entry. Every other arming type resets to
         // Combo1.
-        if (thief.GetArmingType() == CharacterSpiculus.ArmingType.Spear)
+        if (character.GetArmingType() == CharacterSpiculus.ArmingType.Spear)
         {
             m_combo = m_combo + 1;
 
@@ -40,7 +40,7 @@ public class FSMSpiculusComboState : FSMState
                 m_combo = Combo.Combo1;
             }
         }
-        else if (thief.GetArmingType() == CharacterSpiculus.ArmingType.Sword)
+        else if (character.GetArmingType() == CharacterSpiculus.ArmingType.Sword)
         {
             m_combo = Combo.Combo1;
         }
