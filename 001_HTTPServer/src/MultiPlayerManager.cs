@@ -326,10 +326,7 @@ public class MultiPlayerManager : SingletonGameObject<MultiPlayerManager>, SM_Ma
     LoggerOutputUnity.Init();
     CmdDesc.LoadDescs(new MultiplayerCommands());
 
-    Assembly assembly = null;
-    assembly = typeof(MultiPlayerManager).Assembly;
-
-    CmdDesc.LoadHandlers(assembly);
+    CmdDesc.LoadHandlers(typeof(MultiPlayerManager).Assembly);
     HostInfo.HostInfoType = typeof(IGHostInfo);
     MPLogger.Filter = SingletonGameObject<MPLogFilter>.Instance;
 

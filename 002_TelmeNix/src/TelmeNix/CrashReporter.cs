@@ -47,9 +47,7 @@ namespace TelmeNix
         public void SaveClientCrashLog(int playerId, string log)
         {
             // Unlike the other writers, this one takes no lock, so it can run alongside them.
-            string name = "";
-
-            name = Environment.GetCommandLineArgs()[0];
+            string name = Environment.GetCommandLineArgs()[0];
             
             string file = name + "_player_" + playerId + "_crash_report_" + DateTime.Now.ToUniversalTime().ToString("yyyy-MM-dd HH.mm.ss") + ".txt";
 
@@ -63,9 +61,7 @@ namespace TelmeNix
         {
             lock (m_locker)
             {
-                string name = "";
-
-                name = Environment.GetCommandLineArgs()[0];
+                string name = Environment.GetCommandLineArgs()[0];
                 
                 string file = name + "_log_" + DateTime.Now.ToUniversalTime().ToString("yyyy-MM-dd HH.mm.ss") + ".txt";
 
@@ -117,9 +113,7 @@ namespace TelmeNix
                 StringBuilder crashReport = new StringBuilder();
                 ToStringBuilder(LogType.Error, "Exception: " + e.ExceptionObject.ToString(), crashReport);
 
-                string name = "";
-
-                name = Environment.GetCommandLineArgs()[0];
+                string name = Environment.GetCommandLineArgs()[0];
                 
                 // The timestamp has one-second resolution and FileMode.Create overwrites, so two
                 // reports within the same second keep only the last.
