@@ -180,28 +180,27 @@ namespace HTTPServer
                 var stream = new MemoryStream(www.bytes);
                 var br = new BinaryReader(stream);
 
-                int dataSize = br.ReadInt32();
                 int signSize = br.ReadInt32();
-
-                //дополнительная проверка,чтобы не поймать ошибку при неправильном ответе с сервера
-                if (stream.Length - stream.Position < dataSize)
-                {
-                    throw new Answer.Exception(Error.SignatureConvertionError, "ParseAnswer. Wrong size " + dataSize + ". Answer is " + www.text);
-                }
-                byte[] data64 = br.ReadBytes(dataSize);
+                int dataSize = br.ReadInt32();
 
                 //дополнительная проверка,чтобы не поймать ошибку при неправильном ответе с сервера
                 if (stream.Length - stream.Position < signSize)
                 {
                     throw new Answer.Exception(Error.SignatureConvertionError, "ParseAnswer. Wrong size " + signSize + ". Answer is " + www.text);
                 }
-                // After this, data holds the second block, and it is passed to VerifySign as the
-                // first argument with data64 as the second.
-                data = br.ReadBytes(signSize);
+                byte[] signRaw = br.ReadBytes(signSize);
+
+                //дополнительная проверка,чтобы не поймать ошибку при неправильном ответе с сервера
+                if (stream.Length - stream.Position < dataSize)
+                {
+                    throw new Answer.Exception(Error.SignatureConvertionError, "ParseAnswer. Wrong size " + dataSize + ". Answer is " + www.text);
+                }
+                // The signature block comes first and the data block second.
+                data = br.ReadBytes(dataSize);
                 br.Close();
                 stream.Close();
 
-                if (!IGCryptoUtils.VerifySign(data, data64, IGCryptoUtils.DataType.ServerAnswer))
+                if (!IGCryptoUtils.VerifySign(data, signRaw, IGCryptoUtils.DataType.ServerAnswer))
                 {
                     throw new Answer.Exception(Error.InvalidSignature, "ParseAnswer. Wrong signature");
                 }
