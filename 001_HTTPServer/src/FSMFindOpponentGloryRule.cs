@@ -83,8 +83,7 @@ public class FSMFindOpponentGloryRule : FSMRule
 
         if (characters != null && characters.Count > 0)
         {
-            Character newTarget = null;
-            newTarget = characters[UnityEngine.Random.Range(0, characters.Count)];
+            Character newTarget = characters[UnityEngine.Random.Range(0, characters.Count)];
 
             
             distributor.SetTarget(m_ourCharacter, newTarget);

@@ -58,7 +58,7 @@ public class HallOfFameController : MonoBehaviour
                 if (m_isAvailableForSelectScreen != value)
                 {
                     m_isAvailableForSelectScreen = value;
-                    ActionExt.SafeInvoke(EventAvailableForSelectChanged, (ISelectableItem)this);
+                    ActionExt.SafeInvoke(EventAvailableForSelectChanged, this);
                 }
             }
         }

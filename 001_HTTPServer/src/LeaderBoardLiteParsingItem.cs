@@ -252,8 +252,7 @@ public class LeaderBoardLiteParsingItem
     /// </summary>
     public static LeaderBoardLiteParsingItem GetDefaultLeaderBoard()
     {
-        string data = string.Empty;
-        data = PlayerPrefs.GetString(sm_offlineDB, data);
+        string data = PlayerPrefs.GetString(sm_offlineDB, string.Empty);
         if (string.IsNullOrEmpty(data))
         {
             LeaderBoardLiteParsingItem lb = new LeaderBoardLiteParsingItem();
@@ -314,9 +313,7 @@ public class LeaderBoardLiteParsingItem
 
     public static LeaderBoardLiteParsingItem GetLastRankLeaderBoard()
     {
-        string data = string.Empty;
-
-        data = PlayerPrefs.GetString(sm_offlineDBForRanks, data);
+        string data = PlayerPrefs.GetString(sm_offlineDBForRanks, string.Empty);
         if (string.IsNullOrEmpty(data))
         {
             return null;

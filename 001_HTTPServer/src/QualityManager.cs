@@ -871,9 +871,7 @@ public class QualityManager : SingletonGameObject<QualityManager>
         Renderer[] rendereres = c.GetComponentsInChildren<Renderer>(true);
         if (rendereres == null) return;
 
-        OutlineAnimationController oac = null;
-
-        oac = c.GetComponent<OutlineAnimationController>();
+        OutlineAnimationController oac = c.GetComponent<OutlineAnimationController>();
 
         List<GameObject> meshSolids = new List<GameObject>();
 

@@ -117,8 +117,7 @@ public class ShopItemWeaponSet : ShopItem
 
 	public override string GetName(bool withUpperCase = false)
 	{
-		string name = string.Empty;
-		name = ShopManager.Instance.GetItemById<ShopItem>(FirstWeaponId).GetName(withUpperCase);
+		string name = ShopManager.Instance.GetItemById<ShopItem>(FirstWeaponId).GetName(withUpperCase);
         if (SecondWeaponId != -1)
         {
             name += " + ";

@@ -173,8 +173,7 @@ public class ShopManager : Singleton<ShopManager>
 	private static string LoadEncryptedFile()
 	{
 		string savePath = GetSavePath();
-		bool flag = File.Exists(savePath);
-		if (!flag)
+		if (!File.Exists(savePath))
 		{
 			return null;
 		}

@@ -340,9 +340,7 @@ public class TimeShiftSettings : ModeSettingsBase, IStorable
     /// </summary>
     public WinnerAward GetWinnerAwardConfig(int place, bool isWorld, bool isGlory)
     {
-        AwardConfig config = null;
-
-        config = m_gloryAwardsConfig;
+        AwardConfig config = m_gloryAwardsConfig;
         
         if (!isGlory)
             config = m_survivalAwardsConfig;
