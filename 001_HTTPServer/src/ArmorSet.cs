@@ -29,22 +29,22 @@ public class ArmorSet : ScriptableObject
     /// </summary>
     public float GetDefence(bool fromConfig)
     {
-        float num = 0f;
+        float defence = 0f;
         if (fromConfig)
         {
-            num += ArmorConfig.m_defence;
-            num += HelmetConfig.m_defence;
+            defence += ArmorConfig.m_defence;
+            defence += HelmetConfig.m_defence;
         }
         else
         {
             ShopManager instance = Singleton<ShopManager>.Instance;
             // This assumes the ids refer to items of the requested shop type.
             ShopItemArmor itemById = instance.GetItemById<ShopItemArmor>(ArmorId);
-            num += itemById.m_defence;
+            defence += itemById.m_defence;
             ShopItemHelmet helmet = instance.GetItemById<ShopItemHelmet>(HelmetId);
-            num += helmet.m_defence;
+            defence += helmet.m_defence;
         }
-        return num;
+        return defence;
     }
 
     public int ArmorId
