@@ -171,7 +171,7 @@ public class Awards : IStorable
         flurryParams.Add( "request", answer.m_request );
         flurryParams.Add( "gold", answer.m_goldCount.ToString() );
         flurryParams.Add( "denarius", answer.m_dinariusCount.ToString() );
-        flurryParams.Add( "shop_items_count", ((int) answer.m_shopItems.Count ).ToString() );
+        flurryParams.Add( "shop_items_count", answer.m_shopItems.Count.ToString() );
         
         
         Flurry.LogParams( "ReciveAward.Single.Successful", flurryParams );
