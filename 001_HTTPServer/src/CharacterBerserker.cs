@@ -137,7 +137,7 @@ public class CharacterBerserker : Character
     /// <returns>Berserker character locomotion</returns>
     public CharacterLocomotionBerserker GetLocomotion()
     {
-        return m_locomotion as CharacterLocomotionBerserker;
+        return m_locomotion;
     }
 
     /// <summary>
