@@ -65,7 +65,7 @@ public class CharacterModeControllerSpiculusDaggerQTE : CharacterModeControllerS
 
     public override void OnActivate()
     {
-        SingletonManual<LockManager>.Instance.Lock(GetCharacter(), new Target((Character)SingletonManual<CharacterManager>.Instance.GetPlayer()), false);
+        SingletonManual<LockManager>.Instance.Lock(GetCharacter(), new Target(SingletonManual<CharacterManager>.Instance.GetPlayer()), false);
 
         Character opponent = GetCharacter().GetOpponent().GetCharacter();
         m_tagDagger = Utils.FindChildRecursive(opponent.GetTransform(), "tag_dagger_left_arm");
