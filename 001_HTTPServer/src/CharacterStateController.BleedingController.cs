@@ -35,7 +35,7 @@ public class BleedingController
         m_character = c;
         m_punchInfo.m_needPlayAnimation = false;
         m_punchInfo.m_valid = true;
-        m_punchInfo.m_type = (PunchType)(PunchType.Fall | PunchType.Bleeding);
+        m_punchInfo.m_type = PunchType.Fall | PunchType.Bleeding;
     }
 
     static float sm_interval = 1f;
