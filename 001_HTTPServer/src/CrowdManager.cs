@@ -178,7 +178,7 @@ public class CrowdManager : SingletonManual<CrowdManager>, ICrowdManager, FSMCal
   {
     // The player must be cast to CharacterHuman; the awards, collectors and triumph events below
     // are all bound to it.
-    m_character = (CharacterHuman)SingletonManual<CharacterManager>.Instance.GetPlayer();
+    m_character = SingletonManual<CharacterManager>.Instance.GetPlayer();
 
     m_soundPlayer = new GameObject("FSMCrowd Sound Player");
     m_soundPlayerComponent = m_soundPlayer.AddComponent<CrowdSoundPlayer>();
