@@ -55,9 +55,9 @@ public class FSMUniqueState : FSMState
     {
         // Range(0, 2) on ints excludes the upper bound, so only 0 and 1 come out and the default
         // branch is never taken.
-        int num = UnityEngine.Random.Range(0, 2);
+        int attackType = UnityEngine.Random.Range(0, 2);
 
-        switch(num)
+        switch(attackType)
         {
             case 0:
                 GetCallback().GetController().AttackU();
