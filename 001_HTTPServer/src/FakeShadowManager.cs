@@ -95,7 +95,7 @@ public class FakeShadowManager : SingletonManual<FakeShadowManager>
         }
 
         GameObject prefab = ResourcesProvider.LoadSync(m_shadowPrefabPath) as GameObject;
-        GameObject shadow = prefab != null ? Object.Instantiate(prefab) as GameObject : new GameObject("FakeShadow");
+        GameObject shadow = prefab != null ? Object.Instantiate(prefab) : new GameObject("FakeShadow");
         shadow.name = "FakeShadow_" + character.name;
         shadow.transform.parent = m_shadowsHolder;
         m_shadows.Add(character, shadow);
