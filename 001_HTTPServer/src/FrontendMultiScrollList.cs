@@ -285,28 +285,28 @@ public class FrontendMultiScrollList : IInputableGamepadItem
 		}
 		else
 		{
-			int num = 0;
+			int insertIndex = 0;
 			if (m_items[group].m_items.Count > 0)
 			{
 				// Inserts after every item with an equal or smaller key, so keys stay ascending
 				// and duplicates keep their insertion order.
-				while (num < m_items[group].m_items.Count && item.m_key >= m_items[group].m_items[num].m_key)
+				while (insertIndex < m_items[group].m_items.Count && item.m_key >= m_items[group].m_items[insertIndex].m_key)
 				{
-					num++;
+					insertIndex++;
 				}
 			}
-			m_items[group].m_items.Insert(num, item);
+			m_items[group].m_items.Insert(insertIndex, item);
 		}
 	}
 
 	public bool DeleteItemFromGroup(int group, ScrollListElement item)
 	{
-		int num = m_items[group].m_items.FindIndex((ScrollListElement c) => c.m_key == item.m_key);
-		if (num >= 0)
+		int itemIndex = m_items[group].m_items.FindIndex((ScrollListElement c) => c.m_key == item.m_key);
+		if (itemIndex >= 0)
 		{
 			// Deleting the centred item moves selection one step left, but not below -1 while
 			// other items remain, and snaps the slide position to the new index.
-			if (num == m_items[group].m_curSubItem + 1)
+			if (itemIndex == m_items[group].m_curSubItem + 1)
 			{
 				ScrollListLine value = m_items[group];
 				value.m_curSubItem--;
@@ -318,12 +318,12 @@ public class FrontendMultiScrollList : IInputableGamepadItem
 				}
 				// Tile size is a third of the row length in pixels, the same step Tick uses for
 				// snapping.
-				float num2 = m_position.width / 3f * (float)Screen.width;
+				float tileSize = m_position.width / 3f * Screen.width;
 				if (!m_horizontal)
 				{
-					num2 = m_position.height / 3f * (float)Screen.height;
+					tileSize = m_position.height / 3f * Screen.height;
 				}
-				value.m_curSlidePos = (float)value.m_curSubItem * num2;
+				value.m_curSlidePos = value.m_curSubItem * tileSize;
 				// Only the current group's live scroll position is overwritten; other lines keep
 				// theirs until they become current in Tick.
 				if (m_curItem == group)
@@ -341,7 +341,7 @@ public class FrontendMultiScrollList : IInputableGamepadItem
 			}
 			// Removal comes after the index update so the index test above uses positions from
 			// before the delete.
-			m_items[group].m_items.RemoveAt(num);
+			m_items[group].m_items.RemoveAt(itemIndex);
 			return true;
 		}
 		// Reached only when no item has the key; the method then reports false.
@@ -354,11 +354,11 @@ public class FrontendMultiScrollList : IInputableGamepadItem
 		float value;
 		if (m_horizontal)
 		{
-			value = m_position.width / 3f * (float)Screen.width;
+			value = m_position.width / 3f * Screen.width;
 		}
 		else
 		{
-			value = m_position.height / 3f * (float)Screen.height;
+			value = m_position.height / 3f * Screen.height;
 		}
 		// The argument is a centred index, so one is subtracted to get the slide position of the
 		// left neighbour; e.g. centring item 3 with 384-pixel tiles targets 768.
@@ -371,12 +371,12 @@ public class FrontendMultiScrollList : IInputableGamepadItem
 		// Unlike SetItemInCurentGroup this takes the left-neighbour index directly and jumps
 		// without smoothing.
 		value.m_curSubItem = itemCurentGroup;
-		float num = m_position.width / 3f * (float)Screen.width;
+		float tileSize = m_position.width / 3f * Screen.width;
 		if (!m_horizontal)
 		{
-			num = m_position.height / 3f * (float)Screen.height;
+			tileSize = m_position.height / 3f * Screen.height;
 		}
-		value.m_curSlidePos = (float)value.m_curSubItem * num;
+		value.m_curSlidePos = value.m_curSubItem * tileSize;
 		m_items[group] = value;
 	}
 
@@ -384,12 +384,12 @@ public class FrontendMultiScrollList : IInputableGamepadItem
 	{
 		// One row step is row height plus gap in pixels; moving to a group only sets the target,
 		// and Tick changes m_curItem once the scroll passes halfway.
-		float num = (m_position.height + m_verticalDistance) * (float)Screen.height;
+		float rowStep = (m_position.height + m_verticalDistance) * Screen.height;
 		if (!m_horizontal)
 		{
-			num = (m_position.width + m_verticalDistance) * (float)Screen.width;
+			rowStep = (m_position.width + m_verticalDistance) * Screen.width;
 		}
-		m_nextSlidePosVert = (float)group * num;
+		m_nextSlidePosVert = group * rowStep;
 	}
 
 	/// <summary>
@@ -398,16 +398,16 @@ public class FrontendMultiScrollList : IInputableGamepadItem
 	/// </summary>
 	public void SetForceCurGroup(int group)
 	{
-		float num = 0f;
+		float rowStep = 0f;
 		if (!m_horizontal)
 		{
-			num = (m_position.width + m_verticalDistance) * (float)Screen.width;
+			rowStep = (m_position.width + m_verticalDistance) * Screen.width;
 		}
 		else
 		{
-			num = (m_position.height + m_verticalDistance) * (float)Screen.height;
+			rowStep = (m_position.height + m_verticalDistance) * Screen.height;
 		}
-		m_nextSlidePosVert = (float)group * num;
+		m_nextSlidePosVert = group * rowStep;
 		m_curSlidePosVert = m_nextSlidePosVert;
 		m_prevSlidePosVert = m_nextSlidePosVert;
 		m_curItem = group;
@@ -422,11 +422,11 @@ public class FrontendMultiScrollList : IInputableGamepadItem
 		float value;
 		if (m_horizontal)
 		{
-			value = m_position.width / 3f * (float)Screen.width;
+			value = m_position.width / 3f * Screen.width;
 		}
 		else
 		{
-			value = m_position.height / 3f * (float)Screen.height;
+			value = m_position.height / 3f * Screen.height;
 		}
 		for (int i = 0; i < items.Count; i++)
 		{
@@ -443,7 +443,7 @@ public class FrontendMultiScrollList : IInputableGamepadItem
 		m_noItemsLabel.SetAlpha(1f);
 		// The touch area is stored as screen fractions and converted once here; later resolution
 		// changes are not picked up.
-		m_touchRect.Set(m_touchPosition.x * (float)Screen.width, m_touchPosition.y * (float)Screen.height, m_touchPosition.width * (float)Screen.width, m_touchPosition.height * (float)Screen.height);
+		m_touchRect.Set(m_touchPosition.x * Screen.width, m_touchPosition.y * Screen.height, m_touchPosition.width * Screen.width, m_touchPosition.height * Screen.height);
 	}
 
 	public void Tick(float delta)
@@ -454,53 +454,53 @@ public class FrontendMultiScrollList : IInputableGamepadItem
 		}
 		UpdateMousePosition();
 		UpdateJoystickPosition(delta);
-		float num = m_position.width / 3f * (float)Screen.width;
-		float num2 = (m_position.height + m_verticalDistance) * (float)Screen.height;
+		float tileSize = m_position.width / 3f * Screen.width;
+		float rowStep = (m_position.height + m_verticalDistance) * Screen.height;
 		if (!m_horizontal)
 		{
-			num = m_position.height / 3f * (float)Screen.height;
-			num2 = (m_position.width + m_verticalDistance) * (float)Screen.width;
+			tileSize = m_position.height / 3f * Screen.height;
+			rowStep = (m_position.width + m_verticalDistance) * Screen.width;
 		}
 		if (m_isMouseButtonPressed)
 		{
-			float num3 = 0f;
-			float num4 = 0f;
-			float num5 = 0f;
+			float dragHor = 0f;
+			float dragVert = 0f;
+			float lastFrameDragHor = 0f;
 			if (m_horizontal)
 			{
-				num3 = m_prevMousePos.x - Input.mousePosition.x;
-				num5 = m_prevMousePosForSliding.x - Input.mousePosition.x;
+				dragHor = m_prevMousePos.x - Input.mousePosition.x;
+				lastFrameDragHor = m_prevMousePosForSliding.x - Input.mousePosition.x;
 				// Input.mousePosition has y growing upward while m_prevMousePos has GUI y growing
 				// downward, so the y delta is prevY - (height - mouseY).
-				num4 = m_prevMousePos.y - (float)Screen.height + Input.mousePosition.y;
+				dragVert = m_prevMousePos.y - Screen.height + Input.mousePosition.y;
 			}
 			else
 			{
-				num3 = m_prevMousePos.y - (float)Screen.height + Input.mousePosition.y;
-				num5 = m_prevMousePosForSliding.y - (float)Screen.height + Input.mousePosition.y;
-				num4 = m_prevMousePos.x - Input.mousePosition.x;
+				dragHor = m_prevMousePos.y - Screen.height + Input.mousePosition.y;
+				lastFrameDragHor = m_prevMousePosForSliding.y - Screen.height + Input.mousePosition.y;
+				dragVert = m_prevMousePos.x - Input.mousePosition.x;
 			}
 			// The axis is chosen on the first frame the drag has a larger movement along one axis
 			// and then stays fixed until the scroll settles.
 			if (!m_isSlidingVert && !m_isSlidingHor)
 			{
-				if (Mathf.Abs(num3) > Mathf.Abs(num4))
+				if (Mathf.Abs(dragHor) > Mathf.Abs(dragVert))
 				{
 					m_isSlidingHor = true;
 				}
-				if (Mathf.Abs(num3) < Mathf.Abs(num4))
+				if (Mathf.Abs(dragHor) < Mathf.Abs(dragVert))
 				{
 					m_isSlidingVert = true;
 				}
 			}
 			if (m_isSlidingHor)
 			{
-				m_curSlidePosHor = m_prevSlidePosHor + num3;
+				m_curSlidePosHor = m_prevSlidePosHor + dragHor;
 				m_nextSlidePosHor = m_curSlidePosHor;
 			}
 			else if (m_isSlidingVert)
 			{
-				m_curSlidePosVert = m_prevSlidePosVert + num4;
+				m_curSlidePosVert = m_prevSlidePosVert + dragVert;
 				m_nextSlidePosVert = m_curSlidePosVert;
 			}
 			if (Input.GetMouseButtonUp(0))
@@ -510,48 +510,48 @@ public class FrontendMultiScrollList : IInputableGamepadItem
 					// The last frame's motion multiplied by the speed adds a flick before rounding
 					// to the nearest tile; e.g. position 700 plus 20*5 = 800 with 384-pixel tiles
 					// snaps to 768.
-					float num6 = m_curSlidePosHor + num5 * m_slideSpeedHorizontal;
-					int num7 = Mathf.RoundToInt(num6 / num);
-					m_nextSlidePosHor = (float)num7 * num;
+					float flickPosHor = m_curSlidePosHor + lastFrameDragHor * m_slideSpeedHorizontal;
+					int targetSubItem = Mathf.RoundToInt(flickPosHor / tileSize);
+					m_nextSlidePosHor = targetSubItem * tileSize;
 				}
 				else if (m_isSlidingVert)
 				{
-					float num8 = m_curSlidePosVert + num4 * m_slideSpeedVertical;
-					int num9 = Mathf.RoundToInt(num8 / num2);
-					m_nextSlidePosVert = (float)num9 * num2;
+					float flickPosVert = m_curSlidePosVert + dragVert * m_slideSpeedVertical;
+					int targetGroup = Mathf.RoundToInt(flickPosVert / rowStep);
+					m_nextSlidePosVert = targetGroup * rowStep;
 				}
 				m_isMouseButtonPressed = false;
 				// A press that never turned into a drag is a tap; tapping the left or right third
 				// of the row steps one item that way.
 				if (!m_isSlidingHor && !m_isSlidingVert)
 				{
-					m_pos.Set(Input.mousePosition.x, (float)Screen.height - Input.mousePosition.y);
+					m_pos.Set(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
 					if (m_horizontal)
 					{
-						m_frame.Set(m_position.x * (float)Screen.width, m_position.y * (float)Screen.height, m_position.width / 3f * (float)Screen.width, m_position.height * (float)Screen.height);
+						m_frame.Set(m_position.x * Screen.width, m_position.y * Screen.height, m_position.width / 3f * Screen.width, m_position.height * Screen.height);
 						if (m_frame.Contains(m_pos))
 						{
-							m_nextSlidePosHor = (float)(m_items[m_curItem].m_curSubItem - 1) * num;
+							m_nextSlidePosHor = (m_items[m_curItem].m_curSubItem - 1) * tileSize;
 						}
-						m_frame.x += num * 2f;
+						m_frame.x += tileSize * 2f;
 						if (m_frame.Contains(m_pos))
 						{
-							m_nextSlidePosHor = (float)(m_items[m_curItem].m_curSubItem + 1) * num;
+							m_nextSlidePosHor = (m_items[m_curItem].m_curSubItem + 1) * tileSize;
 						}
 					}
 					else
 					{
-						m_frame.Set(m_position.x * (float)Screen.width, m_position.y * (float)Screen.height, m_position.width * (float)Screen.width, m_position.height / 3f * (float)Screen.height);
+						m_frame.Set(m_position.x * Screen.width, m_position.y * Screen.height, m_position.width * Screen.width, m_position.height / 3f * Screen.height);
 						if (m_frame.Contains(m_pos))
 						{
 							// Vertical layout still writes the horizontal target, since the in-row
 							// position is kept in the Hor fields for both layouts.
-							m_nextSlidePosHor = (float)(m_items[m_curItem].m_curSubItem - 1) * num;
+							m_nextSlidePosHor = (m_items[m_curItem].m_curSubItem - 1) * tileSize;
 						}
-						m_frame.y += num * 2f;
+						m_frame.y += tileSize * 2f;
 						if (m_frame.Contains(m_pos))
 						{
-							m_nextSlidePosHor = (float)(m_items[m_curItem].m_curSubItem + 1) * num;
+							m_nextSlidePosHor = (m_items[m_curItem].m_curSubItem + 1) * tileSize;
 						}
 					}
 				}
@@ -563,14 +563,14 @@ public class FrontendMultiScrollList : IInputableGamepadItem
 			m_curSlidePosHor = Mathf.SmoothDamp(m_curSlidePosHor, m_nextSlidePosHor, ref m_velocityHor, m_smoothHorizontal, float.PositiveInfinity, delta);
 			// Clamped to one tile before zero and to Count - 2 tiles, the positions where the
 			// first and last element are centred.
-			if (m_curSlidePosHor < 0f - num)
+			if (m_curSlidePosHor < 0f - tileSize)
 			{
-				m_curSlidePosHor = 0f - num;
+				m_curSlidePosHor = 0f - tileSize;
 				m_nextSlidePosHor = m_curSlidePosHor;
 			}
-			else if (m_curSlidePosHor >= (float)(m_items[m_curItem].m_items.Count - 2) * num)
+			else if (m_curSlidePosHor >= (m_items[m_curItem].m_items.Count - 2) * tileSize)
 			{
-				m_curSlidePosHor = (float)(m_items[m_curItem].m_items.Count - 2) * num;
+				m_curSlidePosHor = (m_items[m_curItem].m_items.Count - 2) * tileSize;
 				m_nextSlidePosHor = m_curSlidePosHor;
 			}
 			m_curSlidePosVert = Mathf.SmoothDamp(m_curSlidePosVert, m_nextSlidePosVert, ref m_velocityVert, m_smoothVertical, float.PositiveInfinity, delta);
@@ -581,9 +581,9 @@ public class FrontendMultiScrollList : IInputableGamepadItem
 				m_curSlidePosVert = 1E-05f;
 				m_nextSlidePosVert = 1E-05f;
 			}
-			else if (m_curSlidePosVert >= (float)(m_items.Count - 1) * num2)
+			else if (m_curSlidePosVert >= (m_items.Count - 1) * rowStep)
 			{
-				m_curSlidePosVert = (float)(m_items.Count - 1) * num2;
+				m_curSlidePosVert = (m_items.Count - 1) * rowStep;
 				m_nextSlidePosVert = m_curSlidePosVert;
 			}
 			// Sliding flags clear only when both axes are within 0.01 of their targets, so a new
@@ -596,65 +596,65 @@ public class FrontendMultiScrollList : IInputableGamepadItem
 		}
 		// The nearest tile index is saved as the line's m_curSubItem, so each line remembers its
 		// own scroll when the group changes.
-		int num10 = Mathf.RoundToInt(m_curSlidePosHor / num);
-		if (num10 < -1)
+		int snappedIndex = Mathf.RoundToInt(m_curSlidePosHor / tileSize);
+		if (snappedIndex < -1)
 		{
-			num10 = -1;
+			snappedIndex = -1;
 		}
-		if (num10 > m_items[m_curItem].m_items.Count - 2)
+		if (snappedIndex > m_items[m_curItem].m_items.Count - 2)
 		{
-			num10 = m_items[m_curItem].m_items.Count - 2;
+			snappedIndex = m_items[m_curItem].m_items.Count - 2;
 		}
 		ScrollListLine value = m_items[m_curItem];
 		value.m_curSlidePos = m_curSlidePosHor;
-		value.m_curSubItem = num10;
+		value.m_curSubItem = snappedIndex;
 		m_items[m_curItem] = value;
-		num10 = Mathf.RoundToInt(m_curSlidePosVert / num2);
-		if (num10 < 0)
+		snappedIndex = Mathf.RoundToInt(m_curSlidePosVert / rowStep);
+		if (snappedIndex < 0)
 		{
-			num10 = 0;
+			snappedIndex = 0;
 		}
-		if (num10 > m_items.Count - 1)
+		if (snappedIndex > m_items.Count - 1)
 		{
-			num10 = m_items.Count - 1;
+			snappedIndex = m_items.Count - 1;
 		}
 		// On a group change the horizontal scroll is restored from the new line's saved position.
-		if (num10 != m_curItem)
+		if (snappedIndex != m_curItem)
 		{
-			m_curItem = num10;
-			m_curSlidePosHor = m_items[num10].m_curSlidePos;
+			m_curItem = snappedIndex;
+			m_curSlidePosHor = m_items[snappedIndex].m_curSlidePos;
 			m_nextSlidePosHor = m_curSlidePosHor;
 		}
-		m_prevMousePosForSliding.Set(Input.mousePosition.x, (float)Screen.height - Input.mousePosition.y);
+		m_prevMousePosForSliding.Set(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
 	}
 
 	public void Draw()
 	{
-		float num = m_position.width / 3f * (float)Screen.width;
-		float num2 = (m_position.height + m_verticalDistance) * (float)Screen.height;
+		float tileSize = m_position.width / 3f * Screen.width;
+		float rowStep = (m_position.height + m_verticalDistance) * Screen.height;
 		if (!m_horizontal)
 		{
-			num = m_position.height / 3f * (float)Screen.height;
-			num2 = (m_position.width + m_verticalDistance) * (float)Screen.width;
+			tileSize = m_position.height / 3f * Screen.height;
+			rowStep = (m_position.width + m_verticalDistance) * Screen.width;
 		}
 		if (m_horizontal)
 		{
-			m_frame.Set((m_position.x + m_distanceBetweenSlides - 0.2f) * (float)Screen.width, (m_position.y - 0.2f) * (float)Screen.height, (m_position.width - m_distanceBetweenSlides * 2f + 0.4f) * (float)Screen.width, (m_position.height + 0.4f) * (float)Screen.height);
+			m_frame.Set((m_position.x + m_distanceBetweenSlides - 0.2f) * Screen.width, (m_position.y - 0.2f) * Screen.height, (m_position.width - m_distanceBetweenSlides * 2f + 0.4f) * Screen.width, (m_position.height + 0.4f) * Screen.height);
 		}
 		else
 		{
-			m_frame.Set((m_position.x - 0.2f) * (float)Screen.width, (m_position.y + m_distanceBetweenSlides - 0.2f) * (float)Screen.height, (m_position.width + 0.4f) * (float)Screen.width, (m_position.height - m_distanceBetweenSlides * 2f + 0.4f) * (float)Screen.height);
+			m_frame.Set((m_position.x - 0.2f) * Screen.width, (m_position.y + m_distanceBetweenSlides - 0.2f) * Screen.height, (m_position.width + 0.4f) * Screen.width, (m_position.height - m_distanceBetweenSlides * 2f + 0.4f) * Screen.height);
 		}
 		GUI.BeginGroup(m_frame);
 		Color color = GUI.color;
 		float a = color.a;
 		if (m_horizontal)
 		{
-			m_rect.Set(0f - m_items[0].m_curSlidePos - m_distanceBetweenSlides * (float)Screen.width, 0f - m_curSlidePosVert + (m_frame.height - m_position.height * (float)Screen.height) / 2f, num, m_position.height * (float)Screen.height);
+			m_rect.Set(0f - m_items[0].m_curSlidePos - m_distanceBetweenSlides * Screen.width, 0f - m_curSlidePosVert + (m_frame.height - m_position.height * Screen.height) / 2f, tileSize, m_position.height * Screen.height);
 		}
 		else
 		{
-			m_rect.Set(0f - m_curSlidePosVert + (m_frame.width - m_position.width * (float)Screen.width) / 2f, 0f - m_items[0].m_curSlidePos - m_distanceBetweenSlides * (float)Screen.height, m_position.width * (float)Screen.width, num);
+			m_rect.Set(0f - m_curSlidePosVert + (m_frame.width - m_position.width * Screen.width) / 2f, 0f - m_items[0].m_curSlidePos - m_distanceBetweenSlides * Screen.height, m_position.width * Screen.width, tileSize);
 		}
 		for (int i = 0; i < m_items.Count; i++)
 		{
@@ -662,15 +662,15 @@ public class FrontendMultiScrollList : IInputableGamepadItem
 			// Only the current row and rows within one step are drawn, and never an empty line.
 			if (m_curItem - 1 < i && m_curItem + 1 > i && curSubItem >= -1)
 			{
-				float num3 = Mathf.Abs(m_curSlidePosVert - (float)i * num2);
+				float rowDistance = Mathf.Abs(m_curSlidePosVert - i * rowStep);
 				if (m_horizontal)
 				{
-					m_rect.x = 0f - m_items[i].m_curSlidePos - m_distanceBetweenSlides * (float)Screen.width;
+					m_rect.x = 0f - m_items[i].m_curSlidePos - m_distanceBetweenSlides * Screen.width;
 					m_rect.x += (m_frame.width - m_position.width * m_frame.width) / 2f;
 				}
 				else
 				{
-					m_rect.y = 0f - m_items[i].m_curSlidePos - m_distanceBetweenSlides * (float)Screen.width;
+					m_rect.y = 0f - m_items[i].m_curSlidePos - m_distanceBetweenSlides * Screen.width;
 					m_rect.y += (m_frame.height - m_position.height * m_frame.height) / 2f;
 				}
 				for (int j = 0; j < m_items[i].m_items.Count; j++)
@@ -679,17 +679,17 @@ public class FrontendMultiScrollList : IInputableGamepadItem
 					// drawn, keeping the loop cheap for long rows.
 					if (curSubItem - 2 < j && curSubItem + 4 > j)
 					{
-						float num4 = Mathf.Abs(m_curSlidePosHor - (float)(j - 1) * num);
+						float tileDistance = Mathf.Abs(m_curSlidePosHor - (j - 1) * tileSize);
 						// Non-centred tiles start at m_minOpacity and fade further with distance
 						// from the current row and from the centre slot.
 						color.a = m_minOpacity * a;
-						if (num3 > 0f)
+						if (rowDistance > 0f)
 						{
-							color.a *= 1f - num3 / num2;
+							color.a *= 1f - rowDistance / rowStep;
 						}
-						if (num4 > num)
+						if (tileDistance > tileSize)
 						{
-							color.a *= 1f - (num4 - num) / num;
+							color.a *= 1f - (tileDistance - tileSize) / tileSize;
 						}
 						GUI.color = color;
 						// Tiles left of centre shift right and tiles right of it shift left by the
@@ -698,22 +698,22 @@ public class FrontendMultiScrollList : IInputableGamepadItem
 						{
 							if (m_horizontal)
 							{
-								m_rect.x += m_distanceBetweenSlides * (float)Screen.width;
+								m_rect.x += m_distanceBetweenSlides * Screen.width;
 							}
 							else
 							{
-								m_rect.y += m_distanceBetweenSlides * (float)Screen.height;
+								m_rect.y += m_distanceBetweenSlides * Screen.height;
 							}
 						}
 						else if (j >= curSubItem + 2)
 						{
 							if (m_horizontal)
 							{
-								m_rect.x -= m_distanceBetweenSlides * (float)Screen.width;
+								m_rect.x -= m_distanceBetweenSlides * Screen.width;
 							}
 							else
 							{
-								m_rect.y -= m_distanceBetweenSlides * (float)Screen.height;
+								m_rect.y -= m_distanceBetweenSlides * Screen.height;
 							}
 						}
 						// The centred tile of the current row is skipped here and drawn last,
@@ -726,97 +726,97 @@ public class FrontendMultiScrollList : IInputableGamepadItem
 						{
 							if (m_horizontal)
 							{
-								m_rect.x -= m_distanceBetweenSlides * (float)Screen.width;
+								m_rect.x -= m_distanceBetweenSlides * Screen.width;
 							}
 							else
 							{
-								m_rect.y -= m_distanceBetweenSlides * (float)Screen.height;
+								m_rect.y -= m_distanceBetweenSlides * Screen.height;
 							}
 						}
 						else if (j >= curSubItem + 2)
 						{
 							if (m_horizontal)
 							{
-								m_rect.x += m_distanceBetweenSlides * (float)Screen.width;
+								m_rect.x += m_distanceBetweenSlides * Screen.width;
 							}
 							else
 							{
-								m_rect.y += m_distanceBetweenSlides * (float)Screen.height;
+								m_rect.y += m_distanceBetweenSlides * Screen.height;
 							}
 						}
 					}
 					if (m_horizontal)
 					{
-						m_rect.x += num;
+						m_rect.x += tileSize;
 					}
 					else
 					{
-						m_rect.y += num;
+						m_rect.y += tileSize;
 					}
 				}
 			}
 			if (m_horizontal)
 			{
-				m_rect.y += num2;
+				m_rect.y += rowStep;
 			}
 			else
 			{
-				m_rect.x += num2;
+				m_rect.x += rowStep;
 			}
 		}
 		GUI.EndGroup();
-		float num5 = m_scaleDistanceHor * (float)Screen.width;
-		float num6 = m_scaleDistanceVert * (float)Screen.height;
+		float scaleRangeHor = m_scaleDistanceHor * Screen.width;
+		float scaleRangeVert = m_scaleDistanceVert * Screen.height;
 		// Offset of the scroll from the left-neighbour snap point, used to move the centred tile
 		// in proportion as it leaves centre.
-		float num7 = m_items[m_curItem].m_curSlidePos - (float)m_items[m_curItem].m_curSubItem * num;
+		float offsetFromSnap = m_items[m_curItem].m_curSlidePos - m_items[m_curItem].m_curSubItem * tileSize;
 		if (m_horizontal)
 		{
-			m_rect.x = m_position.x * (float)Screen.width - m_items[m_curItem].m_curSlidePos + (float)(m_items[m_curItem].m_curSubItem + 1) * num;
-			m_rect.x += m_distanceBetweenSlides * (float)Screen.width * num7 / num5;
-			m_rect.y = m_position.y * (float)Screen.height - m_curSlidePosVert + num2 * (float)m_curItem;
+			m_rect.x = m_position.x * Screen.width - m_items[m_curItem].m_curSlidePos + (m_items[m_curItem].m_curSubItem + 1) * tileSize;
+			m_rect.x += m_distanceBetweenSlides * Screen.width * offsetFromSnap / scaleRangeHor;
+			m_rect.y = m_position.y * Screen.height - m_curSlidePosVert + rowStep * m_curItem;
 		}
 		else
 		{
-			num5 = m_scaleDistanceHor * (float)Screen.height;
-			num6 = m_scaleDistanceVert * (float)Screen.width;
-			m_rect.y = m_position.y * (float)Screen.height - m_items[m_curItem].m_curSlidePos + (float)(m_items[m_curItem].m_curSubItem + 1) * num;
-			m_rect.y += m_distanceBetweenSlides * (float)Screen.height * num7 / num5;
-			m_rect.x = m_position.x * (float)Screen.width - m_curSlidePosVert + num2 * (float)m_curItem;
+			scaleRangeHor = m_scaleDistanceHor * Screen.height;
+			scaleRangeVert = m_scaleDistanceVert * Screen.width;
+			m_rect.y = m_position.y * Screen.height - m_items[m_curItem].m_curSlidePos + (m_items[m_curItem].m_curSubItem + 1) * tileSize;
+			m_rect.y += m_distanceBetweenSlides * Screen.height * offsetFromSnap / scaleRangeHor;
+			m_rect.x = m_position.x * Screen.width - m_curSlidePosVert + rowStep * m_curItem;
 		}
 		if (m_items[m_curItem].m_curSubItem < -1)
 		{
-			m_rect.Set(m_position.x * (float)Screen.width, m_position.y * (float)Screen.height, m_position.width * (float)Screen.width, m_position.height * (float)Screen.height);
+			m_rect.Set(m_position.x * Screen.width, m_position.y * Screen.height, m_position.width * Screen.width, m_position.height * Screen.height);
 		}
-		float num8 = Mathf.Abs(m_curSlidePosHor - (float)m_items[m_curItem].m_curSubItem * num);
-		float num9 = Mathf.Abs(m_curSlidePosVert - (float)m_curItem * num2);
+		float snapDistanceHor = Mathf.Abs(m_curSlidePosHor - m_items[m_curItem].m_curSubItem * tileSize);
+		float snapDistanceVert = Mathf.Abs(m_curSlidePosVert - m_curItem * rowStep);
 		m_pivotPoint.Set(m_rect.x + m_rect.width / 2f, m_rect.y + m_rect.height / 2f);
 		float x = 1f;
-		float num10 = 1f;
+		float opacity = 1f;
 		Matrix4x4 matrix = GUI.matrix;
 		// Within m_scaleDistanceHor of the snap point the centre tile grows by up to m_curItemSize
 		// and becomes opaque; beyond it the tile fades like its neighbours.
-		if (num8 <= num5)
+		if (snapDistanceHor <= scaleRangeHor)
 		{
-			float num11 = 1f - num8 / num5;
-			float num12 = 1f - num9 / num6;
-			x += m_curItemSize * num11 * num12;
-			if (num9 == 0f)
+			float closenessHor = 1f - snapDistanceHor / scaleRangeHor;
+			float closenessVert = 1f - snapDistanceVert / scaleRangeVert;
+			x += m_curItemSize * closenessHor * closenessVert;
+			if (snapDistanceVert == 0f)
 			{
-				num10 = m_minOpacity + (1f - m_minOpacity) * num11;
+				opacity = m_minOpacity + (1f - m_minOpacity) * closenessHor;
 			}
 			else
 			{
-				num10 = 1f - num9 / num2;
+				opacity = 1f - snapDistanceVert / rowStep;
 			}
 			m_scale.Set(x, x);
 			GUIUtility.ScaleAroundPivot(m_scale, m_pivotPoint);
 		}
 		else
 		{
-			num10 = m_minOpacity * (1f - (num8 - num5) / num);
+			opacity = m_minOpacity * (1f - (snapDistanceHor - scaleRangeHor) / tileSize);
 		}
-		color.a = num10 * a;
+		color.a = opacity * a;
 		GUI.color = color;
 		if (m_items[m_curItem].m_curSubItem < -1)
 		{
@@ -832,7 +832,7 @@ public class FrontendMultiScrollList : IInputableGamepadItem
 		}
 		// The matrix is restored only when scaling was applied; ScaleAroundPivot changes
 		// GUI.matrix.
-		if (num8 < num5)
+		if (snapDistanceHor < scaleRangeHor)
 		{
 			GUI.matrix = matrix;
 		}
@@ -844,7 +844,7 @@ public class FrontendMultiScrollList : IInputableGamepadItem
 	{
 		if (Input.GetMouseButtonDown(0))
 		{
-			m_pos.Set(Input.mousePosition.x, (float)Screen.height - Input.mousePosition.y);
+			m_pos.Set(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
 			if (m_touchRect.Contains(m_pos))
 			{
 				m_prevMousePos = m_pos;
@@ -894,7 +894,7 @@ public class FrontendMultiScrollList : IInputableGamepadItem
 	[Conditional("EDITOR_TOUCH_CONFIG")]
 	private void ConfigTouch()
 	{
-		m_touchRect.Set(m_touchPosition.x * (float)Screen.width, m_touchPosition.y * (float)Screen.height, m_touchPosition.width * (float)Screen.width, m_touchPosition.height * (float)Screen.height);
+		m_touchRect.Set(m_touchPosition.x * Screen.width, m_touchPosition.y * Screen.height, m_touchPosition.width * Screen.width, m_touchPosition.height * Screen.height);
 	}
 
 	[Conditional("EDITOR_TOUCH_CONFIG")]
