@@ -1412,7 +1412,7 @@ public class GameOverManager : SingletonManual<GameOverManager>,
 		if (current.GetHealth().IsDead())
 		{
 			// Any cut-off part counts as gore, which later disables the bribe.
-			if (punchInfo.m_partCutoff != (CharacterPart)0)
+			if (punchInfo.m_partCutoff != CharacterPart.None)
 				m_defeatType = DefeatType.DeathFromTrapWithGore;
 			else
 				m_defeatType = DefeatType.DeathFromTrap;
