@@ -160,7 +160,7 @@ public class MaclerMessage : ScriptableObject
 		// The avatar's stored position and size are fractions of the screen. Both the avatar's
 		// width and its height are scaled by the screen width. On a 1280x720 screen, a size of 0.1
 		// by 0.1 becomes 128 by 128.
-		m_avatar.SetRect(pos.x * (float)width, pos.y * (float)height, wH.x * (float)width, wH.y * (float)width);
+		m_avatar.SetRect(pos.x * width, pos.y * height, wH.x * width, wH.y * width);
 	}
 
 	public List<Atlas> GetAtlases()
