@@ -21,7 +21,7 @@ namespace MultiPlayerAsync {
     public override void Init() {
       base.Init();
 
-      MultiPlayerManager mpManager = SingletonGameObject<MultiPlayerManager>.Instance as MultiPlayerManager;
+      MultiPlayerManager mpManager = SingletonGameObject<MultiPlayerManager>.Instance;
       CmdLevelLoaded.EventExecute += OnCmdLevelLoaded;
       CmdResourcesPrepared.EventExecute += OnCmdResourcesPrepared;
       AddPlayerController.EventSendCmdPrepareResources += OnSendCmdPrepareResources;
@@ -160,7 +160,7 @@ namespace MultiPlayerAsync {
       if (m_timeout < 0.0f) {
         // Setting the timeout to MaxValue makes the kick fire once instead of on every later tick.
         m_timeout = float.MaxValue;
-        (MultiPlayerManager.Instance as MultiPlayerManager).Connection.Kick(PlayerId);
+        MultiPlayerManager.Instance.Connection.Kick(PlayerId);
       }
     }
 
