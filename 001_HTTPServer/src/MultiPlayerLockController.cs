@@ -119,8 +119,8 @@ public class MultiPlayerLockController
 	{
 		if (target.GetCharacter() != null && target.GetCharacter().IsPlayer())
 		{
-			Character character2 = target.GetCharacter();
-			if (character2.GetOpponent() != null && character2.GetOpponent().GetCharacter() != null && character2.GetOpponent().GetCharacter().GetHealth().IsAlive())
+			Character targetCharacter = target.GetCharacter();
+			if (targetCharacter.GetOpponent() != null && targetCharacter.GetOpponent().GetCharacter() != null && targetCharacter.GetOpponent().GetCharacter().GetHealth().IsAlive())
 			{
 				return;
 			}
