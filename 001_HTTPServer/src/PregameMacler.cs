@@ -110,7 +110,7 @@ public class PregameMacler : FrontendPanel
 		{
 			// Each message is replaced by an instance of itself, so Init and SetText act on the
 			// copy and not on the loaded asset.
-			m_container.GetMaclerMessages()[i] = UnityEngine.Object.Instantiate(m_container.GetMaclerMessages()[i]) as MaclerMessage;
+			m_container.GetMaclerMessages()[i] = UnityEngine.Object.Instantiate(m_container.GetMaclerMessages()[i]);
 			MaclerMessage msg = m_container.GetMaclerMessages()[i];
 			msg.Init(m_texturePreference);
 			foreach (MaclerMessage.MessageInfo info in msg.GetMessages())
