@@ -58,9 +58,9 @@ public static class SceneEditorUtils
         Transform transform = rootObject.transform.FindChild(name);
         if (transform == null)
         {
-            GameObject obj2 = new GameObject(name);
-            obj2.transform.parent = rootObject.transform;
-            local = obj2.AddComponent<T>();
+            GameObject collectorObject = new GameObject(name);
+            collectorObject.transform.parent = rootObject.transform;
+            local = collectorObject.AddComponent<T>();
             local.Init();
         }
         else
