@@ -39,7 +39,7 @@ public static class SkillPointsChecker {
 		List<ShopItemBooster> boosters = Singleton<ShopManager>.Instance.GetItems<ShopItemBooster>();
 		foreach(ShopItemBooster booster in boosters)
 		{
-			booster.Buy((CharacterHuman)null, 10);
+			booster.Buy(null, 10);
 		}
 		
 		SingletonGameObject<Profile>.Instance.SaveAll();
