@@ -102,7 +102,7 @@ public class SurvivalMaclerScreen : IPanel
 			m_active = true;
 		}
 		
-		ActionExt.SafeInvoke( EventAppearStart, (IPanel)this );
+		ActionExt.SafeInvoke( EventAppearStart, this );
 		
 		// The timestamp is taken after OnStart, so the first Tick measures time only from here on.
 		m_table.OnStart(-1);
@@ -164,7 +164,7 @@ public class SurvivalMaclerScreen : IPanel
 		
 		m_table.OnHide();
 		
-		ActionExt.SafeInvoke( EventHideFinish, (IPanel)this );
+		ActionExt.SafeInvoke( EventHideFinish, this );
 		
 		
 		// Only a changed weapon set is sent. The server sends it to all players, and a client
@@ -195,7 +195,7 @@ public class SurvivalMaclerScreen : IPanel
 			CharacterHelper.Enable(CharacterManager.Instance.GetPlayer());
 
 			m_table.HideElements();
-			ActionExt.SafeInvoke( EventHideFinish, (IPanel)this );
+			ActionExt.SafeInvoke( EventHideFinish, this );
 		}
 	}
 	
