@@ -236,7 +236,7 @@ public static class PunchInfoExtensions
         if (other.m_trap == null)     _this.TrapIndex = 0xFFFF;
         else                          _this.TrapIndex = (ushort)traps.IndexOf(other.m_trap);
         if (other.m_weapon == null) _this.WeaponUID = 0xFFFFFFFF;
-        else                        _this.WeaponUID = (uint)other.m_weapon.WeaponUID;
+        else                        _this.WeaponUID = other.m_weapon.WeaponUID;
         _this.WeaponEffectId = other.m_weaponEffectId;
     }
 
