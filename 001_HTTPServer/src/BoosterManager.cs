@@ -214,7 +214,7 @@ public class BoosterManager : SingletonManual<BoosterManager>
         {
             return null;
         }
-        return Object.Instantiate(template) as Booster;
+        return Object.Instantiate(template);
     }
 
     private void OnDisableTrigger(Collider other, bool inside)
