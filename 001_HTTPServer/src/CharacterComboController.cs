@@ -7,9 +7,9 @@ using System.Diagnostics;
 /// </summary>
 public class CharacterComboController
 {
-  private Character m_character = (Character) null;
-  private CharacterComboController.Cursor m_curAction = (CharacterComboController.Cursor) null;
-  private CharacterComboController.Cursor m_nextAction = (CharacterComboController.Cursor) null;
+  private Character m_character = null;
+  private CharacterComboController.Cursor m_curAction = null;
+  private CharacterComboController.Cursor m_nextAction = null;
   private int m_curMode = 0;
   /// <summary>
   /// There are two reserve cursors, and Process fills whichever one m_curAction is not using. That
@@ -91,9 +91,9 @@ public class CharacterComboController
 
   public int GetPunchCount(Character character)
   {
-    int num;
-    if (this.m_punchCount.TryGetValue(character, out num))
-      return num;
+    int punchCount;
+    if (this.m_punchCount.TryGetValue(character, out punchCount))
+      return punchCount;
     return 0;
   }
 
@@ -110,7 +110,7 @@ public class CharacterComboController
   public CharacterComboController.Cursor GoToNextAction(bool force = false)
   {
     this.m_curAction = this.m_nextAction;
-    this.m_nextAction = (CharacterComboController.Cursor) null;
+    this.m_nextAction = null;
     // The history keeps only input ids, and CheckVariability reads nothing else from it.
     this.m_history.Add(this.m_curAction.m_input.m_input);
     using (List<CharacterComboController.ComboCursor>.Enumerator enumerator = this.m_modes[this.m_curMode].GetEnumerator())
@@ -135,8 +135,8 @@ public class CharacterComboController
   /// </summary>
   public void IncPunchCount(Character character)
   {
-    int num;
-    if (this.m_punchCount.TryGetValue(character, out num))
+    int punchCount;
+    if (this.m_punchCount.TryGetValue(character, out punchCount))
       this.m_punchCount[character]++;
     else
       this.m_punchCount[character] = 1;
@@ -172,7 +172,7 @@ public class CharacterComboController
   /// </summary>
   public bool Process(int inputAction)
   {
-    CharacterComboController.Cursor cursor1 = (CharacterComboController.Cursor) null;
+    CharacterComboController.Cursor cursor1 = null;
     for (int index = 0; index < this.m_modes[this.m_curMode].Count; ++index)
     {
       CharacterComboController.ComboCursor comboCursor = this.m_modes[this.m_curMode][index];
@@ -244,7 +244,7 @@ public class CharacterComboController
     {
       if (this.m_nextAction == null)
         return false;
-      this.m_nextAction = (CharacterComboController.Cursor) null;
+      this.m_nextAction = null;
       return true;
     }
     if (this.m_nextAction == null)
@@ -295,8 +295,8 @@ public class CharacterComboController
         current.m_curAction = -1;
       }
     }
-    this.m_curAction = (CharacterComboController.Cursor) null;
-    this.m_nextAction = (CharacterComboController.Cursor) null;
+    this.m_curAction = null;
+    this.m_nextAction = null;
     this.m_comboCounter = 0;
     this.m_punchCount.Clear();
     this.m_history.Clear();
