@@ -15,11 +15,11 @@ public class CharacterDeadInfo
   /// </summary>
   public Character GetKiller()
   {
-    if ((bool) ((Object) this.m_punchInfo.m_enemy))
+    if ((bool) this.m_punchInfo.m_enemy)
       return this.m_punchInfo.m_enemy;
-    if ((bool) ((Object) this.m_trapInitiator))
+    if ((bool) this.m_trapInitiator)
       return this.m_trapInitiator;
-    if ((double) this.m_punchInfo.m_bleedingPower > 0.0)
+    if (this.m_punchInfo.m_bleedingPower > 0.0)
     {
       List<Character> characters = SingletonManual<CharacterManager>.Instance.GetCharacters();
       for (int index = this.m_punchInfo.m_enemies.Count - 1; index >= 0; --index)
@@ -28,12 +28,12 @@ public class CharacterDeadInfo
           return this.m_punchInfo.m_enemies[index];
       }
     }
-    return (Character) null;
+    return null;
   }
 
   public bool IsKiller(Character c)
   {
-    if ((Object) this.m_trapInitiator == (Object) c)
+    if (this.m_trapInitiator == c)
       return true;
     if (this.m_punchInfo.IsAttacker(c))
       return true;
@@ -60,7 +60,7 @@ public class CharacterDeadInfo
   /// </summary>
   public bool IsCharKillEnemy(Character c)
   {
-    if ((Object) this.m_victim == (Object) c)
+    if (this.m_victim == c)
       return false;
     if (!this.IsKiller(c))
       return false;
@@ -69,7 +69,7 @@ public class CharacterDeadInfo
 
   public bool IsCharKillEnemyByTrap(Character c)
   {
-    if ((Object) this.m_trap == (Object) null)
+    if (this.m_trap == null)
       return false;
     if (!this.IsCharKillEnemy(c))
       return false;
@@ -81,9 +81,9 @@ public class CharacterDeadInfo
   /// </summary>
   public bool IsCharKillEnemyByWeapon(Character c)
   {
-    if ((Object) this.m_victim == (Object) c)
+    if (this.m_victim == c)
       return false;
-    if ((Object) this.m_punchInfo.m_enemy != (Object) c)
+    if (this.m_punchInfo.m_enemy != c)
       return false;
     return true;
   }
