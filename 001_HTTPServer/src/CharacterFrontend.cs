@@ -116,7 +116,7 @@ public class CharacterFrontend : MonoBehaviour
     {
         // Aspect ratio, not width: a 1920x1080 screen gives 1.78 and uses the wide position, while
         // 1024x768 gives 1.33 and uses the normal one.
-        float width = (float)Screen.width / (float)Screen.height;
+        float width = (float)Screen.width / Screen.height;
         if(width >= 1.6f)
         {
             transform.position = m_widePositon;            
