@@ -230,38 +230,38 @@ public static class CharacterHelper
         float potionDist = (potion) ? (current.GetPosition() - potion.transform.position).sqrMagnitude : -1f;
         float moneyPackDist = (moneyPack) ? (current.GetPosition() - moneyPack.transform.position).sqrMagnitude : -1f;
 
-        MonoBehaviour current2 = null;
+        MonoBehaviour nearestItem = null;
         float maxDist = float.MaxValue;
         // The strict comparison keeps the earlier item on a tie, so the order weapon, potion,
         // money pack decides ties.
         if (weaponDist >= 0 && (maxDist > weaponDist))
         {
             maxDist = weaponDist;
-            current2 = weapon;
+            nearestItem = weapon;
         }
         if (potionDist >= 0 && (maxDist > potionDist))
         {
             maxDist = potionDist;
-            current2 = potion;
+            nearestItem = potion;
         }
         if (moneyPackDist >= 0 && (maxDist > moneyPackDist))
         {
             maxDist = moneyPackDist;
-            current2 = moneyPack;
+            nearestItem = moneyPack;
         }
 
         // Only the nearest item stays non-null; all three are null when none exists.
-        if (current2 != weapon)
+        if (nearestItem != weapon)
         {
             weapon = null;
         }
 
-        if (current2 != potion)
+        if (nearestItem != potion)
         {
             potion = null;
         }
 
-        if (current2 != moneyPack)
+        if (nearestItem != moneyPack)
         {
             moneyPack = null;
         }
