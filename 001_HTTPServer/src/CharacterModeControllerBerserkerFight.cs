@@ -202,7 +202,7 @@ public class CharacterModeControllerBerserkerFight : CharacterModeControllerBers
 
 	protected override bool ProcessHitImmune()
 	{
-		bool flag = false;
+		bool hitImmune = false;
 		if (IsHitTask(m_curID))
 		{
 			float currentTime = m_curTask.GetCurrentTime();
@@ -210,12 +210,12 @@ public class CharacterModeControllerBerserkerFight : CharacterModeControllerBers
 			// character is updated only when the flag changes.
 			if (currentTime < m_ls.m_mrkNohitEnd && m_ls.m_mrkNohitStart < currentTime)
 			{
-				flag = true;
+				hitImmune = true;
 			}
 		}
-		if (m_ls.m_hitImmune != flag)
+		if (m_ls.m_hitImmune != hitImmune)
 		{
-			m_ls.m_hitImmune = flag;
+			m_ls.m_hitImmune = hitImmune;
 			GetCharacter().SetHitImmune(m_ls.m_hitImmune);
 		}
 		return GetCharacter().IsHitImmune();
@@ -284,11 +284,11 @@ public class CharacterModeControllerBerserkerFight : CharacterModeControllerBers
 		QueueTask(m_idStand);
 		// While standing, a turn step above 0.5 or below -0.5 blends in the matching tromp layer.
 		// Otherwise both tromp layers fade out.
-		if (IsStandTask(m_curID) && (double)m_directionUpdated > 0.5)
+		if (IsStandTask(m_curID) && m_directionUpdated > 0.5)
 		{
 			m_tasks[m_idTrompRight].StartBlending(0.7f, 0.3f);
 		}
-		else if (IsStandTask(m_curID) && (double)m_directionUpdated < -0.5)
+		else if (IsStandTask(m_curID) && m_directionUpdated < -0.5)
 		{
 			m_tasks[m_idTrompLeft].StartBlending(0.7f, 0.3f);
 		}
@@ -332,8 +332,8 @@ public class CharacterModeControllerBerserkerFight : CharacterModeControllerBers
 			return 0f;
 		}
 		Vector3 position = GetCharacter().GetOpponent().GetPosition();
-		Vector3 position2 = GetCharacter().GetPosition();
-		Vector3 vector = position - position2;
+		Vector3 ownPosition = GetCharacter().GetPosition();
+		Vector3 vector = position - ownPosition;
 		vector.y = 0f;
 		vector.Normalize();
 		GetCharacter().SetTargetDir(vector, false);
