@@ -214,7 +214,7 @@ public class CharacterModeControllerSpiculusFight : CharacterModeControllerSpicu
 			if ((0 == startPoint && 0 != CharacterTaskHelper.GetStartPoints(m_tasks[taskID]).Count)
 				|| 0 < startPoint)
 			{
-				if (startPoint < (int) CharacterTaskHelper.GetStartPoints(m_tasks[taskID]).Count)
+				if (startPoint < CharacterTaskHelper.GetStartPoints(m_tasks[taskID]).Count)
 					m_tasks[taskID].SetCurrentTime(CharacterTaskHelper.GetStartPoints(m_tasks[taskID])[startPoint]);
 			}
 			else
