@@ -11,13 +11,13 @@ public class CmdCharacterExtraHealth : CmdHandler<CmdCharacterExtraHealthDesc>
 
 		public override bool Validate()
 		{
-			return base.Validate() && this.ValidateHumanIndex((int)this.m_desc.HumanIndex);
+			return base.Validate() && this.ValidateHumanIndex(this.m_desc.HumanIndex);
 		}
 
 		public override void Execute()
 		{
 			base.Execute();
-			CharacterHuman ownerHuman = SingletonGameObject<MultiPlayerManager>.Instance.GetCurSession().Humans[(int)this.m_desc.HumanIndex];
+			CharacterHuman ownerHuman = SingletonGameObject<MultiPlayerManager>.Instance.GetCurSession().Humans[this.m_desc.HumanIndex];
 			ownerHuman.GetHealth().SetCurrentExtraHealth(this.m_desc.ExtraHealth, true);
 		}
 }
