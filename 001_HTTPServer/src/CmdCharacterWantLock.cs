@@ -14,7 +14,7 @@ public class CmdCharacterWantLock : CmdHandler<CmdCharacterWantLockDesc>
 			bool res = true;
 			res &= base.Validate();
 			res &= this.CheckForServer();
-			res &= this.ValidatePlayerId((int)this.m_desc.TargetCharacterId);
+			res &= this.ValidatePlayerId(this.m_desc.TargetCharacterId);
 			res &= this.m_desc.TargetCharacterId != this.m_desc.From;
 			return res;
 		}
@@ -23,8 +23,8 @@ public class CmdCharacterWantLock : CmdHandler<CmdCharacterWantLockDesc>
 		{
 			base.Execute();
 			MultiPlayerManager manager = SingletonGameObject<MultiPlayerManager>.Instance;
-			CharacterHuman human = manager.GetCurSession().GetHumanById((int)this.m_desc.From);
-			CharacterHuman targetHuman = manager.GetCurSession().GetHumanById((int)this.m_desc.TargetCharacterId);
+			CharacterHuman human = manager.GetCurSession().GetHumanById(this.m_desc.From);
+			CharacterHuman targetHuman = manager.GetCurSession().GetHumanById(this.m_desc.TargetCharacterId);
 			Target target = new Target(targetHuman);
 			CmdCharacterTargetOppDesc cmdTargetOppDesc = CmdDesc.Get<CmdCharacterTargetOppDesc>();
 			cmdTargetOppDesc.CharacterIndex = (byte)manager.GetCurSession().GetHumanIndex(human);
