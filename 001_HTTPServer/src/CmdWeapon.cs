@@ -22,12 +22,12 @@ public class CmdUpdateEquipment : CmdHandler<CmdUpdateEquipmentDesc>
 			MultiPlayerManager manager = SingletonGameObject<MultiPlayerManager>.Instance;
 			if (manager.IsServer() && this.m_desc.From != manager.Connection.ServerId)
 			{
-				this.m_desc.PlayerIndex = (int)((byte)SingletonGameObject<MultiPlayerManager>.Instance.GetCurSession().GetHumanIndexById((int)this.m_desc.From));
+				this.m_desc.PlayerIndex = (byte)SingletonGameObject<MultiPlayerManager>.Instance.GetCurSession().GetHumanIndexById(this.m_desc.From);
 				manager.SendCmd(base.CmdDesc, CmdSendMode.ToEveryBody);
 			}
 			else
 			{
-				CharacterHuman ownerHuman = manager.GetCurSession().GetHumanByIndex((int)this.m_desc.PlayerIndex);
+				CharacterHuman ownerHuman = manager.GetCurSession().GetHumanByIndex(this.m_desc.PlayerIndex);
 				Weapon weaponRight = ownerHuman.GetWeaponRight();
 				Weapon weaponLeft = ownerHuman.GetWeaponLeft();
 				if (weaponRight != null)
@@ -80,13 +80,13 @@ public class CmdCharacterAttachWeapon : CmdHandler<CmdCharacterAttachWeaponDesc>
 
 		public override bool Validate()
 		{
-			return base.Validate() && this.ValidateHumanIndex((int)this.m_desc.HumanIndex) && this.ValidateWeaponUID(this.m_desc.WeaponUID);
+			return base.Validate() && this.ValidateHumanIndex(this.m_desc.HumanIndex) && this.ValidateWeaponUID(this.m_desc.WeaponUID);
 		}
 
 		public override void Execute()
 		{
 			base.Execute();
-			CharacterHuman character = SingletonGameObject<MultiPlayerManager>.Instance.GetCurSession().Humans[(int)this.m_desc.HumanIndex];
+			CharacterHuman character = SingletonGameObject<MultiPlayerManager>.Instance.GetCurSession().Humans[this.m_desc.HumanIndex];
 			Weapon weapon = SingletonManual<WeaponManager>.Instance.GetWeapons().Find((Weapon w) => w.WeaponUID == this.m_desc.WeaponUID);
 			character.AttachWeapon(weapon, this.m_desc.DoubleSword, true);
 		}
@@ -100,13 +100,13 @@ public class CmdCharacterDetachWeapon : CmdHandler<CmdCharacterDetachWeaponDesc>
 
 		public override bool Validate()
 		{
-			return base.Validate() && this.ValidateHumanIndex((int)this.m_desc.HumanIndex) && this.ValidateWeaponUID(this.m_desc.WeaponUID);
+			return base.Validate() && this.ValidateHumanIndex(this.m_desc.HumanIndex) && this.ValidateWeaponUID(this.m_desc.WeaponUID);
 		}
 
 		public override void Execute()
 		{
 			base.Execute();
-			CharacterHuman character = SingletonGameObject<MultiPlayerManager>.Instance.GetCurSession().Humans[(int)this.m_desc.HumanIndex];
+			CharacterHuman character = SingletonGameObject<MultiPlayerManager>.Instance.GetCurSession().Humans[this.m_desc.HumanIndex];
 			Weapon weapon = SingletonManual<WeaponManager>.Instance.GetWeapons().Find((Weapon w) => w.WeaponUID == this.m_desc.WeaponUID);
 			character.DetachWeapon(weapon, this.m_desc.NoFreeHand, true);
 		}
