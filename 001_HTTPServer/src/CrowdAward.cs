@@ -303,7 +303,7 @@ public class CrowdAward : CrowdAwardBase
                 else {
                     // Mood drives the weapon chance: mood 3 of maxMood 6 gives 0.5, so about half
                     // of first-level calls in PvP try a weapon.
-                    float chanceToDrop = (float)mood / (float)maxMood;
+                    float chanceToDrop = (float)mood / maxMood;
                     float randomedChance = UnityEngine.Random.Range(0.0f, 1.0f);
                     isTimeToDropWeapon = chanceToDrop >= randomedChance;
                 }
@@ -414,7 +414,7 @@ public class CrowdAward : CrowdAwardBase
                     curMood--;
                     curMaxMood--;
 
-                    float resultCoefficient = (float)curMood / (float)curMaxMood;
+                    float resultCoefficient = (float)curMood / curMaxMood;
                     resultCoefficient = m_reducingMoneyCoefficient + resultCoefficient * (1.0f - m_reducingMoneyCoefficient); 
 
                     // The cast truncates toward zero, so 75.9 coins pay 75.
@@ -498,7 +498,7 @@ public class CrowdAward : CrowdAwardBase
             curMood--;
             curMaxMood--;
 
-            float resultCoefficient = (float)curMood / (float)curMaxMood;
+            float resultCoefficient = (float)curMood / curMaxMood;
             resultCoefficient = m_reducingMoneyCoefficient + resultCoefficient * (1.0f - m_reducingMoneyCoefficient); 
 
             int moneyAmountAfterCalculate = (int)(m_createdMoneyPack.GetAmountOfMoney() * resultCoefficient);
@@ -606,7 +606,7 @@ public class CrowdAward : CrowdAwardBase
                 !SingletonGameObject<MultiPlayerManager>.Instance.GetGameMode().IsPvP()) 
                 return false;
 
-            chanceOfLG = (float)curMood / (float)maxMood;
+            chanceOfLG = (float)curMood / maxMood;
             // A mood of 0 never drops, even though the float roll can return exactly 0.
             if (curMood > 0 && UnityEngine.Random.Range(0.0f, 1.0f) <= chanceOfLG)
                 return true;   
