@@ -150,7 +150,7 @@ public class DownloaderHUDManager : SingletonManual<DownloaderHUDManager>
 		this.m_loadingView.SetName("Loading view");
 		// Screen size is captured once, so the background does not follow a later resolution
 		// change.
-		this.m_screenRect = new UnityEngine.Rect(0f, 0f, (float)UnityEngine.Screen.width, (float)UnityEngine.Screen.height);
+		this.m_screenRect = new UnityEngine.Rect(0f, 0f, UnityEngine.Screen.width, UnityEngine.Screen.height);
 		this.m_changeByTimeImagesSetup.Init();
 		this.m_viewsList.Add(this.m_startView);
 		this.m_viewsList.Add(this.m_downloadView);
