@@ -56,14 +56,14 @@ public class FEMainMenuFree : FrontendPanel
 		m_buyFullGameLabel.Init();
 		Rect rect = m_buyFullGameAnimated.GetRect();
 		float sizeCoef = m_buyFullGameAnimated.GetSizeCoef();
-		Rect rect2 = m_buyFullGameLabel.GetRect();
+		Rect labelRect = m_buyFullGameLabel.GetRect();
 		// Rescales the label height by the screen aspect and the button's size coefficient: 40 /
 		// 1080 * 1920 / 2 gives about 35.6.
-		rect2.height = rect2.height / (float)Screen.height * (float)Screen.width / sizeCoef;
+		labelRect.height = labelRect.height / Screen.height * Screen.width / sizeCoef;
 		// Bottom-aligns the label with the animated button: button y 100, height 80, label 35.6
 		// puts the label at y 144.4.
-		rect2.y = rect.y + rect.height - rect2.height;
-		m_buyFullGameLabel.SetRect(rect2);
+		labelRect.y = rect.y + rect.height - labelRect.height;
+		m_buyFullGameLabel.SetRect(labelRect);
 	}
 
 	public override List<IInputableGamepadItem> GetInputableGamepadItems()
@@ -151,8 +151,8 @@ public class FEMainMenuFree : FrontendPanel
 		}
 		// Every press below is ignored while the panel is hiding or the waiting indicator is up,
 		// though the buttons are still drawn.
-		bool flag = !m_isHiding && !SingletonGameObject<WaitingManager>.Instance.IsActive();
-		if (m_twitterButton.Draw() && flag && SingletonGameObject<MessageBoardManager>.Instance.CheckInternetReachability(true))
+		bool canPress = !m_isHiding && !SingletonGameObject<WaitingManager>.Instance.IsActive();
+		if (m_twitterButton.Draw() && canPress && SingletonGameObject<MessageBoardManager>.Instance.CheckInternetReachability(true))
 		{
 			Application.OpenURL("https://social.example/game_studio");
 		}
@@ -160,7 +160,7 @@ public class FEMainMenuFree : FrontendPanel
 		// short-circuit.
 		bool pressed = m_faceBookLoginButtonText.Draw(true);
 		pressed |= m_faceBookButton.Draw();
-		if (pressed && flag && SingletonGameObject<MessageBoardManager>.Instance.CheckInternetReachability(true))
+		if (pressed && canPress && SingletonGameObject<MessageBoardManager>.Instance.CheckInternetReachability(true))
 		{
 			if (!SingletonGameObject<SNManager>.Instance.IsLoggedIn())
 			{
@@ -171,9 +171,9 @@ public class FEMainMenuFree : FrontendPanel
 				SingletonGameObject<MessageBoardManager>.Instance.SetActive(MessageBoardManager.Messages.FacebookLogoutMessage, 0, 0, null);
 			}
 		}
-		bool flag2 = m_inviteFriendsButtonText.Draw(true);
-		flag2 |= m_inviteFriendsButton.Draw();
-		if (flag2 && flag && SingletonGameObject<MessageBoardManager>.Instance.CheckInternetReachability(true))
+		bool invitePressed = m_inviteFriendsButtonText.Draw(true);
+		invitePressed |= m_inviteFriendsButton.Draw();
+		if (invitePressed && canPress && SingletonGameObject<MessageBoardManager>.Instance.CheckInternetReachability(true))
 		{
 			if (!SingletonGameObject<SNManager>.Instance.IsLoggedIn())
 			{
@@ -185,7 +185,7 @@ public class FEMainMenuFree : FrontendPanel
 				SingletonGameObject<SNManager>.Instance.InviteFriendsDialog();
 			}
 		}
-		if (m_buyFullGameAnimated.Draw() && flag)
+		if (m_buyFullGameAnimated.Draw() && canPress)
 		{
 			StoreManager.OpenAppStorePageFromMainMenu();
 		}
@@ -197,14 +197,14 @@ public class FEMainMenuFree : FrontendPanel
 		}
 		// -1 means no press; 0 is play, 1 is leaderboards, 2 is options. Any open subpanel is
 		// closed first.
-		int num = m_buttons.Draw(true);
-		if (num != -1 && flag)
+		int pressedButton = m_buttons.Draw(true);
+		if (pressedButton != -1 && canPress)
 		{
 			if (m_curSubpanel != null)
 			{
 				SwitchSubpanel(null);
 			}
-			switch (num)
+			switch (pressedButton)
 			{
 			case 0:
 				// Level 0 marks a new player, who is offered the tutorial before play.
@@ -287,10 +287,10 @@ public class FEMainMenuFree : FrontendPanel
 		}
 		if (timeShiftSettings.ArmorSetID == -1)
 		{
-			List<ShopItem> list2 = Singleton<ShopManager>.Instance.GetTimeshiftShopItems().FindAll((ShopItem s) => s is ShopItemArmorSet);
-			list2.RemoveAll((ShopItem item) => SingletonGameObject<Profile>.Instance.GetCurrentSettings().IsLocked(item.m_id));
+			List<ShopItem> armorSets = Singleton<ShopManager>.Instance.GetTimeshiftShopItems().FindAll((ShopItem s) => s is ShopItemArmorSet);
+			armorSets.RemoveAll((ShopItem item) => SingletonGameObject<Profile>.Instance.GetCurrentSettings().IsLocked(item.m_id));
 			// The armor set is drawn at random from the unlocked armor sets in the shop.
-			timeShiftSettings.ArmorSetID = list2[UnityEngine.Random.Range(0, list2.Count)].m_id;
+			timeShiftSettings.ArmorSetID = armorSets[UnityEngine.Random.Range(0, armorSets.Count)].m_id;
 		}
 	}
 
