@@ -255,7 +255,7 @@ public class FontAsset : ScriptableObject
 		float scaleFactor = sourceRequestedHeight / size.y;
 		
 		// Matches the glyph height of the TextMesh's current font using this language's fonts.
-		int fontSize = Mathf.RoundToInt((float)language.m_sizes[0] * scaleFactor);
+		int fontSize = Mathf.RoundToInt(language.m_sizes[0] * scaleFactor);
 		fontSize += 2; //a bit bigger for our TextMeshes
 		fontSize = language.FindFont(fontSize);
 
