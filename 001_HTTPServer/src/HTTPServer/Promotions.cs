@@ -381,7 +381,7 @@ namespace HTTPServer
             Hashtable data = new Hashtable();
             // The remote service signs this exact JSON text. Its data_json and data_sign then
             // stand in for what PackJsonSign produces in the local path.
-            data.Add( "data_to_sign", JsonFxExtensions.ToJson( (IDictionary)htAward ) );
+            data.Add( "data_to_sign", JsonFxExtensions.ToJson( htAward ) );
             data.Add( "password", remotePW );
 
             WWWForm form = PackDataSignRSA( data, IGCryptoUtils.DataType.EditorToServer );
