@@ -258,8 +258,8 @@ public class HeadLookControllerLion : HeadLookController
 		{
 			if (!(current == this.m_characterLion) && !current.IsLion())
 			{
-				float num = CharacterHelper.Distance(current, this.m_characterLion);
-				if (num < this.m_minDistToLookCharacters && !this.m_target.GetTargetsCharacter().Contains(current) && !current.GetHealth().IsDead() && !current.GetHealth().IsWound())
+				float distance = CharacterHelper.Distance(current, this.m_characterLion);
+				if (distance < this.m_minDistToLookCharacters && !this.m_target.GetTargetsCharacter().Contains(current) && !current.GetHealth().IsDead() && !current.GetHealth().IsWound())
 				{
 					this.m_target.GetTargetsCharacter().Add(current);
 				}
