@@ -31,7 +31,7 @@ namespace MultiPlayerAsync
       PlayerInfo player = SingletonGameObject<MultiPlayerManager>.Instance.GetCurSession().GetLobby().GetPlayerInfo(PlayerId);
       player.CurrentGameSate = PlayerInfo.GameState.PreparingStart;
 
-      RespawnPoint = MultiplayerHelper.GetRespawnPoint((int)RespawnData.m_respawnPointIndex);
+      RespawnPoint = MultiplayerHelper.GetRespawnPoint(RespawnData.m_respawnPointIndex);
       // Each spawn reserves three weapon UIDs: the point gets the current counter, which then
       // moves on by 3 (10 gives this point 10 and leaves 13 as next).
       RespawnPoint.MPPoint.StartWeaponUID = SingletonManual<WeaponManager>.Instance.LastWeaponUID;
