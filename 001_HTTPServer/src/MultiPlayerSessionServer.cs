@@ -229,7 +229,7 @@ public abstract class MultiPlayerSessionServer : MultiPlayerSessionBase
         // the clients must keep the same list order. A character missing from the list gives
         // IndexOf -1, which casts to 255.
         locCmd.CharacterIndex = (byte)Humans.IndexOf(character as CharacterHuman);
-        locCmd.TargetCharacterId = (int)(m_mpManager.GetCurSession().GetHumanId(target.GetCharacter() as CharacterHuman));
+        locCmd.TargetCharacterId = m_mpManager.GetCurSession().GetHumanId(target.GetCharacter() as CharacterHuman);
         m_mpManager.SendCmd(locCmd);
     }
 
@@ -269,7 +269,7 @@ public abstract class MultiPlayerSessionServer : MultiPlayerSessionBase
         
         if (target != null)
         {
-            changeTargetOppStateCommand.TargetCharacterId = (int)(m_mpManager.GetCurSession().GetHumanId(target.GetCharacter() as CharacterHuman));
+            changeTargetOppStateCommand.TargetCharacterId = m_mpManager.GetCurSession().GetHumanId(target.GetCharacter() as CharacterHuman);
         }
         else
         {
