@@ -39,14 +39,14 @@ public class RealTimePVPSession : RealTimeBaseSession
   private void OnPlayerWinsChanged(PlayerInfo player, int wins)
   {
     // Fires for every player; only this character's value is stored.
-    if ((UnityEngine.Object) MultiplayerHelper.GetCharacter(player.Id) != (UnityEngine.Object) this.Character)
+    if (MultiplayerHelper.GetCharacter(player.Id) != this.Character)
       return;
     this.Statistic[StRealTime.Key.sc_wins] = wins;
   }
 
   private void OnPlayerScoreChanged(PlayerInfo player, int scores)
   {
-    if ((UnityEngine.Object) MultiplayerHelper.GetCharacter(player.Id) != (UnityEngine.Object) this.Character)
+    if (MultiplayerHelper.GetCharacter(player.Id) != this.Character)
       return;
     this.Statistic[StRealTime.Key.sc_score] = scores;
   }
@@ -55,7 +55,7 @@ public class RealTimePVPSession : RealTimeBaseSession
   {
     base.OnCharacterDeath(character, deadInfo);
     // Resets before the validity check, so any own death ends the streak.
-    if ((UnityEngine.Object) character == (UnityEngine.Object) this.Character)
+    if (character == this.Character)
       m_killInRow = 0;
     if (!this.CheckIsValid(character, deadInfo))
       return;
@@ -80,7 +80,7 @@ public class RealTimePVPSession : RealTimeBaseSession
           this.IncStatistic(StRealTime.Key.sc_kills_trap_vortex);
           break;
         default:
-          Assert.Throw("Unsupported trap type " + deadInfo.m_trap.GetTrapType(), (UnityEngine.Object) null);
+          Assert.Throw("Unsupported trap type " + deadInfo.m_trap.GetTrapType(), null);
           break;
       }
     }
