@@ -40,13 +40,13 @@ public class ResourceUnloader : MonoBehaviour
 				}
 			}
 		}
-		Transform transform2 = base.transform.FindChild("mesh_solid_LOD_01");
-		if (transform2 != null)
+		Transform lod1Transform = base.transform.FindChild("mesh_solid_LOD_01");
+		if (lod1Transform != null)
 		{
-			SkinnedMeshRenderer component2 = transform2.GetComponent<SkinnedMeshRenderer>();
-			if (component2 != null)
+			SkinnedMeshRenderer lod1Renderer = lod1Transform.GetComponent<SkinnedMeshRenderer>();
+			if (lod1Renderer != null)
 			{
-				Material[] sharedMaterials2 = component2.sharedMaterials;
+				Material[] sharedMaterials2 = lod1Renderer.sharedMaterials;
 				for (int j = 0; j < sharedMaterials2.Length; j++)
 				{
 					if (sharedMaterials2[j].HasProperty("_MainTex"))
@@ -60,13 +60,13 @@ public class ResourceUnloader : MonoBehaviour
 				}
 			}
 		}
-		Transform transform3 = base.transform.FindChild("mesh_solid_LOD_02");
-		if (transform3 != null)
+		Transform lod2Transform = base.transform.FindChild("mesh_solid_LOD_02");
+		if (lod2Transform != null)
 		{
-			SkinnedMeshRenderer component3 = transform3.GetComponent<SkinnedMeshRenderer>();
-			if (component3 != null)
+			SkinnedMeshRenderer lod2Renderer = lod2Transform.GetComponent<SkinnedMeshRenderer>();
+			if (lod2Renderer != null)
 			{
-				Material[] sharedMaterials3 = component3.sharedMaterials;
+				Material[] sharedMaterials3 = lod2Renderer.sharedMaterials;
 				for (int k = 0; k < sharedMaterials3.Length; k++)
 				{
 					if (sharedMaterials3[k].HasProperty("_MainTex"))
@@ -80,13 +80,13 @@ public class ResourceUnloader : MonoBehaviour
 				}
 			}
 		}
-		Transform transform4 = base.transform.FindChild("mesh_solid_LOD_03");
-		if (transform4 != null)
+		Transform lod3Transform = base.transform.FindChild("mesh_solid_LOD_03");
+		if (lod3Transform != null)
 		{
-			SkinnedMeshRenderer component4 = transform4.GetComponent<SkinnedMeshRenderer>();
-			if (component4 != null)
+			SkinnedMeshRenderer lod3Renderer = lod3Transform.GetComponent<SkinnedMeshRenderer>();
+			if (lod3Renderer != null)
 			{
-				Material[] sharedMaterials4 = component4.sharedMaterials;
+				Material[] sharedMaterials4 = lod3Renderer.sharedMaterials;
 				for (int l = 0; l < sharedMaterials4.Length; l++)
 				{
 					if (sharedMaterials4[l].HasProperty("_MainTex"))
@@ -117,39 +117,39 @@ public class ResourceUnloader : MonoBehaviour
 				}
 			}
 		}
-		Transform transform2 = base.transform.FindChild("mesh_solid_LOD_01");
-		if (transform2 != null)
+		Transform lod1Transform = base.transform.FindChild("mesh_solid_LOD_01");
+		if (lod1Transform != null)
 		{
-			SkinnedMeshRenderer component2 = transform2.GetComponent<SkinnedMeshRenderer>();
-			if (component2 != null)
+			SkinnedMeshRenderer lod1Renderer = lod1Transform.GetComponent<SkinnedMeshRenderer>();
+			if (lod1Renderer != null)
 			{
-				Material[] sharedMaterials2 = component2.sharedMaterials;
+				Material[] sharedMaterials2 = lod1Renderer.sharedMaterials;
 				for (int j = 0; j < sharedMaterials2.Length; j++)
 				{
 					ResourcesProvider.UnloadAsset(sharedMaterials2[j]);
 				}
 			}
 		}
-		Transform transform3 = base.transform.FindChild("mesh_solid_LOD_02");
-		if (transform3 != null)
+		Transform lod2Transform = base.transform.FindChild("mesh_solid_LOD_02");
+		if (lod2Transform != null)
 		{
-			SkinnedMeshRenderer component3 = transform3.GetComponent<SkinnedMeshRenderer>();
-			if (component3 != null)
+			SkinnedMeshRenderer lod2Renderer = lod2Transform.GetComponent<SkinnedMeshRenderer>();
+			if (lod2Renderer != null)
 			{
-				Material[] sharedMaterials3 = component3.sharedMaterials;
+				Material[] sharedMaterials3 = lod2Renderer.sharedMaterials;
 				for (int k = 0; k < sharedMaterials3.Length; k++)
 				{
 					ResourcesProvider.UnloadAsset(sharedMaterials3[k]);
 				}
 			}
 		}
-		Transform transform4 = base.transform.FindChild("mesh_solid_LOD_03");
-		if (transform4 != null)
+		Transform lod3Transform = base.transform.FindChild("mesh_solid_LOD_03");
+		if (lod3Transform != null)
 		{
-			SkinnedMeshRenderer component4 = transform4.GetComponent<SkinnedMeshRenderer>();
-			if (component4 != null)
+			SkinnedMeshRenderer lod3Renderer = lod3Transform.GetComponent<SkinnedMeshRenderer>();
+			if (lod3Renderer != null)
 			{
-				Material[] sharedMaterials4 = component4.sharedMaterials;
+				Material[] sharedMaterials4 = lod3Renderer.sharedMaterials;
 				for (int l = 0; l < sharedMaterials4.Length; l++)
 				{
 					ResourcesProvider.UnloadAsset(sharedMaterials4[l]);
@@ -169,31 +169,31 @@ public class ResourceUnloader : MonoBehaviour
 				ResourcesProvider.UnloadAsset(component.sharedMesh);
 			}
 		}
-		Transform transform2 = base.transform.FindChild("mesh_solid_LOD_01");
-		if (transform2 != null)
+		Transform lod1Transform = base.transform.FindChild("mesh_solid_LOD_01");
+		if (lod1Transform != null)
 		{
-			SkinnedMeshRenderer component2 = transform2.GetComponent<SkinnedMeshRenderer>();
-			if (component2 != null)
+			SkinnedMeshRenderer lod1Renderer = lod1Transform.GetComponent<SkinnedMeshRenderer>();
+			if (lod1Renderer != null)
 			{
-				ResourcesProvider.UnloadAsset(component2.sharedMesh);
+				ResourcesProvider.UnloadAsset(lod1Renderer.sharedMesh);
 			}
 		}
-		Transform transform3 = base.transform.FindChild("mesh_solid_LOD_02");
-		if (transform3 != null)
+		Transform lod2Transform = base.transform.FindChild("mesh_solid_LOD_02");
+		if (lod2Transform != null)
 		{
-			SkinnedMeshRenderer component3 = transform3.GetComponent<SkinnedMeshRenderer>();
-			if (component3 != null)
+			SkinnedMeshRenderer lod2Renderer = lod2Transform.GetComponent<SkinnedMeshRenderer>();
+			if (lod2Renderer != null)
 			{
-				ResourcesProvider.UnloadAsset(component3.sharedMesh);
+				ResourcesProvider.UnloadAsset(lod2Renderer.sharedMesh);
 			}
 		}
-		Transform transform4 = base.transform.FindChild("mesh_solid_LOD_03");
-		if (transform4 != null)
+		Transform lod3Transform = base.transform.FindChild("mesh_solid_LOD_03");
+		if (lod3Transform != null)
 		{
-			SkinnedMeshRenderer component4 = transform4.GetComponent<SkinnedMeshRenderer>();
-			if (component4 != null)
+			SkinnedMeshRenderer lod3Renderer = lod3Transform.GetComponent<SkinnedMeshRenderer>();
+			if (lod3Renderer != null)
 			{
-				ResourcesProvider.UnloadAsset(component4.sharedMesh);
+				ResourcesProvider.UnloadAsset(lod3Renderer.sharedMesh);
 			}
 		}
 	}
