@@ -64,7 +64,7 @@ public class RespawnCutter : MonoBehaviour
 
         // The cutter type's enum name, for example "SC_Bull", is passed to the manager as the
         // cutter kind.
-        m_cutter = SingletonManual<CutterManager>.Instance.CreateCutter(name, m_cutterType.ToString(), transform.position, transform.rotation) as Cutter;
+        m_cutter = SingletonManual<CutterManager>.Instance.CreateCutter(name, m_cutterType.ToString(), transform.position, transform.rotation);
 
         SingletonGameObject<QualityManager>.Instance.ApplyDynamicHighMaterialQuality(m_cutter.GetComponentsInChildren<Renderer>(true));
 
