@@ -314,8 +314,8 @@ public class ShowFPS : MonoBehaviour
 
   private void OnDisable()
   {
-    if ((bool) ((Object) this.m_gui))
-      Object.DestroyImmediate((Object) this.m_gui.gameObject);
+    if ((bool) this.m_gui)
+      Object.DestroyImmediate(this.m_gui.gameObject);
   }
 
   private void Update()
@@ -326,11 +326,11 @@ public class ShowFPS : MonoBehaviour
     var showFPS = false;
     // Overlay text, min/max and the console line are only refreshed once per m_updateInterval of
     // real time, not every frame.
-    if ((double) realtimeSinceStartup > (double) this.m_lastInterval + (double) this.m_updateInterval)
+    if ((double) realtimeSinceStartup > (double) this.m_lastInterval + this.m_updateInterval)
     {
       // The overlay object is created lazily on the first refresh with m_useGui on, so turning the
       // flag on at runtime still shows it.
-      if (this.m_useGui && (Object) this.m_gui == (Object) null)
+      if (this.m_useGui && this.m_gui == null)
       {
         GameObject gameObject = new GameObject("FPS Display");
         gameObject.AddComponent("GUIText");
@@ -344,21 +344,21 @@ public class ShowFPS : MonoBehaviour
       }
       // Frames counted since the last refresh divided by the real time elapsed; for example 58
       // frames over 1.02 s gives about 56.9 FPS.
-      float num1 = (float) this.m_frames / (realtimeSinceStartup - this.m_lastInterval);
-      if (num1 > m_maxFPS)
-        m_maxFPS = num1;
+      float fps = this.m_frames / (realtimeSinceStartup - this.m_lastInterval);
+      if (fps > m_maxFPS)
+        m_maxFPS = fps;
       // The minimum is only taken after 500 frames since the start, so the slow frames of startup
       // and loading don't pin it low for good.
-      if (num1 < m_minFPS && m_framesFromStart > 500)
-        m_minFPS = num1;
+      if (fps < m_minFPS && m_framesFromStart > 500)
+        m_minFPS = fps;
       // Frame time in milliseconds, with the divisor clamped above zero so a zero rate never
       // divides by zero; 50 FPS gives 20.0 ms.
-      float num2 = 1000f / Mathf.Max(num1, 0.00001f);
+      float frameTime = 1000f / Mathf.Max(fps, 0.00001f);
       // Average FPS over the whole window since m_startTime, which resets once after 20 seconds
       // when m_reset is set.
-      float num3 = (float) this.m_framesFromStart / (realtimeSinceStartup - this.m_startTime);
-      m_avgFPS = num3;
-      float num4 = 1000f / Mathf.Max(num3, 0.00001f);
+      float avgFps = this.m_framesFromStart / (realtimeSinceStartup - this.m_startTime);
+      m_avgFPS = avgFps;
+      float avgFrameTime = 1000f / Mathf.Max(avgFps, 0.00001f);
       if (this.m_useGui)
       {
         var profile = Profile.Instance;
@@ -404,13 +404,13 @@ public class ShowFPS : MonoBehaviour
 
         if (m_useGuiAvarage)
         {
-          this.m_gui.text = "FPS AVG: " + num3.ToString("f2") + " (" + num4.ToString("f1") + "ms)" + nl + "Version "
+          this.m_gui.text = "FPS AVG: " + avgFps.ToString("f2") + " (" + avgFrameTime.ToString("f1") + "ms)" + nl + "Version "
             + m_version + m_additionsInfo + nl + strData;
           showFPS = true;
         }
         else
         {
-          this.m_gui.text = "FPS: " + num1.ToString("f2") + " (" + num2.ToString("f1") + "ms)" + nl + "Version "
+          this.m_gui.text = "FPS: " + fps.ToString("f2") + " (" + frameTime.ToString("f1") + "ms)" + nl + "Version "
             + m_version + m_additionsInfo + nl + strData;
           showFPS = true;
         }
@@ -420,9 +420,9 @@ public class ShowFPS : MonoBehaviour
           "\nMonoUsedSize: " + HUDSurvivalMode.GetFormattedPoints((int)Profiler.GetMonoUsedSize()) + "\n" + m_gui.text;
       }
       if (this.m_usePrintf)
-        System.Console.WriteLine("fps {0:f} time {1:f} AVG fps {2:f} time {3:f}", (object) num1, (object) num2, (object) num3, 
-                          (object) num4);
-      // Resets the per-interval counter and start time only after a refresh, so num1 always covers
+        System.Console.WriteLine("fps {0:f} time {1:f} AVG fps {2:f} time {3:f}", fps, frameTime, avgFps, 
+                          avgFrameTime);
+      // Resets the per-interval counter and start time only after a refresh, so fps always covers
       // exactly one interval.
       this.m_frames = 0;
       this.m_lastInterval = realtimeSinceStartup;
