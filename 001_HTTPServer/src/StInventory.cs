@@ -33,14 +33,14 @@ public class StInventory
     {
         // Casting the index to Key relies on the enum values running 0..n-1 with no gaps; explicit
         // values would break this.
-        int num = Enum.GetValues(typeof(Key)).Length;
-        for (int i = 0; i < num; i++)
+        int count = Enum.GetValues(typeof(Key)).Length;
+        for (int i = 0; i < count; i++)
         {
             m_values.Add((Key)i, 0);
         }
 
-        num = Enum.GetValues(typeof(WeaponKey)).Length;
-        for (int i = 0; i < num; i++)
+        count = Enum.GetValues(typeof(WeaponKey)).Length;
+        for (int i = 0; i < count; i++)
         {
             m_weapons.Add((WeaponKey)i, new List<string>());
         }
