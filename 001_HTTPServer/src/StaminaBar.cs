@@ -54,7 +54,7 @@ public class StaminaBar
 		Vector3 pos  = m_bar.GetPos();
 		// Shifts the bar vertically by m_magicNamber per unit of aspect ratio above 4:3; at 16:9
 		// the factor is 1.778 - 1.333 = 0.444.
-		float   newY = ((pos.y + m_magicNamber * ((float)Screen.width / (float)Screen.height - 1.333f)) * Screen.height);
+		float   newY = ((pos.y + m_magicNamber * ((float)Screen.width / Screen.height - 1.333f)) * Screen.height);
 		m_bar.SetPos(new Vector2(pos.x * Screen.width, newY));
 	}
 	
