@@ -82,8 +82,8 @@ public class StandartFriendly : Common
 		fSMInvertRule.SetPriority(-555);
 		m_findOpponentRule = new FSMFindOpponentRule(GetName() + "_find_opponent_rule");
 		m_findOpponentRule.SetPriority(-605);
-		FSMInvertRule fSMInvertRule2 = new FSMInvertRule(fSMTargetExistRule);
-		fSMInvertRule2.SetPriority(-600);
+		FSMInvertRule noTargetRule = new FSMInvertRule(fSMTargetExistRule);
+		noTargetRule.SetPriority(-600);
 		m_neutralRule = new FSMDistanceRule(GetName() + "_to_neutral_distance_rule");
 		m_neutralRule.SetTo(m_targetProvider);
 		m_neutralRule.SetPriority(-500);
@@ -119,7 +119,7 @@ public class StandartFriendly : Common
 		AddRuleToState(m_combat, m_idleState, m_idleRule);
 		AddRuleToState(m_combat, m_neutral, m_changeTargetRule);
 		// Losing the target leaves combat at once, without passing through the wait state.
-		AddRuleToState(m_combat, m_neutral, fSMInvertRule2);
+		AddRuleToState(m_combat, m_neutral, noTargetRule);
 		AddRuleToState(m_combat, fSMWaitState, m_neutralRule);
 		AddRuleToState(m_combat, m_combat, m_trueRule);
 		AddRuleToState(fSMWaitState, m_neutral, m_trueRule);
@@ -167,8 +167,8 @@ public class StandartFriendly : Common
 		}
 		if (UnityEngine.Random.Range(0f, 1f) <= m_bubbleOnKick.m_chance)
 		{
-			int num = UnityEngine.Random.Range(0, m_bubbleOnKick.m_bubbles.Length);
-			int effectId = SingletonGameObject<EffectManager>.Instance.GetEffectId(m_bubbleOnKick.m_bubbles[num]);
+			int bubbleIndex = UnityEngine.Random.Range(0, m_bubbleOnKick.m_bubbles.Length);
+			int effectId = SingletonGameObject<EffectManager>.Instance.GetEffectId(m_bubbleOnKick.m_bubbles[bubbleIndex]);
 			SingletonGameObject<EffectManager>.Instance.PlayEffect(effectId, GetCallback().GetChar().GetTransform(), m_bubbleOnKick.m_offset, Quaternion.identity, false, false);
 		}
 	}
@@ -193,8 +193,8 @@ public class StandartFriendly : Common
 		}
 		if (UnityEngine.Random.Range(0f, 1f) <= m_bubbleOnHit.m_chance)
 		{
-			int num = UnityEngine.Random.Range(0, m_bubbleOnHit.m_bubbles.Length);
-			int effectId = SingletonGameObject<EffectManager>.Instance.GetEffectId(m_bubbleOnHit.m_bubbles[num]);
+			int bubbleIndex = UnityEngine.Random.Range(0, m_bubbleOnHit.m_bubbles.Length);
+			int effectId = SingletonGameObject<EffectManager>.Instance.GetEffectId(m_bubbleOnHit.m_bubbles[bubbleIndex]);
 			SingletonGameObject<EffectManager>.Instance.PlayEffect(effectId, GetCallback().GetChar().GetTransform(), m_bubbleOnHit.m_offset, Quaternion.identity, false, false);
 		}
 	}
