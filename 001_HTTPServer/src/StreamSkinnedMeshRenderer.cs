@@ -3,11 +3,11 @@ using UnityEngine;
 
 public class StreamSkinnedMeshRenderer
 {
-	public GameObject GameObject => ((Component)SkinnedMeshRenderer).gameObject;
+	public GameObject GameObject => SkinnedMeshRenderer.gameObject;
 
 	public SkinnedMeshRenderer SkinnedMeshRenderer { get; private set; }
 
-	public bool Used => (Object)SkinnedMeshRenderer.sharedMesh != (Object)null;
+	public bool Used => SkinnedMeshRenderer.sharedMesh != null;
 
 	public bool Inited => Mesh != null && Material != null;
 
@@ -17,7 +17,7 @@ public class StreamSkinnedMeshRenderer
 
 	public StreamSkinnedMeshRenderer(Transform transform)
 	{
-		SkinnedMeshRenderer = ((Component)transform).GetComponent<SkinnedMeshRenderer>();
+		SkinnedMeshRenderer = transform.GetComponent<SkinnedMeshRenderer>();
 	}
 
 	public void SetData(Transform root, string[] bonesOrder, StreamAssetFromResources<Mesh> mesh, StreamAssetMaterial material)
@@ -46,7 +46,7 @@ public class StreamSkinnedMeshRenderer
 				Material.LoadImmediate();
 			}
 			Material.IncRefCount();
-			((Renderer)SkinnedMeshRenderer).sharedMaterials = new Material[1] { Material.GetData() };
+			SkinnedMeshRenderer.sharedMaterials = new Material[1] { Material.GetData() };
 			// Assigned last because a non-null mesh sets Used and blocks a second increment.
 			SkinnedMeshRenderer.sharedMesh = Mesh.GetData();
 		}
@@ -56,7 +56,7 @@ public class StreamSkinnedMeshRenderer
 	{
 		if (Used)
 		{
-			((Renderer)SkinnedMeshRenderer).sharedMaterials = new Material[0];
+			SkinnedMeshRenderer.sharedMaterials = new Material[0];
 			// Clearing the mesh makes Used false, so a repeated Unload does not decrement again.
 			SkinnedMeshRenderer.sharedMesh = null;
 			Mesh.DecRefCount();
