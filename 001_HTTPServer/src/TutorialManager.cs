@@ -225,7 +225,7 @@ public class TutorialManager : SingletonGameObject<TutorialManager>
     private GameObject CreateHand(string prefabPath, string name, out Animation animation, out Tail2D tail2D)
     {
         GameObject prefab = ResourcesProvider.LoadSync(prefabPath) as GameObject;
-        GameObject hand = prefab != null ? Object.Instantiate(prefab) as GameObject : new GameObject(name);
+        GameObject hand = prefab != null ? Object.Instantiate(prefab) : new GameObject(name);
         hand.transform.parent = transform;
 
         animation = hand.GetComponentInChildren<Animation>();
