@@ -230,8 +230,8 @@ public class UIJoystickProcessor
 
 	private void DisappearElements(IPanel panel)
 	{
-		bool flag = m_panelItems[panel].SelectableItems.Contains(m_currentItem);
-		if (flag)
+		bool containsCurrentItem = m_panelItems[panel].SelectableItems.Contains(m_currentItem);
+		if (containsCurrentItem)
 		{
 			m_currentItem.SetSelectionState(SelectionState.Idle);
 			m_currentItem = null;
@@ -287,9 +287,9 @@ public class UIJoystickProcessor
 		}
 		else if (buttonName == "UIButtonB")
 		{
-			GameManager.State state2 = SingletonGameObject<GameManager>.Instance.GetState();
+			GameManager.State bButtonUpState = SingletonGameObject<GameManager>.Instance.GetState();
 			PauseManager pauseManager = SingletonManual<PauseManager>.TryInstance;
-			if (m_aButtonDownState == state2 && (EnumHelpers.IsMainMenu(state2) || (pauseManager != null && (pauseManager.IsPause() || pauseManager.IsMaclerScreen()))))
+			if (m_aButtonDownState == bButtonUpState && (EnumHelpers.IsMainMenu(bButtonUpState) || (pauseManager != null && (pauseManager.IsPause() || pauseManager.IsMaclerScreen()))))
 			{
 				SingletonGameObject<GameManager>.Instance.OnBack("back");
 			}
@@ -297,9 +297,9 @@ public class UIJoystickProcessor
 		}
 		else if (buttonName == "UIButtonBack")
 		{
-			GameManager.State state3 = SingletonGameObject<GameManager>.Instance.GetState();
-			PauseManager pauseManager2 = SingletonManual<PauseManager>.TryInstance;
-			if (m_aButtonDownState == state3 && (EnumHelpers.IsMainMenu(state3) || (EnumHelpers.IsCutscene(state3) && !Helper.IsNearZero(Time.timeScale)) || EnumHelpers.IsTestScene(state3) || (pauseManager2 != null && (pauseManager2.IsPause() || pauseManager2.IsMaclerScreen()))))
+			GameManager.State backButtonUpState = SingletonGameObject<GameManager>.Instance.GetState();
+			PauseManager pauseManagerOnBack = SingletonManual<PauseManager>.TryInstance;
+			if (m_aButtonDownState == backButtonUpState && (EnumHelpers.IsMainMenu(backButtonUpState) || (EnumHelpers.IsCutscene(backButtonUpState) && !Helper.IsNearZero(Time.timeScale)) || EnumHelpers.IsTestScene(backButtonUpState) || (pauseManagerOnBack != null && (pauseManagerOnBack.IsPause() || pauseManagerOnBack.IsMaclerScreen()))))
 			{
 				SingletonGameObject<GameManager>.Instance.OnBack("back");
 			}
