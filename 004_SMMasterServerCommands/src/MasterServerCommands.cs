@@ -241,7 +241,7 @@ namespace SM_MasterServerCommands
 				writer.Write(this.HostInfo.Guid);
 				writer.Write(this.HostInfo.PlayersCount);
 				writer.Write(this.HostInfo.PlayersLimit);
-				writer.Write((IBinaryData)this.HostInfo.IpAddres);
+				writer.Write(this.HostInfo.IpAddres);
 				writer.Write(this.HostInfo.Port);
 				writer.Write(this.HostInfo.GameType);
 				writer.Write(this.Players.Count);
