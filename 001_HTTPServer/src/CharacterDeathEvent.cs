@@ -30,7 +30,7 @@ public class CharacterDeathEvent : SimpleEvent
     {
         base.Init();
 
-        m_cutter = m_target.gameObject.GetComponent<Cutter>() as Cutter;
+        m_cutter = m_target.gameObject.GetComponent<Cutter>();
 
         // No Cutter on the target means a RespawnCutter marker or, failing that, a character.
         if (m_cutter == null)
@@ -83,7 +83,7 @@ public class CharacterDeathEvent : SimpleEvent
                 break;
             case Type.RespawnCutter:
                 // Throws if that marker has not registered its cutter in sm_cutters.
-                var cutter = RespawnCutter.sm_cutters[m_respawnCutter] as Cutter;
+                var cutter = RespawnCutter.sm_cutters[m_respawnCutter];
                 if (cutter.IsBroken())
                 {
                     m_finished = true;
