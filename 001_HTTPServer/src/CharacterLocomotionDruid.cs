@@ -48,7 +48,7 @@ public class CharacterLocomotionDruid : CharacterLocomotion
 		// controller in this array.
 		m_modeControllers = new CharacterModeController[2] { m_modeFight, m_modeDead };
 		foreach (CharacterModeController mc in m_modeControllers)
-			(mc as CharacterModeController).Init(this);
+			mc.Init(this);
 
     // Looks up the toe bones by name. Step dust is played at whichever of these sits lower.
     m_state.m_fallEffectId = SingletonGameObject<EffectManager>.Instance.GetEffectId("DustCharacterFallBG");
