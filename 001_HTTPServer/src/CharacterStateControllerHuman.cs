@@ -118,7 +118,7 @@ public class CharacterStateControllerHuman : CharacterStateController
 	
 	public static int GetActionByName( string name )
 	{
-		for( Action i = (Action)0; i < Action.Number; ++i )
+		for( Action i = 0; i < Action.Number; ++i )
 			if( i.ToString() == name )
 				return (int)i;
 		
