@@ -43,12 +43,12 @@ using SM_NetworkCore;
 				}
 			}
 
-            SingletonGameObject<MultiPlayerManager>.Instance.SendCmd(connectDesryptoionAnswer, (int)this.m_desc.From);
+            SingletonGameObject<MultiPlayerManager>.Instance.SendCmd(connectDesryptoionAnswer, this.m_desc.From);
 
 			if (connectDesryptoionAnswer.CanConnect == CmdConnectAnswerDesc.CanConnectResult.CanConnectOK)
 			{
 				MultiPlayerManager manager = SingletonGameObject<MultiPlayerManager>.Instance;
-				manager.GetCurSession().RegisterUser(manager.Connection.GetGUID(this.m_desc.From), (int)this.m_desc.From);
+				manager.GetCurSession().RegisterUser(manager.Connection.GetGUID(this.m_desc.From), this.m_desc.From);
 				LobbyBase lobby = manager.GetCurSession().GetLobby();
 				PlayerInfo info = this.m_desc.PlayerInfo.Clone();
 				info.Version = this.m_desc.Version;
@@ -67,7 +67,7 @@ using SM_NetworkCore;
 
 		private CmdConnectAnswerDesc.CanConnectResult CheckCanConnect()
 		{
-			if (MultiplayerHelper.MPManager(this).GetCurSession().IsRegistered((int)this.m_desc.From))
+			if (MultiplayerHelper.MPManager(this).GetCurSession().IsRegistered(this.m_desc.From))
 			{
 				return CmdConnectAnswerDesc.CanConnectResult.CanOnlyReconnect;
 			}
