@@ -17,7 +17,7 @@ class CmdCrowdAward : CmdHandler<CmdCrowdAwardDesc>
 		public override void Execute()
 		{
 			base.Execute();
-			SingletonManual<CrowdManager>.Instance.DropAward(SingletonGameObject<MultiPlayerManager>.Instance.GetCurSession().GetHumanByIndex((int)this.m_desc.PlayerIndex), this.m_desc.AwardIndex);
+			SingletonManual<CrowdManager>.Instance.DropAward(SingletonGameObject<MultiPlayerManager>.Instance.GetCurSession().GetHumanByIndex(this.m_desc.PlayerIndex), this.m_desc.AwardIndex);
 		}
 }
 
@@ -59,7 +59,7 @@ class CmdTriumph : CmdHandler<CmdTriumphDesc>
 		{
 			base.Execute();
 			MultiPlayerManager manager = SingletonGameObject<MultiPlayerManager>.Instance;
-			CharacterHuman human = manager.GetCurSession().GetHumanById((int)this.m_desc.From);
+			CharacterHuman human = manager.GetCurSession().GetHumanById(this.m_desc.From);
 			sbyte award = SingletonManual<CrowdManager>.Instance.CalcChanceForDropForCharacter(human);
 			CmdCrowdAwardDesc cmdCrowdDesc = CmdDesc.Get<CmdCrowdAwardDesc>();
 			cmdCrowdDesc.AwardIndex = award;
@@ -70,7 +70,7 @@ class CmdTriumph : CmdHandler<CmdTriumphDesc>
 			}
 			else
 			{
-				manager.SendCmd(cmdCrowdDesc, (int)this.m_desc.From);
+				manager.SendCmd(cmdCrowdDesc, this.m_desc.From);
 			}
 		}
 }
