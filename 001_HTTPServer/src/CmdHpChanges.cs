@@ -11,13 +11,13 @@ public class CmdCharacterIncreaseHealth : CmdHandler<CmdCharacterIncreaseHealthD
 
 		public override bool Validate()
 		{
-			return base.Validate() && this.ValidateCharacterIndex((int)this.m_desc.CharacterIndex, false);
+			return base.Validate() && this.ValidateCharacterIndex(this.m_desc.CharacterIndex, false);
 		}
 
 		public override void Execute()
 		{
 			base.Execute();
-			Character character = SingletonManual<CharacterManager>.Instance.GetCharacters()[(int)this.m_desc.CharacterIndex];
+			Character character = SingletonManual<CharacterManager>.Instance.GetCharacters()[this.m_desc.CharacterIndex];
 			character.GetHealth().IncreaseHealth(this.m_desc.DeltaHealth, true);
 		}
 }
@@ -30,13 +30,13 @@ public class CmdCharacterOverIncreaseHealth : CmdHandler<CmdCharacterOverIncreas
 
 		public override bool Validate()
 		{
-			return base.Validate() && this.ValidateCharacterIndex((int)this.m_desc.CharacterIndex, false);
+			return base.Validate() && this.ValidateCharacterIndex(this.m_desc.CharacterIndex, false);
 		}
 
 		public override void Execute()
 		{
 			base.Execute();
-			Character character = SingletonManual<CharacterManager>.Instance.GetCharacters()[(int)this.m_desc.CharacterIndex];
+			Character character = SingletonManual<CharacterManager>.Instance.GetCharacters()[this.m_desc.CharacterIndex];
 			character.GetHealth().OverIncreaseHealth(this.m_desc.DeltaHealth, true);
 		}
 }
