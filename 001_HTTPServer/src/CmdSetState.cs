@@ -14,8 +14,8 @@ public class CmdSetState : CmdHandler<CmdSetStateDesc>
 		{
 			bool res = true;
 			res &= base.Validate();
-			res &= (this.ValidateHumanIndex((int)this.m_desc.HumanIndex) || (this.CheckForServer() && this.ValidatePlayerId((int)this.m_desc.From)));
-			res &= ((int)this.m_desc.Action < (int)CharacterStateControllerHuman.Action.Number);
+			res &= (this.ValidateHumanIndex(this.m_desc.HumanIndex) || (this.CheckForServer() && this.ValidatePlayerId(this.m_desc.From)));
+			res &= (this.m_desc.Action < (int)CharacterStateControllerHuman.Action.Number);
 			return res;
 		}
 
@@ -26,14 +26,14 @@ public class CmdSetState : CmdHandler<CmdSetStateDesc>
 			CharacterStateControllerHuman.Action action = (CharacterStateControllerHuman.Action)this.m_desc.Action;
 			if (manager.IsServer() && this.m_desc.From != manager.Connection.ServerId)
 			{
-				CharacterHuman human = manager.GetCurSession().GetHumanById((int)this.m_desc.From);
+				CharacterHuman human = manager.GetCurSession().GetHumanById(this.m_desc.From);
 				if (CharacterStateControllerHuman.IsAttackAction(action))
 				{
 					human.GetStateController().SetForceState(action, this.m_desc.Value);
 				}
 				else
 				{
-					this.m_desc.HumanIndex = (byte)manager.GetCurSession().GetHumanIndexById((int)this.m_desc.From);
+					this.m_desc.HumanIndex = (byte)manager.GetCurSession().GetHumanIndexById(this.m_desc.From);
 					if (action == CharacterStateControllerHuman.Action.MoveY && this.m_desc.Value > 0f && human.GetStateController().IsRunToTarget)
 					{
 						CmdCharacterTargetOppDesc cmdNoLockDesc = CmdDesc.Get<CmdCharacterTargetOppDesc>();
@@ -46,7 +46,7 @@ public class CmdSetState : CmdHandler<CmdSetStateDesc>
 			}
 			else
 			{
-				CharacterHuman ownerHuman = manager.GetCurSession().Humans[(int)this.m_desc.HumanIndex];
+				CharacterHuman ownerHuman = manager.GetCurSession().Humans[this.m_desc.HumanIndex];
 				ownerHuman.GetStateController().SetForceState(action, this.m_desc.Value);
 			}
 		}
