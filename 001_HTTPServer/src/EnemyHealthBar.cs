@@ -242,7 +242,7 @@ public class EnemyHealthBar : HealthBar
 
         // Магическая цифра - в рассчетах на текущий момент используем только ширину экрана, и не учитываем сдвиг, это изза этого.
         // Для ipad'а миллиметраж экрана не плучается если только по ширине - треба учитывать и высоту тоже.
-        height -= (((float)Screen.width / (float)Screen.height - (1.333f)) * m_magicResolutionNumber) * Screen.height;
+        height -= (((float)Screen.width / Screen.height - (1.333f)) * m_magicResolutionNumber) * Screen.height;
 
         if (m_leftHanded)
         {
