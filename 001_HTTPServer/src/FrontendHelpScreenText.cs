@@ -37,7 +37,7 @@ public class FrontendHelpScreenText
 		this.m_font.Init();
 		// Rect and pivot come from screen fractions at Init; a later resolution change needs a
 		// fresh Init.
-		this.m_curTextRect.Set(this.m_textRect.x * (float)Screen.width, this.m_textRect.y * (float)Screen.height, this.m_textRect.width * (float)Screen.width, this.m_textRect.height * (float)Screen.height);
+		this.m_curTextRect.Set(this.m_textRect.x * Screen.width, this.m_textRect.y * Screen.height, this.m_textRect.width * Screen.width, this.m_textRect.height * Screen.height);
 		this.m_pivotPoint.Set(this.m_curTextRect.x + this.m_curTextRect.width / 2f, this.m_curTextRect.y + this.m_curTextRect.height / 2f);
 		this.m_font.Init();
 		// An empty name leaves the text empty rather than translating it.
