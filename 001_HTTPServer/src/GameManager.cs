@@ -254,7 +254,7 @@ public class GameManager : SingletonGameObject<GameManager>
         Flurry.LogEvent(m_curCutscene + (skip ? "Skiped" : "Viewed"));
         SlowmotionManager.Instance.Reset();
         // Restores the system sleep setting that PlayCutscene overrode with NeverSleep.
-        Screen.sleepTimeout = (int)SleepTimeout.SystemSetting;
+        Screen.sleepTimeout = SleepTimeout.SystemSetting;
 
         switch (m_curCutscene)
         {
@@ -554,7 +554,7 @@ public class GameManager : SingletonGameObject<GameManager>
         SetState(State.Cutscene);
 
         m_curCutscene = cutscene;
-        Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
 		StartReolutionChanging(false, false);
 
