@@ -63,7 +63,7 @@ public class HUDBox : IPanel
 	public ISelectableItem GetStartSelectableItem()
 	{
 		// Assumes at least one button; InitSelectableItems registers only in that case.
-		return m_buttons[0] as ISelectableItem;
+		return m_buttons[0];
 	}
 	public ISelectableItem GetItemForButtonStart()
 	{
