@@ -118,7 +118,7 @@ public class HUDMultiPlayer
 			RefreshBoosterSlots();
 			break;
 		default:
-			Assert.Throw("wrong game state for MultiplayerHUD: " + m_state, (Object)null);
+			Assert.Throw("wrong game state for MultiplayerHUD: " + m_state, null);
 			break;
 		}
 		// These subscriptions are removed in DeInit; Init and DeInit must be paired or the
@@ -139,7 +139,7 @@ public class HUDMultiPlayer
 			m_HUDSurvivalMode.InitSelectableItems(processor);
 			break;
 		default:
-			Assert.Throw("wrong game state for MultiplayerHUD: " + m_state, (Object)null);
+			Assert.Throw("wrong game state for MultiplayerHUD: " + m_state, null);
 			break;
 		}
 	}
@@ -154,7 +154,7 @@ public class HUDMultiPlayer
 			m_HUDSurvivalMode.DeInitSelectableItems(processor);
 			break;
 		default:
-			Assert.Throw("wrong game state for MultiplayerHUD: " + m_state, (Object)null);
+			Assert.Throw("wrong game state for MultiplayerHUD: " + m_state, null);
 			break;
 		}
 	}
@@ -169,7 +169,7 @@ public class HUDMultiPlayer
 			m_HUDSurvivalMode.Draw();
 			break;
 		default:
-			Assert.Throw("wrong game state for MultiplayerHUD: " + m_state, (Object)null);
+			Assert.Throw("wrong game state for MultiplayerHUD: " + m_state, null);
 			break;
 		}
 		// The mode HUD is still drawn under the pause menu, but the booster slots are not.
@@ -206,7 +206,7 @@ public class HUDMultiPlayer
 			m_HUDSurvivalMode.Tick();
 			break;
 		default:
-			Assert.Throw("wrong game state for MultiplayerHUD: " + m_state, (Object)null);
+			Assert.Throw("wrong game state for MultiplayerHUD: " + m_state, null);
 			break;
 		}
 		if (m_showBoosters)
@@ -245,7 +245,7 @@ public class HUDMultiPlayer
 			m_HUDSurvivalMode.DeInit();
 			break;
 		default:
-			Assert.Throw("wrong game state for MultiplayerHUD: " + m_state, (Object)null);
+			Assert.Throw("wrong game state for MultiplayerHUD: " + m_state, null);
 			break;
 		}
 	}
@@ -326,7 +326,7 @@ public class HUDMultiPlayer
 			m_boosterSlotList[i].Reset();
 			Booster booster = m_controller.GetBooster(i);
 			// Compared through UnityEngine.Object so a destroyed booster also counts as null.
-			if ((Object)booster == (Object)null)
+			if (booster == null)
 			{
 				continue;
 			}
