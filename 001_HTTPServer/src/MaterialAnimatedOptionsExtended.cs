@@ -57,7 +57,7 @@ public class MaterialAnimatedOptionsExtended : MonoBehaviour
 		// Uses the tile counts from Init, so Init must run before Restart.
 		this.m_frameCountReal = Math.Max(this.m_tilesX * this.m_tilesY - this.m_frameFirst, this.m_frameCount);
 		this.m_playTime = 0f;
-		this.m_frameCountF = (float)this.m_frameCount;
+		this.m_frameCountF = this.m_frameCount;
 		this.m_lengthInverted = 1f / this.m_length;
 		// One past the last frame; reverse mode counts down from here to m_frameFirst.
 		this.m_revertFrame = this.m_frameFirst + this.m_frameCount;
@@ -81,7 +81,7 @@ public class MaterialAnimatedOptionsExtended : MonoBehaviour
 		Texture texture = this.m_material.GetTexture("_MainTex");
 		this.m_tilesX = texture.width / this.m_frameWidth;
 		this.m_tilesY = texture.height / this.m_frameHeight;
-		this.m_size = new Vector2((float)this.m_frameWidth / (float)texture.width, (float)this.m_frameHeight / (float)texture.height);
+		this.m_size = new Vector2((float)this.m_frameWidth / texture.width, (float)this.m_frameHeight / texture.height);
 		this.m_material.SetTextureScale("_MainTex", this.m_size);
 		this.m_frameCountReal = Math.Max(this.m_tilesX * this.m_tilesY - this.m_frameFirst, this.m_frameCount);
 	}
@@ -90,7 +90,7 @@ public class MaterialAnimatedOptionsExtended : MonoBehaviour
 	{
 		this.UpdateMaterialOptions();
 		this.m_playTime = 0f;
-		this.m_frameCountF = (float)this.m_frameCount;
+		this.m_frameCountF = this.m_frameCount;
 		this.m_lengthInverted = 1f / this.m_length;
 		this.m_revertFrame = this.m_frameFirst + this.m_frameCount;
 		this.m_inited = true;
@@ -128,8 +128,8 @@ public class MaterialAnimatedOptionsExtended : MonoBehaviour
 			}
 			int column = frame % this.m_tilesX;
 			int row = frame / this.m_tilesX;
-			this.m_offset.x = (float)column * this.m_size.x;
-			this.m_offset.y = 1f - this.m_size.y - (float)row * this.m_size.y;
+			this.m_offset.x = column * this.m_size.x;
+			this.m_offset.y = 1f - this.m_size.y - row * this.m_size.y;
 			this.m_material.SetTextureOffset("_MainTex", this.m_offset);
 		}
 	}
