@@ -103,7 +103,7 @@ namespace MultiPlayerAsync
             // round trip.
             cmdSend.HostTime = Time.realtimeSinceStartup;
             cmdSend.ClientTime = 0f;
-            (SingletonGameObject<MultiPlayerManager>.Instance as MultiPlayerManager).SendCmd(cmdSend, PlayerId);
+            SingletonGameObject<MultiPlayerManager>.Instance.SendCmd(cmdSend, PlayerId);
         }
     }
 
