@@ -146,15 +146,15 @@ public class PauseTitleDescPanel : FrontendSubpanel
 		float imageCenterXPercent = imageRect.GetXPercentage() + imageRect.GetWidthPercentage() * 0.5f;
 		float imageCenterYPercent = imageRect.GetYPercentage() + imageRect.GetHeightPercentage() * 0.5f;
 
-		float imageWidthScale = ( ( float )bannerImageFree.width * m_bannerWidthCoeff ) / ( imageRect.GetWidthPercentage() * Screen.width * 0.01f );
-		float imageHeightScale = ( float )bannerImageFree.height / ( imageRect.GetHeightPercentage() * Screen.height * 0.01f );
+		float imageWidthScale = ( bannerImageFree.width * m_bannerWidthCoeff ) / ( imageRect.GetWidthPercentage() * Screen.width * 0.01f );
+		float imageHeightScale = bannerImageFree.height / ( imageRect.GetHeightPercentage() * Screen.height * 0.01f );
 
 		// Taking the larger ratio keeps both sides inside the rect at the texture's aspect. For a
 		// 1000x400 texture, coeff 0.69 and a 50%x20% rect on 1920x1080, the scales are 690/960 and
 		// 400/216. The result is 373x216 px, centred in the rect.
 		float imageResizeScale = Mathf.Max( imageWidthScale, imageHeightScale );
-		float imageWidth = ( ( float )bannerImageFree.width * m_bannerWidthCoeff ) / imageResizeScale;
-		float imageHeight = ( float )bannerImageFree.height / imageResizeScale;
+		float imageWidth = ( bannerImageFree.width * m_bannerWidthCoeff ) / imageResizeScale;
+		float imageHeight = bannerImageFree.height / imageResizeScale;
 
 		float xPos = imageCenterXPercent * 0.01f * Screen.width - imageWidth * 0.5f;
 		float yPos = imageCenterYPercent * 0.01f * Screen.height - imageHeight * 0.5f;
