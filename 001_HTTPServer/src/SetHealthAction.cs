@@ -37,7 +37,7 @@ public class SetHealthAction : ScenrioAction {
 
         if ( character == null )
         {
-            character = ((RespawnPoint)go.GetComponent<RespawnPoint>()).Respawn.Character as CharacterHuman;
+            character = go.GetComponent<RespawnPoint>().Respawn.Character as CharacterHuman;
         }
 
         return character;
