@@ -64,7 +64,7 @@ public abstract class StreamAsset<T> where T : UnityEngine.Object
         {
             return 0;
         }
-        return (int)Profiler.GetRuntimeMemorySize(this.m_data);
+        return Profiler.GetRuntimeMemorySize(this.m_data);
     }
 
     /// <summary>
