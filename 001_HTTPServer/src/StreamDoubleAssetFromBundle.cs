@@ -84,7 +84,7 @@ public class StreamDoubleAssetFromBundle<TMajor, TMinor> : StreamAssetFromBundle
 	public override void LoadImmediate()
 	{
 		TMajor val = GetAssetBundle().GetData().Load(GetName(), typeof(TMajor)) as TMajor;
-		if ((Object)val != (Object)null)
+		if (val != null)
 		{
 			SetData(val);
 		}
@@ -93,7 +93,7 @@ public class StreamDoubleAssetFromBundle<TMajor, TMinor> : StreamAssetFromBundle
 			Assert.Throw(string.Format("AssetMajor '{0}' is not found in AssetBundle '{1}'!", GetName(), GetAssetBundle().GetName()));
 		}
 		TMinor val2 = GetAssetBundle().GetData().Load(GetNameMinor(), typeof(TMinor)) as TMinor;
-		if ((Object)val2 != (Object)null)
+		if (val2 != null)
 		{
 			SetDataMinor(val2);
 		}
