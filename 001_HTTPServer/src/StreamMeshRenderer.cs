@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class StreamMeshRenderer
 {
-	public GameObject GameObject => ((Component)MeshRenderer).gameObject;
+	public GameObject GameObject => MeshRenderer.gameObject;
 
 	public MeshRenderer MeshRenderer { get; private set; }
 
@@ -13,7 +13,7 @@ public class StreamMeshRenderer
 	/// A mesh in the filter marks the renderer as in use. Load and Unload check this, so each
 	/// attach counts references once.
 	/// </summary>
-	public bool Used => (Object)MeshFilter.sharedMesh != (Object)null;
+	public bool Used => MeshFilter.sharedMesh != null;
 
 	public bool Inited => Mesh != null && Material != null;
 
@@ -25,8 +25,8 @@ public class StreamMeshRenderer
 
 	public StreamMeshRenderer(Transform transform)
 	{
-		MeshFilter = ((Component)transform).GetComponent<MeshFilter>();
-		MeshRenderer = ((Component)transform).GetComponent<MeshRenderer>();
+		MeshFilter = transform.GetComponent<MeshFilter>();
+		MeshRenderer = transform.GetComponent<MeshRenderer>();
 	}
 
 	public void SetData(StreamAssetFromResources<Mesh> mesh, StreamAssetMaterial material, StreamAssetMaterial material2 = null)
@@ -63,7 +63,7 @@ public class StreamMeshRenderer
 				}
 				Material2.IncRefCount();
 			}
-			((Renderer)MeshRenderer).sharedMaterials = ((Material2 != null) ? new Material[2]
+			MeshRenderer.sharedMaterials = ((Material2 != null) ? new Material[2]
 			{
 				Material.GetData(),
 				Material2.GetData()
@@ -77,7 +77,7 @@ public class StreamMeshRenderer
 	{
 		if (Used)
 		{
-			((Renderer)MeshRenderer).sharedMaterials = new Material[0];
+			MeshRenderer.sharedMaterials = new Material[0];
 			MeshFilter.sharedMesh = null;
 			Mesh.DecRefCount();
 			Material.DecRefCount();
