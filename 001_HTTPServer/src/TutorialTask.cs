@@ -121,7 +121,7 @@ public abstract class TutorialTask
 		m_resolution.width = Screen.width;
 		
 		// Width over height, e.g. 1920 / 1080 = 1.78; Angle uses it to scale the y of a swipe.
-		m_aspect = (float)m_resolution.width/(float)m_resolution.height;
+		m_aspect = (float)m_resolution.width/m_resolution.height;
 
 		m_message = m_name.ToString().Translate();
 	}
