@@ -277,22 +277,22 @@ public class CharacterModeControllerLionQTE : CharacterModeControllerLion
 	/// </summary>
 	protected override bool ProcessHitImmune()
 	{
-		bool flag = false;
+		bool hitImmune = false;
 		switch (this.m_state)
 		{
 		case CharacterModeControllerLionQTE.State.Attack:
 			if (this.m_tasks[this.m_attackTask].GetCurrentTime() > this.m_mrkNohitStart)
 			{
-				flag = true;
+				hitImmune = true;
 			}
 			break;
 		case CharacterModeControllerLionQTE.State.AttackSuccessful:
-			flag = true;
+			hitImmune = true;
 			break;
 		case CharacterModeControllerLionQTE.State.MissAttack:
 			if (this.m_tasks[this.m_turnTask].GetCurrentTime() < this.m_mrkNohitEndTurn)
 			{
-				flag = true;
+				hitImmune = true;
 			}
 			break;
 		case CharacterModeControllerLionQTE.State.Hiting:
@@ -302,14 +302,14 @@ public class CharacterModeControllerLionQTE : CharacterModeControllerLion
 				// A start marker of 0 or less means the hit clip has no immune window.
 				if (this.m_ls.m_mrkNohitStart > 0f && currentTime < this.m_ls.m_mrkNohitEnd && this.m_ls.m_mrkNohitStart < currentTime)
 				{
-					flag = true;
+					hitImmune = true;
 				}
 			}
 			break;
 		}
-		if (this.m_ls.m_hitImmune != flag)
+		if (this.m_ls.m_hitImmune != hitImmune)
 		{
-			this.m_ls.m_hitImmune = flag;
+			this.m_ls.m_hitImmune = hitImmune;
 			this.GetCharacter().SetHitImmune(this.m_ls.m_hitImmune);
 		}
 		return this.GetCharacter().IsHitImmune();
@@ -349,8 +349,8 @@ public class CharacterModeControllerLionQTE : CharacterModeControllerLion
 					this.m_attackTask = -1;
 					Vector3 direction = this.GetCharacter().GetDirection();
 					Vector3 position = this.m_opponent.GetPosition();
-					Vector3 position2 = this.GetCharacter().GetPosition();
-					Vector3 a = position - position2;
+					Vector3 lionPosition = this.GetCharacter().GetPosition();
+					Vector3 a = position - lionPosition;
 					a.y = 0f;
 					// The sign of the signed angle picks the turn clip that swings back toward the
 					// victim.
@@ -402,16 +402,16 @@ public class CharacterModeControllerLionQTE : CharacterModeControllerLion
 			}
 			if (this.m_curID == this.m_idMissAttackTurnLeft)
 			{
-				Quaternion identity2 = Quaternion.identity;
-				identity2.y = this.GetCharacter().GetLocomotion().GetState().m_rotLeftY.Evaluate(this.m_curTask.GetCurrentTime());
-				identity2.w = this.GetCharacter().GetLocomotion().GetState().m_rotLeftW.Evaluate(this.m_curTask.GetCurrentTime());
+				Quaternion leftCurveRotation = Quaternion.identity;
+				leftCurveRotation.y = this.GetCharacter().GetLocomotion().GetState().m_rotLeftY.Evaluate(this.m_curTask.GetCurrentTime());
+				leftCurveRotation.w = this.GetCharacter().GetLocomotion().GetState().m_rotLeftW.Evaluate(this.m_curTask.GetCurrentTime());
 				this.m_prevRotation.w *= -1f;
-				Quaternion rotation2 = identity2 * this.m_prevRotation;
-				Vector3 vector2 = rotation2 * this.GetCharacter().GetDirection();
-				vector2.y = 0f;
-				vector2.Normalize();
-				this.GetCharacter().SetDirection(vector2);
-				this.m_prevRotation = identity2;
+				Quaternion leftDeltaRotation = leftCurveRotation * this.m_prevRotation;
+				Vector3 leftDirection = leftDeltaRotation * this.GetCharacter().GetDirection();
+				leftDirection.y = 0f;
+				leftDirection.Normalize();
+				this.GetCharacter().SetDirection(leftDirection);
+				this.m_prevRotation = leftCurveRotation;
 			}
 			if (this.m_tasks[this.m_turnTask].IsFinished())
 			{
@@ -442,8 +442,8 @@ public class CharacterModeControllerLionQTE : CharacterModeControllerLion
 				this.QueueTask(this.m_idFightingDefeat, true);
 				this.m_opponent.GetLocomotion().GetModeQTELion().OnStartLionDefeat();
 				this.m_state = CharacterModeControllerLionQTE.State.FightingDefeat;
-				SoundControllerLion sounds2 = this.GetCharacter().GetSounds();
-				sounds2.Stop(SoundControllerLion.SoundType.eating);
+				SoundControllerLion lionSounds = this.GetCharacter().GetSounds();
+				lionSounds.Stop(SoundControllerLion.SoundType.eating);
 			}
 			else if (this.m_opponent.GetStamina().IsEmpty() && Time.time >= this.m_damageEndTime)
 			{
@@ -535,8 +535,8 @@ public class CharacterModeControllerLionQTE : CharacterModeControllerLion
 	{
 		Vector3 direction = this.GetCharacter().GetDirection();
 		Vector3 position = this.m_opponent.GetPosition();
-		Vector3 position2 = this.GetCharacter().GetPosition();
-		Vector3 a = position - position2;
+		Vector3 lionPosition = this.GetCharacter().GetPosition();
+		Vector3 a = position - lionPosition;
 		a.y = 0f;
 		// Both conditions are needed: within m_distToOverturn and within m_attackSector degrees of
 		// facing. The angle is unsigned, so the sector spans that many degrees each side.
