@@ -173,8 +173,8 @@ public class CharacterStateControllerLion : CharacterStateController
 		if (Input.GetKeyDown(KeyCode.K))
 		{
 			Vector3 position = character.GetPosition();
-			Vector3 position2 = this.GetCharacter().GetPosition();
-			Vector3 a = position - position2;
+			Vector3 lionPosition = this.GetCharacter().GetPosition();
+			Vector3 a = position - lionPosition;
 			a.y = 0f;
 			a.Normalize();
 			this.GetCharacter().SetDirection(a);
@@ -183,15 +183,15 @@ public class CharacterStateControllerLion : CharacterStateController
 		}
 		if (Input.GetKey(KeyCode.P))
 		{
-			Vector3 position3 = character.GetPosition();
-			Vector3 position4 = this.GetCharacter().GetPosition();
-			Vector3 vector = position3 - position4;
+			Vector3 targetPosition = character.GetPosition();
+			Vector3 lionPosition = this.GetCharacter().GetPosition();
+			Vector3 vector = targetPosition - lionPosition;
 			vector.y = 0f;
 			// Converts the signed angle to radians and steers toward the target. At 0° the result
 			// is MoveY 1 and MoveX 0.
-			float num = Helper.Angle360(vector, this.GetCharacter().GetDirection()) * 0.0174532924f;
-			this.SetState(CharacterStateControllerLion.Action.MoveX, -Mathf.Sin(num));
-			this.SetState(CharacterStateControllerLion.Action.MoveY, Mathf.Cos(num));
+			float angleRadians = Helper.Angle360(vector, this.GetCharacter().GetDirection()) * 0.0174532924f;
+			this.SetState(CharacterStateControllerLion.Action.MoveX, -Mathf.Sin(angleRadians));
+			this.SetState(CharacterStateControllerLion.Action.MoveY, Mathf.Cos(angleRadians));
 		}
 	}
 }
