@@ -251,27 +251,27 @@ public class Distributor : SingletonManual<Distributor>, ILockListener, ICutterL
 
              foreach (Item opp in m_opponents)
              {
-                 int num;
+                 int evictionScore;
 
                  if (opp.GetCharacter().IsMPPlayer())
-                     num = 0;
+                     evictionScore = 0;
                  else if (opp.GetCharacter().GetHealth().IsDead())
-                     num = 6;
+                     evictionScore = 6;
                  else if (!opp.IsFighter())
-                     num = 5;
+                     evictionScore = 5;
                  else if (opp.GetRole() == Role.Unknown)
-                     num = 4;
+                     evictionScore = 4;
                  else if (opp.GetRole() == Role.Passive)
-                     num = 3;
+                     evictionScore = 3;
                  else if (opp.GetRole() == Role.HalfActive)
-                     num = 2;
+                     evictionScore = 2;
                  else
-                     num = 1;
+                     evictionScore = 1;
 
-                 if ( num > max )
+                 if ( evictionScore > max )
                  { 
                      freeSpaceForItem = opp;
-                     max = num;
+                     max = evictionScore;
                  }
              }
 
