@@ -251,12 +251,12 @@ public class IGDebugMenu : DebugMenu<IGDebugMenu>
 
         // A literal 0 converts implicitly to any enum, and ++ steps the enum value. Together they
         // produce one ProfilerSampleItem per Sample value from 0 through 105, added in that order.
-        IGProfiler.Sample num                                       = 0;
+        IGProfiler.Sample sample                                    = 0;
         int count                                                   = 106; 
         while (count-- > 0)
         {
-            sub.Add(new ProfilerSampleItem(this, num));
-            num++;
+            sub.Add(new ProfilerSampleItem(this, sample));
+            sample++;
         }
     }
 
