@@ -23,8 +23,8 @@ public class StTraps
     public StTraps()
     {
         // Every Key gets a zero entry here, so indexing m_values by any Key never throws.
-        int num = Enum.GetValues(typeof(Key)).Length;
-        for (int i = 0; i < num; i++)
+        int keyCount = Enum.GetValues(typeof(Key)).Length;
+        for (int i = 0; i < keyCount; i++)
         {
             m_values.Add((Key)i, 0);
         }
