@@ -194,15 +194,15 @@ public class PlayerRespawn : IRespawn
         BoosterManager.Instance.AddBoosterCountController(character, new PlayerBoosterCountController());
         TimeShiftSettings timeShiftSettings = profile.GetTimeShiftSettings();
         ShopItemWeaponSet itemById = Singleton<ShopManager>.Instance.GetItemById<ShopItemWeaponSet>(timeShiftSettings.WeaponSetID);
-        ShopItemArmorSet itemById2 = Singleton<ShopManager>.Instance.GetItemById<ShopItemArmorSet>(timeShiftSettings.ArmorSetID);
+        ShopItemArmorSet armorSet = Singleton<ShopManager>.Instance.GetItemById<ShopItemArmorSet>(timeShiftSettings.ArmorSetID);
         itemById.Buy(character);
-        itemById2.Buy(character);
+        armorSet.Buy(character);
         ArmsImmune armsImmune = ArmsImmune.None;
         // The set's armour and helmet items are cast with as and used without a null check, so
         // both IDs must name items of those types.
-        ShopItemArmor shopItemArmor = Singleton<ShopManager>.Instance.GetItemById(itemById2.ArmorItemID) as ShopItemArmor;
+        ShopItemArmor shopItemArmor = Singleton<ShopManager>.Instance.GetItemById(armorSet.ArmorItemID) as ShopItemArmor;
         armsImmune |= shopItemArmor.m_immune;
-        ShopItemHelmet shopItemHelmet = Singleton<ShopManager>.Instance.GetItemById(itemById2.HelmetItemID) as ShopItemHelmet;
+        ShopItemHelmet shopItemHelmet = Singleton<ShopManager>.Instance.GetItemById(armorSet.HelmetItemID) as ShopItemHelmet;
         armsImmune |= shopItemHelmet.m_immune;
         this.Character.ArmsImmune = armsImmune;
         // Runs after the sets are bought and before boosters load.
