@@ -184,8 +184,8 @@ public class FEProgressBar : CompositeGUIElement
 		// that mode; without it a click just jumps the fill.
 		if (this.m_isClicked)
 		{
-			UnityEngine.Vector2 correctClickCoord2 = this.GetCorrectClickCoord(UnityEngine.Input.mousePosition);
-			this.ChangeComleteLineWidthByCoord(correctClickCoord2);
+			UnityEngine.Vector2 dragCoord = this.GetCorrectClickCoord(UnityEngine.Input.mousePosition);
+			this.ChangeComleteLineWidthByCoord(dragCoord);
 		}
 		// Listeners fire before the value is taken from the fill percent, so a GetCurrentValue
 		// call inside them recomputes it themselves.
@@ -235,8 +235,8 @@ public class FEProgressBar : CompositeGUIElement
 			}
 			if (touch.phase == TouchPhase.Moved && this.m_firstTouchFingerID != -1)
 			{
-				UnityEngine.Vector2 correctClickCoord2 = this.GetCorrectClickCoord(touch.position);
-				this.ChangeComleteLineWidthByCoord(correctClickCoord2);
+				UnityEngine.Vector2 dragCoord = this.GetCorrectClickCoord(touch.position);
+				this.ChangeComleteLineWidthByCoord(dragCoord);
 			}
 			else if (touch.phase == TouchPhase.Canceled || touch.phase == TouchPhase.Ended)
 			{
@@ -278,38 +278,38 @@ public class FEProgressBar : CompositeGUIElement
 	private void ChangeComleteLineWidthByCoord(UnityEngine.Vector2 coordinates)
 	{
 		UnityEngine.Rect concreteFieldPlacement = this.m_FECompleteLine.GetConcreteFieldPlacement();
-		float num = concreteFieldPlacement.x + concreteFieldPlacement.width;
-		float num2 = coordinates.x - num;
+		float edgeX = concreteFieldPlacement.x + concreteFieldPlacement.width;
+		float deltaX = coordinates.x - edgeX;
 		if (!this.m_isClicked)
 		{
-			concreteFieldPlacement.width += num2;
+			concreteFieldPlacement.width += deltaX;
 			// A first click can jump past either end, since this branch does not clamp.
-			this.m_currentCompliteLineValuePercentage += num2 / (this.m_concreteFieldPlacement.width / 100f);
+			this.m_currentCompliteLineValuePercentage += deltaX / (this.m_concreteFieldPlacement.width / 100f);
 			this.m_FECompleteLine.SetConcreteFieldPlacement(concreteFieldPlacement);
 			if (this.m_sliderSetup.IsUsed())
 			{
-				UnityEngine.Rect concreteFieldPlacement2 = this.m_FESlider.GetConcreteFieldPlacement();
-				concreteFieldPlacement2.x += num2;
-				this.m_FESlider.SetConcreteFieldPlacement(concreteFieldPlacement2);
+				UnityEngine.Rect sliderPlacement = this.m_FESlider.GetConcreteFieldPlacement();
+				sliderPlacement.x += deltaX;
+				this.m_FESlider.SetConcreteFieldPlacement(sliderPlacement);
 			}
 		}
 		else
 		{
 			float x = this.m_field.GetRect().x;
-			float num3 = this.m_field.GetRect().x + this.m_field.GetRect().width;
-			float num4 = concreteFieldPlacement.x + concreteFieldPlacement.width + num2;
+			float fieldEndX = this.m_field.GetRect().x + this.m_field.GetRect().width;
+			float newEdgeX = concreteFieldPlacement.x + concreteFieldPlacement.width + deltaX;
 			// While dragging, a move that would put the edge outside the bar is dropped whole, so
 			// the edge stops short of the ends instead of clamping to them.
-			if (num4 >= x && num4 <= num3)
+			if (newEdgeX >= x && newEdgeX <= fieldEndX)
 			{
-				concreteFieldPlacement.width += num2;
-				this.m_currentCompliteLineValuePercentage += num2 / (this.m_concreteFieldPlacement.width / 100f);
+				concreteFieldPlacement.width += deltaX;
+				this.m_currentCompliteLineValuePercentage += deltaX / (this.m_concreteFieldPlacement.width / 100f);
 				this.m_FECompleteLine.SetConcreteFieldPlacement(concreteFieldPlacement);
 				if (this.m_sliderSetup.IsUsed())
 				{
-					UnityEngine.Rect concreteFieldPlacement3 = this.m_FESlider.GetConcreteFieldPlacement();
-					concreteFieldPlacement3.x += num2;
-					this.m_FESlider.SetConcreteFieldPlacement(concreteFieldPlacement3);
+					UnityEngine.Rect sliderPlacement = this.m_FESlider.GetConcreteFieldPlacement();
+					sliderPlacement.x += deltaX;
+					this.m_FESlider.SetConcreteFieldPlacement(sliderPlacement);
 				}
 			}
 		}
@@ -383,14 +383,14 @@ public class FEProgressBar : CompositeGUIElement
 	{
 		// Percent is (value - min) / ((max - min) / 100): min 0, max 200 and value 50 give 25.
 		// Equal min and max divide by zero.
-		double num = (this.m_maxValue - this.m_minValue) / 100.0;
-		return (float)((this.m_currentValue - this.m_minValue) / num);
+		double valuePerPercent = (this.m_maxValue - this.m_minValue) / 100.0;
+		return (float)((this.m_currentValue - this.m_minValue) / valuePerPercent);
 	}
 
 	public double GetCurrentValueByPercentage()
 	{
-		double num = (this.m_maxValue - this.m_minValue) / 100.0;
-		return (double)this.m_currentCompliteLineValuePercentage * num + this.m_minValue;
+		double valuePerPercent = (this.m_maxValue - this.m_minValue) / 100.0;
+		return this.m_currentCompliteLineValuePercentage * valuePerPercent + this.m_minValue;
 	}
 
 	public void SetCurrentValue(double currentValue)
