@@ -95,7 +95,7 @@ public class ShopManager : Singleton<ShopManager>
 		// Money packages go back at the end of the catalogue, sorted by ascending m_id, so they
 		// come after every other item.
 		m_shopItems.AddRange(list);
-		List<ShopItem> list2 = new List<ShopItem>();
+		List<ShopItem> boosterPacks = new List<ShopItem>();
 		foreach (ShopItem shopItem2 in m_shopItems)
 		{
 			// Armor sets, weapon sets, boosters and booster packs form the timeshift list.
@@ -105,7 +105,7 @@ public class ShopManager : Singleton<ShopManager>
 			{
 				if (shopItem2.m_group == ShopItem.Group.BoosterPack)
 				{
-					list2.Add(shopItem2);
+					boosterPacks.Add(shopItem2);
 					continue;
 				}
 				m_timeshiftItems.Add(shopItem2);
@@ -117,8 +117,8 @@ public class ShopManager : Singleton<ShopManager>
 		}
 		// Booster packs are sorted with ShopItem.Comparer and placed after all other timeshift
 		// items.
-		list2.Sort(new ShopItem.Comparer());
-		m_timeshiftItems.AddRange(list2);
+		boosterPacks.Sort(new ShopItem.Comparer());
+		m_timeshiftItems.AddRange(boosterPacks);
 	}
 
 	public static List<ShopItem> LoadItems(bool fromRes = false)
@@ -153,9 +153,9 @@ public class ShopManager : Singleton<ShopManager>
 			binaryReader = new BinaryReader(new MemoryStream(text.ToBytesFromBase64()));
 		}
 		// The stream is a UInt16 item count followed by that many records, so at most 65535 items.
-		int num = binaryReader.ReadUInt16();
+		int itemCount = binaryReader.ReadUInt16();
 		List<ShopItem> list = new List<ShopItem>();
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < itemCount; i++)
 		{
 			list.Add(ShopItem.CreateFromBin(binaryReader));
 		}
@@ -207,8 +207,8 @@ public class ShopManager : Singleton<ShopManager>
 		IDictionary dict;
 		// The inner dictionary is accepted only if its signature checks out under the Balance data
 		// type.
-		bool flag2 = HTTPServer.Utils.TryParseJsonSign(dictionary, out dict, IGCryptoUtils.DataType.Balance);
-		if (!flag2)
+		bool signatureValid = HTTPServer.Utils.TryParseJsonSign(dictionary, out dict, IGCryptoUtils.DataType.Balance);
+		if (!signatureValid)
 		{
 			Assert.Throw("LoadEncryptedXML. Wrong signature?");
 			return null;
@@ -339,9 +339,9 @@ public class ShopManager : Singleton<ShopManager>
 		MultiPlayerManager.GameMode gameMode = SingletonGameObject<MultiPlayerManager>.Instance.GetGameMode();
 		if (EnumHelpers.IsPvP(gameMode))
 		{
-			int num = (int)SingletonGameObject<GameManager>.Instance.GetLevelType();
+			int levelType = (int)SingletonGameObject<GameManager>.Instance.GetLevelType();
 			// The PvP checkpoint is the level type plus one, e.g. level type 2 gives checkpoint 3.
-			int checkPoint = num + 1;
+			int checkPoint = levelType + 1;
 			IEnumerable<ShopItem> enumerable = from c in m_timeshiftItems.OfType<ShopItemWeaponSet>()
 				where c.IsAvailableForPVP(checkPoint)
 				select c;
@@ -402,19 +402,19 @@ public class ShopManager : Singleton<ShopManager>
 		}
 		if (right != null && left != null)
 		{
-			foreach (ShopItemWeaponSet item2 in list)
+			foreach (ShopItemWeaponSet weaponSet in list)
 			{
-				if (item2.SecondWeaponId == -1)
+				if (weaponSet.SecondWeaponId == -1)
 				{
 					continue;
 				}
-				if (CheckRightAndLeftWeapons(right, left, item2.FirstWeaponId, item2.SecondWeaponId))
+				if (CheckRightAndLeftWeapons(right, left, weaponSet.FirstWeaponId, weaponSet.SecondWeaponId))
 				{
-					return item2;
+					return weaponSet;
 				}
-				if (CheckRightAndLeftWeapons(right, left, item2.SecondWeaponId, item2.FirstWeaponId))
+				if (CheckRightAndLeftWeapons(right, left, weaponSet.SecondWeaponId, weaponSet.FirstWeaponId))
 				{
-					return item2;
+					return weaponSet;
 				}
 			}
 		}
@@ -479,30 +479,30 @@ public class ShopManager : Singleton<ShopManager>
 	{
 		// The tier is level/20 rounded up and capped at 4. For example, level 20 gives 1.0, tier
 		// 1; level 45 gives 2.25, tier 3; level 61 and above give tier 4.
-		float num = (float)SingletonGameObject<GameManager>.Instance.GetCurrentLevel() / 20f;
-		int num2;
-		if (num > 3f)
+		float scaledLevel = SingletonGameObject<GameManager>.Instance.GetCurrentLevel() / 20f;
+		int tier;
+		if (scaledLevel > 3f)
 		{
-			num2 = 4;
+			tier = 4;
 		}
-		else if (num > 2f)
+		else if (scaledLevel > 2f)
 		{
-			num2 = 3;
+			tier = 3;
 		}
-		else if (num > 1f)
+		else if (scaledLevel > 1f)
 		{
-			num2 = 2;
+			tier = 2;
 		}
 		else
 		{
-			num2 = 1;
+			tier = 1;
 		}
 		List<ShopItemWeapon> list = new List<ShopItemWeapon>();
-		List<ShopItemWeapon> list2 = new List<ShopItemWeapon>();
-		List<ShopItemWeapon> list3 = new List<ShopItemWeapon>();
-		List<ShopItemShield> list4 = new List<ShopItemShield>();
-		List<ShopItemPotion> list5 = new List<ShopItemPotion>();
-		List<ShopItemMoney> list6 = new List<ShopItemMoney>();
+		List<ShopItemWeapon> maces = new List<ShopItemWeapon>();
+		List<ShopItemWeapon> spears = new List<ShopItemWeapon>();
+		List<ShopItemShield> shields = new List<ShopItemShield>();
+		List<ShopItemPotion> potions = new List<ShopItemPotion>();
+		List<ShopItemMoney> moneyPackages = new List<ShopItemMoney>();
 		m_maclerItems.Clear();
 		foreach (ShopItem workshopItem in m_workshopItems)
 		{
@@ -511,7 +511,7 @@ public class ShopManager : Singleton<ShopManager>
 				ShopItemWeapon shopItemWeapon = workshopItem as ShopItemWeapon;
 				// Only Unique weapons of exactly the tier are candidates, and of those only
 				// swords, maces and spears.
-				if (shopItemWeapon.m_level == num2 && shopItemWeapon.m_category == Weapon.Category.Unique)
+				if (shopItemWeapon.m_level == tier && shopItemWeapon.m_category == Weapon.Category.Unique)
 				{
 					switch (shopItemWeapon.m_subType)
 					{
@@ -519,10 +519,10 @@ public class ShopManager : Singleton<ShopManager>
 						list.Add(shopItemWeapon);
 						break;
 					case Weapon.Type.Mace:
-						list2.Add(shopItemWeapon);
+						maces.Add(shopItemWeapon);
 						break;
 					case Weapon.Type.Spear:
-						list3.Add(shopItemWeapon);
+						spears.Add(shopItemWeapon);
 						break;
 					}
 				}
@@ -530,23 +530,23 @@ public class ShopManager : Singleton<ShopManager>
 			else if (workshopItem.m_group == ShopItem.Group.Shield)
 			{
 				ShopItemShield shopItemShield = workshopItem as ShopItemShield;
-				if (shopItemShield.m_level == num2 && shopItemShield.m_category == Weapon.Category.Unique)
+				if (shopItemShield.m_level == tier && shopItemShield.m_category == Weapon.Category.Unique)
 				{
-					list4.Add(shopItemShield);
+					shields.Add(shopItemShield);
 				}
 			}
 			else if (workshopItem.m_group == ShopItem.Group.Potion)
 			{
 				ShopItemPotion item = workshopItem as ShopItemPotion;
-				list5.Add(item);
+				potions.Add(item);
 			}
 			else if (workshopItem.m_group == ShopItem.Group.MoneyPackage)
 			{
-				ShopItemMoney item2 = workshopItem as ShopItemMoney;
-				list6.Add(item2);
+				ShopItemMoney moneyPackage = workshopItem as ShopItemMoney;
+				moneyPackages.Add(moneyPackage);
 			}
 		}
-		foreach (ShopItemPotion item3 in list5)
+		foreach (ShopItemPotion item3 in potions)
 		{
 			m_maclerItems.Add(item3);
 		}
@@ -556,19 +556,19 @@ public class ShopManager : Singleton<ShopManager>
 		{
 			m_maclerItems.Add(list[UnityEngine.Random.Range(0, list.Count)]);
 		}
-		if (list3.Count > 0)
+		if (spears.Count > 0)
 		{
-			m_maclerItems.Add(list3[UnityEngine.Random.Range(0, list3.Count)]);
+			m_maclerItems.Add(spears[UnityEngine.Random.Range(0, spears.Count)]);
 		}
-		if (list2.Count > 0)
+		if (maces.Count > 0)
 		{
-			m_maclerItems.Add(list2[UnityEngine.Random.Range(0, list2.Count)]);
+			m_maclerItems.Add(maces[UnityEngine.Random.Range(0, maces.Count)]);
 		}
-		if (list4.Count > 0)
+		if (shields.Count > 0)
 		{
-			m_maclerItems.Add(list4[UnityEngine.Random.Range(0, list4.Count)]);
+			m_maclerItems.Add(shields[UnityEngine.Random.Range(0, shields.Count)]);
 		}
-		foreach (ShopItemMoney item4 in list6)
+		foreach (ShopItemMoney item4 in moneyPackages)
 		{
 			m_maclerItems.Add(item4);
 		}
@@ -589,7 +589,7 @@ public class ShopManager : Singleton<ShopManager>
 	{
 		if (id == -1)
 		{
-			return (T)null;
+			return null;
 		}
 		ShopItem shopItem = m_shopItems.Find((ShopItem c) => c.m_id == id);
 		return shopItem as T;
