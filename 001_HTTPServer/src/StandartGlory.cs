@@ -93,8 +93,8 @@ public class StandartGlory : Common
 		m_findOpponentRule.SetPriority(-950);
 		FSMTargetExistRule fSMTargetExistRule = new FSMTargetExistRule(GetName() + "_has_target_rule");
 		fSMTargetExistRule.SetPriority(-600);
-		FSMInvertRule fSMInvertRule2 = new FSMInvertRule(fSMTargetExistRule);
-		fSMInvertRule2.SetPriority(-600);
+		FSMInvertRule noTargetRule = new FSMInvertRule(fSMTargetExistRule);
+		noTargetRule.SetPriority(-600);
 		m_targetHasOtherOpponentRule = new FSMTargetHasOtherOpponnentsRule(GetName() + "_has_other_opponent_rule");
 		m_targetHasOtherOpponentRule.SetPriority(-500);
 		m_thereIsFreeCharacterRule = new FSMThereIsFreeCharacterRule(GetName() + "_free_character_rule");
@@ -111,13 +111,13 @@ public class StandartGlory : Common
 		m_combatRule = new FSMDistanceRule(GetName() + "_to_combat_distance_rule");
 		m_combatRule.SetTo(m_targetProvider);
 		m_combatRule.SetPriority(-500);
-		FSMCompositeRule fSMCompositeRule2 = new FSMCompositeRule(GetName());
-		fSMCompositeRule2.AddRule(fSMTargetExistRule);
+		FSMCompositeRule enterCombatRule = new FSMCompositeRule(GetName());
+		enterCombatRule.AddRule(fSMTargetExistRule);
 		// Combat is entered only against a target that exists, is not fainted and is within combat
 		// distance. Unlike the friendly machine, the player is not excluded.
-		fSMCompositeRule2.AddRule(fSMInvertRule);
-		fSMCompositeRule2.AddRule(m_combatRule);
-		fSMCompositeRule2.SetPriority(-500);
+		enterCombatRule.AddRule(fSMInvertRule);
+		enterCombatRule.AddRule(m_combatRule);
+		enterCombatRule.SetPriority(-500);
 		m_bubbleWinRule = new FSMBubbleWinRule(GetName() + "_bubble_win_rule");
 		m_bubbleWinRule.SetPriority(-100);
 		m_waitToWinRule = new FSMWaitRule(GetName() + "_wait_to_win_state");
@@ -130,17 +130,17 @@ public class StandartGlory : Common
 		fSMPlayerTargetRule.SetPriority(-900);
 		// A target that is fainted and within combat distance, after the wait, sends the fighter
 		// to the waiting bubble state instead of attacking.
-		FSMCompositeRule fSMCompositeRule3 = new FSMCompositeRule(GetName());
-		fSMCompositeRule3.AddRule(fSMTargetFaintRule);
-		fSMCompositeRule3.AddRule(m_combatRule);
-		fSMCompositeRule3.AddRule(m_waitToWinRule);
-		fSMCompositeRule3.SetPriority(-960);
+		FSMCompositeRule faintedTargetRule = new FSMCompositeRule(GetName());
+		faintedTargetRule.AddRule(fSMTargetFaintRule);
+		faintedTargetRule.AddRule(m_combatRule);
+		faintedTargetRule.AddRule(m_waitToWinRule);
+		faintedTargetRule.SetPriority(-960);
 		// With no target, after the wait, the fighter also goes to the waiting bubble state.
-		FSMCompositeRule fSMCompositeRule4 = new FSMCompositeRule(GetName());
-		fSMCompositeRule4.AddRule(fSMInvertRule2);
-		fSMCompositeRule4.AddRule(m_waitOpponentRule);
-		fSMCompositeRule4.SetPriority(-400);
-		AddRuleToState(m_init, m_combat, fSMCompositeRule2);
+		FSMCompositeRule noTargetWaitRule = new FSMCompositeRule(GetName());
+		noTargetWaitRule.AddRule(noTargetRule);
+		noTargetWaitRule.AddRule(m_waitOpponentRule);
+		noTargetWaitRule.SetPriority(-400);
+		AddRuleToState(m_init, m_combat, enterCombatRule);
 		AddRuleToState(m_init, m_neutral, m_trueRule);
 		AddRuleToState(m_neutral, m_deadState, m_deadRule);
 		AddRuleToState(m_neutral, m_trapState, m_trapRule);
@@ -149,9 +149,9 @@ public class StandartGlory : Common
 		AddRuleToState(m_neutral, m_idleState, m_idleRule);
 		AddRuleToState(m_neutral, m_neutral, m_changeTargetRule);
 		AddRuleToState(m_neutral, m_neutral, m_findOpponentRule);
-		AddRuleToState(m_neutral, m_combat, fSMCompositeRule2);
-		AddRuleToState(m_neutral, m_bubbleWaitState, fSMCompositeRule3);
-		AddRuleToState(m_neutral, m_bubbleWaitState, fSMCompositeRule4);
+		AddRuleToState(m_neutral, m_combat, enterCombatRule);
+		AddRuleToState(m_neutral, m_bubbleWaitState, faintedTargetRule);
+		AddRuleToState(m_neutral, m_bubbleWaitState, noTargetWaitRule);
 		AddRuleToState(m_neutral, m_neutral, m_trueRule);
 		AddRuleToState(m_combat, m_deadState, m_deadRule);
 		AddRuleToState(m_combat, m_trapState, m_trapRule);
@@ -159,7 +159,7 @@ public class StandartGlory : Common
 		AddRuleToState(m_combat, m_moveToPointState, m_moveToPointRule);
 		AddRuleToState(m_combat, m_idleState, m_idleRule);
 		AddRuleToState(m_combat, m_neutral, m_changeTargetRule);
-		AddRuleToState(m_combat, m_neutral, fSMInvertRule2);
+		AddRuleToState(m_combat, m_neutral, noTargetRule);
 		AddRuleToState(m_combat, fSMWaitState, m_neutralRule);
 		AddRuleToState(m_combat, fSMLionResetTargetState, fSMCompositeRule);
 		// The faint exit is added after the true self-loop; whether it can still fire depends on
@@ -175,14 +175,14 @@ public class StandartGlory : Common
 		AddRuleToState(m_bubbleWinState, m_lionAttackedState, m_lionRule);
 		AddRuleToState(m_bubbleWinState, m_moveToPointState, m_moveToPointRule);
 		AddRuleToState(m_bubbleWinState, m_idleState, m_idleRule);
-		AddRuleToState(m_bubbleWinState, m_combat, fSMCompositeRule2);
+		AddRuleToState(m_bubbleWinState, m_combat, enterCombatRule);
 		AddRuleToState(m_bubbleWinState, m_neutral, m_trueRule);
 		AddRuleToState(m_bubbleWaitState, m_deadState, m_deadRule);
 		AddRuleToState(m_bubbleWaitState, m_trapState, m_trapRule);
 		AddRuleToState(m_bubbleWaitState, m_lionAttackedState, m_lionRule);
 		AddRuleToState(m_bubbleWaitState, m_moveToPointState, m_moveToPointRule);
 		AddRuleToState(m_bubbleWaitState, m_idleState, m_idleRule);
-		AddRuleToState(m_bubbleWaitState, m_combat, fSMCompositeRule2);
+		AddRuleToState(m_bubbleWaitState, m_combat, enterCombatRule);
 		AddRuleToState(m_bubbleWaitState, m_neutral, m_trueRule);
 		AddRuleToState(fSMLionResetTargetState, m_init, m_trueRule);
 	}
@@ -224,8 +224,8 @@ public class StandartGlory : Common
 		}
 		if (UnityEngine.Random.Range(0f, 1f) <= m_bubbleOnKick.m_chance)
 		{
-			int num = UnityEngine.Random.Range(0, m_bubbleOnKick.m_bubbles.Length);
-			int effectId = SingletonGameObject<EffectManager>.Instance.GetEffectId(m_bubbleOnKick.m_bubbles[num]);
+			int bubbleIndex = UnityEngine.Random.Range(0, m_bubbleOnKick.m_bubbles.Length);
+			int effectId = SingletonGameObject<EffectManager>.Instance.GetEffectId(m_bubbleOnKick.m_bubbles[bubbleIndex]);
 			SingletonGameObject<EffectManager>.Instance.PlayEffect(effectId, GetCallback().GetChar().GetTransform(), m_bubbleOnKick.m_offset, Quaternion.identity, false, false);
 		}
 	}
@@ -250,8 +250,8 @@ public class StandartGlory : Common
 		}
 		if (UnityEngine.Random.Range(0f, 1f) <= m_bubbleOnHit.m_chance)
 		{
-			int num = UnityEngine.Random.Range(0, m_bubbleOnHit.m_bubbles.Length);
-			int effectId = SingletonGameObject<EffectManager>.Instance.GetEffectId(m_bubbleOnHit.m_bubbles[num]);
+			int bubbleIndex = UnityEngine.Random.Range(0, m_bubbleOnHit.m_bubbles.Length);
+			int effectId = SingletonGameObject<EffectManager>.Instance.GetEffectId(m_bubbleOnHit.m_bubbles[bubbleIndex]);
 			SingletonGameObject<EffectManager>.Instance.PlayEffect(effectId, GetCallback().GetChar().GetTransform(), m_bubbleOnHit.m_offset, Quaternion.identity, false, false);
 		}
 	}
