@@ -242,7 +242,7 @@ public class CharacterLocomotionSpiculus : CharacterLocomotion
 		if (m_modeFight.IsAttackTask(CharacterTaskHelper.GetID(current)) && m_character.EventAttackStarted != null)
 		{
 			// send event
-			m_character.EventAttackStarted((Character)m_character, m_character.GetSendPunch().m_type);
+			m_character.EventAttackStarted(m_character, m_character.GetSendPunch().m_type);
 		}
 	}
 
@@ -257,7 +257,7 @@ public class CharacterLocomotionSpiculus : CharacterLocomotion
 		if (m_modeFight.IsAttackTask(CharacterTaskHelper.GetID(current)) && m_character.EventAttackEnd != null)
 		{
 			// send event
-			m_character.EventAttackEnd((Character)m_character);
+			m_character.EventAttackEnd(m_character);
 		}
 	}
 	#endregion
