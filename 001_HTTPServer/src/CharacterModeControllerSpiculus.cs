@@ -194,7 +194,7 @@ public abstract class CharacterModeControllerSpiculus : CharacterModeController
 			}
 			else if (!GetCharacter().GetReceivePunch().IsWeaponBreak())
 			{
-				side = (int)PunchToHitInfo.GetSide((Character)GetCharacter(), GetCharacter().GetReceivePunch().m_enemy);
+				side = (int)PunchToHitInfo.GetSide(GetCharacter(), GetCharacter().GetReceivePunch().m_enemy);
 			}
 			
 			int id = m_ls.m_punchToHitInfo.GetTaskToExec(side, GetCharacter().GetReceivePunch().m_type, GetCharacter().GetReceivePunch().m_beBlocked);
