@@ -13,7 +13,7 @@ public class CmdNextActionCombo : CmdHandler<CmdNextActionComboDesc>
 		{
 			bool res = true;
 			res &= base.Validate();
-			res &= this.ValidateCharacterIndex((int)this.m_desc.HumanIndex, false);
+			res &= this.ValidateCharacterIndex(this.m_desc.HumanIndex, false);
 			res &= this.CheckForClient();
 			return res;
 		}
@@ -21,7 +21,7 @@ public class CmdNextActionCombo : CmdHandler<CmdNextActionComboDesc>
 		public override void Execute()
 		{
 			base.Execute();
-			CharacterHuman ownerHuman = SingletonGameObject<MultiPlayerManager>.Instance.GetCurSession().Humans[(int)this.m_desc.HumanIndex];
+			CharacterHuman ownerHuman = SingletonGameObject<MultiPlayerManager>.Instance.GetCurSession().Humans[this.m_desc.HumanIndex];
 			ownerHuman.GetLocomotion().GetModeFight().QueueNextCombo(true);
 		}
 }
@@ -36,7 +36,7 @@ public class CmdResetCombo : CmdHandler<CmdResetComboDesc>
 		{
 			bool res = true;
 			res &= base.Validate();
-			res &= this.ValidateCharacterIndex((int)this.m_desc.HumanIndex, false);
+			res &= this.ValidateCharacterIndex(this.m_desc.HumanIndex, false);
 			res &= this.CheckForClient();
 			return res;
 		}
@@ -44,7 +44,7 @@ public class CmdResetCombo : CmdHandler<CmdResetComboDesc>
 		public override void Execute()
 		{
 			base.Execute();
-			CharacterHuman ownerHuman = SingletonGameObject<MultiPlayerManager>.Instance.GetCurSession().Humans[(int)this.m_desc.HumanIndex];
+			CharacterHuman ownerHuman = SingletonGameObject<MultiPlayerManager>.Instance.GetCurSession().Humans[this.m_desc.HumanIndex];
 			ownerHuman.GetLocomotion().GetModeFight().MPResetCombo();
 		}
 }
@@ -59,7 +59,7 @@ public class CmdSyncComboProcess : CmdHandler<CmdSyncComboProcessDesc>
 		{
 			bool res = true;
 			res &= base.Validate();
-			res &= this.ValidateCharacterIndex((int)this.m_desc.HumanIndex, false);
+			res &= this.ValidateCharacterIndex(this.m_desc.HumanIndex, false);
 			res &= this.CheckForClient();
 			return res;
 		}
@@ -67,7 +67,7 @@ public class CmdSyncComboProcess : CmdHandler<CmdSyncComboProcessDesc>
 		public override void Execute()
 		{
 			base.Execute();
-			CharacterHuman ownerHuman = SingletonGameObject<MultiPlayerManager>.Instance.GetCurSession().Humans[(int)this.m_desc.HumanIndex];
+			CharacterHuman ownerHuman = SingletonGameObject<MultiPlayerManager>.Instance.GetCurSession().Humans[this.m_desc.HumanIndex];
 			ownerHuman.GetLocomotion().GetModeFight().MPSetComboControllerProcess(this.m_desc.ActionProcessIndex);
 		}
 }
