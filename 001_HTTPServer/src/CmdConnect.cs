@@ -18,6 +18,6 @@ public class CmdConnect : CmdHandler<CmdConnectDesc>
 		{
 			base.Execute();
 			MultiPlayerSessionBase curSession = SingletonGameObject<MultiPlayerManager>.Instance.GetCurSession();
-			curSession.AsyncContainer.AddAsyncController(new MultiPlayerAsync.LevelLoadingController((int)this.m_desc.From));
+			curSession.AsyncContainer.AddAsyncController(new MultiPlayerAsync.LevelLoadingController(this.m_desc.From));
 		}
 }
