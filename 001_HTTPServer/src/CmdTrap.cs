@@ -14,14 +14,14 @@ public class CmdFootholdIncreaseState : CmdHandler<CmdFootholdIncreaseStateDesc>
 		{
 			bool res = true;
 			res &= base.Validate();
-			res &= this.ValidateTrapIndex((int)this.m_desc.TrapIndex);
+			res &= this.ValidateTrapIndex(this.m_desc.TrapIndex);
 			return res;
 		}
 
 		public override void Execute()
 		{
 			base.Execute();
-			TrapFoothold foothold = (SingletonManual<TrapManager>.Instance.GetTraps()[(int)this.m_desc.TrapIndex] as TrapFoothold);
+			TrapFoothold foothold = (SingletonManual<TrapManager>.Instance.GetTraps()[this.m_desc.TrapIndex] as TrapFoothold);
 			foothold.IncreaseState();
 		}
 }
@@ -36,8 +36,8 @@ public class CmdTrapBind : CmdHandler<CmdTrapBindDesc>
 		{
 			bool res = true;
 			res &= base.Validate();
-			res &= this.ValidateCharacterIndex((int)this.m_desc.CharacterIndex, false);
-			res &= this.ValidateTrapIndex((int)this.m_desc.TrapIndex);
+			res &= this.ValidateCharacterIndex(this.m_desc.CharacterIndex, false);
+			res &= this.ValidateTrapIndex(this.m_desc.TrapIndex);
 			return res;
 		}
 
@@ -50,8 +50,8 @@ public class CmdTrapBind : CmdHandler<CmdTrapBindDesc>
 			}
 			else
 			{
-				Character character = SingletonManual<CharacterManager>.Instance.GetCharacters()[(int)this.m_desc.CharacterIndex];
-				Trap trap = SingletonManual<TrapManager>.Instance.GetTraps()[(int)this.m_desc.TrapIndex];
+				Character character = SingletonManual<CharacterManager>.Instance.GetCharacters()[this.m_desc.CharacterIndex];
+				Trap trap = SingletonManual<TrapManager>.Instance.GetTraps()[this.m_desc.TrapIndex];
 				SingletonManual<TrapManager>.Instance.Bind(trap, character, true);
 			}
 		}
@@ -67,9 +67,9 @@ public class CmdTrapCatch : CmdHandler<CmdTrapCatchDesc>
 		{
 			bool res = true;
 			res &= base.Validate();
-			res &= this.ValidateCharacterIndex((int)this.m_desc.CharacterIndex, false);
-			res &= this.ValidateCharacterIndex((int)this.m_desc.CharacterInitiatorIndex, false);
-			res &= this.ValidateTrapIndex((int)this.m_desc.TrapIndex);
+			res &= this.ValidateCharacterIndex(this.m_desc.CharacterIndex, false);
+			res &= this.ValidateCharacterIndex(this.m_desc.CharacterInitiatorIndex, false);
+			res &= this.ValidateTrapIndex(this.m_desc.TrapIndex);
 			return res;
 		}
 
@@ -83,9 +83,9 @@ public class CmdTrapCatch : CmdHandler<CmdTrapCatchDesc>
 			else
 			{
 				List<Character> characters = SingletonManual<CharacterManager>.Instance.GetCharacters();
-				Character character = characters[(int)this.m_desc.CharacterIndex];
-				Character characterInitiator = characters[(int)this.m_desc.CharacterInitiatorIndex];
-				Trap trap = SingletonManual<TrapManager>.Instance.GetTraps()[(int)this.m_desc.TrapIndex];
+				Character character = characters[this.m_desc.CharacterIndex];
+				Character characterInitiator = characters[this.m_desc.CharacterInitiatorIndex];
+				Trap trap = SingletonManual<TrapManager>.Instance.GetTraps()[this.m_desc.TrapIndex];
 				SingletonManual<TrapManager>.Instance.OnCatchTrap(trap, character, characterInitiator, true);
 			}
 		}
@@ -101,7 +101,7 @@ public class CmdTrapFree : CmdHandler<CmdTrapFreeDesc>
 		{
 			bool res = true;
 			res &= base.Validate();
-			res &= this.ValidateCharacterIndex((int)this.m_desc.CharacterIndex, false);
+			res &= this.ValidateCharacterIndex(this.m_desc.CharacterIndex, false);
 			return res;
 		}
 
@@ -114,7 +114,7 @@ public class CmdTrapFree : CmdHandler<CmdTrapFreeDesc>
 			}
 			else
 			{
-				Character character = SingletonManual<CharacterManager>.Instance.GetCharacters()[(int)this.m_desc.CharacterIndex];
+				Character character = SingletonManual<CharacterManager>.Instance.GetCharacters()[this.m_desc.CharacterIndex];
 				SingletonManual<TrapManager>.Instance.OnFreeTrap(character, true);
 			}
 		}
@@ -130,8 +130,8 @@ public class CmdTrapUnbind : CmdHandler<CmdTrapUnbindDesc>
 		{
 			bool res = true;
 			res &= base.Validate();
-			res &= this.ValidateCharacterIndex((int)this.m_desc.CharacterIndex, false);
-			res &= this.ValidateTrapIndex((int)this.m_desc.TrapIndex);
+			res &= this.ValidateCharacterIndex(this.m_desc.CharacterIndex, false);
+			res &= this.ValidateTrapIndex(this.m_desc.TrapIndex);
 			return res;
 		}
 
@@ -144,8 +144,8 @@ public class CmdTrapUnbind : CmdHandler<CmdTrapUnbindDesc>
 			}
 			else
 			{
-				Character character = SingletonManual<CharacterManager>.Instance.GetCharacters()[(int)this.m_desc.CharacterIndex];
-				Trap trap = SingletonManual<TrapManager>.Instance.GetTraps()[(int)this.m_desc.TrapIndex];
+				Character character = SingletonManual<CharacterManager>.Instance.GetCharacters()[this.m_desc.CharacterIndex];
+				Trap trap = SingletonManual<TrapManager>.Instance.GetTraps()[this.m_desc.TrapIndex];
 				SingletonManual<TrapManager>.Instance.Unbind(trap, character, true);
 			}
 		}
