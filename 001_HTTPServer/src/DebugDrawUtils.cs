@@ -21,8 +21,8 @@ public class DebugDrawUtils
         {
             // sector is in degrees and converted to radians and back, so each segment spans
             // sector/32 degrees. At sector=90, that is 2.8125° steps.
-            float a1 = i * ( sector / Mathf.Rad2Deg ) / (float)SectionsCount;
-            float a2 = ( i + 1 ) * ( sector / Mathf.Rad2Deg )  / (float)SectionsCount;
+            float a1 = i * ( sector / Mathf.Rad2Deg ) / SectionsCount;
+            float a2 = ( i + 1 ) * ( sector / Mathf.Rad2Deg )  / SectionsCount;
 
             // Shifting by -sector/2 centres the arc on rot*forward. It is swept around rot*up,
             // from -sector/2 to +sector/2.
@@ -56,8 +56,8 @@ public class DebugDrawUtils
         Vector3 bottomCenter = center - rot * Vector3.up * dy;
         for( int i = 0; i < SectionsCount; i++ )
         {
-            float a1 = i * 2 * Mathf.PI / (float)SectionsCount;
-            float a2 = ( i + 1 ) * 2 * Mathf.PI  / (float)SectionsCount;
+            float a1 = i * 2 * Mathf.PI / SectionsCount;
+            float a2 = ( i + 1 ) * 2 * Mathf.PI  / SectionsCount;
 
             Vector3 dir1 = Quaternion.AngleAxis( a1 * Mathf.Rad2Deg, rot * Vector3.up ) * rot * Vector3.right;
             Vector3 dir2 = Quaternion.AngleAxis( a2 * Mathf.Rad2Deg, rot * Vector3.up ) * rot * Vector3.right;
@@ -76,7 +76,7 @@ public class DebugDrawUtils
         {
             // Uses world axes only; there is no rotation parameter. Each outer step is one of 32
             // meridians.
-            float alpha0 = i * 2 * Mathf.PI / (float)SectionsCount;
+            float alpha0 = i * 2 * Mathf.PI / SectionsCount;
             for( int j = 0; j < SectionsCount / 2; j++ )
             {
                 // beta runs from 0 to π in 16 steps, from the top pole over to the bottom pole.
@@ -105,8 +105,8 @@ public class DebugDrawUtils
             
             for( int j = 0; j < SectionsCount; j++ )
             {
-                float alpha1 = j * 2 * Mathf.PI / (float)SectionsCount;
-                float alpha2 = ( j + 1 ) * 2 * Mathf.PI  / (float)SectionsCount;
+                float alpha1 = j * 2 * Mathf.PI / SectionsCount;
+                float alpha2 = ( j + 1 ) * 2 * Mathf.PI  / SectionsCount;
 
                 Vector3 dir1 = Quaternion.AngleAxis( beta0 * Mathf.Rad2Deg, Vector3.right ) * Vector3.up;
                 Vector3 dir2 = Quaternion.AngleAxis( beta0 * Mathf.Rad2Deg, Vector3.right ) * Vector3.up;
