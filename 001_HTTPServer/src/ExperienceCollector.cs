@@ -35,7 +35,7 @@ public class ExperienceCollector : ICharacterDiverseListener, ICrowdListener, IM
     {
         m_exp = 0.0f;
 
-        m_character = SingletonManual<CharacterManager>.Instance.GetPlayer() as CharacterHuman;
+        m_character = SingletonManual<CharacterManager>.Instance.GetPlayer();
 
         m_character.GetCrowdListeners().AddListener(this);
         m_character.GetDiverseListeners().AddListener(this);
