@@ -125,7 +125,7 @@ public class FrontendDropListButton : ISelectableItem
 
 	public void Init(Atlas atlas, Rect relativePos)
 	{
-		this.m_rect.Set(relativePos.x * (float)Screen.width, relativePos.y * (float)Screen.height, relativePos.width * (float)Screen.width, relativePos.height * (float)Screen.height);
+		this.m_rect.Set(relativePos.x * Screen.width, relativePos.y * Screen.height, relativePos.width * Screen.width, relativePos.height * Screen.height);
 		this.m_font.Init();
 		this.m_style.alignment = TextAnchor.MiddleCenter;
 		this.m_style.normal.textColor = this.m_font.GetColor();
@@ -166,7 +166,7 @@ public class FrontendDropListButton : ISelectableItem
 		if (Input.GetMouseButtonDown(0))
 		{
 			// Mouse Y is bottom-up while GUI rects are top-down, hence the flip.
-			this.m_touchPos.Set(Input.mousePosition.x, (float)Screen.height - Input.mousePosition.y);
+			this.m_touchPos.Set(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
 			this.m_touchDown = false;
 			if (this.m_rect.Contains(this.m_touchPos))
 			{
@@ -175,7 +175,7 @@ public class FrontendDropListButton : ISelectableItem
 		}
 		else if (this.m_touchDown && Input.GetMouseButtonUp(0))
 		{
-			this.m_touchPos.Set(Input.mousePosition.x, (float)Screen.height - Input.mousePosition.y);
+			this.m_touchPos.Set(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
 			if (this.m_rect.Contains(this.m_touchPos))
 			{
 				// A click counts only when both press and release land inside the rect.
@@ -190,7 +190,7 @@ public class FrontendDropListButton : ISelectableItem
 		for (int i = 0; i < touches.Length; i++)
 		{
 			Touch touch = touches[i];
-			this.m_touchPos.Set(touch.position.x, (float)Screen.height - touch.position.y);
+			this.m_touchPos.Set(touch.position.x, Screen.height - touch.position.y);
 			if (touch.phase == TouchPhase.Began)
 			{
 				this.m_touchDown = false;
@@ -251,7 +251,7 @@ public class FrontendDropListButton : ISelectableItem
 		this.m_pos.y = posY;
 		this.m_wh.x = width;
 		this.m_wh.y = height;
-		this.m_rect.Set(this.m_pos.x * (float)Screen.width, this.m_pos.y * (float)Screen.height, this.m_wh.x * (float)Screen.width, this.m_wh.y * (float)Screen.height);
+		this.m_rect.Set(this.m_pos.x * Screen.width, this.m_pos.y * Screen.height, this.m_wh.x * Screen.width, this.m_wh.y * Screen.height);
 	}
 
 	public void SetNumber(int number)
