@@ -193,7 +193,7 @@ public class FrontendProgressBar
         Rect rect = m_progressBar.GetRect();
         // The fill is a clipping group narrowed to the ratio; a m_levelUpXp of 0 makes that ratio
         // divide by zero.
-        rect.width *= (float)m_currentXp / (float)m_levelUpXp;
+        rect.width *= (float)m_currentXp / m_levelUpXp;
 
         GUI.BeginGroup( rect);
 
