@@ -87,7 +87,7 @@ public class HelpScreen : FrontendPanel
 
 
 			QualityManager man = QualityManager.Instance;
-			float aspectRatio = (float)Screen.width / (float) Screen.height;
+			float aspectRatio = (float)Screen.width / Screen.height;
 			// Work on a copy so the suffix edits never change the serialized list.
 			List<string> curItemsPath = new List<string>(m_itemsPaths);
 			if (!m_texturesLoadedForTouch)
