@@ -100,10 +100,10 @@ public class HitsInfo
         // Load document
         BinaryReader br = new BinaryReader(new MemoryStream(textAsset.bytes));
         // Single-byte counts and IDs limit the file to 255 hits and task IDs 0..255.
-        int numHits = (int) br.ReadByte();
+        int numHits = br.ReadByte();
         for (int i = 0; i < numHits; ++i)
         {
-            int taskId = (int) br.ReadByte();
+            int taskId = br.ReadByte();
             Info hit = new Info();
             // The effect type is cast from a raw byte with no range check.
             hit.m_cameraEffect = (CameraEffect.Type) br.ReadByte();
