@@ -62,7 +62,7 @@ public class MaterailAnimatedOptions : MonoBehaviour
 	{
 		this.UpdateMaterialOptions();
 		this.m_playTime = 0f;
-		this.m_frameCountF = (float)this.m_frameCount;
+		this.m_frameCountF = this.m_frameCount;
 		this.m_lengthInverted = 1f / this.m_length;
 		this.m_inited = true;
 	}
@@ -91,7 +91,7 @@ public class MaterailAnimatedOptions : MonoBehaviour
 		// Integer division: partial tiles at the right or bottom edge are dropped.
 		this.m_tilesX = texture.width / frameWidth;
 		this.m_tilesY = texture.height / frameHeight;
-		this.m_size = new Vector2((float)frameWidth / (float)texture.width, (float)frameHeight / (float)texture.height);
+		this.m_size = new Vector2((float)frameWidth / texture.width, (float)frameHeight / texture.height);
 		this.m_material.SetTextureScale("_MainTex", this.m_size);
 		// The real frame count is at least m_frameCount, so the modulo below never reduces the
 		// frame index within the requested frames.
@@ -115,9 +115,9 @@ public class MaterailAnimatedOptions : MonoBehaviour
 		frame += this.m_frameFirst;
 		int column = frame % this.m_tilesX;
 		int row = frame / this.m_tilesX;
-		this.m_offset.x = (float)column * this.m_size.x;
+		this.m_offset.x = column * this.m_size.x;
 		// Row 0 is at the top of the texture, since UV y runs upwards.
-		this.m_offset.y = 1f - this.m_size.y - (float)row * this.m_size.y;
+		this.m_offset.y = 1f - this.m_size.y - row * this.m_size.y;
 		this.m_material.SetTextureOffset("_MainTex", this.m_offset);
 	}
 }
