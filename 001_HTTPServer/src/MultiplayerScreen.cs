@@ -616,7 +616,7 @@ class MultiplayerScreen : FrontendSubpanel
                 // After a resume, data is requested again only if the screen is active and not
                 // hiding. The mode is sent as an int: the time-shift mode in time-shift states,
                 // otherwise the real-time mode.
-                EventGetData.SafeInvoke((int)(EnumHelpers.IsMPTimeShiftMode(GameState) ? (int)TSMode : (int)RTMode));
+                EventGetData.SafeInvoke(EnumHelpers.IsMPTimeShiftMode(GameState) ? (int)TSMode : (int)RTMode);
             }
         }
     }
