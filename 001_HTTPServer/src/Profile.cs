@@ -90,7 +90,7 @@ public class Profile : SingletonGameObject<Profile>
 
 	public bool SaveAll()
 	{
-		return SaveAll(Singleton<BinaryStorage>.Instance as IStorage);
+		return SaveAll(Singleton<BinaryStorage>.Instance);
 	}
 
 	public bool SaveAll(IStorage storage)
@@ -123,7 +123,7 @@ public class Profile : SingletonGameObject<Profile>
 
 	public bool LoadAll()
 	{
-		return LoadAll(Singleton<BinaryStorage>.Instance as IStorage);
+		return LoadAll(Singleton<BinaryStorage>.Instance);
 	}
 
 	public bool LoadAll(IStorage storage)
@@ -151,7 +151,7 @@ public class Profile : SingletonGameObject<Profile>
 
 	public void ResetAll()
 	{
-		ResetAll(Singleton<BinaryStorage>.Instance as IStorage);
+		ResetAll(Singleton<BinaryStorage>.Instance);
 	}
 
 	public void ResetAll(IStorage storage)
