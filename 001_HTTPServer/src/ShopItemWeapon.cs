@@ -101,7 +101,7 @@ public class ShopItemWeapon : ShopItem
 
 		m_subType = (Weapon.Type)file.ReadByte();
 
-		m_level = (int)file.ReadByte();
+		m_level = file.ReadByte();
 
 		m_category = (Weapon.Category)file.ReadByte();
 
