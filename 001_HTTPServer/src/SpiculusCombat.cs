@@ -49,32 +49,32 @@ public class SpiculusCombat : CombatCommon
         base(name)
     {
         m_moveToTargetState = new FSMNavMeshMoveState(GetName() + "_move_to_target_state");
-        AddState((FSMState)m_moveToTargetState);
+        AddState(m_moveToTargetState);
         m_fightState = new FSMWaitState(GetName() + "_fight_state");
-        AddState((FSMState)m_fightState);
+        AddState(m_fightState);
         m_strafeState = new FSMStrafeState(GetName() + "_simple_strafe_state");
-        AddState((FSMState)m_strafeState);
+        AddState(m_strafeState);
         m_blockState = new FSMBlockState(GetName() + "_block_state");
-        AddState((FSMState)m_blockState);
+        AddState(m_blockState);
         var waitState = new FSMWaitState(GetName() + "_attack_state");
         // A time of -1 makes this wait state a pure router: the outgoing rules decide at once
         // where the attack goes.
         waitState.SetTime(-1F);
-        AddState((FSMState)waitState);
+        AddState(waitState);
         m_hardAttackState = new FSMSpiculusAttackState(GetName() + "_hard_attack_state");
-        AddState((FSMState)m_hardAttackState);
+        AddState(m_hardAttackState);
         var transitState = new FSMWaitState(GetName() + "_fury_transit_state");
         // Also a router: after a knockdown it picks between the insult and the warmup gesture.
         transitState.SetTime(-1F);
-        AddState((FSMState)transitState);
+        AddState(transitState);
         m_insultState = new FSMSpiculusGestState(GetName() + "_insult_state");
         m_insultState.SetType(FSMSpiculusGestState.Gest.Insult);
-        AddState((FSMState)m_insultState);
+        AddState(m_insultState);
         m_warmupState = new FSMSpiculusGestState(GetName() + "_warmup_state");
         m_warmupState.SetType(FSMSpiculusGestState.Gest.Warmup);
-        AddState((FSMState)m_warmupState);
+        AddState(m_warmupState);
         m_comboState = new FSMSpiculusComboState(GetName() + "_combo_state");
-        AddState((FSMState)m_comboState);
+        AddState(m_comboState);
         m_neutralRule = new FSMDistanceRule(GetName() + "_to_neutral_distance_rule");
         // Neutral and combat distance rules share the highest-ranked priority here, so range
         // checks are weighed before reactions, attacks or strafing.
