@@ -48,35 +48,35 @@ public class SpiculusCombat2 : CombatCommon
         : base(name)
     {
         m_moveToTargetState = new FSMNavMeshMoveState(GetName() + "_move_to_target_state");
-        AddState((FSMState)m_moveToTargetState);
+        AddState(m_moveToTargetState);
         m_fightState = new FSMWaitState(GetName() + "_fight_state");
-        AddState((FSMState)m_fightState);
+        AddState(m_fightState);
         m_strafeState = new FSMStrafeState(GetName() + "_simple_strafe_state");
-        AddState((FSMState)m_strafeState);
+        AddState(m_strafeState);
         m_blockState = new FSMBlockState(GetName() + "_block_state");
-        AddState((FSMState)m_blockState);
+        AddState(m_blockState);
         // Router state, -1 time: outgoing rules choose combo, sand kick, blocked sand kick or hard
         // attack.
         var waitState = new FSMWaitState(GetName() + "_attack_state");
         waitState.SetTime(-1F);
-        AddState((FSMState)waitState);
+        AddState(waitState);
         m_hardAttackState = new FSMSpiculusAttackState(GetName() + "_hard_attack_state");
-        AddState((FSMState)m_hardAttackState);
+        AddState(m_hardAttackState);
         m_comboState = new FSMSpiculusComboState(GetName() + "_combo_state");
-        AddState((FSMState)m_comboState);
+        AddState(m_comboState);
         var transitState = new FSMWaitState(GetName() + "_fury_transit_state");
         transitState.SetTime(-1F);
-        AddState((FSMState)transitState);
+        AddState(transitState);
         m_insultState = new FSMSpiculusGestState(GetName() + "_insult_state");
         m_insultState.SetType(FSMSpiculusGestState.Gest.Insult);
-        AddState((FSMState)m_insultState);
+        AddState(m_insultState);
         m_warmupState = new FSMSpiculusGestState(GetName() + "_warmup_state");
         m_warmupState.SetType(FSMSpiculusGestState.Gest.Warmup);
-        AddState((FSMState)m_warmupState);
+        AddState(m_warmupState);
         var sandKickState = new FSMSpiculusSandKickState(GetName() + "_sand_kick_state");
-        AddState((FSMState)sandKickState);
+        AddState(sandKickState);
         var sandKickBlockState = new FSMSpiculusSandKickBlockState(GetName() + "_sand_kick_block_state");
-        AddState((FSMState)sandKickBlockState);
+        AddState(sandKickBlockState);
         m_neutralRule = new FSMDistanceRule(GetName() + "_to_neutral_distance_rule");
         m_neutralRule.SetPriority(-700);
         m_combatRule = new FSMDistanceRule(GetName() + "_to_combat_distance_rule");
