@@ -26,7 +26,7 @@ public class TeleportAction : ScenrioAction
 
         if (targetCharacter == null)
         {
-            targetCharacter = ((RespawnPoint)m_targetCharacter.GetComponent<RespawnPoint>()).Respawn.Character;
+            targetCharacter = m_targetCharacter.GetComponent<RespawnPoint>().Respawn.Character;
         }
 
 		return targetCharacter;
