@@ -1075,7 +1075,7 @@ public abstract class Weapon : Breakable
 						// Linear stun ramp over the clamped punch count. Example: min count 2, max
 						// 6, times 0.5 to 2.5, count 4 gives 0.5 + 2.0 * 2/4 = 1.5 seconds. Equal
 						// min and max counts divide by zero.
-						stunTime = desc.m_minStunTime + (desc.m_maxStunTime - desc.m_minStunTime) * (float)(comboCount - desc.m_minStunPunchCount) / (float)(desc.m_maxStunPunchCount - desc.m_minStunPunchCount);
+						stunTime = desc.m_minStunTime + (desc.m_maxStunTime - desc.m_minStunTime) * (comboCount - desc.m_minStunPunchCount) / (desc.m_maxStunPunchCount - desc.m_minStunPunchCount);
 					}
 				}
 			}
@@ -1643,7 +1643,7 @@ public abstract class Weapon : Breakable
 		int comboCounter = owner.GetComboController().GetComboCounter();
 		// The combo chance starts at 5 hits. Example: a counter of 5 gives 0.25 + 0.25 = 0.5, and
 		// a counter of 15 or more gives 1.0 or above, so it always fires.
-		float percentCombo = (comboCounter >= 5) ? 0.25f + (float)comboCounter * 0.05f : 0f;
+		float percentCombo = (comboCounter >= 5) ? 0.25f + comboCounter * 0.05f : 0f;
 		// This reuses the roll from the special check, so the special and combo chances are
 		// correlated.
 		if (chanceToTimeslow < percentCombo)
