@@ -44,7 +44,7 @@ public class TimeshiftMenu : FrontendPanel
     [System.Diagnostics.Conditional("IG_STEAM")]
     private void InitSteam()
     {
-        this.m_awardInfo.SetPos(this.m_awardInfoStandPosition.x * (float)Screen.width, this.m_awardInfoStandPosition.y * (float)Screen.height);
+        this.m_awardInfo.SetPos(this.m_awardInfoStandPosition.x * Screen.width, this.m_awardInfoStandPosition.y * Screen.height);
     }
 
     public void Init(Atlas baseAtlas, Atlas newAtlas)
@@ -150,11 +150,11 @@ public class TimeshiftMenu : FrontendPanel
         WaitingManager.Instance.Draw();
         // Button presses are taken only when the panel is not hiding and no waiting or message
         // overlay is active.
-        bool flag = !this.m_isHiding && !WaitingManager.Instance.IsActive() && !MessageBoardManager.Instance.IsActive();
-        int num = this.m_buttons.Draw(flag);
-        if (num != -1 && !this.m_isHiding && flag)
+        bool clickAllowed = !this.m_isHiding && !WaitingManager.Instance.IsActive() && !MessageBoardManager.Instance.IsActive();
+        int pressedButton = this.m_buttons.Draw(clickAllowed);
+        if (pressedButton != -1 && !this.m_isHiding && clickAllowed)
         {
-            this.m_choosedButton = num;
+            this.m_choosedButton = pressedButton;
             this.OnButtonPressed();
         }
         if (this.m_curSubpanel != null)
