@@ -29,10 +29,10 @@ public class FSMCheckCutterSlotRule : FSMRule
         if ( cutters.Count == 2 )
         {
             // If player has 2 cutters and 'up' slots are equal, attach
-            bool flag = CheckEqualityButtons( cutters );
+            bool upButtonsEqual = CheckEqualityButtons( cutters );
             // With two cutters, both need exactly one opponent and their up buttons must share a
             // name; otherwise every cutter needs two opponents.
-            check = cutters.TrueForAll( ( Cutter item ) => { return d.GetOpponentsCount( item ) == 1; } ) && flag;
+            check = cutters.TrueForAll( ( Cutter item ) => { return d.GetOpponentsCount( item ) == 1; } ) && upButtonsEqual;
 
         }
         else
