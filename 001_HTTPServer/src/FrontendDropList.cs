@@ -267,9 +267,9 @@ public class FrontendDropList : IPanel, ISelectableItem
 					this.m_deltaTime = 0f;
 					// EventHideFinish fires only when leaving the fully open state, not when
 					// interrupting an opening animation.
-					bool flag = this.m_currentState == FrontendDropList.DropListState.Opened;
+					bool openedBeforeSelect = this.m_currentState == FrontendDropList.DropListState.Opened;
 					this.m_currentState = FrontendDropList.DropListState.ProcessClose;
-					if (flag)
+					if (openedBeforeSelect)
 					{
 						ActionExt.SafeInvoke<IPanel>(this.EventHideFinish, this);
 					}
@@ -286,9 +286,9 @@ public class FrontendDropList : IPanel, ISelectableItem
 					else
 					{
 						this.m_deltaTime = 0f;
-						bool flag2 = this.m_currentState == FrontendDropList.DropListState.Opened;
+						bool openedBeforeToggle = this.m_currentState == FrontendDropList.DropListState.Opened;
 						this.m_currentState = FrontendDropList.DropListState.ProcessClose;
-						if (flag2)
+						if (openedBeforeToggle)
 						{
 							ActionExt.SafeInvoke<IPanel>(this.EventHideFinish, this);
 						}
@@ -428,22 +428,22 @@ public class FrontendDropList : IPanel, ISelectableItem
 			{
 				return;
 			}
-			bool flag = false;
+			bool wasAvailable = false;
 			if (this.m_selectedButton != null)
 			{
-				flag = this.m_selectedButton.IsAvailableForSelect();
+				wasAvailable = this.m_selectedButton.IsAvailableForSelect();
 				this.m_selectedButton.EventAvailableForSelectChanged -= new Action<ISelectableItem>(this.OnCurrentAvailableChanged);
 				this.SelectedButton.SetSelectionState(SelectionState.Idle);
 			}
 			else if (value != null)
 			{
-				flag = value.IsAvailableForSelect();
+				wasAvailable = value.IsAvailableForSelect();
 			}
 			this.m_selectedButton = value;
 			if (this.m_selectedButton != null)
 			{
 				this.m_selectedButton.EventAvailableForSelectChanged += new Action<ISelectableItem>(this.OnCurrentAvailableChanged);
-				if (flag != this.m_selectedButton.IsAvailableForSelect())
+				if (wasAvailable != this.m_selectedButton.IsAvailableForSelect())
 				{
 					ActionExt.SafeInvoke<ISelectableItem>(this.EventAvailableForSelectChanged, this);
 				}
