@@ -20,12 +20,12 @@ public class KillByVariousTrapsCondition : StarCondition
 	{
 		Statistics statistics = SingletonGameObject<GameManager>.Instance.GetCurrentSession().GetStatistics();
 		// Each trap kind counts once however many kills it made, so the most is five.
-		int num = (statistics[StTraps.Key.st_kill_trap_foothold] != 0) ? 1 : 0;
-		num += ((statistics[StTraps.Key.st_kill_trap_fire_flame] != 0) ? 1 : 0);
-		num += ((statistics[StTraps.Key.st_kill_trap_hands_of_fate] != 0) ? 1 : 0);
-		num += ((statistics[StTraps.Key.st_kill_trap_stake_of_vengence] != 0) ? 1 : 0);
-		num += ((statistics[StTraps.Key.st_kill_trap_vortex] != 0) ? 1 : 0);
-		return Mathf.Min(num, m_trapsNumber);
+		int trapKindsUsed = (statistics[StTraps.Key.st_kill_trap_foothold] != 0) ? 1 : 0;
+		trapKindsUsed += ((statistics[StTraps.Key.st_kill_trap_fire_flame] != 0) ? 1 : 0);
+		trapKindsUsed += ((statistics[StTraps.Key.st_kill_trap_hands_of_fate] != 0) ? 1 : 0);
+		trapKindsUsed += ((statistics[StTraps.Key.st_kill_trap_stake_of_vengence] != 0) ? 1 : 0);
+		trapKindsUsed += ((statistics[StTraps.Key.st_kill_trap_vortex] != 0) ? 1 : 0);
+		return Mathf.Min(trapKindsUsed, m_trapsNumber);
 	}
 
 	public override void Tick()
