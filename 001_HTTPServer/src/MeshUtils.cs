@@ -130,8 +130,8 @@ public class MeshUtils : object
 		else
 		{
 		}
-		MeshRenderer component2 = dest.GetComponent<MeshRenderer>();
-		if (component2 != null)
+		MeshRenderer meshRenderer = dest.GetComponent<MeshRenderer>();
+		if (meshRenderer != null)
 		{
 			Material[] array;
 			if (srcMaterial2 != null)
@@ -145,7 +145,7 @@ public class MeshUtils : object
 				array = new Material[1];
 				array[0] = srcMaterial;
 			}
-			component2.sharedMaterials = array;
+			meshRenderer.sharedMaterials = array;
 		}
 		else
 		{
@@ -253,11 +253,11 @@ public class MeshUtils : object
 		else
 		{
 		}
-		MeshRenderer component2 = dest.GetComponent<MeshRenderer>();
-		if (component2 != null)
+		MeshRenderer meshRenderer = dest.GetComponent<MeshRenderer>();
+		if (meshRenderer != null)
 		{
-			component2.sharedMaterials = new Material[0];
-			component2.sharedMaterial = null;
+			meshRenderer.sharedMaterials = new Material[0];
+			meshRenderer.sharedMaterial = null;
 		}
 		else
 		{
