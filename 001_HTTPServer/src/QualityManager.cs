@@ -1099,19 +1099,19 @@ public class QualityManager : SingletonGameObject<QualityManager>
     }
     public void FreeUnusedLodGeometry(GeometrySwitchingOptions options)
     {
-        int num = 0;
+        int levelsToRemove = 0;
         if (options.GetCurrentLODQuality().m_useManualSettings)
         {
-            num = options.GetCurrentLODQuality().m_numberOfQuality;
+            levelsToRemove = options.GetCurrentLODQuality().m_numberOfQuality;
         }
         else
         {
-            num = SingletonGameObject<QualityManager>.Instance.GetLodNumber(options.GetCurrentLODQuality().m_assetType);
+            levelsToRemove = SingletonGameObject<QualityManager>.Instance.GetLodNumber(options.GetCurrentLODQuality().m_assetType);
         }
 
         // -1 means the asset keeps all its LOD levels; any other value is how many of the finest
         // levels get removed.
-        if (num == -1)
+        if (levelsToRemove == -1)
         {
             return;
         }
@@ -1119,7 +1119,7 @@ public class QualityManager : SingletonGameObject<QualityManager>
         var geometry = options.GetObjects();
         var dists = options.GetDistance();
         OutlineAnimationController oac = options.GetComponent<OutlineAnimationController>();
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < levelsToRemove; i++)
         {
             if (oac)
             {
@@ -1138,7 +1138,7 @@ public class QualityManager : SingletonGameObject<QualityManager>
             DestroyImmediate(geometry[0]);
             geometry.RemoveAt(0);
             // Each pass drops the nearest LOD object and the second-to-last distance, so the
-            // remaining distances shift down one level. With num = 2, levels 0 and 1 are destroyed
+            // remaining distances shift down one level. With levelsToRemove = 2, levels 0 and 1 are destroyed
             // and level 2 becomes the first.
             dists.RemoveAt(dists.Count - 2);
         }
