@@ -40,20 +40,20 @@ public class Trigger : MonoBehaviour
         }
         // The character's collision component and capsule are destroyed once. When either existed,
         // this trigger disables itself, which stops only its own later OnTriggerStay calls.
-        bool flag = false;
+        bool destroyedAny = false;
         CharacterCollision collision = other.GetComponent(typeof(CharacterCollision)) as CharacterCollision;
         if (collision)
         {
-            flag = true;
+            destroyedAny = true;
             Destroy(collision);
         }
         CapsuleCollider collider = other.GetComponent(typeof(CapsuleCollider)) as CapsuleCollider;
         if (collider)
         {
-            flag = true;
+            destroyedAny = true;
             Destroy(collider);
         }
-        if (flag)
+        if (destroyedAny)
         {
             base.enabled = false;
         }
