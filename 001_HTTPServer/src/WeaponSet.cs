@@ -61,36 +61,36 @@ public class WeaponSet : ScriptableObject
     /// </summary>
     public float GetDamage(bool fromConfig)
     {
-        float num = 0f;
+        float totalPower = 0f;
         if (fromConfig)
         {
-            num += FirstWeaponConfigs.m_power;
+            totalPower += FirstWeaponConfigs.m_power;
             if (SecondWeaponId != -1)
             {
-                num += SecondWeaponConfigs.m_power;
+                totalPower += SecondWeaponConfigs.m_power;
             }
         }
         else
         {
             ShopManager instance = Singleton<ShopManager>.Instance;
             ShopItemWeapon itemById = instance.GetItemById<ShopItemWeapon>(FirstWeaponId);
-            num += itemById.m_power;
+            totalPower += itemById.m_power;
             if (SecondWeaponId != -1)
             {
                 // The second slot may hold a weapon or a shield. Any item that is not a weapon is
                 // cast to ShopItemShield, so any other item type fails the cast.
-                ShopItem itemById2 = instance.GetItemById(SecondWeaponId);
-                if (itemById2 is ShopItemWeapon)
+                ShopItem secondItem = instance.GetItemById(SecondWeaponId);
+                if (secondItem is ShopItemWeapon)
                 {
-                    num += ((ShopItemWeapon)itemById2).m_power;
+                    totalPower += ((ShopItemWeapon)secondItem).m_power;
                 }
                 else
                 {
-                    num += ((ShopItemShield)itemById2).m_power;
+                    totalPower += ((ShopItemShield)secondItem).m_power;
                 }
             }
         }
-        return num;
+        return totalPower;
     }
 
     public int FirstWeaponId
