@@ -193,23 +193,23 @@ public class CharacterComboControllerDesc
       {
         while (enumerator.MoveNext())
         {
-          CharacterComboControllerDesc.Combo current1 = enumerator.Current;
-          using (List<CharacterComboControllerDesc.Action>.Enumerator enumerator1 = current1.m_actions.GetEnumerator())
+          CharacterComboControllerDesc.Combo combo = enumerator.Current;
+          using (List<CharacterComboControllerDesc.Action>.Enumerator enumerator1 = combo.m_actions.GetEnumerator())
           {
             while (enumerator1.MoveNext())
             {
-              CharacterComboControllerDesc.Action current2 = enumerator1.Current;
-              using (List<CharacterComboControllerDesc.ActionInput>.Enumerator enumerator2 = current2.m_inputs.GetEnumerator())
+              CharacterComboControllerDesc.Action action = enumerator1.Current;
+              using (List<CharacterComboControllerDesc.ActionInput>.Enumerator enumerator2 = action.m_inputs.GetEnumerator())
               {
                 while (enumerator2.MoveNext())
                 {
-                  CharacterComboControllerDesc.ActionInput current3 = enumerator2.Current;
-                  using (List<CharacterComboControllerDesc.Task>.Enumerator enumerator3 = current3.m_tasks.GetEnumerator())
+                  CharacterComboControllerDesc.ActionInput actionInput = enumerator2.Current;
+                  using (List<CharacterComboControllerDesc.Task>.Enumerator enumerator3 = actionInput.m_tasks.GetEnumerator())
                   {
                     while (enumerator3.MoveNext())
                     {
-                      CharacterComboControllerDesc.Task current4 = enumerator3.Current;
-                      this.m_attackTasks.Add(current4.m_id);
+                      CharacterComboControllerDesc.Task task = enumerator3.Current;
+                      this.m_attackTasks.Add(task.m_id);
                     }
                   }
                 }
@@ -339,34 +339,34 @@ public class CharacterComboControllerDesc
   {
     bool parsed = true;
     CharacterComboControllerDesc.Combo combo = new CharacterComboControllerDesc.Combo();
-    foreach (XmlNode current1 in xmlCombo)
+    foreach (XmlNode xmlAction in xmlCombo)
     {
       CharacterComboControllerDesc.Action action = new CharacterComboControllerDesc.Action();
-      XmlAttribute attribute = current1.Attributes["Type"];
+      XmlAttribute attribute = xmlAction.Attributes["Type"];
       if (attribute != null)
         action.m_type = this.GetActionTypeByName(attribute.Value);
-      XmlAttribute xmlAttribute = current1.Attributes["MayJumpToAction"];
+      XmlAttribute xmlAttribute = xmlAction.Attributes["MayJumpToAction"];
       if (xmlAttribute != null)
         action.m_mayJump = Convert.ToInt32(xmlAttribute.Value);
       // Power and Stamina are required attributes on every action, while Type and MayJumpToAction
       // are optional.
-      action.m_power = Convert.ToSingle(current1.Attributes["Power"].Value, System.Globalization.CultureInfo.InvariantCulture);
-      action.m_stamina = Convert.ToSingle(current1.Attributes["Stamina"].Value, System.Globalization.CultureInfo.InvariantCulture);
-      foreach (XmlNode current2 in current1)
+      action.m_power = Convert.ToSingle(xmlAction.Attributes["Power"].Value, System.Globalization.CultureInfo.InvariantCulture);
+      action.m_stamina = Convert.ToSingle(xmlAction.Attributes["Stamina"].Value, System.Globalization.CultureInfo.InvariantCulture);
+      foreach (XmlNode xmlInput in xmlAction)
       {
         CharacterComboControllerDesc.ActionInput actionInput = new CharacterComboControllerDesc.ActionInput();
-        string name = current2.Attributes["Name"].Value;
+        string name = xmlInput.Attributes["Name"].Value;
         actionInput.m_input = this.GetActionByName(name);
-        foreach (XmlNode current3 in current2["Tasks"])
+        foreach (XmlNode xmlTask in xmlInput["Tasks"])
         {
           CharacterComboControllerDesc.Task task;
-          string name1 = current3.Attributes["Name"].Value;
-          task.m_id = locomotion.GetTaskIDByName(name1);
-          task.m_startPoint = Convert.ToInt32(current3.Attributes["StartPoint"].Value);
+          string taskName = xmlTask.Attributes["Name"].Value;
+          task.m_id = locomotion.GetTaskIDByName(taskName);
+          task.m_startPoint = Convert.ToInt32(xmlTask.Attributes["StartPoint"].Value);
           actionInput.m_tasks.Add(task);
         }
         // An input with no DeadGore element keeps m_deadGore null.
-        this.ParseDeadGore(current2, ref actionInput.m_deadGore);
+        this.ParseDeadGore(xmlInput, ref actionInput.m_deadGore);
         action.m_inputs.Add(actionInput);
       }
       combo.m_actions.Add(action);
@@ -435,10 +435,10 @@ public class CharacterComboControllerDesc
     foreach (XmlNode current in xmlCombo)
     {
       CharacterComboControllerDesc.SuperAttack superAttack;
-      string name1 = current["StartTask"].Attributes["Name"].Value;
-      superAttack.m_startTaskID = locomotion.GetTaskIDByName(name1);
-      string name2 = current["EndTask"].Attributes["Name"].Value;
-      superAttack.m_endTaskID = locomotion.GetTaskIDByName(name2);
+      string startTaskName = current["StartTask"].Attributes["Name"].Value;
+      superAttack.m_startTaskID = locomotion.GetTaskIDByName(startTaskName);
+      string endTaskName = current["EndTask"].Attributes["Name"].Value;
+      superAttack.m_endTaskID = locomotion.GetTaskIDByName(endTaskName);
       superAttack.m_deadGore = null;
       this.ParseDeadGore(current, ref superAttack.m_deadGore);
       mode.m_super.m_attacks.Add(superAttack);
