@@ -72,8 +72,8 @@ public class CharacterMeshControllerHuman : CharacterMeshController
 		m_rootMesh = m_charFrontend.transform.Find("Mesh");
 		Transform transform = Utils.FindChildRecursive(m_rootMesh, "mesh_solid");
 		m_solidMeshRenderers.Add(new StreamSkinnedMeshRenderer(transform));
-		Transform transform2 = Utils.FindChildRecursive(m_rootMesh, "Helmet");
-		m_helmetMeshRenderers.Add(new StreamMeshRenderer(transform2));
+		Transform helmetTransform = Utils.FindChildRecursive(m_rootMesh, "Helmet");
+		m_helmetMeshRenderers.Add(new StreamMeshRenderer(helmetTransform));
 	}
 
 	public void UnloadCharacterFrontend()
@@ -115,8 +115,8 @@ public class CharacterMeshControllerHuman : CharacterMeshController
 		string text = helm.GetMeshPathes()[0];
 		StreamAssetFromResources<Mesh> mesh = SingletonGameObject<StreamingManager>.Instance.GetMesh(text, true);
 		QualityManager instance = SingletonGameObject<QualityManager>.Instance;
-		string text2 = instance.GetMaterialPathByPath(helm.GetMaterialPathes()[0]);
-		StreamAssetMaterial material = SingletonGameObject<StreamingManager>.Instance.GetMaterial(text2, true);
+		string materialPath = instance.GetMaterialPathByPath(helm.GetMaterialPathes()[0]);
+		StreamAssetMaterial material = SingletonGameObject<StreamingManager>.Instance.GetMaterial(materialPath, true);
 		StreamAssetMaterial streamAssetMaterial = null;
 		if (helm.GetMaterial2Pathes().Length > 0)
 		{
@@ -153,22 +153,22 @@ public class CharacterMeshControllerHuman : CharacterMeshController
 			MeshUtils.SkinnedMeshPath[] solidMeshes = arm.GetSolidMeshes();
 			QualityManager instance = SingletonGameObject<QualityManager>.Instance;
 			// The armour's meshes are aligned to the end of the renderer list. With 3 meshes and 2
-			// renderers, num is 1 and meshes 1 and 2 fill renderers 0 and 1. With fewer meshes
-			// than renderers, num is negative and the loop starts at zero.
-			int num = solidMeshes.Length - m_solidMeshRenderers.Count;
-			for (int i = Mathf.Max(num, 0); i < solidMeshes.Length; i++)
+			// renderers, meshOffset is 1 and meshes 1 and 2 fill renderers 0 and 1. With fewer meshes
+			// than renderers, meshOffset is negative and the loop starts at zero.
+			int meshOffset = solidMeshes.Length - m_solidMeshRenderers.Count;
+			for (int i = Mathf.Max(meshOffset, 0); i < solidMeshes.Length; i++)
 			{
-				int index = i - num;
+				int index = i - meshOffset;
 				StreamAssetFromResources<Mesh> mesh = SingletonGameObject<StreamingManager>.Instance.GetMesh(solidMeshes[i].m_meshPath, true);
 				string materialPathByPath = instance.GetMaterialPathByPath(solidMaterialPathes[i]);
 				StreamAssetMaterial material = SingletonGameObject<StreamingManager>.Instance.GetMaterial(materialPathByPath, true);
 				m_solidMeshRenderers[index].SetData(m_rootMesh, solidMeshes[i].GetBonesOrder(), mesh, material);
 			}
-			string materialPathByPath2 = instance.GetMaterialPathByPath(arm.GetCutoffMaterialPath());
-			StreamAssetMaterial material2 = SingletonGameObject<StreamingManager>.Instance.GetMaterial(materialPathByPath2, true);
+			string cutoffMaterialPath = instance.GetMaterialPathByPath(arm.GetCutoffMaterialPath());
+			StreamAssetMaterial cutoffMaterial = SingletonGameObject<StreamingManager>.Instance.GetMaterial(cutoffMaterialPath, true);
 			// Precut pieces reuse the first solid renderer's material, so the loop above must run
 			// first.
-			StreamAssetMaterial material3 = m_solidMeshRenderers[0].Material;
+			StreamAssetMaterial precutMaterial = m_solidMeshRenderers[0].Material;
 			MeshUtils.SkinnedMeshPath meshPath;
 			string meshPath2;
 			foreach (Part part in m_parts)
@@ -177,11 +177,11 @@ public class CharacterMeshControllerHuman : CharacterMeshController
 				// Parts without a cutoff mesh keep their previous cutoff renderer data.
 				if (meshPath2 != string.Empty)
 				{
-					part.m_cutoffRenderer.SetData(SingletonGameObject<StreamingManager>.Instance.GetMesh(meshPath2, true), material2, null);
+					part.m_cutoffRenderer.SetData(SingletonGameObject<StreamingManager>.Instance.GetMesh(meshPath2, true), cutoffMaterial, null);
 				}
 				if (part.m_precutRenderer != null)
 				{
-					part.m_precutRenderer.SetData(m_rootMesh, meshPath.GetBonesOrder(), SingletonGameObject<StreamingManager>.Instance.GetMesh(meshPath.m_meshPath, true), material3);
+					part.m_precutRenderer.SetData(m_rootMesh, meshPath.GetBonesOrder(), SingletonGameObject<StreamingManager>.Instance.GetMesh(meshPath.m_meshPath, true), precutMaterial);
 				}
 			}
 			m_solidMeshRenderers.ForEach(delegate(StreamSkinnedMeshRenderer r)
@@ -191,10 +191,10 @@ public class CharacterMeshControllerHuman : CharacterMeshController
 			if (loadGore)
 			{
 				Part[] parts = m_parts;
-				foreach (Part part2 in parts)
+				foreach (Part gorePart in parts)
 				{
-					part2.LoadCutoff();
-					part2.LoadPrecut();
+					gorePart.LoadCutoff();
+					gorePart.LoadPrecut();
 				}
 			}
 		}
@@ -213,20 +213,20 @@ public class CharacterMeshControllerHuman : CharacterMeshController
 			QualityManager instance = SingletonGameObject<QualityManager>.Instance;
 			// Uses the same end alignment as ApplyArmor. A second material is used only where the
 			// helmet lists one at that index.
-			int num = meshPathes.Length - m_helmetMeshRenderers.Count;
-			for (int i = num; i < meshPathes.Length; i++)
+			int meshOffset = meshPathes.Length - m_helmetMeshRenderers.Count;
+			for (int i = meshOffset; i < meshPathes.Length; i++)
 			{
-				int index = i - num;
+				int index = i - meshOffset;
 				StreamAssetFromResources<Mesh> mesh = SingletonGameObject<StreamingManager>.Instance.GetMesh(meshPathes[i], true);
 				string materialPathByPath = instance.GetMaterialPathByPath(materialPathes[i]);
 				StreamAssetMaterial material = SingletonGameObject<StreamingManager>.Instance.GetMaterial(materialPathByPath, true);
-				StreamAssetMaterial material2 = null;
+				StreamAssetMaterial secondMaterial = null;
 				if (material2Pathes.Length > i)
 				{
 					materialPathByPath = instance.GetMaterialPathByPath(material2Pathes[i]);
-					material2 = SingletonGameObject<StreamingManager>.Instance.GetMaterial(materialPathByPath, true);
+					secondMaterial = SingletonGameObject<StreamingManager>.Instance.GetMaterial(materialPathByPath, true);
 				}
-				m_helmetMeshRenderers[index].SetData(mesh, material, material2);
+				m_helmetMeshRenderers[index].SetData(mesh, material, secondMaterial);
 			}
 			m_helmetMeshRenderers.ForEach(delegate(StreamMeshRenderer r)
 			{
