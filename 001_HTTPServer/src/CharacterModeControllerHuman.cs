@@ -280,13 +280,13 @@ public abstract class CharacterModeControllerHuman : CharacterModeController
 	private void ProcessEnemyHit()
 	{
 		Punchable.PunchInfo receivePunch = this.GetCharacter().GetReceivePunch();
-		int num = -1;
+		int taskToExec = -1;
 		// A stunning punch overrides the normal hit reaction and plays the stun start task
 		// instead.
 		if (receivePunch.m_stunningTime > 0f)
 		{
 			this.GetCharacter().SetStunningTime(receivePunch.m_stunningTime);
-			num = this.m_ls.m_idStunningStart;
+			taskToExec = this.m_ls.m_idStunningStart;
 			if (this.GetCharacter().IsPlayer())
 			{
 				SingletonManual<CameraManager>.Instance.PlayCameraEffect(CameraEffect.Type.Stun);
@@ -359,11 +359,11 @@ public abstract class CharacterModeControllerHuman : CharacterModeController
 			{
 				if (receivePunch.IsLeft())
 				{
-					num = this.m_ls.m_idTrapHandsHitL;
+					taskToExec = this.m_ls.m_idTrapHandsHitL;
 				}
 				else
 				{
-					num = this.m_ls.m_idTrapHandsHitR;
+					taskToExec = this.m_ls.m_idTrapHandsHitR;
 				}
 			}
 			else
@@ -389,7 +389,7 @@ public abstract class CharacterModeControllerHuman : CharacterModeController
 				{
 					type = (int)PunchToHitInfo.GetSide(this.GetCharacter(), receivePunch.m_enemy);
 				}
-				num = this.m_ls.m_punchToHitInfo.GetTaskToExec(type, receivePunch.m_type, receivePunch.m_beBlocked);
+				taskToExec = this.m_ls.m_punchToHitInfo.GetTaskToExec(type, receivePunch.m_type, receivePunch.m_beBlocked);
 			}
 			int punchCount = receivePunch.m_enemy.GetComboController().GetPunchCount(this.GetCharacter());
 			// Shows a blank stun star on AI targets one punch before the stun threshold, e.g. with
@@ -400,8 +400,8 @@ public abstract class CharacterModeControllerHuman : CharacterModeController
 				// A finished notice star is dropped so that a new one can be created below.
 				if (this.m_ls.m_noticeStunStarEffect != null)
 				{
-					EffectTimeLimiter component2 = this.m_ls.m_noticeStunStarEffect.GetComponent<EffectTimeLimiter>();
-					if (component2 != null && component2.IsFinished())
+					EffectTimeLimiter noticeTimeLimiter = this.m_ls.m_noticeStunStarEffect.GetComponent<EffectTimeLimiter>();
+					if (noticeTimeLimiter != null && noticeTimeLimiter.IsFinished())
 					{
 						this.m_ls.m_noticeStunStarEffect.SetActive(false);
 						this.m_ls.m_noticeStunStarEffect = null;
@@ -409,29 +409,29 @@ public abstract class CharacterModeControllerHuman : CharacterModeController
 				}
 				if (this.m_ls.m_noticeStunStarEffect == null)
 				{
-					EffectManager instance2 = SingletonGameObject<EffectManager>.Instance;
-					int effectId2 = instance2.GetEffectId("StunStar_6Blank");
-					this.m_ls.m_noticeStunStarEffect = instance2.PlayEffect(effectId2, this.m_ls.m_stunStarPoint, new Vector3(0f, 0f, 0.375f), Quaternion.AngleAxis(90f, new Vector3(1f, 0f, 0f)), false, false, 0);
+					EffectManager effectManager = SingletonGameObject<EffectManager>.Instance;
+					int noticeEffectId = effectManager.GetEffectId("StunStar_6Blank");
+					this.m_ls.m_noticeStunStarEffect = effectManager.PlayEffect(noticeEffectId, this.m_ls.m_stunStarPoint, new Vector3(0f, 0f, 0.375f), Quaternion.AngleAxis(90f, new Vector3(1f, 0f, 0f)), false, false, 0);
 				}
 			}
 		}
 		if (this.GetCharacter().IsPlayer())
 		{
-			HitsInfo.Info info = this.GetCharacter().GetHitsInfo().GetInfo(num);
+			HitsInfo.Info info = this.GetCharacter().GetHitsInfo().GetInfo(taskToExec);
 			if (info != null)
 			{
 				SingletonManual<CameraManager>.Instance.PlayCameraEffect(info.m_cameraEffect);
 			}
 			else
 			{
-				Assert.Throw(string.Format("Task '{0}' is not found in HitsInfo.XML'!", CharacterTaskHelper.GetName(this.m_tasks[num])), null);
+				Assert.Throw(string.Format("Task '{0}' is not found in HitsInfo.XML'!", CharacterTaskHelper.GetName(this.m_tasks[taskToExec])), null);
 			}
 		}
-		// Runs for every enemy hit path. If a branch above leaves num at -1, this indexing fails.
-		this.m_tasks[num].SetCurrentTime(0f);
-		this.m_tasks[num].SetCanBreak(false);
-		CharacterTaskHelper.GetMarkerFrameTry(this.m_tasks[num], "mrk_dust_fall_down", out this.m_ls.m_mrkDustFallDown);
-		this.QueueTask(num, true);
+		// Runs for every enemy hit path. If a branch above leaves taskToExec at -1, this indexing fails.
+		this.m_tasks[taskToExec].SetCurrentTime(0f);
+		this.m_tasks[taskToExec].SetCanBreak(false);
+		CharacterTaskHelper.GetMarkerFrameTry(this.m_tasks[taskToExec], "mrk_dust_fall_down", out this.m_ls.m_mrkDustFallDown);
+		this.QueueTask(taskToExec, true);
 	}
 
 	/// <summary>
@@ -571,18 +571,18 @@ public abstract class CharacterModeControllerHuman : CharacterModeController
 	/// </summary>
 	protected bool ProcessHitImmune()
 	{
-		bool flag = false;
+		bool hitImmune = false;
 		if (this.IsHit())
 		{
 			float currentTime = this.m_curTask.GetCurrentTime();
 			if (currentTime <= this.m_ls.m_mrkNohitEnd && this.m_ls.m_mrkNohitStart <= currentTime)
 			{
-				flag = true;
+				hitImmune = true;
 			}
 		}
-		if (this.m_ls.m_hitImmune != flag)
+		if (this.m_ls.m_hitImmune != hitImmune)
 		{
-			this.m_ls.m_hitImmune = flag;
+			this.m_ls.m_hitImmune = hitImmune;
 			this.GetCharacter().SetHitImmune(this.m_ls.m_hitImmune);
 		}
 		return this.GetCharacter().IsHitImmune();
@@ -641,10 +641,10 @@ public abstract class CharacterModeControllerHuman : CharacterModeController
 		}
 		else if (this.m_input.State(CharacterStateControllerHuman.Action.PressTrapTipButton) != 0f)
 		{
-			Button nearestButton2 = SingletonManual<ButtonManager>.Instance.GetNearestButton(this.GetCharacter());
-			if (nearestButton2)
+			Button trapTipButton = SingletonManual<ButtonManager>.Instance.GetNearestButton(this.GetCharacter());
+			if (trapTipButton)
 			{
-				nearestButton2.SetActive(this.GetCharacter(), false);
+				trapTipButton.SetActive(this.GetCharacter(), false);
 			}
 			Trap activeTrap = SingletonManual<TrapManager>.Instance.GetActiveTrap();
 			if (activeTrap)
@@ -837,8 +837,8 @@ public abstract class CharacterModeControllerHuman : CharacterModeController
 		{
 			return false;
 		}
-		float num = 0f;
-		if ((num = this.m_input.State(CharacterStateControllerHuman.Action.TakeUpArms)) != 0f || this.m_input.State(CharacterStateControllerHuman.Action.TakeUpDblArms) != 0f || this.m_input.State(CharacterStateControllerHuman.Action.TakeUpPotion) != 0f || this.m_input.State(CharacterStateControllerHuman.Action.TakeUpMoneyPack) != 0f)
+		float takeUpArmsState = 0f;
+		if ((takeUpArmsState = this.m_input.State(CharacterStateControllerHuman.Action.TakeUpArms)) != 0f || this.m_input.State(CharacterStateControllerHuman.Action.TakeUpDblArms) != 0f || this.m_input.State(CharacterStateControllerHuman.Action.TakeUpPotion) != 0f || this.m_input.State(CharacterStateControllerHuman.Action.TakeUpMoneyPack) != 0f)
 		{
 			if (!this.GetCharacter().StateIsTrap())
 			{
@@ -856,7 +856,7 @@ public abstract class CharacterModeControllerHuman : CharacterModeController
 				this.m_doubleWeapon = (this.m_input.State(CharacterStateControllerHuman.Action.TakeUpDblArms) != 0f);
 				// A plain take-up with a sword in the right hand becomes a dual wield, except for
 				// fat characters and multiplayer players.
-				this.m_doubleWeapon |= (this.GetCharacter().GetWeaponRight() != null && this.GetCharacter().GetWeaponRight().IsSword() && num != 0f && !this.GetCharacter().IsFat() && !this.GetCharacter().IsMPPlayer());
+				this.m_doubleWeapon |= (this.GetCharacter().GetWeaponRight() != null && this.GetCharacter().GetWeaponRight().IsSword() && takeUpArmsState != 0f && !this.GetCharacter().IsFat() && !this.GetCharacter().IsMPPlayer());
 				if (this.m_wishfulWeapon || this.m_wishfulPotion || this.m_wishfulMoneyPack)
 				{
 					this.QueueTask(this.m_idTakeUpArms);
