@@ -96,23 +96,23 @@ public class ShopManager : Singleton<ShopManager>
 		// come after every other item.
 		m_shopItems.AddRange(list);
 		List<ShopItem> boosterPacks = new List<ShopItem>();
-		foreach (ShopItem shopItem2 in m_shopItems)
+		foreach (ShopItem catalogueItem in m_shopItems)
 		{
 			// Armor sets, weapon sets, boosters and booster packs form the timeshift list.
 			// Everything else goes to the workshop list, including the money packages appended
 			// above.
-			if (shopItem2.m_group == ShopItem.Group.ArmorSet || shopItem2.m_group == ShopItem.Group.WeaponSet || shopItem2.m_group == ShopItem.Group.Booster || shopItem2.m_group == ShopItem.Group.BoosterPack)
+			if (catalogueItem.m_group == ShopItem.Group.ArmorSet || catalogueItem.m_group == ShopItem.Group.WeaponSet || catalogueItem.m_group == ShopItem.Group.Booster || catalogueItem.m_group == ShopItem.Group.BoosterPack)
 			{
-				if (shopItem2.m_group == ShopItem.Group.BoosterPack)
+				if (catalogueItem.m_group == ShopItem.Group.BoosterPack)
 				{
-					boosterPacks.Add(shopItem2);
+					boosterPacks.Add(catalogueItem);
 					continue;
 				}
-				m_timeshiftItems.Add(shopItem2);
+				m_timeshiftItems.Add(catalogueItem);
 			}
 			else
 			{
-				m_workshopItems.Add(shopItem2);
+				m_workshopItems.Add(catalogueItem);
 			}
 		}
 		// Booster packs are sorted with ShopItem.Comparer and placed after all other timeshift
@@ -295,40 +295,40 @@ public class ShopManager : Singleton<ShopManager>
 		IEnumerable<ShopItem> collection = from b in m_timeshiftItems.OfType<ShopItemBooster>()
 			where b.Modes[gameMode]
 			select b;
-		List<ShopItem> collection2 = m_timeshiftItems.FindAll((ShopItem item) => item.m_group == ShopItem.Group.BoosterPack);
+		List<ShopItem> boosterPacks = m_timeshiftItems.FindAll((ShopItem item) => item.m_group == ShopItem.Group.BoosterPack);
 		list.AddRange(collection);
-		list.AddRange(collection2);
+		list.AddRange(boosterPacks);
 		if (EnumHelpers.IsSurvival(gameMode))
 		{
 			// Survival gates sets by the current checkpoint, while Glory below uses the level type
 			// number as the checkpoint. Armor sets are added only in the main menu.
 			int checkPoint = SingletonGameObject<Profile>.Instance.GetTimeShiftSettings().GetSurvivalProgress(SingletonGameObject<TimeShiftManager>.Instance.IsStartedAsOnline(), SingletonGameObject<TimeShiftManager>.Instance.CurSession.LevelType).CurCheckPoint;
-			IEnumerable<ShopItem> collection3 = from c in m_timeshiftItems.OfType<ShopItemWeaponSet>()
+			IEnumerable<ShopItem> survivalWeaponSets = from c in m_timeshiftItems.OfType<ShopItemWeaponSet>()
 				where c.IsAvailableForCheckpoint(checkPoint)
 				select c;
 			if (SingletonGameObject<GameManager>.Instance.IsMainMenu())
 			{
-				IEnumerable<ShopItem> collection4 = from c in m_timeshiftItems.OfType<ShopItemArmorSet>()
+				IEnumerable<ShopItem> survivalArmorSets = from c in m_timeshiftItems.OfType<ShopItemArmorSet>()
 					where c.IsAvailableForCheckpoint(checkPoint)
 					select c;
-				list.AddRange(collection4);
+				list.AddRange(survivalArmorSets);
 			}
-			list.AddRange(collection3);
+			list.AddRange(survivalWeaponSets);
 		}
 		else if (EnumHelpers.IsGlory(gameMode))
 		{
 			int levelType = (int)SingletonGameObject<TimeShiftManager>.Instance.CurSession.LevelType;
-			IEnumerable<ShopItem> collection5 = from c in m_timeshiftItems.OfType<ShopItemWeaponSet>()
+			IEnumerable<ShopItem> gloryWeaponSets = from c in m_timeshiftItems.OfType<ShopItemWeaponSet>()
 				where c.IsAvailableForCheckpoint(levelType)
 				select c;
 			if (SingletonGameObject<GameManager>.Instance.IsMainMenu())
 			{
-				IEnumerable<ShopItem> collection6 = from c in m_timeshiftItems.OfType<ShopItemArmorSet>()
+				IEnumerable<ShopItem> gloryArmorSets = from c in m_timeshiftItems.OfType<ShopItemArmorSet>()
 					where c.IsAvailableForCheckpoint(levelType)
 					select c;
-				list.AddRange(collection6);
+				list.AddRange(gloryArmorSets);
 			}
-			list.AddRange(collection5);
+			list.AddRange(gloryWeaponSets);
 		}
 		return list;
 	}
@@ -354,13 +354,13 @@ public class ShopManager : Singleton<ShopManager>
 			IEnumerable<ShopItem> collection = from b in m_timeshiftItems.OfType<ShopItemBooster>()
 				where b.MultiplayerModes[gameMode]
 				select b;
-			List<ShopItem> collection2 = m_timeshiftItems.FindAll((ShopItem item) => item.m_group == ShopItem.Group.BoosterPack);
+			List<ShopItem> boosterPacks = m_timeshiftItems.FindAll((ShopItem item) => item.m_group == ShopItem.Group.BoosterPack);
 			list.AddRange(collection);
-			list.AddRange(collection2);
-			IEnumerable<ShopItem> collection3 = from c in m_timeshiftItems.OfType<ShopItemArmorSet>()
+			list.AddRange(boosterPacks);
+			IEnumerable<ShopItem> armorSets = from c in m_timeshiftItems.OfType<ShopItemArmorSet>()
 				where c.IsAvailableForPVP(checkPoint)
 				select c;
-			list.AddRange(collection3);
+			list.AddRange(armorSets);
 			list.AddRange(enumerable);
 		}
 		return list;
@@ -497,7 +497,7 @@ public class ShopManager : Singleton<ShopManager>
 		{
 			tier = 1;
 		}
-		List<ShopItemWeapon> list = new List<ShopItemWeapon>();
+		List<ShopItemWeapon> swords = new List<ShopItemWeapon>();
 		List<ShopItemWeapon> maces = new List<ShopItemWeapon>();
 		List<ShopItemWeapon> spears = new List<ShopItemWeapon>();
 		List<ShopItemShield> shields = new List<ShopItemShield>();
@@ -516,7 +516,7 @@ public class ShopManager : Singleton<ShopManager>
 					switch (shopItemWeapon.m_subType)
 					{
 					case Weapon.Type.Sword:
-						list.Add(shopItemWeapon);
+						swords.Add(shopItemWeapon);
 						break;
 					case Weapon.Type.Mace:
 						maces.Add(shopItemWeapon);
@@ -546,15 +546,15 @@ public class ShopManager : Singleton<ShopManager>
 				moneyPackages.Add(moneyPackage);
 			}
 		}
-		foreach (ShopItemPotion item3 in potions)
+		foreach (ShopItemPotion potion in potions)
 		{
-			m_maclerItems.Add(item3);
+			m_maclerItems.Add(potion);
 		}
 		// The offer lists all potions, then one random sword, spear, mace and shield each when
 		// available, then all money packages. Random.Range excludes its upper bound.
-		if (list.Count > 0)
+		if (swords.Count > 0)
 		{
-			m_maclerItems.Add(list[UnityEngine.Random.Range(0, list.Count)]);
+			m_maclerItems.Add(swords[UnityEngine.Random.Range(0, swords.Count)]);
 		}
 		if (spears.Count > 0)
 		{
@@ -568,9 +568,9 @@ public class ShopManager : Singleton<ShopManager>
 		{
 			m_maclerItems.Add(shields[UnityEngine.Random.Range(0, shields.Count)]);
 		}
-		foreach (ShopItemMoney item4 in moneyPackages)
+		foreach (ShopItemMoney moneyItem in moneyPackages)
 		{
-			m_maclerItems.Add(item4);
+			m_maclerItems.Add(moneyItem);
 		}
 	}
 
