@@ -46,16 +46,16 @@ public class ResourceUnloader : MonoBehaviour
 			SkinnedMeshRenderer lod1Renderer = lod1Transform.GetComponent<SkinnedMeshRenderer>();
 			if (lod1Renderer != null)
 			{
-				Material[] sharedMaterials2 = lod1Renderer.sharedMaterials;
-				for (int j = 0; j < sharedMaterials2.Length; j++)
+				Material[] lod1Materials = lod1Renderer.sharedMaterials;
+				for (int j = 0; j < lod1Materials.Length; j++)
 				{
-					if (sharedMaterials2[j].HasProperty("_MainTex"))
+					if (lod1Materials[j].HasProperty("_MainTex"))
 					{
-						ResourcesProvider.UnloadAsset(sharedMaterials2[j].GetTexture("_MainTex"));
+						ResourcesProvider.UnloadAsset(lod1Materials[j].GetTexture("_MainTex"));
 					}
-					if (sharedMaterials2[j].HasProperty("_BumpMap"))
+					if (lod1Materials[j].HasProperty("_BumpMap"))
 					{
-						ResourcesProvider.UnloadAsset(sharedMaterials2[j].GetTexture("_BumpMap"));
+						ResourcesProvider.UnloadAsset(lod1Materials[j].GetTexture("_BumpMap"));
 					}
 				}
 			}
@@ -66,16 +66,16 @@ public class ResourceUnloader : MonoBehaviour
 			SkinnedMeshRenderer lod2Renderer = lod2Transform.GetComponent<SkinnedMeshRenderer>();
 			if (lod2Renderer != null)
 			{
-				Material[] sharedMaterials3 = lod2Renderer.sharedMaterials;
-				for (int k = 0; k < sharedMaterials3.Length; k++)
+				Material[] lod2Materials = lod2Renderer.sharedMaterials;
+				for (int k = 0; k < lod2Materials.Length; k++)
 				{
-					if (sharedMaterials3[k].HasProperty("_MainTex"))
+					if (lod2Materials[k].HasProperty("_MainTex"))
 					{
-						ResourcesProvider.UnloadAsset(sharedMaterials3[k].GetTexture("_MainTex"));
+						ResourcesProvider.UnloadAsset(lod2Materials[k].GetTexture("_MainTex"));
 					}
-					if (sharedMaterials3[k].HasProperty("_BumpMap"))
+					if (lod2Materials[k].HasProperty("_BumpMap"))
 					{
-						ResourcesProvider.UnloadAsset(sharedMaterials3[k].GetTexture("_BumpMap"));
+						ResourcesProvider.UnloadAsset(lod2Materials[k].GetTexture("_BumpMap"));
 					}
 				}
 			}
@@ -86,16 +86,16 @@ public class ResourceUnloader : MonoBehaviour
 			SkinnedMeshRenderer lod3Renderer = lod3Transform.GetComponent<SkinnedMeshRenderer>();
 			if (lod3Renderer != null)
 			{
-				Material[] sharedMaterials4 = lod3Renderer.sharedMaterials;
-				for (int l = 0; l < sharedMaterials4.Length; l++)
+				Material[] lod3Materials = lod3Renderer.sharedMaterials;
+				for (int l = 0; l < lod3Materials.Length; l++)
 				{
-					if (sharedMaterials4[l].HasProperty("_MainTex"))
+					if (lod3Materials[l].HasProperty("_MainTex"))
 					{
-						ResourcesProvider.UnloadAsset(sharedMaterials4[l].GetTexture("_MainTex"));
+						ResourcesProvider.UnloadAsset(lod3Materials[l].GetTexture("_MainTex"));
 					}
-					if (sharedMaterials4[l].HasProperty("_BumpMap"))
+					if (lod3Materials[l].HasProperty("_BumpMap"))
 					{
-						ResourcesProvider.UnloadAsset(sharedMaterials4[l].GetTexture("_BumpMap"));
+						ResourcesProvider.UnloadAsset(lod3Materials[l].GetTexture("_BumpMap"));
 					}
 				}
 			}
@@ -123,10 +123,10 @@ public class ResourceUnloader : MonoBehaviour
 			SkinnedMeshRenderer lod1Renderer = lod1Transform.GetComponent<SkinnedMeshRenderer>();
 			if (lod1Renderer != null)
 			{
-				Material[] sharedMaterials2 = lod1Renderer.sharedMaterials;
-				for (int j = 0; j < sharedMaterials2.Length; j++)
+				Material[] lod1Materials = lod1Renderer.sharedMaterials;
+				for (int j = 0; j < lod1Materials.Length; j++)
 				{
-					ResourcesProvider.UnloadAsset(sharedMaterials2[j]);
+					ResourcesProvider.UnloadAsset(lod1Materials[j]);
 				}
 			}
 		}
@@ -136,10 +136,10 @@ public class ResourceUnloader : MonoBehaviour
 			SkinnedMeshRenderer lod2Renderer = lod2Transform.GetComponent<SkinnedMeshRenderer>();
 			if (lod2Renderer != null)
 			{
-				Material[] sharedMaterials3 = lod2Renderer.sharedMaterials;
-				for (int k = 0; k < sharedMaterials3.Length; k++)
+				Material[] lod2Materials = lod2Renderer.sharedMaterials;
+				for (int k = 0; k < lod2Materials.Length; k++)
 				{
-					ResourcesProvider.UnloadAsset(sharedMaterials3[k]);
+					ResourcesProvider.UnloadAsset(lod2Materials[k]);
 				}
 			}
 		}
@@ -149,10 +149,10 @@ public class ResourceUnloader : MonoBehaviour
 			SkinnedMeshRenderer lod3Renderer = lod3Transform.GetComponent<SkinnedMeshRenderer>();
 			if (lod3Renderer != null)
 			{
-				Material[] sharedMaterials4 = lod3Renderer.sharedMaterials;
-				for (int l = 0; l < sharedMaterials4.Length; l++)
+				Material[] lod3Materials = lod3Renderer.sharedMaterials;
+				for (int l = 0; l < lod3Materials.Length; l++)
 				{
-					ResourcesProvider.UnloadAsset(sharedMaterials4[l]);
+					ResourcesProvider.UnloadAsset(lod3Materials[l]);
 				}
 			}
 		}
