@@ -98,22 +98,22 @@ public class SoundPlayer : MonoBehaviour
 
     private bool UpdatePair(AudioPair pair)
     {
-        AudioSource source1 = pair.m_audioSource1;
-        AudioSource source2 = pair.m_audioSource2;
+        AudioSource fromSource = pair.m_audioSource1;
+        AudioSource toSource = pair.m_audioSource2;
         float finishTime = pair.m_startTime + pair.m_duration;
         if (Time.time < finishTime)
         {
             // Linear crossfade over the duration. Example: 1 s into 4 s gives 0.75 for the source
             // and 0.25 for the target.
             float volumeFac = (Time.time - pair.m_startTime) / pair.m_duration;
-            source1.volume = 1.0f - volumeFac;
-            source2.volume = volumeFac;
+            fromSource.volume = 1.0f - volumeFac;
+            toSource.volume = volumeFac;
             return false;
         }
         // When finished, the old source is stopped and the target is left at full volume.
-        source1.volume = 0.0f;
-        source1.Stop();
-        source2.volume = 1.0f;
+        fromSource.volume = 0.0f;
+        fromSource.Stop();
+        toSource.volume = 1.0f;
         return true;
     }
 }
