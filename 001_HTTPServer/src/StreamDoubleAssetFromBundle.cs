@@ -83,19 +83,19 @@ public class StreamDoubleAssetFromBundle<TMajor, TMinor> : StreamAssetFromBundle
 
 	public override void LoadImmediate()
 	{
-		TMajor val = GetAssetBundle().GetData().Load(GetName(), typeof(TMajor)) as TMajor;
-		if (val != null)
+		TMajor majorAsset = GetAssetBundle().GetData().Load(GetName(), typeof(TMajor)) as TMajor;
+		if (majorAsset != null)
 		{
-			SetData(val);
+			SetData(majorAsset);
 		}
 		else
 		{
 			Assert.Throw(string.Format("AssetMajor '{0}' is not found in AssetBundle '{1}'!", GetName(), GetAssetBundle().GetName()));
 		}
-		TMinor val2 = GetAssetBundle().GetData().Load(GetNameMinor(), typeof(TMinor)) as TMinor;
-		if (val2 != null)
+		TMinor minorAsset = GetAssetBundle().GetData().Load(GetNameMinor(), typeof(TMinor)) as TMinor;
+		if (minorAsset != null)
 		{
-			SetDataMinor(val2);
+			SetDataMinor(minorAsset);
 		}
 		else
 		{
