@@ -195,15 +195,15 @@ public class UIJoystickProcessor
 			DisappearElements(panel);
 			if (m_panelStack.Count > 0)
 			{
-				IPanel panel2 = m_panelStack.Peek();
-				AppearElements(panel2);
+				IPanel topPanel = m_panelStack.Peek();
+				AppearElements(topPanel);
 			}
 		}
 		if ((bool)SingletonGameObject<MessageBoardManager>.TryInstance && SingletonGameObject<MessageBoardManager>.Instance == panel)
 		{
-			foreach (IPanel item2 in m_panelStackButPriorityPanel)
+			foreach (IPanel deferredPanel in m_panelStackButPriorityPanel)
 			{
-				OnPanelAppearStartForce(item2);
+				OnPanelAppearStartForce(deferredPanel);
 			}
 		}
 		m_panelStackButPriorityPanel.Clear();
