@@ -170,14 +170,14 @@ public class CharacterMeshControllerHuman : CharacterMeshController
 			// first.
 			StreamAssetMaterial precutMaterial = m_solidMeshRenderers[0].Material;
 			MeshUtils.SkinnedMeshPath meshPath;
-			string meshPath2;
+			string cutoffMeshPath;
 			foreach (Part part in m_parts)
 			{
-				arm.SetParts(part.m_partType, out meshPath, out meshPath2);
+				arm.SetParts(part.m_partType, out meshPath, out cutoffMeshPath);
 				// Parts without a cutoff mesh keep their previous cutoff renderer data.
-				if (meshPath2 != string.Empty)
+				if (cutoffMeshPath != string.Empty)
 				{
-					part.m_cutoffRenderer.SetData(SingletonGameObject<StreamingManager>.Instance.GetMesh(meshPath2, true), cutoffMaterial, null);
+					part.m_cutoffRenderer.SetData(SingletonGameObject<StreamingManager>.Instance.GetMesh(cutoffMeshPath, true), cutoffMaterial, null);
 				}
 				if (part.m_precutRenderer != null)
 				{
