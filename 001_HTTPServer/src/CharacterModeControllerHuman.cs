@@ -820,8 +820,8 @@ public abstract class CharacterModeControllerHuman : CharacterModeController
 			}
 			if (sounds.m_breath.m_audioSource.volume > 0f)
 			{
-				float volume2 = (Time.time - this.m_ls.m_startFade) / 0.3f;
-				sounds.m_breath.m_audioSource.volume = 1f - volume2;
+				float fadeOutProgress = (Time.time - this.m_ls.m_startFade) / 0.3f;
+				sounds.m_breath.m_audioSource.volume = 1f - fadeOutProgress;
 			}
 		}
 	}
