@@ -172,7 +172,7 @@ public class CharacterComboController
   /// </summary>
   public bool Process(int inputAction)
   {
-    CharacterComboController.Cursor cursor1 = null;
+    CharacterComboController.Cursor candidate = null;
     for (int index = 0; index < this.m_modes[this.m_curMode].Count; ++index)
     {
       CharacterComboController.ComboCursor comboCursor = this.m_modes[this.m_curMode][index];
@@ -192,15 +192,15 @@ public class CharacterComboController
             if (current.m_input == inputAction)
             {
               comboCursor.m_nextAction = comboCursor.m_curAction + 1;
-              if (cursor1 == null)
+              if (candidate == null)
               {
                 if (this.m_curAction == this.m_actionReserve1)
-                  cursor1 = this.m_actionReserve2;
+                  candidate = this.m_actionReserve2;
                 else
-                  cursor1 = this.m_actionReserve1;
-                cursor1.m_combo = comboCursor;
-                cursor1.m_action = action;
-                cursor1.m_input = current;
+                  candidate = this.m_actionReserve1;
+                candidate.m_combo = comboCursor;
+                candidate.m_action = action;
+                candidate.m_input = current;
                 break;
               }
               break;
@@ -211,8 +211,8 @@ public class CharacterComboController
         // m_mayJump = 0 a chain can restart at its first action.
         if (comboCursor.m_nextAction == -2 && action.m_mayJump >= 0)
         {
-          CharacterComboControllerDesc.Action action1 = comboCursor.m_desc.m_actions[action.m_mayJump];
-          using (List<CharacterComboControllerDesc.ActionInput>.Enumerator enumerator = action1.m_inputs.GetEnumerator())
+          CharacterComboControllerDesc.Action jumpAction = comboCursor.m_desc.m_actions[action.m_mayJump];
+          using (List<CharacterComboControllerDesc.ActionInput>.Enumerator enumerator = jumpAction.m_inputs.GetEnumerator())
           {
             while (enumerator.MoveNext())
             {
@@ -220,15 +220,15 @@ public class CharacterComboController
               if (current.m_input == inputAction)
               {
                 comboCursor.m_nextAction = action.m_mayJump;
-                if (cursor1 == null)
+                if (candidate == null)
                 {
                   if (this.m_curAction == this.m_actionReserve1)
-                    cursor1 = this.m_actionReserve2;
+                    candidate = this.m_actionReserve2;
                   else
-                    cursor1 = this.m_actionReserve1;
-                  cursor1.m_combo = comboCursor;
-                  cursor1.m_action = action1;
-                  cursor1.m_input = current;
+                    candidate = this.m_actionReserve1;
+                  candidate.m_combo = comboCursor;
+                  candidate.m_action = jumpAction;
+                  candidate.m_input = current;
                   break;
                 }
                 break;
@@ -240,7 +240,7 @@ public class CharacterComboController
     }
     // No match clears any pending action. The result reports whether a pending action existed to
     // clear.
-    if (cursor1 == null)
+    if (candidate == null)
     {
       if (this.m_nextAction == null)
         return false;
@@ -249,24 +249,24 @@ public class CharacterComboController
     }
     if (this.m_nextAction == null)
     {
-      this.m_nextAction = cursor1;
+      this.m_nextAction = candidate;
       return true;
     }
-    if (cursor1.m_combo != this.m_nextAction.m_combo)
+    if (candidate.m_combo != this.m_nextAction.m_combo)
     {
-      this.m_nextAction = cursor1;
+      this.m_nextAction = candidate;
       return true;
     }
-    if (cursor1.m_action != this.m_nextAction.m_action)
+    if (candidate.m_action != this.m_nextAction.m_action)
     {
-      this.m_nextAction = cursor1;
+      this.m_nextAction = candidate;
       return true;
     }
     // The same combo, action and input is already pending, so nothing changes and false is
     // returned.
-    if (cursor1.m_input == this.m_nextAction.m_input)
+    if (candidate.m_input == this.m_nextAction.m_input)
       return false;
-    this.m_nextAction = cursor1;
+    this.m_nextAction = candidate;
     return true;
   }
 
