@@ -61,17 +61,17 @@ public class CharacterComboControllerDesc
     // and a gore count byte. The combos follow as nested byte-counted lists of action, input and
     // task. The read order here must match the writer exactly.
     int modeCount = binaryReader.ReadByte();
-    for (int index1 = 0; index1 < modeCount; ++index1)
+    for (int modeIndex = 0; modeIndex < modeCount; ++modeIndex)
     {
       // Binary modes are filled by position, unlike XML modes, which are placed by looking up
       // their name.
-      this.m_modes[index1] = new CharacterComboControllerDesc.Mode();
-      this.m_modes[index1].m_super.m_power = binaryReader.ReadSingle();
-      this.m_modes[index1].m_super.m_stamina = binaryReader.ReadSingle();
-      this.m_modes[index1].m_super.m_staminaBurn = binaryReader.ReadSingle();
-      this.m_modes[index1].m_super.m_amplifier = binaryReader.ReadSingle();
+      this.m_modes[modeIndex] = new CharacterComboControllerDesc.Mode();
+      this.m_modes[modeIndex].m_super.m_power = binaryReader.ReadSingle();
+      this.m_modes[modeIndex].m_super.m_stamina = binaryReader.ReadSingle();
+      this.m_modes[modeIndex].m_super.m_staminaBurn = binaryReader.ReadSingle();
+      this.m_modes[modeIndex].m_super.m_amplifier = binaryReader.ReadSingle();
       int superAttackCount = binaryReader.ReadByte();
-      for (int index2 = 0; index2 < superAttackCount; ++index2)
+      for (int superAttackIndex = 0; superAttackIndex < superAttackCount; ++superAttackIndex)
       {
         CharacterComboControllerDesc.SuperAttack superAttack;
         superAttack.m_startTaskID = binaryReader.ReadByte();
@@ -82,7 +82,7 @@ public class CharacterComboControllerDesc
         if (count != 0)
         {
           superAttack.m_deadGore = new CharacterComboControllerDesc.DeadGore(count);
-          for (byte index3 = 0; index3 < count; ++index3)
+          for (byte goreIndex = 0; goreIndex < count; ++goreIndex)
           {
             CharacterComboControllerDesc.GoreGroup goreGroup = new CharacterComboControllerDesc.GoreGroup();
             goreGroup.m_minValue = binaryReader.ReadSingle();
@@ -94,14 +94,14 @@ public class CharacterComboControllerDesc
         }
         else
           superAttack.m_deadGore = null;
-        this.m_modes[index1].m_super.m_attacks.Add(superAttack);
+        this.m_modes[modeIndex].m_super.m_attacks.Add(superAttack);
       }
       int comboCount = binaryReader.ReadByte();
-      for (int index2 = 0; index2 < comboCount; ++index2)
+      for (int comboIndex = 0; comboIndex < comboCount; ++comboIndex)
       {
         CharacterComboControllerDesc.Combo combo = new CharacterComboControllerDesc.Combo();
         int actionCount = binaryReader.ReadByte();
-        for (int index3 = 0; index3 < actionCount; ++index3)
+        for (int actionIndex = 0; actionIndex < actionCount; ++actionIndex)
         {
           CharacterComboControllerDesc.Action action = new CharacterComboControllerDesc.Action();
           // Type and jump target are read as signed bytes, so -1 (no jump) survives the read.
@@ -110,12 +110,12 @@ public class CharacterComboControllerDesc
           action.m_power = binaryReader.ReadSingle();
           action.m_stamina = binaryReader.ReadSingle();
           int inputCount = binaryReader.ReadByte();
-          for (int index4 = 0; index4 < inputCount; ++index4)
+          for (int inputIndex = 0; inputIndex < inputCount; ++inputIndex)
           {
             CharacterComboControllerDesc.ActionInput actionInput = new CharacterComboControllerDesc.ActionInput();
             actionInput.m_input = binaryReader.ReadByte();
             int taskCount = binaryReader.ReadByte();
-            for (int index5 = 0; index5 < taskCount; ++index5)
+            for (int taskIndex = 0; taskIndex < taskCount; ++taskIndex)
             {
               // Task ids and start points are stored as single bytes, which limits each to 0..255.
               CharacterComboControllerDesc.Task task;
@@ -123,11 +123,11 @@ public class CharacterComboControllerDesc
               task.m_startPoint = binaryReader.ReadByte();
               actionInput.m_tasks.Add(task);
             }
-            byte count1 = binaryReader.ReadByte();
-            if (count1 != 0)
+            byte goreCount = binaryReader.ReadByte();
+            if (goreCount != 0)
             {
-              actionInput.m_deadGore = new CharacterComboControllerDesc.DeadGore(count1);
-              for (byte index6 = 0; index6 < count1; ++index6)
+              actionInput.m_deadGore = new CharacterComboControllerDesc.DeadGore(goreCount);
+              for (byte goreIndex = 0; goreIndex < goreCount; ++goreIndex)
               {
                 CharacterComboControllerDesc.GoreGroup goreGroup = new CharacterComboControllerDesc.GoreGroup();
                 goreGroup.m_minValue = binaryReader.ReadSingle();
@@ -143,7 +143,7 @@ public class CharacterComboControllerDesc
           }
           combo.m_actions.Add(action);
         }
-        this.m_modes[index1].m_combos.Add(combo);
+        this.m_modes[modeIndex].m_combos.Add(combo);
       }
     }
     binaryReader.Close();
@@ -194,21 +194,21 @@ public class CharacterComboControllerDesc
         while (enumerator.MoveNext())
         {
           CharacterComboControllerDesc.Combo combo = enumerator.Current;
-          using (List<CharacterComboControllerDesc.Action>.Enumerator enumerator1 = combo.m_actions.GetEnumerator())
+          using (List<CharacterComboControllerDesc.Action>.Enumerator actionEnumerator = combo.m_actions.GetEnumerator())
           {
-            while (enumerator1.MoveNext())
+            while (actionEnumerator.MoveNext())
             {
-              CharacterComboControllerDesc.Action action = enumerator1.Current;
-              using (List<CharacterComboControllerDesc.ActionInput>.Enumerator enumerator2 = action.m_inputs.GetEnumerator())
+              CharacterComboControllerDesc.Action action = actionEnumerator.Current;
+              using (List<CharacterComboControllerDesc.ActionInput>.Enumerator inputEnumerator = action.m_inputs.GetEnumerator())
               {
-                while (enumerator2.MoveNext())
+                while (inputEnumerator.MoveNext())
                 {
-                  CharacterComboControllerDesc.ActionInput actionInput = enumerator2.Current;
-                  using (List<CharacterComboControllerDesc.Task>.Enumerator enumerator3 = actionInput.m_tasks.GetEnumerator())
+                  CharacterComboControllerDesc.ActionInput actionInput = inputEnumerator.Current;
+                  using (List<CharacterComboControllerDesc.Task>.Enumerator taskEnumerator = actionInput.m_tasks.GetEnumerator())
                   {
-                    while (enumerator3.MoveNext())
+                    while (taskEnumerator.MoveNext())
                     {
-                      CharacterComboControllerDesc.Task task = enumerator3.Current;
+                      CharacterComboControllerDesc.Task task = taskEnumerator.Current;
                       this.m_attackTasks.Add(task.m_id);
                     }
                   }
@@ -383,17 +383,17 @@ public class CharacterComboControllerDesc
     // Capacity is taken from the child node count, which includes any comments.
     deadGore = new CharacterComboControllerDesc.DeadGore(xmlElement.ChildNodes.Count);
     int index = 0;
-    foreach (XmlNode childNode1 in xmlElement)
+    foreach (XmlNode goreNode in xmlElement)
     {
-      if (!(childNode1 is XmlElement))
+      if (!(goreNode is XmlElement))
         continue;
       CharacterComboControllerDesc.GoreGroup goreGroup = new CharacterComboControllerDesc.GoreGroup();
-      goreGroup.m_minValue = Convert.ToSingle(childNode1.Attributes["MinValue"].Value, System.Globalization.CultureInfo.InvariantCulture);
+      goreGroup.m_minValue = Convert.ToSingle(goreNode.Attributes["MinValue"].Value, System.Globalization.CultureInfo.InvariantCulture);
       // A group can list several parts of each kind, and they are OR-ed together as flags.
-      foreach (XmlElement childNode2 in childNode1)
+      foreach (XmlElement partElement in goreNode)
       {
-        CharacterPart validDismemberment = Punchable.GetPartTypeByName(childNode2.Attributes["Value"].Value);
-        string name = childNode2.Name;
+        CharacterPart validDismemberment = Punchable.GetPartTypeByName(partElement.Attributes["Value"].Value);
+        string name = partElement.Name;
         if (name == "PartCutoff")
           goreGroup.m_cutoff = goreGroup.m_cutoff | validDismemberment;
         else if (name == "PartPrecut")
