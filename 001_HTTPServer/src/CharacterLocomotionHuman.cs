@@ -303,12 +303,12 @@ public class CharacterLocomotionHuman : CharacterLocomotion
 		m_state.m_idOverturn = GetTaskIDByName("Overturn");
 		// Faint tasks join the hit set without being stored in State, so they only matter for
 		// priority and IsHitTask.
-		int i = GetTaskIDByName("Faint Start");
-		int i2 = GetTaskIDByName("Faint Idle");
-		int i3 = GetTaskIDByName("Faint End");
-		hitTasks.Add(i);
-		hitTasks.Add(i2);
-		hitTasks.Add(i3);
+		int faintStartId = GetTaskIDByName("Faint Start");
+		int faintIdleId = GetTaskIDByName("Faint Idle");
+		int faintEndId = GetTaskIDByName("Faint End");
+		hitTasks.Add(faintStartId);
+		hitTasks.Add(faintIdleId);
+		hitTasks.Add(faintEndId);
 		// Every hit task, including the ones added above, is raised to AboveNormal priority so it
 		// can preempt ordinary tasks.
 		foreach (int item in hitTasks)
