@@ -456,23 +456,23 @@ public class CharacterScreen : FrontendPanel
                     case MessageBoardManager.Messages.BuyGoldBuySkillPointsMessage:
                         // Same cheapest-sufficient-pack search as above, against the skill point
                         // price.
-                        int payPackageCost2 = Int32.MaxValue;
+                        int skillPointsPackCost = Int32.MaxValue;
 
                         foreach (int value in m_payDictionary.Keys)
                         {
-                            if (profile.GetMoney().GetGoldBuySkillPoints() - (profile.GetMoney().GetGold() + value) <= 0 && payPackageCost2 >= value)
+                            if (profile.GetMoney().GetGoldBuySkillPoints() - (profile.GetMoney().GetGold() + value) <= 0 && skillPointsPackCost >= value)
                             {
-                                payPackageCost2 = value;
+                                skillPointsPackCost = value;
                             }
                         }
 
-                        if (!m_payDictionary.ContainsKey(payPackageCost2))
+                        if (!m_payDictionary.ContainsKey(skillPointsPackCost))
                         {
                             break;
                         }
-                        ShopItemMoney telemetryItem2 = Singleton<ShopManager>.Instance.GetItemById(m_payDictionary[payPackageCost2]) as ShopItemMoney;
+                        ShopItemMoney skillPointsPackItem = Singleton<ShopManager>.Instance.GetItemById(m_payDictionary[skillPointsPackCost]) as ShopItemMoney;
 
-                        BuyProduct(Singleton<StoreManager>.Instance.GetStoreID(telemetryItem2));
+                        BuyProduct(Singleton<StoreManager>.Instance.GetStoreID(skillPointsPackItem));
                         m_listener.CallMethod((i) => { i.OnButtonPressed(FrontendManager.Panels.Default, FrontendManager.SoundType.MoveForward); });
                         break;
                 }
