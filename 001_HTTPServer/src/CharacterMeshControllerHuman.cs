@@ -275,13 +275,13 @@ public class CharacterMeshControllerHuman : CharacterMeshController
 				// Losing the right arm also drops a sword held in the left hand, which is checked
 				// before the right weapon is detached. A non-sword left item such as a shield
 				// stays attached. Nothing drops when the right hand is empty.
-				Weapon leftWeapon2 = base.Character.GetWeaponLeft();
-				if (leftWeapon2 != null && leftWeapon2.IsSword())
+				Weapon leftWeapon = base.Character.GetWeaponLeft();
+				if (leftWeapon != null && leftWeapon.IsSword())
 				{
-					base.Character.DetachWeapon(leftWeapon2);
+					base.Character.DetachWeapon(leftWeapon);
 					SingletonManual<WeaponManager>.Instance.GetListeners().CallMethod(delegate(IWeaponDropListener i)
 					{
-						i.OnWeaponDropOnDeath(leftWeapon2);
+						i.OnWeaponDropOnDeath(leftWeapon);
 					});
 				}
 				base.Character.DetachWeapon(rw);
