@@ -60,7 +60,7 @@ public static class XmlUtils
     {
         string param = GetStringParam(parentNode, paramName);
         float value;
-        bool success = float.TryParse(param, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value);
+        float.TryParse(param, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value);
         return value;
     }
 
@@ -71,7 +71,7 @@ public static class XmlUtils
     {
         string param = GetStringParam(parentNode, paramName);
         int value;
-        bool success = int.TryParse(param, out value);
+        int.TryParse(param, out value);
         return value;
     }
 
