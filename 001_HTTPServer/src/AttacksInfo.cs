@@ -57,8 +57,7 @@ public class AttacksInfo
         // Keeps only the part after the last underscore, e.g. "Boss_Berserker" gives "Berserker";
         // a name without underscore is kept whole.
         charTypeName = charTypeName.Substring(charTypeName.LastIndexOf("_") + 1);
-        string km_AttackInfoXMLPath = "Config/Characters/" + charTypeName + "/AttacksInfo";
-        return km_AttackInfoXMLPath;
+        return "Config/Characters/" + charTypeName + "/AttacksInfo";
     }
 
     /// <summary>

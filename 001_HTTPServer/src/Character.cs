@@ -212,8 +212,7 @@ public abstract class Character : Punchable
 
     public Vector3 GetDirection()
     {
-        Vector3 dir = m_transformRotation.forward;
-        return dir;
+        return m_transformRotation.forward;
     }
 
     public List<Transform> GetEffectPoints()

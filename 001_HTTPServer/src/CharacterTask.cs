@@ -217,8 +217,7 @@ public class CharacterTask {
     /// This is normalized time. For a looped clip it may go past 1, and the sync code wraps it.
     /// </summary>
     public float GetCurrentTime() {
-		float res = GetCurAnimationState().normalizedTime;
-		return res;
+		return GetCurAnimationState().normalizedTime;
 	}
 
 	public CharacterTaskDesc GetDesc() {

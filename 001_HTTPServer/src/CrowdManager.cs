@@ -480,8 +480,7 @@ public class CrowdManager : SingletonManual<CrowdManager>, ICrowdManager, FSMCal
   {
 	// The accumulated negative seconds are scaled by the per-second rate and truncated toward
 	// zero. For example, 7.9 s * 0.5 = 3.95, which gives 3 points.
-	var negPoints = (int)(m_negotiveTime*m_negotiveMoodPerSecond);
-	return negPoints;
+	return (int)(m_negotiveTime*m_negotiveMoodPerSecond);
   }
 
   public void SetGloryPointsRealTime(int points)

@@ -199,8 +199,7 @@ public class CurrentSettings : IStorable
         // Reads one little-or-native-endian Int32 per 4 bytes, the same layout
         // BitConverter.GetBytes wrote in SerializeObject. A buffer whose length is not a multiple
         // of 4 silently drops the trailing bytes; for example 10 bytes yield 2 ints.
-        List<int> result = Enumerable.Range(0, buffer.Length / 4).Select(i => BitConverter.ToInt32(buffer, i * 4)).ToList();
-        return result;
+        return Enumerable.Range(0, buffer.Length / 4).Select(i => BitConverter.ToInt32(buffer, i * 4)).ToList();
     }
 	
 	private List<int> DeserializeObjectBase64( string buffer )

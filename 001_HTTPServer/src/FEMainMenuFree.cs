@@ -68,8 +68,7 @@ public class FEMainMenuFree : FrontendPanel
 
 	public override List<IInputableGamepadItem> GetInputableGamepadItems()
 	{
-		List<IInputableGamepadItem> inputableGamepadItems = base.GetInputableGamepadItems();
-		return inputableGamepadItems;
+		return base.GetInputableGamepadItems();
 	}
 
 	public override List<ISelectableItem> GetSelectableItems()

@@ -147,8 +147,7 @@ public class FriendsListSubWindow
 	{
 		// The result follows list order, not the order of the given IDs. A duplicate ID does not
 		// duplicate an item.
-		var tgIDItemsList = m_scrollistItemsList.FindAll(item => m_tgIDsList.Find(tgID => item.TangoID == tgID) != null);
-		return tgIDItemsList;
+		return m_scrollistItemsList.FindAll(item => m_tgIDsList.Find(tgID => item.TangoID == tgID) != null);
 	}
 		
 	public void SetTimers(Dictionary<string, int> frDiffsTimes)

@@ -46,8 +46,7 @@ public class HUDBox : IPanel
 	
 	public List<IInputableGamepadItem> GetInputableGamepadItems()
 	{
-		List<IInputableGamepadItem> list = new List<IInputableGamepadItem>();
-		return list;
+		return new List<IInputableGamepadItem>();
 	}
 
 	public List<ISelectableItem> GetSelectableItems()

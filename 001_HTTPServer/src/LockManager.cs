@@ -339,8 +339,7 @@ public class LockManager : SingletonManual<LockManager>
 
     private Character GetNewAutoLockTarget(CharacterHuman character)
     {
-        Character t = SingletonManual<Distributor>.Instance.GetActiveOpponent(character);
-        return t;
+        return SingletonManual<Distributor>.Instance.GetActiveOpponent(character);
     }
 
     /// <summary>

@@ -71,8 +71,7 @@ public class NextBossStageAction : ScenrioAction {
     /// </summary>
     private Character GetCharacter()
     {
-        Character character = m_boss.GetComponent<RespawnPoint>().Respawn.Character;
-        return character;
+        return m_boss.GetComponent<RespawnPoint>().Respawn.Character;
     }
 
 	[SerializeField]

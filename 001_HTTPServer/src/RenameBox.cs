@@ -165,8 +165,7 @@ internal class RenameBox : IPanel
 
     public List<ISelectableItem> GetSelectableItems()
     {
-        List<ISelectableItem> items = new List<ISelectableItem>() { m_ok, m_cancel };
-        return items;
+        return new List<ISelectableItem>() { m_ok, m_cancel };
     }
 
     public ISelectableItem GetStartSelectableItem()

@@ -61,8 +61,7 @@ public class Resources
 
 	public static T Load<T>( string path )where T:UnityEngine.Object
 	{
-		T s_object = UnityEngine.Resources.Load<T>( path );
-		return s_object;
+		return UnityEngine.Resources.Load<T>( path );
 	}
 
 
@@ -102,8 +101,7 @@ public class Resources
 
 	public static T LoadAssetAtPath<T>(string assetPath)where T:UnityEngine.Object
 	{
-		T asset = UnityEngine.Resources.LoadAssetAtPath<T>( assetPath );
-		return asset;
+		return UnityEngine.Resources.LoadAssetAtPath<T>( assetPath );
 	}
 
 

@@ -274,8 +274,7 @@ public class ResultScreen : IPanel, IBuyManagerListener, IExperienceListener
 
     public List<ISelectableItem> GetSelectableItems()
     {
-        List<ISelectableItem> items = new List<ISelectableItem> { m_mainMenuButton, m_restartButton, m_continueButton, m_briberyButton, m_rateUsButton };
-        return items;
+        return new List<ISelectableItem> { m_mainMenuButton, m_restartButton, m_continueButton, m_briberyButton, m_rateUsButton };
     }
 
     public ISelectableItem GetStartSelectableItem()

@@ -184,7 +184,6 @@ public abstract class SMGUIElement : IGUIElement
     /// </summary>
     protected Vector2 GetCorrectClickCoord(Vector2 clickPosition)
     {        
-        Vector2 newClickPosition = new Vector2(clickPosition.x, Screen.height - clickPosition.y);
-        return newClickPosition;
+        return new Vector2(clickPosition.x, Screen.height - clickPosition.y);
     }
 }

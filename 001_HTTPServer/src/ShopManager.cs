@@ -581,8 +581,7 @@ public class ShopManager : Singleton<ShopManager>
 		{
 			return null;
 		}
-		ShopItem shopItem = m_shopItems.Find((ShopItem c) => c.m_id == id);
-		return shopItem;
+		return m_shopItems.Find((ShopItem c) => c.m_id == id);
 	}
 
 	public T GetItemById<T>(int id) where T : ShopItem
@@ -603,8 +602,7 @@ public class ShopManager : Singleton<ShopManager>
 	public ShopItem GetItemByPrefabPath(string prefabPath)
 	{
 		// prefabPath is relative to Resources and has no extension.
-		ShopItem shopItem = m_shopItems.Find((ShopItem c) => c.m_prefabName == "Assets/Resources/" + prefabPath + ".prefab");
-		return shopItem;
+		return m_shopItems.Find((ShopItem c) => c.m_prefabName == "Assets/Resources/" + prefabPath + ".prefab");
 	}
 
 	private void OnPromotionListChange()

@@ -163,8 +163,7 @@ public class StoreManager : Singleton<StoreManager>
 
     public ShopItem GetInAppItem(string sid) {
         var list = Singleton<ShopManager>.Instance.GetInAppItems();
-        ShopItem item = list.Find(c => GetStoreID(c) == sid);
-        return item;
+        return list.Find(c => GetStoreID(c) == sid);
     }
 
     private void ProductBought(string sid)

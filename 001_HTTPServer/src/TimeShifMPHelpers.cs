@@ -101,8 +101,7 @@ public static class MultiplayerHelper
     {
         var group = SingletonManual<ScenarioManager>.Instance.RespawnGroups.GetSpawnGroups()[0];
         // Returns null when no point in the first group respawns this human.
-        var point = group.RespawnPoints.Find(c => c.Respawn.Character == human);
-        return point;
+        return group.RespawnPoints.Find(c => c.Respawn.Character == human);
     }
 
     static public List<RespawnPoint> GetRespawnPoints()

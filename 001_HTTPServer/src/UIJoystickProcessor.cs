@@ -35,8 +35,7 @@ public class UIJoystickProcessor
 
 		public ISelectableItem GetStartSelectableItem()
 		{
-			ISelectableItem startSelectableItem = Owner.GetStartSelectableItem();
-			return startSelectableItem;
+			return Owner.GetStartSelectableItem();
 		}
 
 		public void AppearElements(JoystickInputController inputController)
