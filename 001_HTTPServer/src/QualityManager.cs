@@ -1138,8 +1138,8 @@ public class QualityManager : SingletonGameObject<QualityManager>
             DestroyImmediate(geometry[0]);
             geometry.RemoveAt(0);
             // Each pass drops the nearest LOD object and the second-to-last distance, so the
-            // remaining distances shift down one level. With levelsToRemove = 2, levels 0 and 1 are destroyed
-            // and level 2 becomes the first.
+            // remaining distances shift down one level. With levelsToRemove = 2, levels 0 and 1 are
+            // destroyed and level 2 becomes the first.
             dists.RemoveAt(dists.Count - 2);
         }
     }
