@@ -153,9 +153,9 @@ public class ButtonOneState : ISelectableItem
 				{
 					if (m_fingerId == t.fingerId)
 					{
+						m_fingerId = -1;
 						if (rect.Contains(m_pos))
 						{
-							m_fingerId = -1;
 							m_pressed = true;
 						}
 					}

@@ -131,9 +131,9 @@ public class ButtonOneStateWithoutTexture : ISelectableItem
 				// Only the finger that began inside the rect can complete the press.
 				if (m_fingerId == t.fingerId)
 				{
+					m_fingerId = -1;
 					if (m_realRect.Contains(m_pos))
 					{
-						m_fingerId = -1;
 						Pressed = true;
 					}
 				}

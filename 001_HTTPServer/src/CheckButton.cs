@@ -174,9 +174,9 @@ public class CheckButton : ISelectableItem
 				{
 					if (m_fingerId == t.fingerId)
 					{
+						m_fingerId = -1;
 						if (m_screenPressRect.Contains(m_pos))
 						{
-							m_fingerId = -1;
 							m_pressed = true;
 						}
 					}
