@@ -96,7 +96,7 @@ namespace Tests
             Assert.Equal(Trophy.Material.Bronze, raised[0].GetMaterial());
         }
         // Values the scene gives these serialized fields.
-        private static void SetSerialized(object target, string field, object value)
+        internal static void SetSerialized(object target, string field, object value)
         {
             FieldInfo info = null;
             for (System.Type t = target.GetType(); info == null && t != null; t = t.BaseType)
@@ -195,6 +195,28 @@ namespace Tests
         }
 
         [Fact]
+        public void AchievementIsFoundByItsIdBeforeItsGameBegins()
+        {
+            // A boss kill counts in game, so nothing gives it its display name before a game begins.
+            bool made = AchievementManager.TryInstance == null;
+            Achievement kill = AchievementManager.Instance.BossAchievements.GetAchiements()[0];
+            string id = kill.GetAchievementId();
+            SetSerialized(kill, "m_achievementID", "ach_kill_kaysan");
+            try
+            {
+                Assert.Same(kill, AchievementManager.Instance.GetAchievement("ach_kill_kaysan"));
+            }
+            finally
+            {
+                SetSerialized(kill, "m_achievementID", id);
+                if (made)
+                {
+                    AchievementManager.FreeInstance();
+                }
+            }
+        }
+
+        [Fact]
         public void HelmetCollectedFromACutOffHeadIsKeptAfterSaveAndLoad()
         {
             Profile profile = FreshProfile();
@@ -216,6 +238,61 @@ namespace Tests
             {
                 profile.GetStatistics().GetCollectedHelmetsFromCutoffHeads().Clear();
                 names.SetValue(profile, sceneNames);
+                BinaryStorage.Clear();
+            }
+        }
+
+        [Fact]
+        public void RegisterPromptFlagAndStoryResetAreKeptAfterSaveAndLoad()
+        {
+            Profile profile = FreshProfile();
+            GameManager game = SingletonGameObject<GameManager>.Instance;
+            FieldInfo scenes = typeof(GameManager).GetField("m_scenes", BindingFlags.Instance | BindingFlags.NonPublic);
+            object sceneList = scenes.GetValue(game);
+            scenes.SetValue(game, new List<string> { "level00", "level01" });
+            try
+            {
+                profile.GetCurrentSettings().NeedShowForPlayerMessageAboutRegister = false;
+                profile.GetStoryProgress().SetLevelProgress(1, new StarCollector.Progress(3));
+                Assert.True(profile.SaveAll());
+                // The debug menu's story reset, then the next start reads the save from the file.
+                new StoryResetItem(null, "Reset Story").Choose();
+                Singleton<BinaryStorage>.FreeInstance();
+                Assert.True(profile.LoadAll());
+
+                Assert.False(profile.GetCurrentSettings().NeedShowForPlayerMessageAboutRegister);
+                Assert.True(profile.GetStoryProgress().IsFirstLaunch(1));
+            }
+            finally
+            {
+                scenes.SetValue(game, sceneList);
+                FreshProfile();
+                BinaryStorage.Clear();
+            }
+        }
+
+        [Fact]
+        public void FirstPlayDayIsKeptAfterSaveAndLoadInAnotherLocale()
+        {
+            Profile profile = FreshProfile();
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.DateTime dayBegin = new System.DateTime(2026, 3, 25);
+            try
+            {
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                profile.GetStatistics().GetGeneral().SetDayBegin(dayBegin);
+                Assert.True(profile.SaveAll());
+
+                // The device's language changed before the next start.
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+                Singleton<BinaryStorage>.FreeInstance();
+                Assert.True(profile.LoadAll());
+
+                Assert.Equal(dayBegin, profile.GetStatistics().GetGeneral().GetDayBegin());
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
                 BinaryStorage.Clear();
             }
         }

@@ -297,7 +297,7 @@ public class CurrentSettings : IStorable
 		storage.SetInt(CurrentSettings.sm_thumzapAdvirtesmentShowedCount, m_thumzapAdvirtesmentShowedCount);
 		SaveList(storage, AccruedThumzapTransactions, sm_thumzapAccruedTransactions);
 		SaveList(storage, SpecificPackAccrued, sm_specificPackAccrued);
-		NeedShowForPlayerMessageAboutRegister = storage.GetBool(sm_needShowForPlayerMessageAboutRegister, true);
+		storage.SetBool(sm_needShowForPlayerMessageAboutRegister, NeedShowForPlayerMessageAboutRegister);
 	}
 	
 	public void Load( IStorage storage )
@@ -380,7 +380,7 @@ public class CurrentSettings : IStorable
 		m_thumzapAdvirtesmentShowedCount = storage.GetInt(CurrentSettings.sm_thumzapAdvirtesmentShowedCount, 0);
 		LoadList(storage, AccruedThumzapTransactions, sm_thumzapAccruedTransactions);
 		LoadList(storage, SpecificPackAccrued, sm_specificPackAccrued);
-		storage.SetBool(sm_needShowForPlayerMessageAboutRegister, NeedShowForPlayerMessageAboutRegister);
+		NeedShowForPlayerMessageAboutRegister = storage.GetBool(sm_needShowForPlayerMessageAboutRegister, true);
 	}
 	
 	/// <summary>

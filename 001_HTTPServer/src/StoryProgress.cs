@@ -17,6 +17,12 @@ public class StoryProgress : IStorable
     public void Save(IStorage storage)
     {
         storage.SetInt(sm_story_next_level, m_nextLevel);
+        // Every level key is cleared first, so progress that a reset dropped does not come back at
+        // the next Load.
+        for (int i = 0; i < SingletonGameObject<GameManager>.GetCommponentOnly().GetScenes().Count; ++i)
+        {
+            storage.DeleteKey(sm_story_level_progress_ + i);
+        }
         foreach (KeyValuePair<int, StarCollector.Progress> item in m_progress)
         {
             storage.SetInt(sm_story_level_progress_ + item.Key, item.Value.ToInt());
