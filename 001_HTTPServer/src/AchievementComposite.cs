@@ -21,8 +21,8 @@ public abstract class AchievementComposite : Achievement, IAchievementListener
     {
         base.Init();
 
-        // Each name is resolved through the manager, so the manager's list must already hold the
-        // sub-achievements; an unknown name yields null and the next line throws.
+        // Each ID is resolved through the manager, so the manager's list must already hold the
+        // sub-achievements; an unknown ID yields null and the next line throws.
         foreach (string i in m_subAchievements)
         {
             Achievement sub = AchievementManager.Instance.GetAchievement(i);

@@ -29,7 +29,7 @@ public class AchievementManager : SingletonGameObject<AchievementManager>, IAchi
 #pragma warning restore 0169, 0414
 
     /// <summary>
-    /// Filled once in Init from the seven groups, in their order; lookups by name return the first
+    /// Filled once in Init from the seven groups, in their order; lookups by ID return the first
     /// match.
     /// </summary>
     List<Achievement> m_achivements = new List<Achievement>();
@@ -223,13 +223,13 @@ public class AchievementManager : SingletonGameObject<AchievementManager>, IAchi
     }
 
     /// <summary>
-    /// Linear search by display name; null when nothing matches.
+    /// Linear search by achievement ID; null when nothing matches.
     /// </summary>
     public Achievement GetAchievement(string name)
     {
         foreach (Achievement i in m_achivements)
         {
-            if (i.GetName() == name)
+            if (i.GetAchievementId() == name)
             {
                 return i;
             }

@@ -64,10 +64,10 @@ public class StatisticsStore : Statistics, IStorable
 		{
 			storage.SetInt(item.Key.ToString(), item.Value);
 		}
-		// store DateTime as string
+		// store DateTime as string, in the ISO form that DateTime.Parse reads in every locale
 
-		storage.SetString (StGeneral.sm_dayBegin, m_general.GetDayBegin().Date.ToShortDateString());
-		storage.SetString (StGeneral.sm_lastDayGame, m_general.GetLastDayGame().Date.ToShortDateString());
+		storage.SetString (StGeneral.sm_dayBegin, m_general.GetDayBegin().Date.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture));
+		storage.SetString (StGeneral.sm_lastDayGame, m_general.GetLastDayGame().Date.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture));
 
 		List<string> helmetsFromCatoffHeadsCollected = SingletonGameObject<Profile>.Instance.GetStatistics().GetCollectedHelmetsFromCutoffHeads();
 		// Names from the AI helmet list are saved, the same list that loading reads. Every helmet
@@ -171,7 +171,8 @@ public class StatisticsStore : Statistics, IStorable
              StGeneral.Key key = (StGeneral.Key)i;
              values[key] = storage.GetInt(key.ToString());
          }
-		// A missing date falls back to today, written and then parsed as a short date.
+		// A missing date falls back to today, written and then parsed as a short date. A date saved
+		// as a short date before is still read in the current locale.
 		DateTime dayBegin = DateTime.Parse (storage.GetString (StGeneral.sm_dayBegin, DateTime.Now.ToShortDateString()));
 		DateTime lastDayGame = DateTime.Parse (storage.GetString (StGeneral.sm_lastDayGame, DateTime.Now.ToShortDateString ()));
 		
