@@ -37,6 +37,15 @@ namespace Tests
             }
         }
 
+        // The crowd machine, started as the crowd manager starts it.
+        private class Crowd : FSMCrowd
+        {
+            public bool Start()
+            {
+                return Init();
+            }
+        }
+
         private static FSMWaitState Wait(string name, float time)
         {
             FSMWaitState state = new FSMWaitState(name);
@@ -250,6 +259,25 @@ namespace Tests
             lion.Tick(1.0f);
             Assert.Same(neutral, lion.GetActive());
             Assert.Null(combat.GetActive());
+        }
+
+        [Fact]
+        public void CrowdTrapKillStateKeepsItsOwnMoodAfterInit()
+        {
+            Crowd crowd = new Crowd();
+            crowd.m_crowdObject = new GameObject("crowd");
+            // The scene's inspector gives each mood its animation and clips.
+            crowd.m_up.m_textureSettings = new FSMCrowdMoodState.FSMTextureSettings { m_frameFirst = 2 };
+            crowd.m_up.m_audioSettings = new FSMCrowdMoodState.FSMAudioSettings[1] { new FSMCrowdMoodState.FSMAudioSettings() };
+            crowd.m_up.SetTime(1.0f);
+            crowd.m_trapKill.m_textureSettings = new FSMCrowdMoodState.FSMTextureSettings { m_frameFirst = 40 };
+            crowd.m_trapKill.SetTime(6.0f);
+
+            Assert.True(crowd.Start());
+
+            Assert.Equal(6.0f, crowd.m_trapKill.GetTime());
+            Assert.Equal(40, crowd.m_trapKill.m_textureSettings.m_frameFirst);
+            Object.Destroy(crowd.m_crowdObject);
         }
     }
 }

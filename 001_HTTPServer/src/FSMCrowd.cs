@@ -312,12 +312,11 @@ public class FSMCrowd : FSM
     m_cutterBroken.SetControlledObject(m_crowdObject);
 
     // Copy runs after each state has its controlled object, so the object held by m_up carries
-    // into these copies. Trap kill is copied from m_up as well as trap kill up.
+    // into these copies.
     m_knockdownUp.Copy(ref m_up);
     m_killUp.Copy(ref m_up);
     m_cruelkillUp.Copy(ref m_up);
     m_triumphUp.Copy(ref m_up);
-    m_trapKill.Copy(ref m_up);
     m_trapKillUp.Copy(ref m_up);
 
     return true;
