@@ -311,5 +311,32 @@ namespace Tests
             Application.RunFrame();
             Assert.False(SingletonGameObject<Profile>.Instance.GetCurrentSettings().IsMusicOn());
         }
-}
+
+        [Fact]
+        public void DropListSelectingTheShownRowKeepsEveryRowOnce()
+        {
+            // Three rows and the list's pictures, as the leaderboard's inspector gives them.
+            FrontendDropList list = new FrontendDropList();
+            List<FrontendDropListButton> rows = new List<FrontendDropListButton>();
+            for (int i = 0; i < 3; ++i)
+            {
+                FrontendDropListButton row = new FrontendDropListButton();
+                ProfileTests.SetSerialized(row, "m_font", new HUDFont());
+                rows.Add(row);
+            }
+            ProfileTests.SetSerialized(list, "m_buttons", rows);
+            foreach (string picture in new[] { "m_backgroundOpen", "m_backgroundClose", "m_arrowTexture" })
+            {
+                ProfileTests.SetSerialized(list, picture, new HUDTexture("button"));
+            }
+            Atlas atlas = ButtonAtlas();
+            atlas.Init();
+            list.Init(atlas);
+
+            list.SetSelectButton(0);
+            Assert.Equal(new[] { 0, 1, 2 }, list.GetSelectableItems().ConvertAll(row => ((FrontendDropListButton)row).GetNumber()));
+            list.SetSelectButton(2);
+            Assert.Equal(new[] { 2, 0, 1 }, list.GetSelectableItems().ConvertAll(row => ((FrontendDropListButton)row).GetNumber()));
+        }
+    }
 }

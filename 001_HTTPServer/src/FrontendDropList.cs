@@ -365,8 +365,8 @@ public class FrontendDropList : IPanel, ISelectableItem
 	}
 
 	/// <summary>
-	/// Selects by original number, not current slot; if none matches, the selection is unchanged
-	/// but the list is still reordered.
+	/// Selects by original number, not current slot; the list is reordered only when the selection
+	/// is not already at slot 0, so if none matches it stays as it is.
 	/// </summary>
 	public void SetSelectButton(int index)
 	{
@@ -378,7 +378,10 @@ public class FrontendDropList : IPanel, ISelectableItem
 				break;
 			}
 		}
-		this.ChangeButtons();
+		if (this.SelectedButton != this.m_buttons[0])
+		{
+			this.ChangeButtons();
+		}
 	}
 
 	private void OnCurrentAvailableChanged(ISelectableItem selectableItem)
