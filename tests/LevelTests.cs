@@ -441,6 +441,19 @@ namespace Tests
             return dummy;
         }
 
+        // A trap whose blades take the head off a fighter they kill.
+        private class Blades : Trap
+        {
+            public Blades() : base(Trap.Type.Vortex)
+            {
+            }
+
+            public void Cut(Character target, float damage)
+            {
+                DoDamage(target, damage, PunchType.PunchNormal, -1f, CharacterPart.Head);
+            }
+        }
+
         private static Punchable.PunchInfo Hit(float damage)
         {
             Punchable.PunchInfo hit = new Punchable.PunchInfo();
@@ -474,6 +487,29 @@ namespace Tests
             Assert.Equal(1, deaths);
             Assert.Equal(2, hits);
             Object.Destroy(dummy.gameObject);
+        }
+
+        [Fact]
+        public void TrapKeepsTheSeveredPartOnlyOnTheHitThatKills()
+        {
+            TrapManager traps = SingletonManual<TrapManager>.TryInstance;
+            Dummy dummy = MakeDummy(100.0f);
+            Blades blades = new GameObject("blades").AddComponent<Blades>();
+            try
+            {
+                blades.Cut(dummy, 30.0f);
+                Assert.Equal(CharacterPart.None, dummy.GetReceivePunch().m_partCutoff);
+
+                blades.Cut(dummy, 500.0f);
+                Assert.True(dummy.GetHealth().IsDead());
+                Assert.Equal(CharacterPart.Head, dummy.GetReceivePunch().m_partCutoff);
+            }
+            finally
+            {
+                SingletonManual<TrapManager>.Instance = traps;
+                Object.Destroy(blades.gameObject);
+                Object.Destroy(dummy.gameObject);
+            }
         }
 
         [Fact]
@@ -743,6 +779,32 @@ namespace Tests
             booster.DeInit();
             Assert.False(owner.BoosterHitImmune);
             Object.Destroy(go);
+        }
+    
+
+        [Fact]
+        public void CutterStarIsNotGivenAtTheGameEndWhileAnEnemyCutterStands()
+        {
+            CutterManager cutters = SingletonManual<CutterManager>.TryInstance;
+            SingletonManual<CutterManager>.Instance = new CutterManager();
+            GameObject statue = new GameObject("cutter");
+            Cutter cutter = statue.AddComponent<Cutter>();
+            cutter.SetFriendlyType(Cutter.FriendlyType.Enemy);
+            SingletonManual<CutterManager>.Instance.GetCutters().Add(cutter);
+            KillCuttresBeforeKillNEnemyCondition star = ScriptableObject.CreateInstance<KillCuttresBeforeKillNEnemyCondition>();
+            try
+            {
+                // No enemy was killed, but the enemy's cutter was never broken.
+                star.OnGameEnded(new GameEndOptions(GameEndOptions.EndType.Defeat));
+
+                Assert.False(star.Check());
+            }
+            finally
+            {
+                SingletonManual<CutterManager>.Instance = cutters;
+                Object.Destroy(statue);
+                Application.RunFrame();
+            }
         }
     }
 }

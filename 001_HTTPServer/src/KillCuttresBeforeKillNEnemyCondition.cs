@@ -44,8 +44,8 @@ public class KillCuttresBeforeKillNEnemyCondition : StarCondition, IPlayerSessio
         SingletonGameObject<GameManager>.Instance.EventGameEnded -= OnGameEnded;
 
         // Kills up to m_killNumber still pass, e.g. with m_killNumber 3, three kills achieve and
-        // the fourth fails. The game-end result is counted as achieved even if cutters remain.
-        if(m_curProgress < m_killNumber + 1 )
+        // the fourth fails. Every enemy cutter must be broken as well.
+        if(m_curProgress < m_killNumber + 1 && SingletonManual<CutterManager>.Instance.GetCutters().TrueForAll(cut => cut.GetFriendlyType() != Cutter.FriendlyType.Enemy || cut.IsBroken()))
         {
             m_achieved = true;   
             if(e.IsVictory())

@@ -119,9 +119,10 @@ public class Trap : MonoBehaviour
         this.m_punchInfo.m_valid = true;
         this.m_punchInfo.m_trap = this;
         this.m_punchInfo.m_trapTime = trapTime;
-        // Severed parts are kept only when the hit kills; for a player target gore must also be
-        // allowed, otherwise no part is cut off.
-        if (target.GetHealth().IsDead() &&
+        // Severed parts are kept only when the hit kills, that is when the damage reaches the
+        // current health; for a player target gore must also be allowed, otherwise no part is
+        // cut off.
+        if (damage >= target.GetHealth().GetCurrentHealth() &&
             (!target.IsPlayer() || SingletonGameObject<GameManager>.Instance.IsPossibleGorePlayer()))
         {
             this.m_punchInfo.m_partCutoff = partsCutoff;
