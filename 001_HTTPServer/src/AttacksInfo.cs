@@ -150,9 +150,10 @@ public class AttacksInfo
             int taskId = reader.ReadByte();
             attackInfo.m_punchType = (PunchType)reader.ReadByte();
             attackInfo.m_cameraEffect = (CameraEffect.Type)reader.ReadByte();
-            // Byte range cannot hold the -1 "no effect" default, so binary data must encode
-            // absence another way.
+            // Byte range cannot hold the -1 "no effect" default: it is stored as 255 and read back.
             attackInfo.m_graphicEffect = reader.ReadByte();
+            if (attackInfo.m_graphicEffect == byte.MaxValue)
+                attackInfo.m_graphicEffect = -1;
             attackInfo.m_sectorRange = reader.ReadSingle();
             attackInfo.m_sectorAngle = reader.ReadSingle();
 

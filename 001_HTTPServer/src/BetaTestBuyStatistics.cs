@@ -23,6 +23,7 @@ public class BetaTestBuyStatistics : Singleton<BetaTestBuyStatistics>, IBuyManag
 
 	protected override void DeInit()
 	{
+		BuyManager.Instance.RemoveListener(this);
 		Save();
 	}
 

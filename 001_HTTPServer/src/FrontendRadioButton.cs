@@ -174,8 +174,8 @@ public class FrontendRadioButton : ISelectableItem
     }
 
     /// <summary>
-    /// Returns the index of the item clicked while it was already on; a click on an item that is
-    /// off turns it on and returns -1 for this frame.
+    /// Returns the index of the item clicked while it was off, which the click turns on and every
+    /// other item off; a click on an item that is already on keeps it on and returns -1.
     /// </summary>
     public int Draw()
     {

@@ -221,14 +221,13 @@ public class HUDOverPlayerInfo
     }
 
     /// <summary>
-    /// Unsubscribes and clears the win flag on the local player's entry only, whichever entry
-    /// raised the event.
+    /// Unsubscribes and clears the win flag on the winning entry, the one whose win animation ended.
     /// </summary>
     private void OnWinAnimationEnded()
     {
-        int mainPlayerIndex = MultiPlayerManager.Instance.GetCurSession().GetHumanIndex(CharacterManager.Instance.GetPlayer());
-        m_humanInformationList[mainPlayerIndex].Stars.EventWinAnimationEnded -= OnWinAnimationEnded;
-        m_humanInformationList[mainPlayerIndex].IsWin = false;
+        int winnerIndex = m_humanInformationList.FindIndex(info => info.IsWin);
+        m_humanInformationList[winnerIndex].Stars.EventWinAnimationEnded -= OnWinAnimationEnded;
+        m_humanInformationList[winnerIndex].IsWin = false;
     }
 
     private bool IsLocal(int playerId)

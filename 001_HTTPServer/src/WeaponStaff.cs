@@ -43,13 +43,13 @@ public class WeaponStaff : WeaponOffensive
 			return false;
 		}
 		
+		// The staff ignores bleeding immunity.
 		if(UnityEngine.Random.Range(0,1f) <= GetAbilityChance())
 		{			
 			GetOwner().SetSendPunchBleedingPower(GetAbilityPower() * damage);
+			return true;
 		}
 		
-		// Returns true on every roll past the zero-chance check, even when no bleeding is set; the
-		// staff ignores bleeding immunity.
-		return true;
+		return false;
 	}
 }
