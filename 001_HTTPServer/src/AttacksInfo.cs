@@ -150,7 +150,7 @@ public class AttacksInfo
             int taskId = reader.ReadByte();
             attackInfo.m_punchType = (PunchType)reader.ReadByte();
             attackInfo.m_cameraEffect = (CameraEffect.Type)reader.ReadByte();
-            // Byte range cannot hold the -1 "no effect" default: it is stored as 255 and read back.
+            // Byte range cannot hold the -1 "no effect" default: it is stored as 255, read back as -1.
             attackInfo.m_graphicEffect = reader.ReadByte();
             if (attackInfo.m_graphicEffect == byte.MaxValue)
                 attackInfo.m_graphicEffect = -1;
