@@ -780,7 +780,6 @@ namespace Tests
             Assert.False(owner.BoosterHitImmune);
             Object.Destroy(go);
         }
-    
 
         [Fact]
         public void CutterStarIsNotGivenAtTheGameEndWhileAnEnemyCutterStands()

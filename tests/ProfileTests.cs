@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -275,16 +276,16 @@ namespace Tests
         public void FirstPlayDayIsKeptAfterSaveAndLoadInAnotherLocale()
         {
             Profile profile = FreshProfile();
-            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            CultureInfo culture = CultureInfo.CurrentCulture;
             System.DateTime dayBegin = new System.DateTime(2026, 3, 25);
             try
             {
-                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
                 profile.GetStatistics().GetGeneral().SetDayBegin(dayBegin);
                 Assert.True(profile.SaveAll());
 
                 // The device's language changed before the next start.
-                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+                CultureInfo.CurrentCulture = new CultureInfo("en-US");
                 Singleton<BinaryStorage>.FreeInstance();
                 Assert.True(profile.LoadAll());
 
@@ -292,7 +293,7 @@ namespace Tests
             }
             finally
             {
-                System.Globalization.CultureInfo.CurrentCulture = culture;
+                CultureInfo.CurrentCulture = culture;
                 BinaryStorage.Clear();
             }
         }
